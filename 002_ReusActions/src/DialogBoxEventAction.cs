@@ -1,0 +1,27 @@
+namespace Reus.Actions
+{
+    /// <summary>
+    /// Reports that a dialog box opened or closed, paired with the DialogBoxAction that produced
+    /// it.
+    /// </summary>
+    public class DialogBoxEventAction : IUserAction
+    {
+        /* Change with new event types */
+        public enum EventType 
+        { 
+            Opened, 
+            Closed
+        }
+        
+        public DialogBoxEventAction(DialogBoxAction openAction, EventType @event)
+        {
+            this.Event = @event;
+            this.OpenAction = openAction;
+        }
+
+        public DialogBoxAction OpenAction { get; private set; }
+
+        public EventType Event { get; private set; }
+
+    }
+}

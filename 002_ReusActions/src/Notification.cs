@@ -1,0 +1,40 @@
+using System;
+
+using Reus.Model;
+
+namespace Reus.Actions
+{
+    public enum NotificationType
+    {
+        NewCivilization,
+        ChallengeFailed,
+        ChallengeStarted,
+        ChallengeCompleted,
+        GiantHurt,
+        GiantFatallyHurt,
+        CivilizationPanics,
+        WarStarted,
+        Punished,
+        CityDestroyed
+    }
+
+    /// <summary>
+    /// Origin is a delegate, so the patch is looked up when a listener calls it, not when the
+    /// notification is built.
+    /// </summary>
+    public class Notification : IUserAction
+    {
+        public NotificationType NotificationType { get; private set;}
+        public string Text { get; private set; }
+        public string Description {get;private set;}
+        public Func<Patch> Origin { get; private set;}
+
+        public Notification(NotificationType type, Func<Patch> patchGetter, string text, string description)
+        {
+            Text = text;
+            NotificationType = type;
+            Description = description;
+            Origin = patchGetter;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Linq;
+using Reus.Controller;
+using Reus.Model;
+using Reus.Model.Civilizations;
+using Reus.Settings.Model;
+using Reus.Unlock.UnlockConditions.EndGame;
+using Reus.Unlock.Unlockables;
+
+namespace Reus.Unlock.Unlocks.EndGame
+{
+  /// <summary>
+  /// Needs one civilization with prosperity of at least 150 and no Ani special asset in its reach.
+  /// </summary>
+  internal class Aristocracy : Unlockable<EndGameUnlockCondition>
+  {
+    public Aristocracy() : base("Aristocracy")
+    {
+      // A civilization with an empty reach also qualifies, since Any on no patches is false.
+      Condition =
+        new EvaluationCondition(planet =>
+                                planet.Civilizations.Any(c => c.Propsperity >= 150 &&
+                                                              !c.GetReach(0).Any(
+                                                                p =>
+                                                                p.HasSpecialAsset &&
+                                                                p.SpecialAsset.AssetType == NatureAssetType.Ani)));
+
+      ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Musk Deer"), new NatureAssetUnlockable("Great Musk Deer"), new NatureAssetUnlockable("Superior Musk Deer"));
+
+      Achievement = Achievements.Aristocracy;
+    }
+  }
+}

@@ -1,0 +1,49 @@
+using System.Linq;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+using Reus.Model;
+using Reus.Utility;
+using Reus.Actions;
+using Reus.Settings.Model;
+using Reus.Unlock.Unlocks;
+using Reus.Unlock.UnlockConditions;
+using Reus.Unlock.UnlockConditions.EndGame;
+using Reus.Unlock.Unlockables;
+using Reus.Unlock.Unlockables.CheatCommands;
+using Reus.Unlock.Unlockables.PlanetEffects;
+
+using QuaviBex.Graphics.Assets;
+using QuaviBex.Lib.VisualEffects;
+using QuaviBex.Lib.VisualEffects.Filters;
+
+namespace Reus.Unlock.Unlocks.EndGame
+{
+    /// <summary>
+    /// An end-of-game reward that unlocks Silver for a civilization that grew prosperous with no
+    /// plant or animal special asset in its reach.
+    /// </summary>
+    class MiningCommunity : Unlockable<EndGameUnlockCondition>
+    {
+        public MiningCommunity()
+            : base("Mining Community")
+        {
+            // Needs one civilization at 250 prosperity or more whose GetReach(0) holds no plant or
+            // animal special asset; mineral assets do not block it, and a reach with no special
+            // assets passes.
+            Condition = new EvaluationCondition(
+                planet => planet.Civilizations.Any(c => c.Propsperity >= 250f
+                    && !c.GetReach(0).Any(p => p.HasSpecialAsset
+                        && (p.SpecialAsset.AssetType == NatureAssetType.Plant
+                            || p.SpecialAsset.AssetType == NatureAssetType.Animal))));
+
+            // The reward is the plain and the Great form of Silver.
+            ActualUnlockable = new UnlockablesCollection(
+                new NatureAssetUnlockable("Silver"),
+                new NatureAssetUnlockable("Great Silver"));
+
+            Achievement = Achievements.Unlock_Mining_Community;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+using Reus.Model;
+using Reus.Utility;
+using Reus.Actions;
+using Reus.Actions.GameActions.GeneralActions;
+using Reus.Settings.Model;
+using Reus.Unlock.Unlocks;
+using Reus.Unlock.UnlockConditions;
+using Reus.Unlock.UnlockConditions.InGame;
+using Reus.Unlock.Unlockables;
+using Reus.Unlock.Unlockables.CheatCommands;
+using Reus.Settings.View;
+
+using QuaviBex.Graphics.Assets;
+
+namespace Reus.Unlock.Unlocks.EndGame
+{
+    /// <summary>
+    /// An in-game reward that grants only an achievement, with no unlocked species.
+    /// </summary>
+    class VentureCapital : Unlockable<InGameUnlockCondition>
+    {
+        public VentureCapital()
+            : base("Venture Capital")
+        {
+            // Met when a Bank project is completed; the name must match the project name exactly
+            // as given.
+            Condition = new ProjectCompletedCondition("Bank");
+
+            Achievement = Achievements.Venture_Capital;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Reus.Model.Animals
+{
+    /// <summary>
+    /// Range is the only key.
+    /// </summary>
+    public enum AnimalSourceProperties
+    {
+        Range = 0
+    }
+}

@@ -1,0 +1,10 @@
+namespace Reus.Model.Aspects
+{
+    public interface IAspectHandle
+    {
+        /// <summary>
+        /// This removes the aspect's effect.
+        /// </summary>
+        void Destroy();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Reus.Model.AssetRules
+{
+    /// <summary>
+    /// The two modes are Oneach and Foreach.
+    /// </summary>
+    public enum ForeachMode
+    {
+        Oneach,
+        Foreach
+    }
+}

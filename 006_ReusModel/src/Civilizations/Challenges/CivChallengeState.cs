@@ -1,0 +1,13 @@
+namespace Reus.Model.Civilizations.Challenges
+{
+    public enum CivChallengeState
+    {
+        /// <summary>
+        /// Failed and Completed are end states.
+        /// </summary>
+        Building,
+        ChallengeAccepted,
+        Failed,
+        Completed,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Reus.Model.Civilizations
+{
+    public enum SpearStatus
+    { 
+        /// <summary>
+        /// A spear is either Held or InAir.
+        /// </summary>
+        Held,
+        InAir
+    }
+}

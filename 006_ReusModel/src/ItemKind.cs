@@ -1,0 +1,10 @@
+namespace Reus.Model
+{
+    public enum ItemKind
+    { 
+        /// <summary>
+        /// Only one item kind exists so far.
+        /// </summary>
+        MuckBomb,
+    }
+}

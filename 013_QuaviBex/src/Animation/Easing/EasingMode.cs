@@ -1,0 +1,13 @@
+namespace QuaviBex.Animation.Easing
+{
+    /// <summary>
+    /// Underlying values follow declaration order, starting with EaseIn as 0.
+    /// </summary>
+    public enum EasingMode
+    {
+        EaseIn,
+        EaseOut,
+        EaseInOut,
+        EaseOutIn
+    }
+}

@@ -1,0 +1,12 @@
+namespace QuaviBex.Animation
+{
+    /// <summary>
+    /// Unnumbered members, so reordering them changes their underlying integer values.
+    /// </summary>
+    public enum LoopBehavior
+    {
+        Constant,
+        Cycle,
+        Oscillate,
+    }
+}

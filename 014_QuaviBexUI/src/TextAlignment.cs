@@ -1,0 +1,10 @@
+namespace QuaviBex.UI {
+	/// <summary>
+	/// Alignment of text lines inside a RichTextBlock.
+	/// </summary>
+	public enum TextAlignment {
+		Left,
+		Right,
+		Center,
+	}
+}
