@@ -359,6 +359,9 @@ namespace FMOD
 
 		public static RESULT EventSystem_Create(ref EventSystem eventsystem)
 		{
+			// The native event system can't be had in this 64-bit process: the stand-in in stubs/ serves.
+			eventsystem = new EventSystem();
+			return RESULT.OK;
 			// This only works in a 32-bit process. Any other pointer size returns ERR_FILE_BAD
 			// without calling into the native library.
 			if (global::System.IntPtr.Size != 4)

@@ -348,7 +348,7 @@ namespace QuaviBex
 		private static void FindInterpolation<T>(float position, List<GradientStop<T>> gradient, out GradientStop<T> a, out GradientStop<T> b, out float t) where T : IEquatable<T>
 		{
 			Comparison<GradientStop<T>> comparison = (first, second) => first.Position.CompareTo(second.Position);
-			var index = gradient.BinarySearch(new GradientStop<T>(position, default(T)), new ComparisonComparer<GradientStop<T>>(comparison));
+			var index = gradient.BinarySearch(new GradientStop<T>(position, default(T)), Comparer<GradientStop<T>>.Create(comparison));
 			// An exact hit returns that stop. With duplicate positions any matching one may be
 			// found.
 			if (index >= 0)

@@ -3,7 +3,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using QuaviBex.Animation.Easing;
 
-namespace QuaviBex
+namespace QuaviBex.SkeletalAnimation
 {
 	/// <summary>
 	/// A data structure representing a translation, scale, and rotation

@@ -158,7 +158,7 @@ namespace QuaviBex.Animation
             if (time <= duration)
                 return AnimationState.Playing;
 
-            return EndBehavior == EndBehavior.Stop ? AnimationState.Stopped : AnimationState.Filling;
+            return EndBehavior == EndBehavior.Remove ? AnimationState.Stopped : AnimationState.Filling;
         }
 
         public override QuaviBex.Animation.Traits.IAnimationValueTraits<T> Traits => Animation.Traits;

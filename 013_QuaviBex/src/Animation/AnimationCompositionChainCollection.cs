@@ -105,7 +105,7 @@ namespace QuaviBex.Animation
             {
                 // Keys only enter through Add, so this cast holds only while Add stays the sole
                 // way in.
-                var reference = (WeakReference<IAnimatableProperty>)kvp.Key;
+                var reference = (WeakKeyReference<IAnimatableProperty>)kvp.Key;
                 if (!reference.IsAlive)
                 {
                     if (list == null)

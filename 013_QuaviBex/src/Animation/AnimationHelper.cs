@@ -20,7 +20,7 @@ namespace QuaviBex.Animation
                 return AnimationState.Playing;
             }
 
-            if (timeline.EndBehavior == AnimationEndBehavior.Clear)
+            if (timeline.EndBehavior == EndBehavior.Remove)
             {
                 return AnimationState.Stopped;
             }
@@ -44,7 +44,7 @@ namespace QuaviBex.Animation
                 return time;
             }
 
-            if(timeline.EndBehavior == AnimationEndBehavior.Clear)
+            if(timeline.EndBehavior == EndBehavior.Remove)
             {
                 return null;
             }

@@ -250,7 +250,7 @@ namespace QuaviBex.Animation
         /// Rejects a null instance, a duplicate, or an invalid one before it is registered and
         /// joined to a chain.
         /// </summary>
-        internal void AddAnimationInstance(AnimationInstance instance, AnimationTransitionMode transitionMode, AnimationInstance previous)
+        internal void AddAnimationInstance(AnimationInstance instance, AnimationTransitionMode transitionMode, AnimationInstance previous = null)
         {
             if (instance == null)
             {

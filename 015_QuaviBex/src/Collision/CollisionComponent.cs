@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using QuaviBex.Game;
+using GameComponent = QuaviBex.Game.GameComponent;
 using QuaviBex.Game2D;
 
 namespace QuaviBex.Collision

@@ -93,7 +93,7 @@ namespace QuaviBex.Game
         /// Components are looked up after load so that siblings are attached regardless of their
         /// order. Spatial2D is required, while collision is optional.
         /// </summary>
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             spatial = Owner.Components.FindComponent<Spatial2D>();
             if (spatial == null)

@@ -4,7 +4,6 @@ using QuaviBex.Animation;
 using QuaviBex.Content;
 using QuaviBex.Game;
 using QuaviBex.Graphics;
-using QuaviBex.Services;
 
 namespace QuaviBex.Game2D
 {
@@ -88,7 +87,7 @@ namespace QuaviBex.Game2D
                 toPlay = new AnimationClip<AnimationFrame>(toPlay) 
                 { 
                     Duration = TimeSpan.MaxValue, 
-                    LoopBehavior = LoopBehavior.Loop
+                    LoopBehavior = LoopBehavior.Cycle
                 };
             }
 

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Content;
 
 using QuaviBex.Audio;
 using QuaviBex.Game;
+using GameComponent = QuaviBex.Game.GameComponent;
 
 namespace QuaviBex.Game2D
 {
@@ -38,7 +39,7 @@ namespace QuaviBex.Game2D
         /// Expects an ITransformProvider on the owner; the lookup result is used without a null
         /// check. Runs after OnLoad, so the listener has already been fetched.
         /// </summary>
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             base.AfterLoad();
             provider = Owner.Components.FindComponent<ITransformProvider>();

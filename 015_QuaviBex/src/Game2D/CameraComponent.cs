@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using QuaviBex.Game;
+using GameComponent = QuaviBex.Game.GameComponent;
 using QuaviBex.Graphics;
 using QuaviBex.Graphics.Stereo;
 
@@ -64,7 +65,7 @@ namespace QuaviBex.Game2D
 					renderManager.Camera = null;
 		}
 
-		protected override void AfterLoad()
+		protected internal override void AfterLoad()
 		{
 			Transform = Owner.Components.FindComponent<TransformComponent>();
 

@@ -106,7 +106,7 @@ namespace QuaviBex.Game2D
         /// </summary>
         public float Angle => transformProvider.WorldAngle;
 
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             base.AfterLoad();
             // Looked up in AfterLoad so that sibling components exist by then. Until this runs,

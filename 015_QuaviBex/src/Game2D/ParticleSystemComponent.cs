@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using QuaviBex.Game;
 using QuaviBex.Content;
 using QuaviBex.Particles;
-using QuaviBex.Actions;
-using QuaviBex.Services;
 using QuaviBex.Graphics;
 using QuaviBex.Collections;
 using QuaviBex.Extensions;
@@ -392,7 +390,7 @@ namespace QuaviBex.Game2D
 
         #endregion
 
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             base.AfterLoad();
 

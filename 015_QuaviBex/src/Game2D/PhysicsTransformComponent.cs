@@ -3,6 +3,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using QuaviBex.Extensions;
 using QuaviBex.Game;
+using GameComponent = QuaviBex.Game.GameComponent;
 using QuaviBex.MathHelpers;
 using System.ComponentModel;
 
@@ -307,6 +308,7 @@ namespace QuaviBex.Game2D
         /// </summary>
         protected void OnTransformChanged()
         {
+            this.transformValid = this.inverseTransformValid = false;
             var transformChanged = this.TransformChanged;
             if (transformChanged != null)
                 transformChanged(this, EventArgs.Empty);
@@ -417,7 +419,7 @@ namespace QuaviBex.Game2D
                 // The local position is scaled by the parent's world scale, rotated by its world
                 // rotation, then offset by its world position. A parent at (10,5) with scale (2,2)
                 // and rotation 0 puts local (3,1) at (16,7).
-                this.worldPosition = (this.Position * this.parent.WorldScale).Rotate(parent.WorldRotation) + this.parent.WorldPosition;
+                this.worldPosition = VectorEx.Rotate(this.Position * this.parent.WorldScale, parent.WorldRotation) + this.parent.WorldPosition;
 
                 // Depth is additive: a local depth of 0.1 under a parent depth of 0.5 gives 0.6.
                 this.worldDepth = this.Depth + this.parent.WorldDepth;
@@ -472,7 +474,7 @@ namespace QuaviBex.Game2D
             base.OnUnload();
         }
 
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             base.AfterLoad();
 

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using QuaviBex.Game;
-using QuaviBex.Services;
 using QuaviBex.SkeletalAnimation;
 using QuaviBex.Collections;
 using QuaviBex.Graphics;
@@ -118,7 +117,7 @@ namespace QuaviBex.Game2D
             base.OnUnload();
         }
 
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             base.AfterLoad();
 

@@ -7,6 +7,7 @@ using QuaviBex.SkeletalAnimation;
 using System.Linq;
 using QuaviBex.Collections;
 using QuaviBex.Game;
+using GameComponent = QuaviBex.Game.GameComponent;
 using Microsoft.Xna.Framework.Graphics;
 using QuaviBex.Animation.Easing;
 using QuaviBex.Extensions;
@@ -234,7 +235,7 @@ namespace QuaviBex.Game2D
             ticker = Owner.Environment.Services.GetService<Ticker>();
         }
 
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             base.AfterLoad();
 
@@ -363,7 +364,7 @@ namespace QuaviBex.Game2D
             // Fraction of the flip done, from 0 to 1; Tick clamps flipTime to the duration.
             float progress = (float)((double)flipTime.Ticks / flipDuration.Ticks);
 
-            worldTransform = SrtTransform.Lerp(oldWorldTransform, oldOldWorldTransform, progress, new HermiteEase(EasingMode.InOut));
+            worldTransform = SrtTransform.Lerp(oldWorldTransform, oldOldWorldTransform, progress, new HermiteEase(EasingMode.EaseInOut));
 
             // Keeps the sign of the blended horizontal scale but restores the size it had before
             // the flip, so the joint mirrors without shrinking as it passes zero.

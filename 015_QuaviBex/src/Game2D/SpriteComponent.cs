@@ -146,7 +146,7 @@ namespace QuaviBex.Game2D
         public Vector3 Position { get { return new Vector3(transformProvider.WorldPosition, transformProvider.WorldDepth); } }
         public float Angle { get { return transformProvider.WorldAngle; } }
 
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             base.AfterLoad();
 

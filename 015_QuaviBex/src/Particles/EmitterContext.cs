@@ -184,7 +184,7 @@ namespace QuaviBex.Particles
                 var p = start;
                 var lastParticle = start + ActiveParticleCount - 1;
 
-                for (var i = 0; i < ActiveParticleCount; i++)
+                for (int i = 0, count = ActiveParticleCount; i < count; i++)
                 {
                     p->TTL = p->TTL - elapsedSeconds;
 

@@ -66,7 +66,7 @@ namespace QuaviBex.SkeletalAnimation
                 return time;
             switch (EndBehavior)
             {
-                case EndBehavior.Constant:
+                case EndBehavior.Freeze:
                     return duration;
                 default:
                     return null;
@@ -96,10 +96,10 @@ namespace QuaviBex.SkeletalAnimation
             var runLength = duration - startPoint;
 
             // Without looping, times past the end clamp to the end.
-            if (LoopBehavior == LoopBehavior.None && time > duration)
+            if (LoopBehavior == LoopBehavior.Constant && time > duration)
                 return duration;
 
-            if (LoopBehavior == LoopBehavior.None)
+            if (LoopBehavior == LoopBehavior.Constant)
                 return time;
 
             switch (LoopBehavior)

@@ -30,7 +30,7 @@ namespace QuaviBex.SkeletalAnimation
 
         #region Methods
 
-        protected override void GetCurrentValue(ref SkeletonPose defaultSource, ref SkeletonPose defaultTarget, ref SkeletonPose result)
+        protected internal override void GetCurrentValue(ref SkeletonPose defaultSource, ref SkeletonPose defaultTarget, ref SkeletonPose result)
         {
             IAnimationValueTraits<SkeletonPose> traits = Animation.Traits;
 
@@ -77,7 +77,7 @@ namespace QuaviBex.SkeletalAnimation
             Animation.GetValue(Time, ref defaultSource, ref defaultTarget, ref source);
             source.TriggerEvents.AddRange(events);
 
-            traits.Interpolate(ref defaultSource, ref source, weight, out result);
+            traits.Interpolate(ref defaultSource, ref source, weight, ref result);
 
             // The temporary pose is returned to the traits after blending and must not be used
             // afterwards.

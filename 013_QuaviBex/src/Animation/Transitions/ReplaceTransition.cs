@@ -56,7 +56,7 @@ namespace QuaviBex.Animation.Transitions
         {
             // When the fade has finished, the new instance becomes the only active one and the
             // transition ends.
-            if (this.fadeInDuration.HasValue && this.weightController.AnimationInstance.State == AnimationState.Removed)
+            if (this.fadeInDuration.HasValue && this.weightController.AnimationInstance.State == AnimationInstance.AnimationState.Removed)
             {
                 animationManager.SetSingularActiveAnimationInstance(this.AnimationInstance);
                 animationManager.RemoveAnimationTransition(this);

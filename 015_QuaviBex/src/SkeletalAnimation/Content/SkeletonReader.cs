@@ -198,7 +198,7 @@ namespace QuaviBex.SkeletalAnimation.Content
                     {
                         this.ReadSoundEvent(input, events);
                     }
-                    else if (type == BelreTra.SkeletalAnimation.Content.Pipeline.EventType.None)
+                    else if (type == BelreTra.SkeletalAnimation.Content.Pipeline.EventType.Named)
                     {
                         // EventType.None marks a plain named event that carries only a name and a
                         // time.
