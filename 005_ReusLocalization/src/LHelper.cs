@@ -4,12 +4,17 @@ namespace Reus.Localization
 
     public static class LHelper
     {
-        public static LocalizationKey Parse(string key)
+        public static LK Parse(this string key)
         {
-            LocalizationKey ret;
+            LK ret;
             // An unknown name leaves ret at the enum's default value.
             Enum.TryParse(key, out ret);
             return ret;
+        }
+
+        public static string Localize(this LK key)
+        {
+            return L.Get(key);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Reus.Localization
     /// Holds one key-to-text table for the game; Load fills it and the static Get methods read it
     /// through Instance.
     /// </summary>
-    public class Localizer : Singleton<Localizer>
+    public class L : Singleton<L>
     {
         /// <summary>
         /// Works with semicolon-separated files, optionally quoted.
@@ -53,7 +53,7 @@ namespace Reus.Localization
                     var strLK = m.Groups[1].Value;
                     var strValue = m.Groups[2].Value;
 
-                    LocalizationKey key;
+                    LK key;
                     if (Enum.TryParse(strLK, out key))
                     {
                         // Add throws on a duplicate key, so a repeated key in the file or a second
@@ -77,7 +77,7 @@ namespace Reus.Localization
                     {
                         var strLK = line.Substring(0, delim);
 
-                        LocalizationKey key;
+                        LK key;
                         if (Enum.TryParse(strLK, out key))
                         {
                             int delim2 = line.IndexOf(';', delim + 1);
@@ -100,12 +100,12 @@ namespace Reus.Localization
                 }
             }
 
-        private readonly Dictionary<LocalizationKey, string> lookup = new Dictionary<LocalizationKey, string>();
+        private readonly Dictionary<LK, string> lookup = new Dictionary<LK, string>();
 
-        public static string Get(LocalizationKey key, params object[] args)
+        public static string Get(LK key, params object[] args)
         {
             // Undefined never has a table entry, so it gets the missing-key marker directly.
-            if (key == LocalizationKey.Undefined)
+            if (key == LK.UNDEFINED)
             {
                 return "***UNDEF " + key.ToString();
             }
@@ -133,7 +133,7 @@ namespace Reus.Localization
 
         public static string Get(string key, string defaultValue, params object[] args)
         {
-            LocalizationKey lk;
+            LK lk;
             // Name matching here ignores case, unlike Load and LHelper.Parse.
             if (Enum.TryParse(key, true, out lk))
             {

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Reus.Model;
 using QuaviBex.Animation;
 using QuaviBex.Graphics;
-using QuaviBex.Model;
 
 #endregion
 

@@ -1,0 +1,7 @@
+namespace Reus.IO
+{
+	public interface ISerializable
+	{
+		Token Serialize();
+	}
+}
