@@ -36,7 +36,7 @@ namespace QuaviBex.UI
 			cosAngle = (float) Math.Cos(rotation);
 		}
 
-		public RenderTransform(Vector2 position, float width, float height, Vector2 relativeOrigin, Vector2 scale, float rotation, Vector2 translation)
+		public RenderTransform(Vector2 position, float width, float height, Vector2 relativeOrigin, Vector2 scale, float rotation, Vector2 translation = default(Vector2))
 		{
 			// Origin is a fraction of the box, measured from position. For example, position
 			// (10,20), size 100x50 and relativeOrigin (0.5,0.5) give Origin (60,45).
@@ -137,7 +137,7 @@ namespace QuaviBex.UI
 			spriteBatch.Draw(texture, position, sourceRect, color, Rotation, relativeCenter, scale, SpriteEffects.None, 0);
 		}
 
-		 public void DrawString(SpriteBatch spriteBatch, Font.Font font, String text, Vector2 position, Color color, char lastCharacter)
+		 public void DrawString(SpriteBatch spriteBatch, Font.Font font, String text, Vector2 position, Color color, char lastCharacter = '\0')
 		{
 			if (Scale.LengthSquared() <= float.Epsilon) return;
 

@@ -6,6 +6,9 @@ namespace QuaviBex.Animation
     public enum EndBehavior
     {
         Remove,
-        Freeze
+        Freeze,
+        Stop = Remove,
+        Retain = Freeze,
+        Hold = Freeze
     }
 }

@@ -8,5 +8,11 @@ namespace QuaviBex.Animation
         Constant,
         Cycle,
         Oscillate,
+        Loop = Cycle,
+        Repeat = Cycle,
+        OneShot = Constant,
+        PingPong = Oscillate,
+        Swing = Oscillate,
+        PlayBackward = Oscillate,
     }
 }

@@ -21,7 +21,7 @@ namespace QuaviBex.Game
         /// </summary>
         public static int Count { get { return nextGamePropertyId; } }
 
-        public static GamePropertyMetadata<T> CreateProperty<T>(string name, string category, string description, T defaultValue)
+        public static GamePropertyMetadata<T> CreateProperty<T>(string name, string category = null, string description = null, T defaultValue = default(T))
         {
             // Returns the existing property when name and value type match, so repeated
             // registration yields the same id.

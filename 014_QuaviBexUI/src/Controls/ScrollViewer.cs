@@ -1,7 +1,6 @@
 namespace QuaviBex.UI.Controls
 {
     using Game;
-    using Group;
     using Microsoft.Xna.Framework;
     using System;
     using Input;
@@ -437,7 +436,7 @@ namespace QuaviBex.UI.Controls
             if (ticks != 0f && VerticalScrollBarVisibility != ScrollBarVisibility.Disabled
                 && verticalScrollBar != null)
             {
-                var sl = System.Windows.Forms.SystemInformation.MouseWheelScrollLines;
+                var sl = 3; // MonoGame exposes no lines-per-notch setting; 3 is the usual default.
                 // Uses the Windows lines-per-notch setting. For example, 1 tick with 3 lines and a
                 // SmallChange of 10 moves the offset by 30.
                 var change = ticks * sl;

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using QuaviBex.Content;
 using QuaviBex.Extensions;
-using QuaviBex.FileSystem;
 using QuaviBex.Font;
 using QuaviBex.Game;
 using QuaviBex.UI.Controls;
@@ -191,7 +190,7 @@ namespace QuaviBex.UI.Rendering
                 GraphicsDevice.ScissorRectangle = current;
                 BeginBatch();
 
-                foreach (var child in control.Children)
+                foreach (UIControl child in control.Children)
                 {
                     if (child != control.Content)
                         child.Render(context.ControlContext);
@@ -206,7 +205,7 @@ namespace QuaviBex.UI.Rendering
             // Order: underlay images, then children, then overlays on top.
             RenderImages(context, false);
 
-            foreach (var child in context.Control.Children)
+            foreach (UIControl child in context.Control.Children)
             {
                 child.Render(context.ControlContext);
             }
@@ -235,7 +234,7 @@ namespace QuaviBex.UI.Rendering
                     BeginBatch();
                 }
 
-                var position = new Vector2(contentBoundsRounded.Left, contentBoundsRounded.Top);
+                var position = new Vector2(contentBoundsRounded.X, contentBoundsRounded.Top);
                 var font = GetFont(control.Font);
 
                 // Fonts are rasterized at Size * UIScale, so drawing at 1 / UIScale returns glyphs
@@ -258,7 +257,7 @@ namespace QuaviBex.UI.Rendering
                 }
             }
 
-            foreach (var child in context.Control.Children)
+            foreach (UIControl child in context.Control.Children)
             {
                 child.Render(context.ControlContext);
             }
@@ -297,7 +296,7 @@ namespace QuaviBex.UI.Rendering
                 }
             }
 
-            foreach (var child in context.Control.Children)
+            foreach (UIControl child in context.Control.Children)
             {
                 child.Render(context.ControlContext);
             }
@@ -346,7 +345,7 @@ namespace QuaviBex.UI.Rendering
                 }
             }
 
-            foreach (var child in context.Control.Children)
+            foreach (UIControl child in context.Control.Children)
             {
                 child.Render(context.ControlContext);
             }
@@ -365,7 +364,7 @@ namespace QuaviBex.UI.Rendering
                 context.RenderTransform.Draw(SpriteBatch, control.Texture, GetContentBounds(control), control.SourceRectangle, context.ForeColor * context.Opacity);
             }
 
-            foreach (var child in context.Control.Children)
+            foreach (UIControl child in context.Control.Children)
             {
                 child.Render(context.ControlContext);
             }
@@ -445,7 +444,7 @@ namespace QuaviBex.UI.Rendering
                 BeginBatch();
             }
 
-            foreach (var child in context.Control.Children)
+            foreach (UIControl child in context.Control.Children)
             {
                 child.Render(context.ControlContext);
             }
@@ -643,7 +642,7 @@ namespace QuaviBex.UI.Rendering
                 }
             }
 
-            foreach (var child in context.Control.Children)
+            foreach (UIControl child in context.Control.Children)
             {
                 child.Render(context.ControlContext);
             }

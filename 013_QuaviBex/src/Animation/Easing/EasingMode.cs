@@ -8,6 +8,9 @@ namespace QuaviBex.Animation.Easing
         EaseIn,
         EaseOut,
         EaseInOut,
-        EaseOutIn
+        EaseOutIn,
+        In = EaseIn,
+        Out = EaseOut,
+        InOut = EaseInOut
     }
 }
