@@ -1,6 +1,6 @@
 namespace Reus.View.Nature
 {
-    using global::Game.View.Common.Components;
+    using Reus.View.Components;
     using Microsoft.Xna.Framework;
     using Reus.Model;
     using QuaviBex;

@@ -1,6 +1,6 @@
 namespace Reus.View.Nature
 {
-    using global::Game.View.Common.Components;
+    using Reus.View.Components;
     using Microsoft.Xna.Framework;
     using QuaviBex;
     using QuaviBex.Animation;
@@ -90,8 +90,8 @@ namespace Reus.View.Nature
                     from: this.positionComponent.VerticalDisplacement,
                     to: this.positionComponent.VerticalDisplacement + 40,
                     duration: 2.4f,
-                    ease: new SineEase(),
-                    behavior: EndBehavior.Retain);
+                    easingFunction: new SineEase(),
+                    endBehavior: EndBehavior.Retain);
 
                 this.animationService.StartAnimation(
                     timeline: SimpleAscend,
@@ -109,8 +109,8 @@ namespace Reus.View.Nature
                     from: positionComponent.VerticalDisplacement,
                     to: 0,
                     duration: 1.2f,
-                    ease: new QuadraticEase(EasingMode.EaseIn),
-                    behavior: EndBehavior.Retain);
+                    easingFunction: new QuadraticEase(EasingMode.EaseIn),
+                    endBehavior: EndBehavior.Retain);
 
                 this.animationService.StartAnimation(
                     timeline: descend,
@@ -129,8 +129,8 @@ namespace Reus.View.Nature
                     from: this.positionComponent.HorizontalPosition,
                     to: destination.HorizontalPosition,
                     duration: 3.2f,
-                    ease: new SineEase(),
-                    behavior: EndBehavior.Retain);
+                    easingFunction: new SineEase(),
+                    endBehavior: EndBehavior.Retain);
 
                 animationService.StartAnimation(
                     timeline: Slide,

@@ -5,7 +5,7 @@ using QuaviBex.Content;
 using QuaviBex.Game;
 using QuaviBex.Graphics;
 using Reus.Model;
-using Game.View.Common;
+using Reus.View.Common;
 
 namespace Reus.View.Nature
 {

@@ -1,4 +1,4 @@
-using Game.View.Common.Components;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using QuaviBex;
 using QuaviBex.Collections;
@@ -27,7 +27,7 @@ namespace Reus.View.Nature
 			this.strength = driftStrength;
 		}
 
-		protected override void AfterLoad()
+		protected internal override void AfterLoad()
 		{
 			base.AfterLoad();
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Reus.Model;
-using Game.View.Common;
+using Reus.View.Common;
 using QuaviBex.Content;
 using QuaviBex.Game;
 using QuaviBex.Extensions;

@@ -1,6 +1,6 @@
 using System.Linq;
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Common;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Reus.Model;
@@ -54,7 +54,7 @@ namespace Reus.View.Nature
         {
             // One set is picked per representation, weighted by Chance. The asset and all its
             // Manuholders share it, so they look alike.
-            var visualSet = VisualSets.NextWeighted(s => s.Chance);
+            var visualSet = RandomHelper.NextWeighted(VisualSets, s => s.Chance);
 
             var gameObject = new NatureAssetRepresentation(Name, natureAsset);
 

@@ -11,8 +11,8 @@ using QuaviBex.Audio;
 using QuaviBex.Extensions;
 using QuaviBex.Game;
 using QuaviBex.Game2D;
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Common;
+using Reus.View.Components;
 using PatchType = Reus.Settings.Model.PatchType;
 using RandomHelper = QuaviBex.RandomHelper;
 
@@ -445,7 +445,7 @@ namespace Reus.View.Nature {
 
                 // Roughly a third of desert patches whose third predecessor is also desert get a
                 // sandstorm, so storms appear only inside longer deserts.
-                if (RandomHelper.NextDouble() < 0.33 && patch.Previous.Previous.Previous.Type == Settings.Model.PatchType.Desert) {
+                if (RandomHelper.NextDouble(0, 1) < 0.33 && patch.Previous.Previous.Previous.Type == Settings.Model.PatchType.Desert) {
                     AttachParticleSystem("sandstorm", 0.5f, (float) RandomHelper.NextDouble(0.3, 0.7), new Vector2(1.2f), float.PositiveInfinity);
                 }
             }

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using QuaviBex.Extensions;
 using QuaviBex.Game;
 using QuaviBex.Game2D;
-using Game.View.Common.Components;
+using Reus.View.Components;
 
 namespace Reus.View.Nature
 {
@@ -25,7 +25,7 @@ namespace Reus.View.Nature
             this.strength = windStrength;
         }
 
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             base.AfterLoad();
 

@@ -10,7 +10,9 @@ namespace Reus.Actions
         public enum EventType 
         { 
             Opened, 
-            Closed
+            Closed,
+            Shown = Opened,
+            Clicked = Closed
         }
         
         public DialogBoxEventAction(DialogBoxAction openAction, EventType @event)

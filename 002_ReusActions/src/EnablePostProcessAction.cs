@@ -14,7 +14,12 @@ namespace Reus.Actions
     public enum GameplayActionBit
     {
         Game = 1,
-        Menu = 2
+        Menu = 2,
+        DialogBox = 4,
+        GameplayAction = Game,
+        PreGameplayAction = Menu,
+        Move = Game,
+        NonEssentials = Game
     }
 
     /// <summary>

@@ -15,7 +15,21 @@ namespace Reus.Actions
         CivilizationPanics,
         WarStarted,
         Punished,
-        CityDestroyed
+        CityDestroyed,
+        NewGiantHunter,
+        CivilizationCommand,
+        NewCity = NewCivilization,
+        good = NewCivilization,
+        CityChallenge = ChallengeStarted,
+        CityChallengeFailed = ChallengeFailed,
+        CityChallengeCompleted = ChallengeCompleted,
+        GiantHurtFatally = GiantFatallyHurt,
+        AlmostDeadGiant = GiantFatallyHurt,
+        CityPanic = CivilizationPanics,
+        warAttack = WarStarted,
+        CityPunished = Punished,
+        VillageDestroyed = CityDestroyed,
+        bad = CityDestroyed
     }
 
     /// <summary>
@@ -35,6 +49,11 @@ namespace Reus.Actions
             NotificationType = type;
             Description = description;
             Origin = patchGetter;
+        }
+
+        public Notification(NotificationType type, Patch origin, string text, string description)
+            : this(type, () => origin, text, description)
+        {
         }
     }
 }

@@ -7,7 +7,10 @@ namespace Reus.Actions
     {
         YesNo,
         Click,
-        Ok
+        Ok,
+        OK = Ok,
+        Continue = Ok,
+        NoAckNeeded = Ok
     }
 
     /// <summary>
@@ -19,12 +22,15 @@ namespace Reus.Actions
         Yes,
         No, 
         Ok,
-        Click
+        Click,
+        Accept = Ok
     }
 
     public enum DialogBoxImagePosition
     {
-        Stretch
+        Stretch,
+        Top,
+        Left = Stretch
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Reus.Model;
-using Reus.Model.Cameras;
 using QuaviBex.Coroutines;
 using QuaviBex.Animation.Easing;
 
@@ -12,14 +11,40 @@ namespace Reus.Actions
         MinZoom,
         MaxZoom,
         HalfZoom,
-        Ignore
+        Ignore,
+        PlanetOverview = Overview,
+        PlanetLevel = MinZoom,
+        Far = MinZoom,
+        FullZoom = MaxZoom,
+        Close = MaxZoom,
+        CloseUp = MaxZoom,
+        CloseTo = MaxZoom,
+        CloserWorld = MaxZoom,
+        ZoomedClose = MaxZoom,
+        HighZoom = MaxZoom,
+        Detail = MaxZoom,
+        City = MaxZoom,
+        Action = MaxZoom,
+        Spell = MaxZoom,
+        Half = HalfZoom,
+        Zoom50 = HalfZoom,
+        Medium = HalfZoom,
+        Zoomed = HalfZoom,
+        Towards = HalfZoom,
+        GameZoomDefaultIn = HalfZoom,
+        ZoomUnchanged = Ignore,
+        NoZoom = Ignore,
+        CenterBetween = Ignore
     }
 
     public enum SetCameraTargetResult
     {
         Finished,
         UserInterrupted,
-        CodeInterrupted
+        CodeInterrupted,
+        TargetReached = Finished,
+        TargetAbandoned = UserInterrupted,
+        TargetReplaced = CodeInterrupted
     }
 
     /// <summary>

@@ -2,25 +2,20 @@
 
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime;
 using System.Threading;
-using System.Windows.Forms;
-using Game.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Reus.Controller;
-using Reus.Controller.Upgrade;
 using Reus.LoadingScreen;
 using Reus.Localization;
 using Reus.Model;
 using Reus.Model.Giants.Abilities;
-using Reus.Utility;
 using Reus.View;
 using Reus.View.UI;
 using QuaviBex;
@@ -30,14 +25,12 @@ using QuaviBex.Graphics;
 using QuaviBex.Input;
 using QuaviBex.UI.Rendering;
 using Steamworks;
-using GlobalSettings = Reus.Settings.Model.GlobalSettings;
-using ILocalization = Reus.Localization.ILocalization;
 using Mouse = Microsoft.Xna.Framework.Input.Mouse;
 using Color = Microsoft.Xna.Framework.Color;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
 using Particles = QuaviBex.Particles;
 using Reus.Settings.View;
-using Reus.Achievements;
+using Reus.Achievement;
 
 #endregion Using Directives
 
@@ -172,8 +165,8 @@ namespace Reus
             loadingComponent.Add(new LoadContentItem<Reus.View.Nature.Mines.MineVisualDescriptionDatabase>(this.Content, "Settings/View/Mines"));
             loadingComponent.Add(new LoadContentItem<Dictionary<string, string>>(this.Content, "Settings/View/DevNameToVisual"));
             loadingComponent.Add(new LoadContentItem<Reus.View.Settings.ThoughtSchedulerSettings>(this.Content, "Settings/View/Thoughts"));
-            loadingComponent.Add(new LoadContentItem<Game.Settings.Grammar.Ruleset>(this.Content, "Settings/Controller/NameGenerator/Wars"));
-            loadingComponent.Add(new LoadContentItem<Game.Settings.Grammar.Ruleset>(this.Content, "Settings/Controller/NameGenerator/CityNames"));
+            loadingComponent.Add(new LoadContentItem<global::Game.Settings.Grammar.Ruleset>(this.Content, "Settings/Controller/NameGenerator/Wars"));
+            loadingComponent.Add(new LoadContentItem<global::Game.Settings.Grammar.Ruleset>(this.Content, "Settings/Controller/NameGenerator/CityNames"));
 
             loadingComponent.Add(new LoadContentItem<Texture2D>(this.Content, "Textures/Icons/MessageBox/NO_icon")); // for UI
             loadingComponent.Add(new LoadContentItem<Texture2D>(this.Content, "Textures/Icons/MessageBox/OK_icon")); // for UI
@@ -358,7 +351,7 @@ namespace Reus
         public int WindowedWidth { get; private set; }
         public int WindowedHeight { get; private set; }
 
-        public System.Windows.Forms.Cursor DefaultCursor { get; private set; }
+        public MouseCursor DefaultCursor { get; private set; }
 
         public string UserDataFolder { get; private set; }
 
@@ -421,10 +414,8 @@ namespace Reus
             // Setting the window border to be resizable.
             this.Window.AllowUserResizing = true;
 
-            // On this platform the XNA window is a Windows Forms control. The form is needed for
-            // resize events, the minimum size and maximizing.
-            var form = (Form)Control.FromHandle(this.Window.Handle);
-            form.SizeChanged += this.OnWindowSizeChanged;
+            // The window's own resize event keeps the windowed size and the minimum size.
+            this.Window.ClientSizeChanged += this.OnWindowSizeChanged;
 
             // Load settings.
             GlobalSettings.Load();
@@ -497,13 +488,11 @@ namespace Reus
                 this.graphicsManager.PreferredBackBufferHeight = this.DesktopDisplayMode.Height;
             }
             
-            // Smallest window the form can be resized to. The UI is laid out for at least this
-            // client area.
-            form.MinimumSize = new Size(1034, 798);
-            
             if (!this.graphicsManager.IsFullScreen)
             {
-                form.WindowState = FormWindowState.Maximized;
+                // Maximized: the window fills the desktop.
+                this.graphicsManager.PreferredBackBufferWidth = this.DesktopDisplayMode.Width;
+                this.graphicsManager.PreferredBackBufferHeight = this.DesktopDisplayMode.Height;
             }
             
             this.IsMouseVisible = false;
@@ -527,8 +516,8 @@ namespace Reus
             this.Services.AddService(typeof(ISaveGameDatabase), new SaveGameDatabase(Path.Combine(this.UserDataFolder, "Saves")));
             // Uses the Steam achievement set; the gold prestige achievement is tracked through
             // this same manager.
-            this.achievements = new SteamAchievementManager<Model.Achievements>(Model.Achievements.TutorialFoodComplete);
-            this.goldAchievement = new PrestigeAchievement(this.achievements, Model.Achievements.StageVillage);
+            this.achievements = new SteamAchievementManager<Model.Achievements>(Model.Achievements.None);
+            this.goldAchievement = new PrestigeAchievement(this.achievements, Model.Achievements.Genesis_Titan);
 
             // Prioritise main thread.
             Thread.CurrentThread.Priority = ThreadPriority.AboveNormal;
@@ -542,6 +531,14 @@ namespace Reus
             {
                 WindowedWidth = this.Window.ClientBounds.Width;
                 WindowedHeight = this.Window.ClientBounds.Height;
+                // Smallest window it can be resized to. The UI is laid out for at least this
+                // client area.
+                if (WindowedWidth < 1034 || WindowedHeight < 798)
+                {
+                    this.GraphicsDeviceManager.PreferredBackBufferWidth = Math.Max(WindowedWidth, 1034);
+                    this.GraphicsDeviceManager.PreferredBackBufferHeight = Math.Max(WindowedHeight, 798);
+                    this.GraphicsDeviceManager.ApplyChanges();
+                }
             }
         }
 
@@ -560,10 +557,8 @@ namespace Reus
                 // The cursor texture is loaded before any loading screen, since the cursor is
                 // needed at once.
                 var cursor_nocircle = this.Content.Load<Texture2D>("Textures/Cursors/cursor_nocircle_white");
-                this.DefaultCursor = CursorManager.CreateCursor(cursor_nocircle, CursorManager.CursorHotspot.X, CursorManager.CursorHotspot.Y);
-
-                Control frm = Control.FromHandle(this.Window.Handle);
-                frm.Cursor = this.DefaultCursor;
+                this.DefaultCursor = MouseCursor.FromTexture2D(cursor_nocircle, CursorManager.CursorHotspot.X, CursorManager.CursorHotspot.Y);
+                Mouse.SetCursor(this.DefaultCursor);
             }
             // The OS cursor is shown in both cases: the custom one when fancy mouse is enabled,
             // the default one otherwise.
@@ -594,10 +589,10 @@ namespace Reus
 
             GameComponent component;
             // A non-zero "newgame" command-line argument skips the intro and goes straight to
-            // loading a Plethora session.
+            // loading a Freeplay session.
             if (CommandLineArgs.GetArg<int>("newgame", 0) != 0)
             {
-                component = this.Preload(GameMode.Plethora);
+                component = this.Preload(GameMode.Freeplay);
             }
             else
             {
@@ -631,7 +626,7 @@ namespace Reus
             gameplayComponent.Dispose();
             // The loading screen that replaces the session is added without an explicit Initialize
             // call.
-            this.Components.Add(this.Preload(GameMode.Plethora, entry: save));
+            this.Components.Add(this.Preload(GameMode.Freeplay, entry: save));
         }
 
         internal void ReturnToMainMenu(MainMenu.MainMenuComponent.Menus menu)

@@ -8,7 +8,6 @@ using Reus.Model;
 using QuaviBex.Animation.Easing;
 using QuaviBex.Audio;
 using QuaviBex.Coroutines;
-using QuaviBex.UserInterface;
 
 namespace Reus
 {
@@ -40,7 +39,7 @@ namespace Reus
         /// <param name="image">the image to show in the dialog box - null shows no image</param>
         /// <param name="imagePosition">where to place the image</param>
         /// <returns>the dialog box result of the user action</returns>
-        public static IFuture<DialogBoxResult> Show(string text, bool isModal, DialogBoxButtons buttons, string image, DialogBoxImagePosition imagePosition)
+        public static IFuture<DialogBoxResult> Show(string text, bool isModal, DialogBoxButtons buttons, string image, DialogBoxImagePosition imagePosition = DialogBoxImagePosition.Top)
         {
             var action = new DialogBoxAction(text, isModal, buttons, image, imagePosition);
             ActionPump.Queue(action);
@@ -140,9 +139,9 @@ namespace Reus
             ActionPump.Queue(action);
         }
 
-        public static void ShowLetterBox(bool show, TimeSpan? duration = null, GameplayActionBit which = GameplayActionBit.PreGameplayAction | GameplayActionBit.GameplayAction)
+        public static void ShowLetterBox(bool show, TimeSpan? duration = null, GameplayActionBit giantAbilityDisabled = GameplayActionBit.PreGameplayAction | GameplayActionBit.GameplayAction)
         {
-            ActionPump.Queue(new LetterBoxAction(show, duration, which));
+            ActionPump.Queue(new LetterBoxAction(show, duration, giantAbilityDisabled));
         }
 
         public static void EnableGlobalUI(bool enable = true)

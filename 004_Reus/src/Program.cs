@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Windows.Forms;
 
 using Steamworks;
 
@@ -20,24 +19,22 @@ namespace Reus
         static void Main(string[] args)
         {
 #if !__MACOS__
-            if (Environment.OSVersion.Version.Major >= 6)
+            if (OperatingSystem.IsWindows() && Environment.OSVersion.Version.Major >= 6)
             {
                 SetProcessDPIAware();
             }
 #endif
             AppDomain.CurrentDomain.UnhandledException+=WriteReport;
-            
-            System.Windows.Forms.Application.EnableVisualStyles();
 
             if (!Steam.Initialize())
             {
-                MessageBox.Show("The steam version of the game cannot run without Steam being active. If Steam is started, try restarting steam. Then try restarting your computer.", "Steam Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Console.Error.WriteLine("Steam Error: The steam version of the game cannot run without Steam being active. If Steam is started, try restarting steam. Then try restarting your computer.");
                 return;
             }
 
             if (Steam.GetUserAccountID() == 0)
             {
-                MessageBox.Show("You must be logged in to Steam to play Reus. Please login and restart the game.", "Steam Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Console.Error.WriteLine("Steam Error: You must be logged in to Steam to play Reus. Please login and restart the game.");
                 return;
             }
 
@@ -72,7 +69,7 @@ namespace Reus
                 var threadName = Thread.CurrentThread.Name;
 
                 if (String.IsNullOrEmpty(threadName)) threadName = "Unnamed";
-                report.WriteLine("Version: {0}\r\nThread: {1}\n", System.Windows.Forms.Application.ProductVersion, threadName);
+                report.WriteLine("Version: {0}\r\nThread: {1}\n", typeof(Program).Assembly.GetName().Version, threadName);
                 report.WriteLine(error);
                 report.WriteLine("");
 

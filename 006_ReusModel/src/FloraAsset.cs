@@ -148,6 +148,12 @@ namespace Reus.Model
 		public ValueChain FloraRange{ get; private set; }
 		public ValueChain Flora     { get; private set; }
 
+		/// <summary>
+		/// Random offsets within the slot, drawn when the flora is spawned.
+		/// </summary>
+		public float HorizontalDisplacement { get; set; }
+		public float VerticalDisplacement { get; set; }
+
 		public bool IsGettingRemoved
 		{
 			get;
@@ -203,7 +209,7 @@ namespace Reus.Model
 				var n            = RandomHelper.NextInt32(this.Definition.MinimumAssetCount, this.Definition.MaximumAssetCount + 1);
 				this.manuSlots = patch.Slots.GetAllSlots()
 										 .Where(s => s != slot)
-										 .Shuffle()
+										 .Shuffle(RandomHelper.Random)
 										 .Take(n - 1)
 										 .Select(s => s.Index)
 										 .ToArray();

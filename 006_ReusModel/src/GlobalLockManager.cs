@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Reus.Model.Data;
 using QuaviBex;
 
 namespace Reus.Model

@@ -169,7 +169,7 @@ namespace Reus.Model
 			this.Position = token["Position"].GetValue<Vector2>(default(Vector2));
 			// The field is set directly rather than through Asset, so loading neither recalculates
 			// the position nor raises a removed event; only the added event fires below.
-			this.asset = token["Asset"].GetValue<Asset>(null);
+			this.asset = token["Asset"].GetValue<Asset>();
 			if (this.asset != null)
 			{
 				// Asset data is restored before the added event so handlers see the loaded state.

@@ -3,27 +3,20 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Linq;
-using System.ComponentModel.Composition;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Reus.Core;
 using Reus.Model.Animals;
 using Reus.Model.Aspects;
 using Reus.Model.Buffs;
 using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Challenges;
-using Reus.Model.Creations;
-using Reus.Model.Messages;
 using Reus.Model.Mines;
 using Reus.Settings.Model;
-using Reus.Settings.Model.Aspects;
-using Reus.Settings.Model.Monsters;
 using QuaviBex;
 using QuaviBex.Extensions;
 using Reus.IO;
-using Reus.Core.Triggering;
 using Reus.Settings.Model.Ambassadors;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -76,7 +69,7 @@ namespace Reus.Model
         private MineAsset mine;
         private FloraAsset floraAsset;
         private PatchType fertileType;
-        private AmbassadorLevelUpgrade upgrade = AmbassadorLevelUpgrade.Native;
+        private AmbassadorLevelUpgrade upgrade = AmbassadorLevelUpgrade.None;
         private readonly PropertyChangedEventCollection<PatchProperties> propertyChangedEvents = new PropertyChangedEventCollection<PatchProperties>();
         private Ambassador ambassador;
         private FertilityBoost boost;
@@ -111,7 +104,7 @@ namespace Reus.Model
 
             patchItems = new List<IPatchItem>();
             Obstacles = new List<IObstacle>();
-            fertileType = PatchType.Canyon;
+            fertileType = PatchType.Wasteland;
             // Each chain's change is reported as the matching patch property. Flora is reported by
             // its own setter instead.
             this.mechanics.PropertyChanged += (o,e) =>  this.propertyChangedEvents.InvokePropertyChanged(this, PatchProperties.Mechanics);
@@ -169,9 +162,9 @@ namespace Reus.Model
             // see a dry-to-wet change and overwrite the loaded FertileType.
             fertile = water > 0;
 
-            upgrade = (AmbassadorLevelUpgrade)token.GetValue<byte>("Upgrade",(byte)AmbassadorLevelUpgrade.Native);
+            upgrade = (AmbassadorLevelUpgrade)token.GetValue<byte>("Upgrade",(byte)AmbassadorLevelUpgrade.None);
             lastEvolutionTime = TimeSpan.FromTicks(token.GetValue<long>("LastEvolutionTime", 0));
-            fertileType = (PatchType)token.GetValue<byte>("FertileType", (byte)PatchType.Canyon);
+            fertileType = (PatchType)token.GetValue<byte>("FertileType", (byte)PatchType.Wasteland);
             // Goes through the setter, which invalidates neighbours, so the patches must be linked
             // before loading.
             IsWasteland = token.GetValue<bool>("IsWasteland", true);
@@ -426,8 +419,8 @@ namespace Reus.Model
                 actualTypeValid = true;
 
                 // A patch between ocean and mountains is considered a mountain too
-                if ((Next.CalculatedType == PatchType.Ocean && Previous.CalculatedType == PatchType.Mountains) || (Next.CalculatedType == PatchType.Mountains && Previous.CalculatedType == PatchType.Ocean))
-                    return actualType = PatchType.Mountains;
+                if ((Next.CalculatedType == PatchType.Ocean && Previous.CalculatedType == PatchType.Mountain) || (Next.CalculatedType == PatchType.Mountain && Previous.CalculatedType == PatchType.Ocean))
+                    return actualType = PatchType.Mountain;
 
                 return actualType = CalculatedType;
             }
@@ -448,8 +441,8 @@ namespace Reus.Model
                     propertyChangedEvents.InvokePropertyChanged(this, PatchProperties.FertileType);
                 }
                 else {
-                    if (IsWasteland) fertileType = PatchType.Canyon;
-                    else fertileType = PatchType.Plains;
+                    if (IsWasteland) fertileType = PatchType.Wasteland;
+                    else fertileType = PatchType.Grass;
                 }
             }
         }
@@ -524,15 +517,15 @@ namespace Reus.Model
                 this.InvalidateFertility();
 
                 if (Elevation < 0) calculatedPatchType = PatchType.Ocean;
-                else if (Elevation > MountainHeightThreshold) calculatedPatchType = PatchType.Mountains;
+                else if (Elevation > MountainHeightThreshold) calculatedPatchType = PatchType.Mountain;
                 else if (Water > 0) calculatedPatchType = FertileType;
-                else if (IsWasteland) calculatedPatchType = PatchType.Canyon;
+                else if (IsWasteland) calculatedPatchType = PatchType.Wasteland;
                 else calculatedPatchType = PatchType.Desert;
 
                 // Wasteland is one-way here: the first time a patch resolves to anything but
                 // canyon it stops being wasteland. From then on it dries to desert instead of
                 // canyon.
-                if (IsWasteland && calculatedPatchType != PatchType.Canyon) IsWasteland = false;
+                if (IsWasteland && calculatedPatchType != PatchType.Wasteland) IsWasteland = false;
                 return calculatedPatchType;
             }
         }
@@ -545,8 +538,8 @@ namespace Reus.Model
         private void InvalidateFertility() {
             if (fertile != (fertile = (Water > 0)))
                 if (fertile)
-                    if (IsWasteland) FertileType = PatchType.Canyon;
-                    else FertileType = PatchType.Plains;
+                    if (IsWasteland) FertileType = PatchType.Wasteland;
+                    else FertileType = PatchType.Grass;
         }
 
         public bool IsWasteland {

@@ -13,7 +13,6 @@ using Reus.Model.Flora;
 using Reus.Model.Giants;
 using Reus.Model.Missions;
 using Reus.Model.Wars;
-using Reus.Settings.Grammar.Items;
 using Reus.Settings.Model;
 using QuaviBex;
 using PatchType = Reus.Settings.Model.PatchType;
@@ -40,7 +39,6 @@ namespace Reus.Model
         private readonly AuroraCollection auroras;
         private readonly CivilizationCollection civilizations;
         private readonly ChallengeCollection challenges;
-        private readonly EggTimer eggTimer;
         private readonly Reus.Model.Eggs.EggCollection eggs;
         private readonly AmbassadorCollection ambassadors;
         private readonly FloraLogic flora;
@@ -98,7 +96,6 @@ namespace Reus.Model
             flora = new FloraLogic(this);
             animals = new Reus.Model.Animals.AnimalLogic(this);
             mines = new Reus.Model.Mines.MineLogic(this);
-            eggTimer = new EggTimer(this);
             GUID = Guid.NewGuid();
             WinningCivChallengesInQueue = 0;
             NumDestroyedCities = 0;
@@ -119,7 +116,7 @@ namespace Reus.Model
 
             if (fromSaveGame)
             {
-                GameMode = TimeLimit > TimeSpan.Zero ? GameMode.Era : GameMode.Sandbox;
+                GameMode = TimeLimit > TimeSpan.Zero ? GameMode.Era : GameMode.Freeplay;
             }
             else
             {
@@ -252,7 +249,7 @@ namespace Reus.Model
                                                                 {
                                                                     AvailableNomads--;
                                                                 }));
-            prosperityTriggers.Sort(new FunctionComparer<ProsperityTrigger>((a, b) => a.Value.CompareTo(b.Value)));
+            prosperityTriggers.Sort(Comparer<ProsperityTrigger>.Create((a, b) => a.Value.CompareTo(b.Value)));
             if (value < Prosperity && !FromSaveGame)
             {
                 AvailableNomads++;
@@ -339,16 +336,16 @@ namespace Reus.Model
 
             var intersections = (IEnumerable<Patch>)Surface;
 
-            if (Surface[0].Type == PatchType.Water)
+            if (Surface[0].Type == PatchType.Ocean)
             {
                 // Remove patches until there is a land patch
                 intersections =
-                    Surface.SkipWhile(patch => patch.Type == PatchType.Water)
+                    Surface.SkipWhile(patch => patch.Type == PatchType.Ocean)
                         .ToList();
 
                 // Find the set that is not wrapped around. We do this by removing patches at the end
                 var withoutEndOverlap =
-                    Surface.Reverse().SkipWhile(patch => patch.Type == PatchType.Water).ToList();
+                    Surface.Reverse().SkipWhile(patch => patch.Type == PatchType.Ocean).ToList();
 
                 if (intersections.Count() == 0)
                 {
@@ -376,10 +373,10 @@ namespace Reus.Model
             }
 
             // Find start of ocean
-            starts.AddRange(intersections.Where(patch => patch.Type == PatchType.Water && !(patch.Previous.Type == PatchType.Water)));
+            starts.AddRange(intersections.Where(patch => patch.Type == PatchType.Ocean && !(patch.Previous.Type == PatchType.Ocean)));
 
             // Find end of ocean
-            ends.AddRange(intersections.Where(patch => patch.Type == PatchType.Water && !(patch.Next.Type == PatchType.Water)));
+            ends.AddRange(intersections.Where(patch => patch.Type == PatchType.Ocean && !(patch.Next.Type == PatchType.Ocean)));
 
             for (int i = 0; i < starts.Count; i++)
             {

@@ -167,7 +167,7 @@ namespace Reus.Model
 			}
 
 			if(placement == AssetPlacement.DontCare)
-				placement = RandomHelper.NextBool() ? AssetPlacement.LowGround : AssetPlacement.HighGround;
+				placement = RandomHelper.NextBool() ? AssetPlacement.Front : AssetPlacement.Back;
 
 			return new Vector2(0.5f, specialAssetLines[(int)placement]);
 		}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Reus.IO;
-using Reus.Model.PathFinding;
 using Reus.Settings.Model;
 
 namespace Reus.Model

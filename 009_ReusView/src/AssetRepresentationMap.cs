@@ -1,5 +1,5 @@
 using System;
-using Game.View.Common;
+using Reus.View.Common;
 using Reus.Model;
 using Reus.Model.Animals;
 using Reus.Model.Mines;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Reus.Model;
 using QuaviBex;
@@ -33,7 +33,7 @@ namespace Reus.View
 			this.cameraController = this.Owner.Environment.Services.GetService<ICameraController>();
 			this.audioManager = Owner.Environment.Services.GetService<AudioManager>();
 
-			cameraController.PropertyChanged[CameraControllerProperties.ZoomLevel] += this.OnZoomlevelChanged;
+			cameraController.PropertyChanged[CameraControllerProperties.CameraZoom] += this.OnZoomlevelChanged;
 			this.audioManager.EventCreated += OnEventCreated;
 			
 			this.tickerEntry = this.Ticker.RegisterTickable(this);	
@@ -42,7 +42,7 @@ namespace Reus.View
 
 		protected override void OnUnload()
 		{
-			cameraController.PropertyChanged[CameraControllerProperties.ZoomLevel] -= this.OnZoomlevelChanged;
+			cameraController.PropertyChanged[CameraControllerProperties.CameraZoom] -= this.OnZoomlevelChanged;
 			audioManager.EventCreated -= OnEventCreated;
 			Ticker.UnregisterTickable(tickerEntry);
 

@@ -14,7 +14,7 @@ namespace Reus.View
 	/// Backdrop behind the main surface: layer 20, stencil bit 2, at depth 10. It fades and scales
 	/// with the camera zoom.
 	/// </summary>
-	internal class BackDropSurface: Surface
+	internal class BackDropSurface: Reus.View.Components.Surface
 	{
 		float scaleWeWant;
 		float scale;
@@ -22,12 +22,12 @@ namespace Reus.View
 		protected BackgroundSettings Settings { get; set; }
 
 		public BackDropSurface(Model.Surface surface, PlanetContours planetContours, CameraController cameraController) :
-			base(Singleton<Game.View.Common.Palettes.BackDropPatchPalette>.Instance, surface, planetContours.Background.BackDropContour, planetContours.Contour, 20, 2)
+			base(Singleton<Reus.View.Common.Palettes.BackDropPatchPalette>.Instance, surface, planetContours.Background.BackDropContour, planetContours.Contour, 20, 2)
 		{
 			this.cameraController = cameraController;
 			scale = .8f;
 			Depth = 10;
-			Palette = Singleton<Game.View.Common.Palettes.BackDropPatchPalette>.Instance;
+			Palette = Singleton<Reus.View.Common.Palettes.BackDropPatchPalette>.Instance;
 		}
 
 		#region Implementation of GameObject2D interface

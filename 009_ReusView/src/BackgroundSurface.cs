@@ -1,7 +1,7 @@
 namespace Reus.View
 {
     using System;
-    using Game.View.Common.Palettes;
+    using Reus.View.Common.Palettes;
     using Microsoft.Xna.Framework;
     using Reus.Model;
     using Reus.Settings.View;

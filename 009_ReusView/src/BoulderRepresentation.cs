@@ -1,6 +1,6 @@
 using System;
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Common;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Reus.Model;
 using QuaviBex;

@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Reus.Actions;
 using Reus.IO;
 using Reus.Model;
-using Reus.Model.Attachables;
 using Reus.Settings.View;
 using Reus.View.Contours;
 using QuaviBex.Animation.Easing;

@@ -13,7 +13,7 @@ namespace Reus.View
         private AudioListenerComponent audioListener;
         private CameraComponent camera;
 
-        protected override void AfterLoad()
+        protected internal override void AfterLoad()
         {
             base.AfterLoad();
 

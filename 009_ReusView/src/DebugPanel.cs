@@ -7,7 +7,6 @@ using QuaviBex.Graphics;
 using QuaviBex.Input;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
-using MouseState=QuaviBex.Input.MouseState;
 
 namespace Reus.View
 {

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using Game.View.Common;
+using Reus.View.Common;
 using Reus.Model;
 using Reus.Model.Eggs;
 using Reus.View.Giants;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Game.View.Common;
+using Reus.View.Common;
 using Reus.Model;
 using Reus.Settings.Model;
 using QuaviBex;

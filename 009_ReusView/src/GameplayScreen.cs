@@ -5,12 +5,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using Game.View.Ambassadors;
-using Game.View.Common;
-using Game.View.Common.Components;
-using Game.View.Common.DataLayers;
-using Game.View.Common.Palettes;
-using Game.View.Weather;
+using Reus.View.Ambassadors;
+using Reus.View.Common;
+using Reus.View.Components;
+using Reus.View.Common.DataLayers;
+using Reus.View.Common.Palettes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -44,21 +43,16 @@ using QuaviBex;
 using QuaviBex.Animation;
 using QuaviBex.Animation.Easing;
 using QuaviBex.Animation.Transitions;
-using QuaviBex.Audio.Messaging;
+using QuaviBex.Audio;
 using QuaviBex.Graphics;
 using QuaviBex.Input;
 using QuaviBex.XNA;
-using Reus.Audio.Messages;
-using Reus.Settings.Model.Giants.Abilities;
-using Reus.View.UI.Common;
 using Reus.View.UI.Global;
-using Reus.View.UI.Mines;
 using QuaviBex.Game;
 using QuaviBex.Game2D;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
 using QuaviBex.Font;
-using Game.View;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
 
 #endregion
@@ -323,7 +317,7 @@ namespace Reus.View
             this.planet.Components.AddComponent(new TopSoilLayer(planetContour));
             this.planet.Components.AddComponent(new HumusLayer(planetContour));
             this.planet.Components.AddComponent(new Ocean(model.Surface, this.planetContour));
-			this.planet.Components.AddComponent(new Surface(QuaviBex.Singleton<SurfacePatchPalette>.Instance, model.Surface, this.planetContour));
+			this.planet.Components.AddComponent(new Reus.View.Components.Surface(QuaviBex.Singleton<SurfacePatchPalette>.Instance, model.Surface, this.planetContour));
 			this.planet.Components.AddComponent(additiveMaskService.BackdropMasks);
 		    this.planet.Components.AddComponent(additiveMaskService.BackgroundMasks);
             Flora flora;
@@ -513,7 +507,7 @@ namespace Reus.View
         /// and fall back to the default performer, so the cursor and bar highlight are left
         /// untouched for them.
         /// </summary>
-        private IAbilityPerformer CreateAbilityPerformer(GiantRepresentation giant, GiantAbility ability)
+        private IAbilityPerformer CreateAbilityPerformer(GiantRepresentation giant, Reus.Model.Giants.GiantAbility ability)
         {
             ActiveAbilityPerformer performer;
 

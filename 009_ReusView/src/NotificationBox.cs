@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Reus.Actions;
 using Reus.Model;
-using QuaviBex.Graphics.Graphics;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
-using QuaviBex.UI.Theme;
 
 namespace Reus.View
 {

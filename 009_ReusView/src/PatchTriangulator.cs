@@ -1,5 +1,5 @@
 using System;
-using Game.View.Common.Palettes;
+using Reus.View.Common.Palettes;
 using Reus.Model;
 using Reus.View.Contours;
 using QuaviBex.UI;

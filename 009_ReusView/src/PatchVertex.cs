@@ -1,5 +1,5 @@
 using System.Runtime.InteropServices;
-using Game.View.Common.Palettes;
+using Reus.View.Common.Palettes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Game.View.Common.Underline;
+using Reus.View.Common.Underline;
 using Reus.Model;
 using Reus.Model.Civilizations;
 using QuaviBex.Game;

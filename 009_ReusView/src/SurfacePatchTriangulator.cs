@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Game.View.Common.Palettes;
+using Reus.View.Common.Palettes;
 using Reus.Model;
 using Reus.Settings;
 using Reus.View.Contours;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game.View.Common.Components;
+using Reus.View.Components;
 
 namespace Reus.View
 {

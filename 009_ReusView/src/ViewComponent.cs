@@ -1,13 +1,11 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Reus.Actions;
 using Reus.Model;
 using Reus.Model.Civilizations;
-using Reus.Option;
 using Reus.Settings.Model;
 using Reus.Settings.View;
 using QuaviBex;

@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Reus.Actions;
 using Reus.Model;

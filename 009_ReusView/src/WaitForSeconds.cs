@@ -1,15 +1,13 @@
 using System;
-using Game.View.Common;
-using Game.View.Common.Palettes;
+using Reus.View.Common;
+using Reus.View.Common.Palettes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Actions;
 using Reus.Model;
 using Reus.Model.Civilizations;
-using Reus.Option;
 using Reus.Settings.Model;
 using Reus.Settings.View;
 using QuaviBex;

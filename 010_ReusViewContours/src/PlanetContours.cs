@@ -7,7 +7,6 @@ using Reus.Model;
 using Reus.Settings.Model;
 using Reus.Settings.View;
 using QuaviBex.Content;
-using QuaviBex.View;
 
 namespace Reus.View.Contours
 {

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 
-using Reus.View.Flora;
 
 using Reus.Model;
 using Reus.Model.Giants;
 
-using Game.View.Ambassadors;
+using Reus.View.Ambassadors;
 
 using Microsoft.Xna.Framework;
 

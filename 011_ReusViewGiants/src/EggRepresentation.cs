@@ -2,21 +2,18 @@ using System;
 
 using QuaviBex;
 
-using Reus.View.Flora;
 using Reus.Model;
 
 using QuaviBex.Animation;
 using QuaviBex.Animation.Easing;
 using QuaviBex.Animation.Transitions;
 
-using Game.View.Common;
-using Game.View.Common.Components;
-using Game.View.Environment;
+using Reus.View.Common;
+using Reus.View.Components;
 
 using Reus.Model.Eggs;
 
 using QuaviBex.Game;
-using QuaviBex.Game.Components;
 using QuaviBex.Game2D;
 
 using Microsoft.Xna.Framework;
@@ -64,7 +61,7 @@ namespace Reus.View.Giants
             // goes straight to sinking.
             if (this.justSpawned)
             {
-                var move = new Vector2FromToAnimation(new Vector2(0, 200), Vector2.Zero, 0.7f, new QuarticEase());
+                var move = new Vector2FromToAnimation(new Vector2(0, 200), Vector2.Zero, 0.7f, new QuarticEase(EasingMode.EaseInOut));
                 AnimationController controller = animationService.StartAnimation(
                     move,
                     this.Graphics.Properties.Get<Vector2>(Spatial2D.PositionPropertyMeta));

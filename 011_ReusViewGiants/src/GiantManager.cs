@@ -3,7 +3,7 @@ namespace Reus.View.Giants
     using System.Collections.ObjectModel;
     using System.Linq;
 
-    using Game.View.Common;
+    using Reus.View.Common;
 
     using Microsoft.Xna.Framework;
 

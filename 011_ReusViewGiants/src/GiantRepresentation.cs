@@ -3,13 +3,11 @@ using System;
 using Reus.Model;
 using Reus.Model.Giants;
 
-using Game.View.Common;
+using Reus.View.Common;
 
 using Microsoft.Xna.Framework;
 
 using QuaviBex.Game;
-using QuaviBex.Game.Input;
-using QuaviBex.Game.Input.Events;
 using QuaviBex.Game2D;
 
 namespace Reus.View.Giants

@@ -7,7 +7,6 @@ namespace Reus.View.Giants
 
     using QuaviBex;
     using QuaviBex.Content;
-    using QuaviBex.Game.Content.Loader;
     using QuaviBex.Game2D;
     using QuaviBex.Graphics;
 

@@ -2,8 +2,8 @@ namespace Reus.View.Giants
 {
     using System;
 
-    using Game.View.Common;
-    using Game.View.Common.Components;
+    using Reus.View.Common;
+    using Reus.View.Components;
 
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;
@@ -16,7 +16,6 @@ namespace Reus.View.Giants
     using QuaviBex.Animation.Transitions;
     using QuaviBex.Collections;
     using QuaviBex.Game;
-    using QuaviBex.Game.Components;
     using QuaviBex.Game2D;
     using QuaviBex.Input;
 

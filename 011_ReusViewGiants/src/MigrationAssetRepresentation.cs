@@ -3,7 +3,7 @@ namespace Reus.View.Giants
     using System;
     using System.Linq;
 
-    using Game.View.Common;
+    using Reus.View.Common;
 
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Input;
@@ -11,7 +11,6 @@ namespace Reus.View.Giants
     using Model;
 
     using Reus.View.Nature;
-    using Reus.View.RightClickMenu;
 
     using QuaviBex;
     using QuaviBex.Animation;
@@ -19,10 +18,8 @@ namespace Reus.View.Giants
     using QuaviBex.Animation.Transitions;
     using QuaviBex.Content;
     using QuaviBex.Game;
-    using QuaviBex.Game.Input;
     using QuaviBex.Game2D;
     using QuaviBex.Input;
-    using QuaviBex.Maths;
 
     /// <summary>
     /// A wrapper around a migration asset.

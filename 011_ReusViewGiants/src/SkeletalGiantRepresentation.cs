@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Game.View.Ambassadors;
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Ambassadors;
+using Reus.View.Common;
+using Reus.View.Components;
 using Reus.Model;
 using Reus.Model.Giants;
 using QuaviBex;
@@ -34,7 +34,7 @@ namespace Reus.View.Giants
         private QuaviBex.Animation.AnimationController currentController;
         private readonly WeakDictionary<AnimationInstance<QuaviBex.SkeletalAnimation.SkeletonPose>, AnimationContext> animation2AnimationArgs = new WeakDictionary<AnimationInstance<QuaviBex.SkeletalAnimation.SkeletonPose>, AnimationContext>();
         private bool syncCurrentAnimation;
-        protected Game.View.Common.ICameraController cameraController;
+        protected Reus.View.Common.ICameraController cameraController;
         protected List<SoundEventInstance> activeSoundInstances = new List<SoundEventInstance>();
         private List<GameObject> ambassadorSprites = new List<GameObject>();
 
@@ -319,7 +319,7 @@ namespace Reus.View.Giants
 
             this.AudioManager = this.Environment.Services.GetService<QuaviBex.Audio.AudioManager>();
             this.animationService = this.Environment.Services.GetService<QuaviBex.Animation.IAnimationService>();
-            this.cameraController = this.Environment.Services.GetService<Game.View.Common.ICameraController>();
+            this.cameraController = this.Environment.Services.GetService<Reus.View.Common.ICameraController>();
 
             string animationName = this.Model.Animation.CurrentAnimation;
             if (!string.IsNullOrEmpty(animationName))
@@ -434,7 +434,7 @@ namespace Reus.View.Giants
                         // Remembers the new direction and mirrors horizontally by its value times
                         // the base scale. When flipping is not allowed, lastDirection stays as it
                         // was, so every later change is seen as a flip again.
-                        this.surfacePosition.Scale = new Vector2(this.lastDirection = this.Model.Direction, 1.0f) * Scale;
+                        this.surfacePosition.Scale = new Vector2(this.lastDirection = Math.Sign(this.Model.Direction), 1.0f) * Scale;
                     }
                 }
             }

@@ -9,7 +9,7 @@ using QuaviBex.Graphics;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
 using QuaviBex.UI.Rendering;
-using Game.View.Common;
+using Reus.View.Common;
 using Reus.View.UI.Controls;
 using Reus.View.UI.Giants;
 
@@ -115,16 +115,16 @@ namespace Reus.View.UI
 					{
 						switch (slot)
 						{
-							case Settings.Model.AbilitySlot.Pop1:
-							case Settings.Model.AbilitySlot.Pop2:
+							case Settings.Model.AbilitySlot.RedSun:
+							case Settings.Model.AbilitySlot.RedMoon:
 								popTexture = "GiantAbility.LevelPop";
 								break;
-							case Settings.Model.AbilitySlot.Wealth1:
-							case Settings.Model.AbilitySlot.Wealth2:
+							case Settings.Model.AbilitySlot.YellowSun:
+							case Settings.Model.AbilitySlot.YellowMoon:
 								popTexture = "GiantAbility.LevelWealth";
 								break;
-							case Settings.Model.AbilitySlot.Tech1:
-							case Settings.Model.AbilitySlot.Tech2:
+							case Settings.Model.AbilitySlot.BlueSun:
+							case Settings.Model.AbilitySlot.BlueMoon:
 								popTexture = "GiantAbility.LevelTech";
 								break;
 							default:
@@ -155,16 +155,16 @@ namespace Reus.View.UI
 					{
 						switch (slot)
 						{
-							case Settings.Model.AbilitySlot.Pop1:
-							case Settings.Model.AbilitySlot.Pop2:
+							case Settings.Model.AbilitySlot.RedSun:
+							case Settings.Model.AbilitySlot.RedMoon:
 								super = "GiantAbility.HotKeyPop";
 								break;
-							case Settings.Model.AbilitySlot.Wealth1:
-							case Settings.Model.AbilitySlot.Wealth2:
+							case Settings.Model.AbilitySlot.YellowSun:
+							case Settings.Model.AbilitySlot.YellowMoon:
 								super = "GiantAbility.HotKeyWealth";
 								break;
-							case Settings.Model.AbilitySlot.Tech1:
-							case Settings.Model.AbilitySlot.Tech2:
+							case Settings.Model.AbilitySlot.BlueSun:
+							case Settings.Model.AbilitySlot.BlueMoon:
 								super = "GiantAbility.HotKeyTech";
 								break;
 							case Settings.Model.AbilitySlot.None:

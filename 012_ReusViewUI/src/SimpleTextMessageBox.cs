@@ -102,7 +102,7 @@ namespace Reus.View.UI {
 			Arrange(textControl, new Vector2(position.X, position.Y + size.Y - buttonPanel.DesiredHeight - textControl.DesiredHeight),
 				new Vector2(size.X, textControl.DesiredHeight));
 			if (imageControl != null) {
-				this.Arrange(this.imageControl,
+				Arrange(this.imageControl,
 					position,
 					new Vector2(size.X, size.Y - this.buttonPanel.DesiredHeight - this.textControl.DesiredHeight));
 			}

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Common;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Reus.Model;
 using Reus.Model.Animals;
@@ -31,7 +31,7 @@ namespace Reus.View.Nature.Animals
         private readonly Animal animal;
         private readonly string animation;
 
-        private AnimationController animationController = null;
+        private AnimationController animationController;
         private readonly TextureAtlasSpriteComponent sprite;
         private AnimationClip<TextureAtlasSprite> walkAnimation;
         private AnimationClip<TextureAtlasSprite> holdAnimation;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Common;
+using Reus.View.Components;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;

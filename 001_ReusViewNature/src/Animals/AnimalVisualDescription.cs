@@ -1,5 +1,5 @@
 namespace Reus.View.Nature.Animals {
-	using global::Game.View.Common;
+	using Reus.View.Common;
 	using Microsoft.Xna.Framework.Content;
 	using Reus.View.Animals;
 	using QuaviBex;

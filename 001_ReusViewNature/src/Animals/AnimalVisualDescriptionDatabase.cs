@@ -1,5 +1,5 @@
 using System.Collections;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework.Content;
 using QuaviBex.Content;
 using QuaviBex.Graphics;

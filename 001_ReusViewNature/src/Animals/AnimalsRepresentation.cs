@@ -4,7 +4,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using QuaviBex.Extensions;
 using QuaviBex.Game;
-using Game.View.Common;
+using Reus.View.Common;
 using Reus.Model;
 using Reus.Model.Animals;
 

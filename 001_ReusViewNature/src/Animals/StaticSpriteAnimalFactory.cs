@@ -1,7 +1,7 @@
 using Reus.Model;
 using Reus.Model.Animals;
 using Reus.View.Animals;
-using Game.View.Common.Components;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using QuaviBex;

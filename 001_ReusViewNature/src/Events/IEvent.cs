@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework.Content;
 using QuaviBex;
 using QuaviBex.Game;
 using Reus.Model;
-using Reus.Model.Scenario;
 using Reus.View.Nature.Events.Actions;
 
 namespace Reus.View.Nature.Events

@@ -3,11 +3,9 @@ using System.Collections;
 using QuaviBex;
 using QuaviBex.Game;
 using Reus.Model;
-using Reus.Model.Scenario;
 using Reus.View.Common;
-using Reus.View.Scenario.Events;
 using Microsoft.Xna.Framework.Content;
-using Game.View.Common.Components;
+using Reus.View.Components;
 
 namespace Reus.View.Nature.Events
 {

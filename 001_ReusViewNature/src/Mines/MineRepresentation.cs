@@ -1,8 +1,8 @@
 using Reus.Model;
 using Reus.Model.Mines;
 using Reus.View.Components;
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Common;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using QuaviBex.Animation;

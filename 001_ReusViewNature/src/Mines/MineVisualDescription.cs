@@ -1,4 +1,4 @@
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using QuaviBex;

@@ -1,6 +1,6 @@
 using System;
 
-namespace Reus.Achievements;
+namespace Reus.Achievement;
 
 /// <summary>
 /// Carries the achievement whose IsSet just turned true.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Reus.Achievements
+namespace Reus.Achievement
 {
     public interface IAchievement
     {

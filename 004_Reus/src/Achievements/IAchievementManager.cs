@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Reus.IO;
 
-namespace Reus.Achievements
+namespace Reus.Achievement
 {
     interface IAchievementManager: IEnumerable<IAchievement>
     {

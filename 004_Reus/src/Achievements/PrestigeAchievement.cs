@@ -1,4 +1,4 @@
-namespace Reus.Achievements;
+namespace Reus.Achievement;
 
 /// <summary>
 /// Sets the prestige achievement once every achievement numbered below it is set.

@@ -1,7 +1,7 @@
 using System;
 using Steamworks;
 
-namespace Reus.Achievements;
+namespace Reus.Achievement;
 
 /// <summary>
 /// Achievement backed by Steam stats; changes are ignored until the manager has received stats.

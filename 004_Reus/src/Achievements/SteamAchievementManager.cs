@@ -5,7 +5,7 @@ using System.Linq;
 using Reus.IO;
 using Steamworks;
 
-namespace Reus.Achievements;
+namespace Reus.Achievement;
 
 /// <summary>
 /// Loads achievement states from Steam asynchronously; until stats arrive IsLoaded is false and

@@ -21,7 +21,7 @@ namespace Reus.Controller
         private readonly Planet planet;
 
         private readonly MultiplierValueChainModifier panicSpeedBoost = new MultiplierValueChainModifier
-            (2, ValueChainModifierPriority.ControllerModifiers);
+            (2, ValueChainModifierPriority.RuleMul);
 
         public AnimalController(Planet planet, UserActionPump actionPump)
         {

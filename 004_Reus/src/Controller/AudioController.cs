@@ -51,7 +51,7 @@ namespace Reus.Controller
             musicSystem.GetParameter("Prosperity").Value = planet.Prosperity;
         }
 
-        private void OnWarsChanged(object sender, Wars.WarEventArgs e)
+        private void OnWarsChanged(object sender, Model.Wars.WarEventArgs e)
         {
             if (planet.Giants.Any(g => g.IsDying || g.IsDead))
             {

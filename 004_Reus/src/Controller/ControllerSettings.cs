@@ -1,8 +1,8 @@
 using QuaviBex.Content;
 
-using Settings = Reus.Settings.Controller.UnlockSettings;
-
 namespace Reus.Controller {
+    using Settings = Reus.Settings.Controller.UnlockSettings;
+
     /// <summary>
     /// Single instance holding unlock settings, reachable through Instance.
     /// </summary>

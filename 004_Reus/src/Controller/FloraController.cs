@@ -398,7 +398,7 @@ namespace Reus.Controller {
             var possibleFlora = spawnSortedDefinitions.Where(def =>
                 !def.IsSpecial &&
                 !def.IsGloballyLocked &&
-                def.Specialization == AssetSpecialization.None &&
+                def.Specialization == AssetSpecialization.NoneSmall &&
                 Logic.AssetMeetsRequirements(def, patch, false, true, null)
             ).ToArray();
 
@@ -450,13 +450,13 @@ namespace Reus.Controller {
             // Any specialization not listed here costs nothing toward the patch's awesomeness
             // budget.
             switch (asset.Specialization) {
-                case AssetSpecialization.None:
+                case AssetSpecialization.NoneSmall:
                     return 1;
 
-                case AssetSpecialization.Special:
+                case AssetSpecialization.NoneMedium:
                     return 3;
 
-                case AssetSpecialization.School:
+                case AssetSpecialization.NoneLarge:
                     return 6;
             }
 

@@ -1,41 +1,30 @@
 #region Using Statements
 
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Actions;
-using Reus.Animations;
 using Reus.Localization;
 using Reus.Model;
 using Reus.Model.Animals;
 using Reus.Model.Aspects;
-using Reus.Model.Buildings;
 using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Challenges;
-using Reus.Model.Civilizations.Events;
-using Reus.Model.Civilizations.High_Level;
-using Reus.Model.Evolution;
-using Reus.Model.Forces;
 using Reus.Model.Giants;
-using Reus.Model.Insights;
 using Reus.Model.Requirements;
-using Reus.Model.Spells;
 using Reus.Settings.Model;
 using QuaviBex;
 using QuaviBex.Coroutines;
 using QuaviBex.Extensions;
-using QuaviBex.Extensions.Graphics;
 using QuaviBex.Graphics;
-using QuaviBex.Graphics.Extensions;
 using QuaviBex.Input;
 using QuaviBex.UI;
 using Reus.Controller.Civilizations.High_Level;
 using Microsoft.Xna.Framework.Input;
-using Reus.Actions.UI;
-using QuaviBex.UI._2D;
 using Microsoft.Xna.Framework.Media;
 
 #endregion
@@ -179,7 +168,7 @@ namespace Reus.Controller {
                 while (planet.Surface[index].Boost != null)
                     index = (index + 1) % planet.Surface.Count();
                 // Ten distinct patches get this boost at the start of a game.
-                planet.Surface[index].Boost = new FertilityBoost(1, 0, -75, 0, 0, 0, planet.GameTime, NatureAssetType.None, false, 600d);
+                planet.Surface[index].Boost = new FertilityBoost(1, 0, -75, 0, 0, 0, planet.GameTime, NatureAssetType.All, false, 600d);
             }
 
             if (this.planet.Settings.RandomStart)
@@ -306,9 +295,9 @@ namespace Reus.Controller {
         {
             this.totalGameTime = gameTime.TotalGameTime;
 
-            if (this.fk != null)
+            if (this.stepAction != null)
             {
-                this.fk(gameTime);
+                this.stepAction(gameTime);
             }
 
             // Each entry pairs a due game time with an action; every entry whose time has passed
@@ -524,7 +513,7 @@ namespace Reus.Controller {
 
             foreach (var c in this.planet.Challenges)
             {
-                Debug.WriteLine(c.Description.DefinitionName);
+                Debug.WriteLine(c.Description.Name);
             }
             this.planet.Civilizations.Add(civ);
         }
@@ -550,13 +539,13 @@ namespace Reus.Controller {
                     {
                         patch1.DebugLockPatchType(PatchType.Swamp);
                     }
-                    if (requirement.Type == PatchType.RW_Water)
+                    if (requirement.Type == PatchType.Ocean)
                     {
-                        patch1.DebugLockPatchType(PatchType.RW_Water);
+                        patch1.DebugLockPatchType(PatchType.Ocean);
                     }
-                    if (requirement.Type == PatchType.RW_Rock)
+                    if (requirement.Type == PatchType.Mountain)
                     {
-                        patch1.DebugLockPatchType(PatchType.RW_Rock);
+                        patch1.DebugLockPatchType(PatchType.Mountain);
                     }
                     if (requirement.Type == PatchType.Desert)
                     {

@@ -11,7 +11,6 @@ using Reus.Model.Giants;
 using Reus.Settings.Model;
 using QuaviBex;
 using QuaviBex.Input;
-using Reus.View;
 using QuaviBex.UI;
 
 namespace Reus.Controller
@@ -23,7 +22,7 @@ namespace Reus.Controller
 		/// wait, a mission's completion or a dialog close. The steps only run in order, so moving a
 		/// step changes what the player can do when that mission text appears.
 		/// </summary>
-		IEnumerator<object> RunLord()
+		IEnumerator<object> TutorialOne()
 		{
 			// Beggars are kept off and the global UI is hidden for the whole script, and neither
 			// is switched back on here.
@@ -224,7 +223,7 @@ namespace Reus.Controller
 			{
 				foreach (var p in planet.Surface)
 				{
-					if (p.Type == PatchType.Plains)
+					if (p.Type == PatchType.Forest)
 					{
 						forestGrown = true;
 					}
@@ -262,7 +261,7 @@ namespace Reus.Controller
 			{
 				foreach (var p in planet.Surface)
 				{
-					if (p.Type == PatchType.Human)
+					if (p.Owner != null)
 					{
 						humans = true;
 					}
@@ -296,7 +295,7 @@ namespace Reus.Controller
 				int lifeCount = 0;
 				foreach (var p in planet.Surface)
 				{
-					if (p.Type == PatchType.Land)
+					if (p.Type == PatchType.Wasteland)
 					{
 						lifeCount++;
 					}

@@ -25,7 +25,7 @@ namespace Reus.Controller
 		/// steps is the order the player sees, so abilities are only switched on right before the
 		/// mission that needs them.
 		/// </summary>
-		private IEnumerator<object> TestMission()
+		private IEnumerator<object> TutorialTwo()
 		{
 			Civilization.AllowBeggars = false;
 			Game.EnableDatalayer(false);
@@ -181,9 +181,9 @@ namespace Reus.Controller
 			var civ = this.planet.Civilizations.First();
 			// An absolute multiplier of 0 holds toxicity, greed and apathy at zero for this
 			// civilization, so the tutorial cannot be derailed by them.
-			civ.Toxicity.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Absolute));
-			civ.Greed.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Absolute));
-			civ.Apathy.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Absolute));
+			civ.Toxicity.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Validation));
+			civ.Greed.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Validation));
+			civ.Apathy.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Validation));
 
 			camAsync = Game.MoveCamera(civ.Center, SetCameraTargetZoom.CloserWorld, true, duration: TimeSpan.FromSeconds(1));
 			yield return camAsync.Wait();
@@ -350,7 +350,7 @@ namespace Reus.Controller
 			// yielding until the state changes.
 			while (wisdoms.State != CivChallengeState.Completed)
 			{
-				if (wisdoms.State == CivChallengeState.Dead)
+				if (wisdoms.State == CivChallengeState.Failed)
 				{
 					fadeAsync = Game.Show(
 						Localization.L.Get(LK.Tut2Dialogue6),
@@ -533,7 +533,7 @@ namespace Reus.Controller
 			while (needForestTipMet == false)
 			{
 				// Needs a forest-type asset on a desert patch.
-				int desertForests = planet.Surface.Count(p => p.SpecialAsset != null && p.SpecialAsset.AssetType == NatureAssetType.Forest && p.Type == PatchType.Desert);
+				int desertForests = planet.Surface.Count(p => p.SpecialAsset != null && p.SpecialAsset.AssetType == NatureAssetType.Flora && p.Type == PatchType.Desert);
 				if (desertForests > 0)
 				{
 					needForestTipMet = true;
@@ -561,9 +561,9 @@ namespace Reus.Controller
 
 			// Picks the civilization whose type is desert. First() throws if there is none.
 			var desertCiv = this.planet.Civilizations.Where(c => c.CivilizationType == PatchType.Desert).First();
-			desertCiv.Toxicity.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Absolute));
-			desertCiv.Greed.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Absolute));
-			desertCiv.Apathy.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Absolute));
+			desertCiv.Toxicity.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Validation));
+			desertCiv.Greed.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Validation));
+			desertCiv.Apathy.Add(new MultiplierValueChainModifier(0, ValueChainModifierPriority.Validation));
 
 			camAsync = Game.MoveCamera(desertCiv.Center, SetCameraTargetZoom.CloserWorld, true, duration: TimeSpan.FromSeconds(1));
 			yield return camAsync.Wait();
@@ -619,7 +619,7 @@ namespace Reus.Controller
 			needForestTipMet = false;
 			while (needForestTipMet == false)
 			{
-				int desertAgates = planet.Surface.Count(p => p.SpecialAsset != null && p.SpecialAsset.AssetType == NatureAssetType.Agate && p.Type == PatchType.Desert);
+				int desertAgates = planet.Surface.Count(p => p.SpecialAsset != null && p.SpecialAsset.AssetType == NatureAssetType.Mines && p.Type == PatchType.Desert);
 				if (desertAgates > 0)
 				{
 					needForestTipMet = true;
@@ -656,7 +656,7 @@ namespace Reus.Controller
 			// Same fail-and-restart handling as the granary challenge.
 			while (shrine.State != CivChallengeState.Completed)
 			{
-				if (shrine.State == CivChallengeState.Dead)
+				if (shrine.State == CivChallengeState.Failed)
 				{
 					fadeAsync = Game.Show(
 						Localization.L.Get(LK.Tut2Dialogue6),

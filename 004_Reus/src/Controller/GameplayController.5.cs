@@ -8,7 +8,6 @@ using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Challenges;
 using Reus.Settings.Model;
-using Reus.View;
 using Reus.Model.Giants;
 using QuaviBex.Extensions;
 
@@ -21,7 +20,7 @@ namespace Reus.Controller
         /// back for a frame, a timed wait, a dialog or a mission, so every step runs only after the
         /// previous one has finished.
         /// </summary>
-        private System.Collections.IEnumerator StartTutorial()
+        private System.Collections.IEnumerator TutorialThree()
         {
             Civilization firstCiv = null;
 
@@ -195,9 +194,9 @@ namespace Reus.Controller
             // Forced zero multipliers hold toxicity, greed and apathy at zero for the first
             // civilization, so it cannot turn on the player during the tutorial. Nothing in this
             // method removes them again.
-            firstCiv.Toxicity.Add(new MultiplierValueChainModifier(0f, ValueChainModifierPriority.Forced));
-            firstCiv.Greed.Add(new MultiplierValueChainModifier(0f, ValueChainModifierPriority.Forced));
-            firstCiv.Apathy.Add(new MultiplierValueChainModifier(0f, ValueChainModifierPriority.Forced));
+            firstCiv.Toxicity.Add(new MultiplierValueChainModifier(0f, ValueChainModifierPriority.Validation));
+            firstCiv.Greed.Add(new MultiplierValueChainModifier(0f, ValueChainModifierPriority.Validation));
+            firstCiv.Apathy.Add(new MultiplierValueChainModifier(0f, ValueChainModifierPriority.Validation));
 
             cameraMove = Game.MoveCamera(firstCiv.Center, SetCameraTargetZoom.CloseUp, true, TimeSpan.FromSeconds(1));
             yield return cameraMove.Wait();
@@ -338,7 +337,7 @@ namespace Reus.Controller
             // A failed challenge shows the restart dialog and then calls Game.Restart. The loop
             // keeps yielding until the coroutine stops, so no further tutorial steps run after a
             // failure.
-            while (challenge1.State != CivChallengeState.Done)
+            while (challenge1.State != CivChallengeState.Completed)
             {
                 if (challenge1.State == CivChallengeState.Failed)
                 {
@@ -489,7 +488,7 @@ namespace Reus.Controller
             {
                 foreach (Patch patch in planet.Surface)
                 {
-                    if (patch.Type != PatchType.Farmland)
+                    if (patch.Type != PatchType.Grass)
                     {
                         currentFarrmlandSequence = 0;
                         continue;
@@ -686,7 +685,7 @@ namespace Reus.Controller
 
             // Found by challenge id rather than by position, because the first challenge is still
             // in the list.
-            CivChallenge challenge2 = planet.Challenges.Where(c => c.Definition.ChallengeId == "Tut3Shrine").First();
+            CivChallenge challenge2 = planet.Challenges.Where(c => c.Description.Name == "Tut3Shrine").First();
 
             Game.EnableUserInput(false, GameplayActionBit.Move);
             Game.ShowLetterBox(true, giantAbilityDisabled: GameplayActionBit.Move);
@@ -711,7 +710,7 @@ namespace Reus.Controller
             this.swampGiant.Abilities[AbilitySlot.R].IsEnabled = true;
             this.swampGiant.Abilities[AbilitySlot.V].IsEnabled = true;
 
-            while (challenge2.State != CivChallengeState.Done)
+            while (challenge2.State != CivChallengeState.Completed)
             {
                 if (challenge2.State == CivChallengeState.Failed)
                 {

@@ -22,7 +22,7 @@ namespace Reus.Controller
 		/// Runs as a coroutine: each yield gives up one frame or waits on a dialog. Before every
 		/// hint dialog, gameplay is paused, and it is unpaused only after the player closes it.
 		/// </summary>
-		private IEnumerable<object> CoStart()
+		private IEnumerator<object> NormalGameplay()
 		{
 			// These flags are local to this coroutine. Each hint is shown at most once per
 			// session, even when the player does not press Ok. Only pressing Ok turns the matching
@@ -158,7 +158,7 @@ namespace Reus.Controller
 				{
 					// Shown only once the time limit has run out. Games in IgnorePause mode skip
 					// it.
-					if (planet.TimeLimit - planet.GameTime < TimeSpan.FromSeconds(0) && GlobalSettings.Instance.Hints.HintsSleep && !awarenessOfSleep && planet.GameMode != GameMode.IgnorePause)
+					if (planet.TimeLimit - planet.GameTime < TimeSpan.FromSeconds(0) && GlobalSettings.Instance.Hints.HintsSleep && !awarenessOfSleep && planet.GameMode != GameMode.Freeplay)
 					{
 						Game.Controller.IsGameplayPaused = true;
 						var box = Game.Show(HintHelper(LK.GENERAL_MESSAGE_INTRO_HINTS_HINTSLEEP),
@@ -174,7 +174,7 @@ namespace Reus.Controller
 					}
 					// Fires when an ongoing challenge is more than three quarters done. For
 					// example, with a Duration of 100, that means Progress above 75.
-					if (planet.Challenges.Any(c => c.Progress > c.Duration * 0.75 && c.State == CivChallengeState.Ongoing) && GlobalSettings.Instance.Hints.HintAspects && !awarenessOfChallengeAspects)
+					if (planet.Challenges.Any(c => c.Progress > c.Duration * 0.75 && c.State == CivChallengeState.ChallengeAccepted) && GlobalSettings.Instance.Hints.HintAspects && !awarenessOfChallengeAspects)
 					{
 						Game.Controller.IsGameplayPaused = true;
     						var box = Game.Show(HintHelper(LK.GENERAL_MESSAGE_INTRO_HINTS_ASPECT_CHALLENGE),
@@ -244,7 +244,7 @@ namespace Reus.Controller
 					    && GlobalSettings.Instance.Hints.HintDevelopments
 					    && !awarenessOfDevelopments
 					    && !awarenessOfSymbiosis1
-					    && planet.GameMode != GameMode.IgnorePause)
+					    && planet.GameMode != GameMode.Freeplay)
 					{
 						Game.Controller.IsGameplayPaused = true;
 						var box = Game.Show(HintHelper(LK.GENERAL_MESSAGE_INTRO_HINTS_FOURSTUFF),
@@ -280,7 +280,7 @@ namespace Reus.Controller
 					{
 						// This warning's flag is local only. HintDoSomething is written but never
 						// read here, so the warning can come back in a later session.
-						if (!planet.Challenges.Any(c => c.State == CivChallengeState.Ongoing) && awarenessOfBG == false)
+						if (!planet.Challenges.Any(c => c.State == CivChallengeState.ChallengeAccepted) && awarenessOfBG == false)
 						{
 							Game.Controller.IsGameplayPaused = true;
 							var box = Game.Show(Localization.L.Get(LK.GENERAL_MESSAGE_INTRO_HINTS_NOTHINGTODO),

@@ -8,11 +8,9 @@ namespace Reus.Controller
     using Reus.Actions;
     using Reus.Controller.Civilizations.High_Level;
     using QuaviBex.Extensions;
-    using Reus.Factories.Patches;
     using Reus.Localization;
     using Reus.Model;
     using Reus.Model.Animals;
-    using Reus.Model.Buildings;
     using Reus.Model.Civilizations;
     using Reus.Model.Civilizations.Challenges;
     using Reus.Model.Giants;
@@ -26,6 +24,7 @@ namespace Reus.Controller
     using Reus.Settings.Controller;
     using Reus.Settings.Model;
     using Reus.Settings.Model.Ambassadors;
+    using Game = Reus.Game;
 
     /// <summary>
     /// Controls a gameplay session.
@@ -239,7 +238,7 @@ namespace Reus.Controller
         {
             IFuture<DialogBoxResult> hints;
 
-            if (e.Civilization.CivilizationType == PatchType.forrest && GlobalSettings.Instance.Hints.HintForest)
+            if (e.Civilization.CivilizationType == PatchType.Forest && GlobalSettings.Instance.Hints.HintForest)
             {
                 // Gameplay stays paused until the player answers. Accept turns this hint off for
                 // good. Any answer clears the intro flag, and the settings are saved right away so
@@ -252,7 +251,7 @@ namespace Reus.Controller
                 GlobalSettings.Instance.Save();
                 Game.Controller.IsGameplayPaused = false;
             }
-            else if (e.Civilization.CivilizationType == PatchType.desert && GlobalSettings.Instance.Hints.HintDesert)
+            else if (e.Civilization.CivilizationType == PatchType.Desert && GlobalSettings.Instance.Hints.HintDesert)
             {
                 Game.Controller.IsGameplayPaused = true;
                 hints = Game.Show(L.Get(LK.Hint_Desert_Intro), true, DialogBoxButtons.NoAckNeeded);
@@ -262,7 +261,7 @@ namespace Reus.Controller
                 GlobalSettings.Instance.Save();
                 Game.Controller.IsGameplayPaused = false;
             }
-            else if (e.Civilization.CivilizationType == PatchType.swamp && GlobalSettings.Instance.Hints.HintSwamp)
+            else if (e.Civilization.CivilizationType == PatchType.Swamp && GlobalSettings.Instance.Hints.HintSwamp)
             {
                 Game.Controller.IsGameplayPaused = true;
                 hints = Game.Show(L.Get(LK.Hint_Swamp_Intro), true, DialogBoxButtons.NoAckNeeded);
@@ -347,12 +346,12 @@ namespace Reus.Controller
         {
             IFuture<DialogBoxResult> hints;
 
-            if (e == PatchType.forrest && GlobalSettings.Instance.Hints.HintForestAmba)
+            if (e == PatchType.Forest && GlobalSettings.Instance.Hints.HintForestAmba)
             {
                 // If an ambassador of the matching type already exists, the second hint is shown,
                 // and it can be switched off. Otherwise the first hint is shown and the flag stays
                 // set, so the hint can appear again at the next completion.
-                if (this.planet.Ambassadors.Count(a => a.Definition.Type == AmbassadorType.Forrest) >= 1)
+                if (this.planet.Ambassadors.Count(a => a.Definition.Type == AmbassadorType.Forest) >= 1)
                 {
                     Game.Controller.IsGameplayPaused = true;
                     hints = Game.Show(HintHelper(LK.Hint_ForestAmba_Intro2), true, DialogBoxButtons.NoAckNeeded);
@@ -369,7 +368,7 @@ namespace Reus.Controller
                     Game.Controller.IsGameplayPaused = false;
                 }
             }
-            else if (e == PatchType.desert && GlobalSettings.Instance.Hints.HintDesertAmba)
+            else if (e == PatchType.Desert && GlobalSettings.Instance.Hints.HintDesertAmba)
             {
                 if (this.planet.Ambassadors.Count(a => a.Definition.Type == AmbassadorType.Desert) >= 1)
                 {
@@ -388,7 +387,7 @@ namespace Reus.Controller
                     Game.Controller.IsGameplayPaused = false;
                 }
             }
-            else if (e == PatchType.swamp && GlobalSettings.Instance.Hints.HintSwampAmba)
+            else if (e == PatchType.Swamp && GlobalSettings.Instance.Hints.HintSwampAmba)
             {
                 if (this.planet.Ambassadors.Count(a => a.Definition.Type == AmbassadorType.Swamp) >= 1)
                 {
@@ -515,12 +514,12 @@ namespace Reus.Controller
         /// <param name="hasNext">
         /// The has next.
         /// </param>
-        private void SetMission(LK header, LK body, LK hintHeader, LK hintBody, bool hasNext)
+        private void SetMission(LK header, LK body, LK hintHeader = LK.Null, LK hintBody = LK.Null, bool hasNext = true)
         {
             Hint hint;
             // hintBody alone decides whether the hint has an action. When hintBody is Nothing,
             // hintHeader is ignored and a plain Hint is used.
-            if (hintBody == LK.Nothing)
+            if (hintBody == LK.Null)
             {
                 hint = new Hint();
             }

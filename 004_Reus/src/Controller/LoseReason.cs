@@ -8,6 +8,7 @@ namespace Reus.Controller {
     {
         GiantDied,
         HumansDied,
+        EnslaveGiant,
         TutorialFailed
     }
 }

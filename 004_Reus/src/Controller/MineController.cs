@@ -33,7 +33,7 @@ namespace Reus.Controller {
 			// Queued evolutions are placed on the next Update rather than inside the action
 			// handler.
 			foreach (var pendingEvolution in pendingEvolutions) {
-				planet.Mines.PlaceMine(pendingEvolution.Value, pendingEvolution.Key.Patch);
+				planet.Mines.PlaceMine(pendingEvolution.Value, pendingEvolution.Key.Patch, pendingEvolution.Key.LevelBonusses);
 			}
 			pendingEvolutions.Clear();
 			// The mines are copied to an array first because evolving or removing one changes the
@@ -68,7 +68,7 @@ namespace Reus.Controller {
 				num -= evolution.Chance;
 			}
 			if (mine == null) return false;
-			planet.Mines.PlaceMine(mine, assetToEvolve.Patch);
+			planet.Mines.PlaceMine(mine, assetToEvolve.Patch, assetToEvolve.LevelBonusses);
 			return true;
 		}
 		#endregion

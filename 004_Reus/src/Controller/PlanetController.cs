@@ -8,10 +8,7 @@ using Reus.Controller.Giants;
 using Reus.IO;
 using Reus.Model;
 using Reus.Model.Civilizations;
-using Reus.Model.Drivers.Species;
 using Reus.Model.Giants;
-using Reus.Model.MainCrops;
-using Reus.Model.Trees;
 using QuaviBex;
 using QuaviBex.Audio;
 using QuaviBex.Extensions;
@@ -211,11 +208,11 @@ namespace Reus.Controller
 
         private void OnModalDialogBoxEvent(DialogBoxEventAction evt)
         {
-            if (evt.Event == DialogBoxEventAction.EventType.Open)
+            if (evt.Event == DialogBoxEventAction.EventType.Opened)
             {
                 IsGameplayPaused = true;
             }
-            if (evt.Event == DialogBoxEventAction.EventType.Close)
+            if (evt.Event == DialogBoxEventAction.EventType.Closed)
             {
                 IsGameplayPaused = false;
             }
@@ -239,7 +236,7 @@ namespace Reus.Controller
         public void Deserialize(Token token)
         {
             // A null token or a missing key keeps the instance built in the constructor.
-            if (token.IsNull) return;
+            if (token == null || token == Token.Null) return;
 
             var civToken = token.GetValue("CivChallengeController", null as TokenDictionary);
             if (civToken == null) return;

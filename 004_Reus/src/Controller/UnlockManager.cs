@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Reus.Achievements;
+using Reus.Achievement;
 using Reus.IO;
 using Reus.Model;
 using Reus.Settings.View;
@@ -11,7 +11,6 @@ using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.Unlocks.EndGame;
 using Reus.Unlock.Unlockables;
 using QuaviBex;
-using QuaviBex.Fonts;
 using Reus.Unlock.Unlocks.InGame;
 using QuaviBex.Extensions;
 
@@ -376,7 +375,7 @@ namespace Reus.Controller {
 		/// share an achievement name.
 		/// </summary>
 		public void SyncFromAchievements() {
-			foreach(IAchievement<Reus.Model.Achievements> achievement in Application.Instance.Achievements) { 
+			foreach(IAchievement<Reus.Model.Achievements> achievement in (IEnumerable<IAchievement<Reus.Model.Achievements>>)Application.Instance.Achievements) { 
 				IUnlockable item = (IUnlockable) this.endGameUnlocks.Find(u => u.Achievement == achievement.Name) ?? 
 								   (IUnlockable) this.inGameUnlocks.Find(u => u.Achievement == achievement.Name);
 

@@ -82,7 +82,7 @@ namespace Reus.Controller
                 int workingY = startY + y * direction;
                 Patch patch = surface[workingY];
 
-                if (patch.Type == PatchType.Ice)
+                if (patch.Type == PatchType.Mountain)
                 {
                     return;
                 }

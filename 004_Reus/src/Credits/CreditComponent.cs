@@ -6,7 +6,6 @@ using Reus.Model;
 using Reus.Model.Animals;
 using Reus.View;
 using Reus.View.Civilizations;
-using Reus.View.Uncategorized;
 using QuaviBex;
 using QuaviBex.Animation;
 using QuaviBex.Graphics;

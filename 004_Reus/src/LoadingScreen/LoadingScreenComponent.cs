@@ -27,7 +27,7 @@ namespace Reus.LoadingScreen
 
         private List<ILoadItem> loadableItems = new List<ILoadItem>();
 
-        public LoadingScreenComponent(Game game): base(game)
+        public LoadingScreenComponent(Microsoft.Xna.Framework.Game game): base(game)
         {
         }
 
@@ -41,7 +41,7 @@ namespace Reus.LoadingScreen
         {
             // Only changes the order if it runs before loading starts, since nextItem counts
             // positions in the list.
-            this.loadableItems = this.loadableItems.Shuffle().ToList();
+            this.loadableItems = LinqEx.Shuffle(this.loadableItems).ToList();
         }
 
         public override void Draw(GameTime gameTime)

@@ -14,7 +14,7 @@ using QuaviBex.Content;
 using QuaviBex.Font;
 using QuaviBex.Game;
 using QuaviBex.Input;
-using QuaviBex.IO;
+using QuaviBex.UI;
 
 namespace Reus.MainMenu {
 	/// <summary>

@@ -3,11 +3,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Reus.Actions;
-using Reus.Animation;
-using Reus.Animation.Ingame;
-using Reus.Animation.Ingame.Animations;
 using Reus.Controller;
-using Reus.Game;
 using Reus.Localization;
 using Reus.Model;
 using Reus.Model.Civilizations;
@@ -153,7 +149,7 @@ namespace Reus.MainMenu
 
 			// A planet-size icon is shown only for a non-normal size. The texture name is built
 			// from the lowercase enum name.
-			this.AddGameSettingsImage(controller.Planet.Settings.PlanetSize != Model.PlanetSize.Normal, string.Format("Textures/Icons/GameplayIcon/gameplayicon_planet{0}", planet.Settings.PlanetSize.ToString().ToLower()), string.Format("{0} planet", planet.Settings.PlanetSize));
+			this.AddGameSettingsImage(controller.Planet.Settings.PlanetSize != Model.PlanetSize.Medium, string.Format("Textures/Icons/GameplayIcon/gameplayicon_planet{0}", planet.Settings.PlanetSize.ToString().ToLower()), string.Format("{0} planet", planet.Settings.PlanetSize));
 
 			this.AddGameSettingsImage(planet.Settings.ExplorerMode, "Textures/Icons/GameplayIcon/gameplayicon_explorermode", "Explorer Mode");
 			this.AddGameSettingsImage(planet.Settings.GodMode, "Textures/Icons/GameplayIcon/gameplayicon_godmode", "God Mode");

@@ -1,4 +1,3 @@
-using Game.Settings.Grammar.Paths;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
@@ -101,8 +100,8 @@ namespace Reus.MainMenu {
 			gameModeCarousel.Properties.Get<int>(Carousel.SelectedChildIndexPropertyMeta).Changed += OnSelectedGameModeChanged;
 
 			gameModeCarousel.VisualChildren.Add(new TextBlock(L.Get(LK.GameMode_ModeTutorial)) { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Font = "Button", Tag = GameMode.Tutorial });
-			gameModeCarousel.VisualChildren.Add(new TextBlock(L.Get(LK.GameMode_ModeRushHour)) { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Font = "Button", Tag = GameMode.RushHour });
-			gameModeCarousel.VisualChildren.Add(new TextBlock(L.Get(LK.GameMode_ModeSandbox)) { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Font = "Button", Tag = GameMode.Sandbox });
+			gameModeCarousel.VisualChildren.Add(new TextBlock(L.Get(LK.GameMode_ModeRushHour)) { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Font = "Button", Tag = GameMode.Era });
+			gameModeCarousel.VisualChildren.Add(new TextBlock(L.Get(LK.GameMode_ModeSandbox)) { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Font = "Button", Tag = GameMode.Freeplay });
 
 			stackPanel.VisualChildren.Add(modeControl);
 
@@ -119,7 +118,7 @@ namespace Reus.MainMenu {
 			timeLimitCarousel.VisualChildren.Add(new TextBlock(L.Get(LK.GameMode_TimeLimitMinutes, "120")) { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Font = "Button", Tag = 3 });
 			// Only the timed run has a time limit, so this row is visible only when that mode is
 			// selected.
-			timeLimitControl.IsVisible = (GameMode)gameModeCarousel.SelectedChild.Tag == GameMode.RushHour;
+			timeLimitControl.IsVisible = (GameMode)gameModeCarousel.SelectedChild.Tag == GameMode.Era;
 
 			timeLimitCarousel.Properties.Get<int>(Carousel.SelectedChildIndexPropertyMeta).Changed += OnSelectedTimeLimitChanged;
 
@@ -150,7 +149,7 @@ namespace Reus.MainMenu {
 				ContentStyle = "RichTextBlock",
 				Padding = new Vector4(14, 14, 14, 14),
 				Margin = new Vector4(2, 20, 2, 2),
-				Height = (GameMode)gameModeCarousel.SelectedChild.Tag == GameMode.Sandbox ? 330 : 240,
+				Height = (GameMode)gameModeCarousel.SelectedChild.Tag == GameMode.Freeplay ? 330 : 240,
 			};
 			{
 				descriptionTextHolder.Content = descriptionControl = new RichTextBlock(null) {
@@ -214,7 +213,7 @@ namespace Reus.MainMenu {
 			// Derives how many lessons are done from the highest lesson achievement set, checked
 			// newest first: Tutorial_FirstFactory gives 3, Tutorial_Terraform 2, Tutorial_Plant 1,
 			// none 0. Later checks compare this count against tags and unlock rules.
-			tutorialsPlayed = Application.Instance.Achievements[Reus.Model.Achievements.Tutorial_FirstFactory].IsSet ? 3 : (Application.Instance.Achievements[Reus.Model.Achievements.Tutorial_Terraform].IsSet ? 2 : (Application.Instance.Achievements[Reus.Model.Achievements.Tutorial_Plant].IsSet ? 1 : 0));
+			tutorialsPlayed = Application.Instance.Achievements[Reus.Model.Achievements.Tutorial_3].IsSet ? 3 : (Application.Instance.Achievements[Reus.Model.Achievements.Tutorial_2].IsSet ? 2 : (Application.Instance.Achievements[Reus.Model.Achievements.Tutorial_1].IsSet ? 1 : 0));
 
 			// With every lesson done the screen opens on the timed run (index 1); otherwise it
 			// opens on the lessons so the player continues them.
@@ -248,10 +247,10 @@ namespace Reus.MainMenu {
 		}
 
 		private void OnSelectedGameModeChanged(object sender, GamePropertyEventArgs<int> e) {
-			this.timeLimitControl.IsVisible = (GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.RushHour;
+			this.timeLimitControl.IsVisible = (GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.Era;
 			this.tutorialIndexControl.IsVisible = (GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.Tutorial;
 			this.advancedButton.IsEnabled = (GameMode)this.gameModeCarousel.SelectedChild.Tag != GameMode.Tutorial;
-			this.descriptionTextHolder.Height = (GameMode)gameModeCarousel.SelectedChild.Tag == GameMode.Sandbox ? 330 : 240;
+			this.descriptionTextHolder.Height = (GameMode)gameModeCarousel.SelectedChild.Tag == GameMode.Freeplay ? 330 : 240;
 
 			CheckStartButtonEnabled();
 
@@ -264,9 +263,9 @@ namespace Reus.MainMenu {
 				// Lesson tags are 0-based, so lesson N is allowed once N lessons are done: with
 				// tutorialsPlayed = 1, tags 0 and 1 can start and tag 2 cannot.
 				this.startButton.IsEnabled = tutorialsPlayed >= (int)tutorialIndexCarousel.SelectedChild.Tag;
-			} else if (tutorialsPlayed >= 2 && mode == GameMode.Sandbox) {
+			} else if (tutorialsPlayed >= 2 && mode == GameMode.Freeplay) {
 				this.startButton.IsEnabled = true;
-			} else if (tutorialsPlayed >= 2 && mode == GameMode.RushHour) {
+			} else if (tutorialsPlayed >= 2 && mode == GameMode.Era) {
 				// Time limit tags are 1-based and map directly to the unlock level: the 60-minute
 				// option (tag 2) needs Level 2 or higher.
 				this.startButton.IsEnabled = Singleton<Controller.UnlockManager>.Instance.Level >= (int)timeLimitCarousel.SelectedChild.Tag;
@@ -288,7 +287,7 @@ namespace Reus.MainMenu {
 				handler(this, new StartGameEventArgs(
 					mode,
 					advancedSettings,
-					mode == GameMode.RushHour ? TimeLimits[((int)timeLimitCarousel.SelectedChild.Tag) - 1] : (TimeSpan?)null,
+					mode == GameMode.Era ? TimeLimits[((int)timeLimitCarousel.SelectedChild.Tag) - 1] : (TimeSpan?)null,
 					mode == GameMode.Tutorial ? (int)tutorialIndexCarousel.SelectedChild.Tag : -1));
 			}
 		}
@@ -339,15 +338,15 @@ namespace Reus.MainMenu {
 			if ((GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.Tutorial) {
 				builder.Append(L.Get(LK.GameMode_DescTutorial));
 			}
-			if ((GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.Sandbox) {
+			if ((GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.Freeplay) {
 				builder.Append(L.Get(LK.GameMode_DescSandbox));
 			}
-			if ((GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.RushHour) {
+			if ((GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.Era) {
 				builder.Append(L.Get(LK.GameMode_DescRushHour));
 			}
 			// Explains the lock when the chosen time limit's level is above the current unlock
 			// level, naming the limit in minutes.
-			if ((GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.RushHour && (int)this.timeLimitCarousel.SelectedChild.Tag > Singleton<Controller.UnlockManager>.Instance.Level) {
+			if ((GameMode)this.gameModeCarousel.SelectedChild.Tag == GameMode.Era && (int)this.timeLimitCarousel.SelectedChild.Tag > Singleton<Controller.UnlockManager>.Instance.Level) {
 				builder.Append("\\n\\n");
 				builder.Append(L.Get(LK.GameMode_DescRushTimeLimitLocked, L.Get(LK.GameMode_TimeLimitMinutes, TimeLimits[(int)this.timeLimitCarousel.SelectedChild.Tag - 1].TotalMinutes)));
 			}

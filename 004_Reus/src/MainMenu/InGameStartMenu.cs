@@ -274,7 +274,7 @@ namespace Reus.MainMenu {
             // The dialog goes into the parent rather than this panel, so it is laid out beside the
             // menu instead of inside the button stack. The parent must be re-measured to place it.
             Parent.Children.Add(quitPanel);
-            Parent.InvalidateMeasure();
+            VisualParent.InvalidateMeasure();
 
             IAnimationService animations = Environment.Services.GetService<IAnimationService>();
 

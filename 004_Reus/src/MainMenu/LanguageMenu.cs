@@ -14,7 +14,6 @@ using QuaviBex.Content;
 using QuaviBex.Font;
 using QuaviBex.Game;
 using QuaviBex.Input;
-using QuaviBex.IO;
 using QuaviBex.UI;
 using Steamworks;
 

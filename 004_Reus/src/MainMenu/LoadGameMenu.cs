@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Reus.Localization;
-using Reus.Services;
-using Reus.UI.Controls;
 using QuaviBex.Audio;
 using QuaviBex.Game;
 using QuaviBex.UI;

@@ -58,12 +58,12 @@ namespace Reus.MainMenu
         }
 
         private GameModeSelectionMenu gameModeMenu;
-        private MusicPrompt audioPrompt;
+        private MusicCue audioPrompt;
         private bool initialized = false;
         private Credits.CreditsComponent creditsComponent;
         private TimeSpan totalGameTime;
 
-        public MainMenuComponent(Game game, Menus startingMenu = Menus.Start) : base(game)
+        public MainMenuComponent(Microsoft.Xna.Framework.Game game, Menus startingMenu = Menus.Start) : base(game)
         {
             this.startingMenu = startingMenu;
         }
@@ -223,7 +223,7 @@ namespace Reus.MainMenu
         private void OnLoadGameClicked(object sender, LoadGameEventArgs e)
         {
             // -1 marks that no tutorial is selected when a save is loaded.
-            OnStartGame(GameMode.Story, -1, entry: e.Save);
+            OnStartGame(GameMode.Freeplay, -1, entry: e.Save);
         }
 
         private void OnOptionCategoriesBackClicked(object sender, EventArgs e)

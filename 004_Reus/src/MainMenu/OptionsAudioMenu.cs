@@ -23,7 +23,7 @@ namespace Reus.MainMenu
             this.Width = 1000;
             this.Height = 600;
             this.HorizontalAlignment = HorizontalAlignment.Center;
-            this.VerticalAlignment = VerticalAlignment.Middle;
+            this.VerticalAlignment = VerticalAlignment.Center;
             // The control is hidden whenever its opacity reaches zero, so a faded-out screen stops
             // being visible rather than just being transparent.
             this.Properties.Get<float>(OpacityPropertyMeta).Changed += (s, e) => this.IsVisible = (e.CoercedValue > 0);

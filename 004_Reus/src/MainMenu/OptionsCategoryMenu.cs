@@ -23,7 +23,7 @@ namespace Reus.MainMenu
         {
             this.InGame = inGame;
             this.HorizontalAlignment = HorizontalAlignment.Center;
-            this.VerticalAlignment = VerticalAlignment.Middle;
+            this.VerticalAlignment = VerticalAlignment.Center;
             // The control is hidden once its opacity is zero, so a faded-out menu stops being
             // visible.
             this.Properties.Get<float>(OpacityPropertyMeta).Changed += (s, e) => this.IsVisible = (e.CoercedValue > 0);

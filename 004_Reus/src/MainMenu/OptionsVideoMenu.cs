@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Game.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Localization;
@@ -337,10 +336,12 @@ namespace Reus.MainMenu
 
 			// The window state is adjusted only after ApplyChanges, when the device has already
 			// switched mode; a windowed result is maximized, a fullscreen one set to Normal.
-			if (wasFullscreen != fullscreenEnabled)
+			if (wasFullscreen != fullscreenEnabled && !fullscreenEnabled)
 			{
-				var form = (System.Windows.Forms.Form)System.Windows.Forms.Control.FromHandle(Application.Instance.Window.Handle);
-				form.WindowState = fullscreenEnabled ? System.Windows.Forms.FormWindowState.Normal : System.Windows.Forms.FormWindowState.Maximized;
+				// Maximized: the window fills the desktop.
+				manager.PreferredBackBufferWidth = Application.Instance.DesktopDisplayMode.Width;
+				manager.PreferredBackBufferHeight = Application.Instance.DesktopDisplayMode.Height;
+				manager.ApplyChanges();
             }
 
 			// Set unconditionally, so any Apply causes a save on return, even if every value was

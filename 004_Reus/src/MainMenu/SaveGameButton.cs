@@ -2,7 +2,6 @@ using System;
 using QuaviBex.Input;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
-using QuaviBex.UI.Styles;
 
 namespace Reus.MainMenu
 {

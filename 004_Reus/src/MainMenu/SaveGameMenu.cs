@@ -10,7 +10,6 @@ using QuaviBex.Audio;
 using QuaviBex.Game;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
-using QuaviBex.UI.Styling;
 
 namespace Reus.MainMenu
 {

@@ -12,7 +12,6 @@ using Reus.Unlock.UnlockConditions;
 using Reus.Localization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Reus.Controller.ModeController;
 
 namespace Reus.MainMenu
 {
@@ -118,7 +117,7 @@ namespace Reus.MainMenu
 				this.controller.Planet.Settings.SpeedMode ||
 				this.controller.Planet.Settings.RandomStart ||
 				this.controller.Planet.Settings.ExplorerMode ||
-				this.controller.Planet.Settings.PlanetSize == PlanetSize.Titan;
+				this.controller.Planet.Settings.PlanetSize == PlanetSize.Large;
 
 			var penalties = new StringBuilder();
 

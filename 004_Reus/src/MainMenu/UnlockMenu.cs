@@ -27,7 +27,6 @@ using QuaviBex;
 using QuaviBex.Audio;
 using QuaviBex.Game;
 using QuaviBex.Graphics;
-using QuaviBex.Settings;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
 
@@ -197,7 +196,7 @@ namespace Reus.MainMenu
 
 				// Items within a level sort by patch, then by type, then by name, so the order
 				// stays fixed from one build of the menu to the next.
-				var items = grouping.OrderBy(a => a.RetrievePatchOrdering()).ThenBy(a => a.RetrieveTypeOrdering()).ThenBy(a => a.Name);
+				var items = grouping.OrderBy(a => RetrieveOrdering.RetrievePatchOrdering(a)).ThenBy(a => RetrieveOrdering.RetrieveTypeOrdering(a)).ThenBy(a => a.Name);
 				foreach(var item in items)
 				{
 					// An asset whose visual name has no entry in its representation database, or
@@ -479,7 +478,7 @@ namespace Reus.MainMenu
 		protected override bool OnKeyPressed(Keys key, bool repetition)
 		{
 			// returning to previous menu
-			if(IsVirtualActive() && ActualIsVisible && ActualIsEnabled && key == Keys.Escape && !repetition)
+			if(this.IsVirtualActive() && ActualIsVisible && ActualIsEnabled && key == Keys.Escape && !repetition)
 			{
 				// The handler is copied to a local so the null check and the call see the same
 				// delegate.
@@ -498,7 +497,7 @@ namespace Reus.MainMenu
 			}
 
 			// reset achievements to the island unlocks
-			if(IsVirtualActive() && ActualIsVisible && ActualIsEnabled && key == Keys.F3 && !repetition)
+			if(this.IsVirtualActive() && ActualIsVisible && ActualIsEnabled && key == Keys.F3 && !repetition)
 			{
 				// F3 only counts while both left Control and left Shift are held. F3 is consumed
 				// either way, so it never reaches the base handler.
@@ -509,9 +508,9 @@ namespace Reus.MainMenu
 					// The unlock manager must then be synced from the achievements, or its level
 					// would still show the old progress.
 					Application.Instance.Achievements.Reset();
-					Application.Instance.Achievements[Achievements.ISLANDUNLOCK1].IsSet = true;
-					Application.Instance.Achievements[Achievements.ISLANDUNLOCK2].IsSet = true;
-					Application.Instance.Achievements[Achievements.ISLANDUNLOCK3].IsSet = true;
+					Application.Instance.Achievements[Achievements.Tutorial_1].IsSet = true;
+					Application.Instance.Achievements[Achievements.Tutorial_2].IsSet = true;
+					Application.Instance.Achievements[Achievements.Tutorial_3].IsSet = true;
 					Singleton<UnlockManager>.Instance.SyncFromAchievements();
 					// The level icon reads the level each frame, but the tooltip is a fixed string
 					// and must be rebuilt by hand.

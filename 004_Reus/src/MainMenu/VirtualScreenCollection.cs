@@ -46,7 +46,7 @@ namespace Reus.MainMenu
 
         #region Constructors
 
-        public VirtualScreenCollection(Int32 count, Func<Int32, UIControl> screenCreator)
+        public VirtualScreenCollection(Int32 count, Func<Int32, UIControl> screenCreator = null)
         {
             scrollPositionAnimationProperty = new DelegateAnimationProperty<Single>(() => ScrollPosition, v => ScrollPosition = v);
             scrollPositionAnimationProperty.AnimationValue = ScrollPosition;

@@ -1,6 +1,5 @@
 using Reus.IO;
 using Microsoft.Xna.Framework;
-using Reus.Unlock.Rewards;
 using Reus.Settings.Model;
 
 namespace Reus.Unlock

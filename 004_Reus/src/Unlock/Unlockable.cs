@@ -1,6 +1,5 @@
 using QuaviBex;
 using Reus.Model;
-using QuaviBex.SDK.Steam;
 using Reus.Unlock.UnlockConditions;
 using QuaviBex.Collections;
 using Reus.Unlock.Unlockables;
@@ -93,7 +92,7 @@ namespace Reus.Unlock
             Enabled = true;
             IsUnlocked = false;
             Name = name;
-            Achievement = Achievements.Null;
+            Achievement = Achievements.None;
         }
 
         public TokenDictionary Serialize()
@@ -125,7 +124,7 @@ namespace Reus.Unlock
             if(actualUnlockable != null)
                 actualUnlockable.UnlockData();
 
-            // Every unlock also sets the linked achievement, including the Achievements.Null
+            // Every unlock also sets the linked achievement, including the Achievements.None
             // default.
             Application.Instance.Achievements[Achievement].IsSet = true;
         }

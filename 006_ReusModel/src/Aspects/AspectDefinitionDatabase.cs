@@ -96,13 +96,13 @@ namespace Reus.Model.Aspects
 		public IEnumerable<IAspectHandleProvider> CreateBooster(BoosterPackSettings settings, IEnumerable<IAspectHandleProvider> providers)
 		{
 			// Shuffled once up front, so each rarity takes its picks in a random order.
-			providers = providers.Shuffle();
+			providers = providers.Shuffle(RandomHelper.Random);
 			var aspectSelection =
 				GetNumberOfRarity(providers, AspectRarity.Common, settings.NumCommons)
 					.Concat(GetNumberOfRarity(providers, AspectRarity.Uncommon, settings.NumUncommons))
 					.Concat(GetNumberOfRarity(providers, AspectRarity.Rare, settings.NumRares))
 					.Concat(GetNumberOfRarity(providers, AspectRarity.SuperRare, settings.NumSuperRares))
-					.Concat(GetNumberOfRarity(providers, AspectRarity.MegaRare, settings.NumMegaRares)).Shuffle();
+					.Concat(GetNumberOfRarity(providers, AspectRarity.MegaRare, settings.NumMegaRares)).Shuffle(RandomHelper.Random);
 			return aspectSelection;
 		}
 

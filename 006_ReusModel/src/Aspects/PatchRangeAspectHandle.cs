@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Reus.Model.Planets.Journey;
 using Reus.Model.Civilizations;
 using QuaviBex;
 using QuaviBex.Extensions;
@@ -47,7 +46,7 @@ namespace Reus.Model.Aspects {
         public virtual void Destroy() {
             foreach (var patch in currentRange) {
                 RemoveInfluence(patch);
-                patch.PropertyChanged[Patches.Planets.PatchProperties.Owner] -= OnPatchOwnerChanged;
+                patch.PropertyChanged[PatchProperties.Owner] -= OnPatchOwnerChanged;
             }
             // Civilizations get their influence removed separately because several patches can
             // share one owner.
@@ -66,14 +65,14 @@ namespace Reus.Model.Aspects {
             var newRange = CalculateRange();
 
             foreach(var removedPatch in this.currentRange.Except(newRange)) {
-                removedPatch.PropertyChanged[Patches.Planets.PatchProperties.Owner] -= OnPatchOwnerChanged;
+                removedPatch.PropertyChanged[PatchProperties.Owner] -= OnPatchOwnerChanged;
                 // A patch with a special asset is followed through that asset's Removed event; one
                 // without waits for the SpecialAsset property to change.
                 if (removedPatch.HasSpecialAsset) {
                     removedPatch.SpecialAsset.Removed -= OnSpecialAssetRemoved;
                     RemoveInfluence(removedPatch.SpecialAsset);
                 } else {
-                    removedPatch.PropertyChanged[Patches.Planets.PatchProperties.SpecialAsset] -= OnSpecialAssetChanged;
+                    removedPatch.PropertyChanged[PatchProperties.SpecialAsset] -= OnSpecialAssetChanged;
                 }
                 RemoveInfluence(removedPatch);
             }
@@ -84,9 +83,9 @@ namespace Reus.Model.Aspects {
                     AddInfluence(addedPatch.SpecialAsset);
                     addedPatch.SpecialAsset.Removed += OnSpecialAssetRemoved;
                 } else {
-                    addedPatch.PropertyChanged[Patches.Planets.PatchProperties.SpecialAsset] += OnSpecialAssetChanged;
+                    addedPatch.PropertyChanged[PatchProperties.SpecialAsset] += OnSpecialAssetChanged;
                 }
-                addedPatch.PropertyChanged[Patches.Planets.PatchProperties.Owner] += OnPatchOwnerChanged;
+                addedPatch.PropertyChanged[PatchProperties.Owner] += OnPatchOwnerChanged;
             }
             
             // Distinct, so a civilization owning several patches in range receives influence once.
@@ -115,20 +114,20 @@ namespace Reus.Model.Aspects {
                 e.Asset.Removed += OnSpecialAssetRemoved;
                 AddInfluence((NatureAsset)e.Asset);
             } else {
-                asset.Patch.PropertyChanged[Patches.Planets.PatchProperties.SpecialAsset] += OnSpecialAssetChanged;
+                asset.Patch.PropertyChanged[PatchProperties.SpecialAsset] += OnSpecialAssetChanged;
             }
         }
 
-        private void OnSpecialAssetChanged(object sender, PropertyChangedEventArgs<Patches.Planets.PatchProperties> e) {
+        private void OnSpecialAssetChanged(object sender, PropertyChangedEventArgs<PatchProperties> e) {
             var patch = (Patch)sender;
             if (patch.HasSpecialAsset) {
-                patch.PropertyChanged[Patches.Planets.PatchProperties.SpecialAsset] -= OnSpecialAssetChanged;
+                patch.PropertyChanged[PatchProperties.SpecialAsset] -= OnSpecialAssetChanged;
                 patch.SpecialAsset.Removed += OnSpecialAssetRemoved;
                 AddInfluence(patch.SpecialAsset);
             }
         }
 
-        private void OnPatchOwnerChanged(object sender, PropertyChangedEventArgs<Patches.Planets.PatchProperties> e) {
+        private void OnPatchOwnerChanged(object sender, PropertyChangedEventArgs<PatchProperties> e) {
             // The stored civilizations array is not updated here, so a later owner change diffs
             // against the old set again.
             var newCivilizations = currentRange.Select(p => p.Owner).Distinct().ToArray();

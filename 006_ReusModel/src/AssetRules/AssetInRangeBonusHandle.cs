@@ -9,7 +9,7 @@ namespace Reus.Model.AssetRules
     /// Tracks matching nature assets on patches in range and applies one bonus per match to the
     /// chosen receiver.
     /// </summary>
-    public class AssetInRangeBonusHandle : CountingBonusHandle<NatureAsset>
+    public class AssetInRangeBonusHandle : CountingBonusHandle<NatureAsset>, IAssetRuleHandle
     {
         private readonly AssetInRangeBoostReceiver assetInRangeBoostMode;
         private readonly IRangeProviderHandle range;

@@ -5,7 +5,7 @@ namespace Reus.Model.AssetRules
     /// <summary>
     /// Base for rules that count matching nature assets within a range of patches.
     /// </summary>
-    public abstract class AssetInRangeBonusProvider : CountingBonusRuleProvider<NatureAsset>
+    public abstract class AssetInRangeBonusProvider : CountingBonusRuleProvider<NatureAsset>, IAssetRuleProvider
     {
         [ContentSerializer(Optional = true)]
         public AssetInRangeBoostReceiver BoostReceiver { get; protected set; }

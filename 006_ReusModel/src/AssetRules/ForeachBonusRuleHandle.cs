@@ -45,7 +45,7 @@ namespace Reus.Model.AssetRules
                 handler.Handle = this.expression.CreateHandle(rangeItems);
                 this.currentRange.Add(handler.Patch, handler);
             }
-            else if (this.mode == ForeachMode.Eachof)
+            else if (this.mode == ForeachMode.Oneach)
             {
                 PatchHandle handler;
                 foreach (var item in rangeItems)
@@ -337,7 +337,7 @@ namespace Reus.Model.AssetRules
                 var existing = this.currentRange[this.patch];
                 existing.Handle = this.expression.CreateHandle(rangeItems);
             }
-            else if (this.mode == ForeachMode.Eachof)
+            else if (this.mode == ForeachMode.Oneach)
             {
                 // Patches that left the range are destroyed first so their boosts are removed.
                 foreach (var item in this.currentRange.Keys.Except(rangeItems).ToArray())

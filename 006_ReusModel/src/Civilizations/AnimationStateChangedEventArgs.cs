@@ -2,7 +2,6 @@ namespace Reus.Model.Civilizations
 {
     using System;
 
-    using QuaviBex.IO;
 
     /// <summary>
     /// Describes an animation switch from OldState to NewState, with its duration and playback

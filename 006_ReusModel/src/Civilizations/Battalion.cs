@@ -8,7 +8,6 @@ namespace Reus.Model.Civilizations
 
     using QuaviBex;
     using QuaviBex.Extensions;
-    using QuaviBex.IO;
 
     using System;
     using System.Collections.Generic;

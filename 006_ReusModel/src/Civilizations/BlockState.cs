@@ -8,6 +8,9 @@ namespace Reus.Model.Civilizations
         Nothing,
         UpgradeConstructionPending, 
         UpgradeConstructionAssigned, 
-        UpgradeConstructionActive
+        UpgradeConstructionActive,
+        // The names the housing policy uses for the same states.
+        NormalOperation = Nothing,
+        UnderConstruction = UpgradeConstructionPending
     }
 }

@@ -96,7 +96,7 @@ namespace Reus.Model.Civilizations
                 return prevBuildingProperty;
 
             // ArgMax on the negated value yields the minimum Value among the options.
-            return options.Shuffle().ArgMax(b => -b.Value);
+            return options.Shuffle(RandomHelper.Random).ArgMax(b => -b.Value);
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace Reus.Model.Civilizations
                     options.Add(p);
             }
 
-            return options.Shuffle().OrderByDescending(s => s.Height).First();
+            return options.Shuffle(RandomHelper.Random).OrderByDescending(s => s.Height).First();
         }
 
         public static class Placeholders

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Reus.Cast;
 using Reus.IO;
 using Reus.Model.Civilizations.Challenges;
 using Reus.Settings.Model;

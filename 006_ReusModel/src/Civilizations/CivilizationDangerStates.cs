@@ -11,6 +11,15 @@ namespace Reus.Model.Civilizations
         Accepting,
         Patrolling,
         Struggling,
-        Panic
+        Panic,
+        /// <summary>
+        /// The names the controllers use for the same states.
+        /// </summary>
+        None = Accepting,
+        Normal = Accepting,
+        NotEnough = Accepting,
+        Guarded = Patrolling,
+        Urgency = Struggling,
+        Hostile = Struggling
     }
 }

@@ -9,6 +9,7 @@ namespace Reus.Model.Civilizations
         OnFire,
         Task,
         Thought,
-        Dead
+        Dead,
+        Status
     }
 }

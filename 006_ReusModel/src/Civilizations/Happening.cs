@@ -7,7 +7,6 @@ namespace Reus.Model.Civilizations
 
     using QuaviBex;
     using Reus.IO;
-    using Reus.Utils;
 
     public class Happening
     {

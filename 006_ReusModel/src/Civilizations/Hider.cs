@@ -19,7 +19,7 @@ namespace Reus.Model.Civilizations
         {
             this.planet = planet;
             // Throws if the surface has no nature asset.
-            this.Asset = this.planet.Surface.SelectMany(p => p.Slots).OfType<NatureAsset>().Shuffle().First();
+            this.Asset = this.planet.Surface.SelectMany(p => p.Slots).OfType<NatureAsset>().Shuffle(RandomHelper.Random).First();
             this.Color = new Color(RandomHelper.NextFloat(),RandomHelper.NextFloat(),RandomHelper.NextFloat());
             // Horizontal offset ranges over ±100 while vertical stays within ±1.
             this.Offset = new Vector2(RandomHelper.NextFloat(-100, 100), RandomHelper.NextFloat(-1, 1));

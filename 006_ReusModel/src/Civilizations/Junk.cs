@@ -1,4 +1,3 @@
-using Reus.Utility;
 using Reus.IO;
 using Microsoft.Xna.Framework;
 

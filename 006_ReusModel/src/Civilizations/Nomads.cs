@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Reus.AI;
 using Reus.IO;
 using Reus.Settings;
 

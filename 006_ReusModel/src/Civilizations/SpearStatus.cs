@@ -6,6 +6,10 @@ namespace Reus.Model.Civilizations
         /// A spear is either Held or InAir.
         /// </summary>
         Held,
-        InAir
+        InAir,
+        /// <summary>
+        /// The name the city's own defence uses for a held spear.
+        /// </summary>
+        Throwing = Held
     }
 }

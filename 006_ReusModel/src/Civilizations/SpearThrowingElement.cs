@@ -31,7 +31,7 @@ namespace Reus.Model.Civilizations
 
         public Vector2 AttackedTarget { get; private set; }
 
-        public void ThrowSpearAt(Vector2 loc, Giant giant)
+        public void ThrowSpearAt(Vector2 loc, Giant giant = null)
         {
             this.AttackedTarget = loc;
             var args = new ThrowSpearEventArgs {Duration = SpearDuration, Giant = giant};

@@ -80,7 +80,7 @@ namespace Reus.Model.Flora
             var list = new List<FailureReason>();
             if (checkSlots)
             {
-                var slots = patch.Slots.GetFreeSlots();
+                IEnumerable<AssetSlot> slots = patch.Slots.GetFreeSlots();
                 if (existingInstance != null)
                 {
                     // When replacing, the slot of the plant being replaced counts as free.
@@ -100,7 +100,7 @@ namespace Reus.Model.Flora
             foreach(var requirement in asset.Requirements)
             {
                 FailureReason reason = requirement.CheckGrowthRequirements(asset, planet, patch, existingInstance);
-                if (reason != FailureReason.NoFailure)
+                if (reason != FailureReason.None)
                 {
                     list.Add(reason);
                 }
@@ -117,15 +117,15 @@ namespace Reus.Model.Flora
         {
             switch (patch.Type)
             {
-                case PatchType.Hill:
+                case PatchType.Mountain:
                     return 4;
-                case PatchType.Plains:
+                case PatchType.Grass:
                     return 2;
-                case PatchType.Forrest:
+                case PatchType.Forest:
                     return 6;
-                case PatchType.Hammock:
+                case PatchType.Swamp:
                     return 2;
-                case PatchType.Urban:
+                case PatchType.Desert:
                     return 6;
                 default:
                     return 1;
@@ -157,7 +157,7 @@ namespace Reus.Model.Flora
 
             switch (patch.Type)
             {
-                case PatchType.Forrest:
+                case PatchType.Forest:
                     return MaskForrestSlots(patch, slots, definition);
                 default:
                     return slots;
@@ -230,7 +230,7 @@ namespace Reus.Model.Flora
 
             switch(patch.Type)
             {
-                case PatchType.Forrest:
+                case PatchType.Forest:
                     // A non-tree, or a tree when the tree limit is reached, falls through to the
                     // bush check; any other type is refused here.
                     if(definition.FloraType != FloraAssetType.Tree || afs.Count(a => a.FloraType == FloraAssetType.Tree && !a.IsSpecial) >= 4)
@@ -242,7 +242,7 @@ namespace Reus.Model.Flora
                         return false;
                     }
                     return true;
-                case PatchType.Urban:
+                case PatchType.Desert:
                     if (definition.FloraType != FloraAssetType.Tree || afs.Count(a => a.FloraType == FloraAssetType.Tree && !a.IsSpecial) >= 3)
                     {
                         if (definition.FloraType == FloraAssetType.Bush)
@@ -252,8 +252,8 @@ namespace Reus.Model.Flora
                         return false;
                     }
                     return true;
-                case PatchType.Hammock:
-                case PatchType.Hill:
+                case PatchType.Swamp:
+                case PatchType.Mountain:
                     if (definition.FloraType != FloraAssetType.Tree || afs.Count(a => a.FloraType == FloraAssetType.Tree && !a.IsSpecial) >= 2)
                     {
                         if (definition.FloraType == FloraAssetType.Bush)
@@ -263,7 +263,7 @@ namespace Reus.Model.Flora
                         return false;
                     }
                     return true;
-                case PatchType.Plains:
+                case PatchType.Grass:
                     if (definition.FloraType != FloraAssetType.Tree || afs.Count(a => a.FloraType == FloraAssetType.Tree && !a.IsSpecial) >= 3)
                     {
                         if (definition.FloraType == FloraAssetType.Bush)

@@ -161,7 +161,7 @@ namespace Reus.Model.Giants
             get
             {
                 // Ability.None means an empty slot and gives null instead of throwing.
-                if (ability == Ability.None)
+                if (ability == Ability.Void)
                     return null;
                 var value = abilities.FirstOrDefault(g => g.Ability == ability);
                 if (value != null)
@@ -183,7 +183,7 @@ namespace Reus.Model.Giants
             {
                 switch(slot)
                 {
-                    case Reus.Settings.Model.AbilitySlot.BaseAbility:
+                    case Reus.Settings.Model.AbilitySlot.Signature:
                         return this[giant.Settings.AbilitySignature];
                     case Reus.Settings.Model.AbilitySlot.RedSun:
                         return this[giant.Settings.AbilityRedSun];

@@ -14,7 +14,7 @@ namespace Reus.Model.Giants
 
 		AbilitySettingsLevel GetLevel(
 			Giant giant,
-			Settings.Model.Ability ability);
+			Reus.Settings.Model.Ability ability);
 	}
 
 	/// <summary>
@@ -28,6 +28,6 @@ namespace Reus.Model.Giants
 
         new LevelType GetLevel(
 			Giant giant,
-			Settings.Model.Ability ability);
+			Reus.Settings.Model.Ability ability);
     }
 }

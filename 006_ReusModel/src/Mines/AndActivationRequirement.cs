@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Reus.Settings.Grammar;
 using Microsoft.Xna.Framework.Content;
 
 namespace Reus.Model.Mines

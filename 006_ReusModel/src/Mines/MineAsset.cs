@@ -6,7 +6,6 @@ using Reus.IO;
 using Reus.Model.Aspects;
 using Reus.Model.Flora;
 using Reus.Model.Requirements;
-using Reus.Settings.Model.Flora;
 using QuaviBex.Collections;
 
 namespace Reus.Model.Mines {

@@ -5,11 +5,8 @@ using Reus.Model.AssetRules;
 using Reus.Model.Flora;
 using Reus.Model.Requirements;
 using Reus.Settings.Model;
-using Reus.Settings.Model.Aspects;
 
 using Microsoft.Xna.Framework.Content;
-using Reus.Settings.Model.Reserves;
-using Reus.Settings.Model.Interactives;
 
 namespace Reus.Model.Mines
 {

@@ -1,20 +1,16 @@
 using Microsoft.Xna.Framework.Content;
 using Reus.Model.Aspects;
 using Reus.Model.Requirements;
-using Reus.Model.Items;
-using Reus.Model.Companions;
 using Reus.Model.Mines;
 using Reus.Settings;
 using Reus.Settings.Model;
-using Reus.Settings.Model.Mines.Specializations;
-using Reus.Settings.Model.Reserves;
 using QuaviBex;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Serialization;
-using QuaviBex.Extensions.LinqEx;
+using QuaviBex.Extensions;
 
 namespace Reus.Model.Mines
 {

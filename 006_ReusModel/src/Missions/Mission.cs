@@ -72,7 +72,7 @@ namespace Reus.Model.Missions
 
 
 
-        public Mission(string title, string text, bool hasNext, Hint[] hints)
+        public Mission(string title, string text, bool hasNext, params Hint[] hints)
         {
             this.title = title;
             this.text = text;
@@ -89,7 +89,7 @@ namespace Reus.Model.Missions
         /// Coroutine-style wait that yields null each step until IsComplete and, unless
         /// skipNextButton is true, IsNextPressed. It ends at once if both already hold.
         /// </summary>
-        public IEnumerator WaitForTotalCompletion(bool skipNextButton)
+        public IEnumerator WaitForTotalCompletion(bool skipNextButton = false)
         {
             while(!IsComplete || (!IsNextPressed && !skipNextButton))
                 yield return null;

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using Reus.IO;
 using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Tasks;
-using Reus.Settings.Grammar.Rules;
 
 namespace Reus.Model.Wars
 {

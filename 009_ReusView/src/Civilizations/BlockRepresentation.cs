@@ -1,8 +1,8 @@
 namespace Reus.View.Civilizations
 {
     using System;
-    using Game.View.Common;
-    using Game.View.Common.Components;
+    using Reus.View.Common;
+    using Reus.View.Components;
     using Microsoft.Xna.Framework;
     using Reus.Model;
     using Reus.Model.Civilizations;
@@ -96,7 +96,7 @@ namespace Reus.View.Civilizations
                     {
                         this.audioManager
                             .PlayEventFireAndForget3D("GNT_Sounds", "Buildings/Destroyed",
-                                new Vector3(this.surfacePositionComponent.WorldPosition, 0));
+                                new Vector3(this.surfacePositionComponent.WorldPosition, 0), Vector3.Zero);
                     }
                 }
             }
@@ -190,7 +190,7 @@ namespace Reus.View.Civilizations
 
             // Unlike the shake animation, this call has no null check on audioManager.
             this.audioManager.PlayEventFireAndForget3D("GNT_Sounds", "BUildings/Shake",
-                    new Vector3(this.surfacePositionComponent.WorldPosition, 0));
+                    new Vector3(this.surfacePositionComponent.WorldPosition, 0), Vector3.Zero);
         }
 
         private void MakeBuilding()

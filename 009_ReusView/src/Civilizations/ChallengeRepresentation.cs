@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Game.View.Ambassadors;
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Ambassadors;
+using Reus.View.Common;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Reus.Model;
@@ -10,15 +10,10 @@ using Reus.Model.Civilizations.Challenges;
 using Reus.Settings.Model;
 using Reus.View.Nature;
 using QuaviBex.Animation;
-using QuaviBex.Animation.Easings;
 using QuaviBex.Audio;
 using QuaviBex.Game;
-using QuaviBex.Game.Collections;
-using QuaviBex.Game.Containers;
-using QuaviBex.Game.Interfaces;
 using QuaviBex.Game2D;
 using QuaviBex.Graphics;
-using QuaviBex.Utils;
 
 namespace Reus.View.Civilizations
 {

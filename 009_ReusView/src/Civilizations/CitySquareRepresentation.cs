@@ -1,19 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Common;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Reus.Model;
 using Reus.Model.Civilizations;
-using Reus.Model.Civilizations.Improvements;
 using Reus.Settings.Model;
 using QuaviBex.Animation;
 using QuaviBex.Game;
-using QuaviBex.Game.Blocks.GameObjectComponents;
-using QuaviBex.Game.Collections;
-using QuaviBex.Game.Containers;
-using QuaviBex.Game.Interfaces;
 using QuaviBex.Game2D;
 using QuaviBex.Graphics;
 

@@ -1,7 +1,7 @@
 namespace Reus.View.Civilizations
 {
     using System.Collections;
-    using Game.View.Common.Components;
+    using Reus.View.Components;
     using Microsoft.Xna.Framework;
     using QuaviBex.Animation;
     using QuaviBex.Animation.Easing;

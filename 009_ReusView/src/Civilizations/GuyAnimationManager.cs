@@ -7,7 +7,6 @@ namespace Reus.View.Civilizations
     using Reus.Model;
     using Reus.Model.Civilizations.Challenges;
     using Reus.Settings.View;
-    using Reus.View.Generic;
     using QuaviBex.Animation;
     using QuaviBex.Content;
     using QuaviBex.Game;

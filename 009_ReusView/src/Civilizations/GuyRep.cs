@@ -1,6 +1,6 @@
 #region Using Directives
 
-using Game.View.Common.Components;
+using Reus.View.Components;
 using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Model.Mines;

@@ -2,8 +2,6 @@ using Microsoft.Win32.SafeHandles;
 using QuaviBex.Animation;
 using QuaviBex.Content;
 using QuaviBex.Game;
-using Reus.View.AnimationSetup;
-using Reus.View.AnimationSetup.Parts;
 using Reus.Model;
 
 namespace Reus.View.Civilizations

@@ -4,7 +4,6 @@ using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Model.Giants;
 using Reus.View;
-using Reus.Model.Buildings;
 using QuaviBex;
 using QuaviBex.Game;
 using QuaviBex.Graphics;
@@ -15,7 +14,7 @@ namespace Reus.View.Civilizations
 	/// Owns its projectile representations and builds a projectile from a duration and a target
 	/// giant.
 	/// </summary>
-	interface ISpearThrowerRep : Game.View.Common.IRepresentation<Reus.Model.Civilizations.ISpearThrower>
+	interface ISpearThrowerRep : Reus.View.Common.IRepresentation<Reus.Model.Civilizations.ISpearThrower>
 	{
 		ProjectileRepresentationManager Projectiles { get; }
 

@@ -1,5 +1,5 @@
-using Game.View.Common;
-using Game.View.Common.Components;
+using Reus.View.Common;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Reus.Model;
 using Reus.Model.Civilizations;

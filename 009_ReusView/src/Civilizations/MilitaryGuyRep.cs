@@ -4,16 +4,14 @@ using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Tasks;
 using Reus.Model.Giants;
-using Reus.View.Flora;
-using Game.View.Common.Components;
+using Reus.View.Components;
 using QuaviBex.Animation;
 using QuaviBex.Animation.Transitions;
 using QuaviBex.Audio;
-using QuaviBex.Game.GameResources;
 using QuaviBex.Game2D;
 using QuaviBex.Graphics;
 using Reus.Settings.Model;
-using Game.View.Common;
+using Reus.View.Common;
 
 namespace Reus.View.Civilizations
 {

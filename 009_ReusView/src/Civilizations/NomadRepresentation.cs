@@ -1,7 +1,6 @@
 using System;
-using Game.View.Common;
-using Game.View.Common.Components;
-using Game.View.Weather;
+using Reus.View.Common;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Reus.Model.Civilizations;
 using Reus.View.Components;

@@ -1,7 +1,7 @@
 namespace Reus.View.Civilizations
 {
     using System;
-    using Game.View.Common.Components;
+    using Reus.View.Components;
     using Microsoft.Xna.Framework;
     using Reus.Model;
     using Reus.Model.Giants;

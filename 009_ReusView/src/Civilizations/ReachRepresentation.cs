@@ -1,12 +1,13 @@
 using System;
 using QuaviBex.Game;
 using Reus.Model.Civilizations;
-using Game.View.Common.Components;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using QuaviBex.Animation;
 using QuaviBex.Game2D;
+using QuaviBex.Graphics;
 using Reus.View.Nature;
-using Game.View.Common;
+using Reus.View.Common;
 using Reus.Model;
 using Reus.Settings.Model;
 namespace Reus.View.Civilizations
@@ -20,7 +21,7 @@ namespace Reus.View.Civilizations
 		public bool Left { get; set; }
 		public bool Top { get; set; }
 		public Civilization Model { get; set; }
-		private Game.View.Common.Components.SurfacePositionComponent position;
+		private Reus.View.Components.SurfacePositionComponent position;
 		private GameObject borderObjectLand;
 		private GameObject borderObjectWater;
 		private GameObject buoyObject1;

@@ -1,9 +1,9 @@
-using Game.View.Common.Components;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Thoughts;
 using Reus.View.Civilizations;
-using Reus.View.Settings;
+using Reus.Settings.View;
 using QuaviBex;
 using QuaviBex.Animation;
 using QuaviBex.Extensions;

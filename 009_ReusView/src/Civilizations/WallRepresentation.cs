@@ -1,4 +1,4 @@
-using Game.View.Common.Components;
+using Reus.View.Components;
 using Microsoft.Xna.Framework;
 using Reus.Model;
 using Reus.Settings.Model;

@@ -1,6 +1,6 @@
 namespace Reus.View.Civilizations
 {
-    using Game.View.Common.Components;
+    using Reus.View.Components;
     using Microsoft.Xna.Framework;
     using Model.Civilizations;
     using Reus.View.Components;

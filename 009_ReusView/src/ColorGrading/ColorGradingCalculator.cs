@@ -3,12 +3,12 @@ namespace Reus.View.ColorGrading
 	using System;
 	using System.Linq;
 	using Civilizations;
-	using Game.Logic;
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Content;
 	using Microsoft.Xna.Framework.Graphics;
 	using Model;
 	using Model.Civilizations;
+	using Model.Wars;
 	using QuaviBex;
 	using QuaviBex.Game2D;
 	using svm = System.Math;
@@ -34,7 +34,7 @@ namespace Reus.View.ColorGrading
 
 		private Effect combineTextureEffect;
 
-		private Model.Planet planet;
+		private Reus.Model.Planet planet;
 
 		private PatchHistogram CurrentHistogram;
 
@@ -50,7 +50,7 @@ namespace Reus.View.ColorGrading
 
 		public CameraController CameraController { get; set; }
 
-		public ColorGradingCalculator(GraphicsDevice device, CameraController controller, Model.Planet pl, ContentManager manager)
+		public ColorGradingCalculator(GraphicsDevice device, CameraController controller, Reus.Model.Planet pl, ContentManager manager)
 		{
 			this.graphicsDevice = device;
 			this.spriteBatch = Singleton<GlobalSpriteBatch>.Instance.SpriteBatch;

@@ -1,11 +1,11 @@
 using System;
-using Game.View.Common.Palettes;
+using Reus.View.Common.Palettes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Model;
 using Reus.View.Contours;
 using Reus.View;
-using Game.View.Common;
+using Reus.View.Common;
 using QuaviBex;
 using QuaviBex.Game;
 
@@ -41,10 +41,10 @@ namespace Reus.View.Components
             // every edge is non-convex.
             vertexBuffer = new DynamicVertexBuffer(GraphicsDevice, typeof(PatchVertex), Contour.Length * 4,
                                                              BufferUsage.WriteOnly);
-            vertexBuffer.ContentLost += (s, e) => verticesValid = false;
+            vertexBuffer.GraphicsDevice.DeviceReset += (s, e) => verticesValid = false;
             indexBuffer = new DynamicIndexBuffer(GraphicsDevice, IndexElementSize.SixteenBits, Contour.Length * 6,
                                                            BufferUsage.WriteOnly);
-            indexBuffer.ContentLost += (s, e) => verticesValid = false;
+            indexBuffer.GraphicsDevice.DeviceReset += (s, e) => verticesValid = false;
 
             // Soil shade 2 is read once at load; SetInteriorColorFromPalette is not subscribed
             // here.

@@ -95,6 +95,6 @@ namespace Reus.View.Components
 		/// <summary>
 		/// An instance field, so each component creates its own "TintColor" property entry.
 		/// </summary>
-		public GamePropertyMetadata<Color> TintColorPropertyMeta = GamePropertyDatabase.CreateProperty("TintColor", "Appearance", initialValue: Color.White);
+		public GamePropertyMetadata<Color> TintColorPropertyMeta = GamePropertyDatabase.CreateProperty("TintColor", "Appearance", null, Color.White);
 	}
 }

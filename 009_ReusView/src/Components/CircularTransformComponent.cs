@@ -13,10 +13,10 @@ namespace Reus.View.Components
     class CircularTransformComponent : TransformComponent
     {
         public static readonly GamePropertyMetadata<float> AnglePropertyMeta =
-            GamePropertyDatabase.CreateProperty<float>("Angle", "Behavior");
+            GamePropertyDatabase.CreateProperty<float>("Angle", "Behavior", null, 0f);
 
         public static readonly GamePropertyMetadata<float> DistancePropertyMeta =
-            GamePropertyDatabase.CreateProperty<float>("Distance", "Behavior");
+            GamePropertyDatabase.CreateProperty<float>("Distance", "Behavior", null, 0f);
 
         private readonly float initialAngle;
         private readonly float initialDistance;

@@ -1,11 +1,11 @@
 using System;
-using Game.View.Common.Palettes;
+using Reus.View.Common.Palettes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Model;
 using Reus.View.Contours;
 using Reus.View;
-using Game.View.Common;
+using Reus.View.Common;
 using QuaviBex;
 using QuaviBex.Game;
 namespace Reus.View.Components
@@ -58,7 +58,7 @@ namespace Reus.View.Components
 			// Up to 6 vertices per edge, plus 2 spare.
 			vertexBuffer = new DynamicVertexBuffer(GraphicsDevice, typeof(PatchVertex), Contour.Length * 6 + 2,
 																	 BufferUsage.WriteOnly);
-			vertexBuffer.ContentLost += (s, e) => surfaceTrianglesValid = false;
+			vertexBuffer.GraphicsDevice.DeviceReset += (s, e) => surfaceTrianglesValid = false;
 			// Pixels are drawn only where stencil bit 8 is not set, and the stencil is never
 			// written.
 			DepthStencilState = new DepthStencilState()

@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
-using Game.Util;
-using Game.View.Common;
-using Game.View.Common.Palettes;
-using Game.View.Common.Planet;
-using Game.View.Weather;
+using Reus.View.Common;
+using Reus.View.Common.Palettes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Model;
@@ -68,7 +65,7 @@ namespace Reus.View.Components
 			set { Owner.SetValue(WireframePropertyMeta, value); }
 		}
 		public static readonly GamePropertyMetadata<bool> WireframePropertyMeta =
-			GamePropertyDatabase.CreateProperty("Wireframe", "Appearance", defaultValue: true);
+			GamePropertyDatabase.CreateProperty("Wireframe", "Appearance", null, true);
 
 
 		public bool Antialiasing
@@ -77,7 +74,7 @@ namespace Reus.View.Components
 			set { Owner.SetValue(AntialiasingPropertyMeta, value); }
 		}
 		public static readonly GamePropertyMetadata<bool> AntialiasingPropertyMeta =
-			GamePropertyDatabase.CreateProperty("Antialiasing", "Appearance", defaultValue: true);
+			GamePropertyDatabase.CreateProperty("Antialiasing", "Appearance", null, true);
 
 
 		public float Depth { get; set; }
@@ -246,7 +243,7 @@ namespace Reus.View.Components
 			curveVertexBuffer = new DynamicVertexBuffer(GraphicsDevice, typeof(CurveVertex), 3 * contour.Length, BufferUsage.WriteOnly);
 			// A lost device wipes dynamic buffer contents. Clearing the flag makes
 			// ValidateTriangleCaches refill the buffer even though the contour did not change.
-			curveVertexBuffer.ContentLost += (s, e) => curveVertexBufferHasData = false;
+			curveVertexBuffer.GraphicsDevice.DeviceReset += (s, e) => curveVertexBufferHasData = false;
 
 			// Create the blend state
 			curveBlendState = new BlendState

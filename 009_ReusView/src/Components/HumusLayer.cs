@@ -1,11 +1,11 @@
 using System;
-using Game.View.Common.Palettes;
+using Reus.View.Common.Palettes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Model;
 using Reus.View.Contours;
 using Reus.View;
-using Game.View.Common;
+using Reus.View.Common;
 using QuaviBex.Game;
 
 
@@ -25,7 +25,7 @@ namespace Reus.View.Components
         protected override void LoadContent()
         {
 			// Set before base.LoadContent, which builds the gradient from InteriorColor.
-			InteriorColor = GameColor.Get(Game.View.Common.ColorIndex.Soil, 0);
+			InteriorColor = GameColor.Get(Reus.View.Common.ColorIndex.Soil, 0);
             base.LoadContent();
         }
 
@@ -39,7 +39,7 @@ namespace Reus.View.Components
         /// </summary>
         private void SetInteriorColorFromPalette(object sender, EventArgs eventArgs)
         {
-			InteriorColor = GameColor.Get(Game.View.Common.ColorIndex.Soil, 1);
+			InteriorColor = GameColor.Get(Reus.View.Common.ColorIndex.Soil, 1);
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.View.Contours;
-using Game.View.Common;
+using Reus.View.Common;
 using QuaviBex.Game;
 using QuaviBex.Game2D;
 using QuaviBex.Graphics;
@@ -17,7 +17,7 @@ namespace Reus.View.Components
 		public static readonly GamePropertyMetadata<Color> WaterColorPropertyMeta = GamePropertyDatabase.CreateProperty<Color>(
 			"WaterColor", "Appearance", null, new Color(0.3f, 0.47f, 0.81f));
 
-		public Surface Surface { get; set; }
+		public Reus.Model.Surface Surface { get; set; }
 
 		public PlanetContours PlanetContour { get; set; }
 
@@ -70,7 +70,7 @@ namespace Reus.View.Components
 
 		private AssetHandle<Effect> waterEffectHandle;
 
-		public Ocean(Surface surface, PlanetContours planetContour)
+		public Ocean(Reus.Model.Surface surface, PlanetContours planetContour)
 		{
 			this.Surface = surface;
 			this.PlanetContour = planetContour;

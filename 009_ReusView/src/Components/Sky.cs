@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Model;
 using Reus.Settings.View;
-using Game.View.Common;
+using Reus.View.Common;
 using QuaviBex;
 using QuaviBex.Game2D;
 using QuaviBex.Graphics;

@@ -1,6 +1,5 @@
 using System;
-using Game.View.Common.Palettes;
-using Game.View.Common.Planet;
+using Reus.View.Common.Palettes;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Model;
 using Reus.View.Contours;
@@ -81,7 +80,7 @@ namespace Reus.View.Components
 			triangulator.Vertices = new PatchVertex[Contour.Length * 30];
 			vertexBuffer = new DynamicVertexBuffer(GraphicsDevice, typeof(PatchVertex), triangulator.Vertices.Length, BufferUsage.WriteOnly);
 
-			vertexBuffer.ContentLost += (s, e) => interiorTrianglesValid = false;
+			vertexBuffer.GraphicsDevice.DeviceReset += (s, e) => interiorTrianglesValid = false;
 
 			// Invalidate the triangles when a patch changes its color
 			foreach (Patch patch in surface)

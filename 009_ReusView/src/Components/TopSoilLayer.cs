@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Reus.View.Contours;
-using Game.View.Common;
+using Reus.View.Common;
 
 namespace Reus.View.Components
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Reus.Actions;

@@ -11,14 +11,13 @@ namespace Reus.View.Performers {
     using QuaviBex.Game;
     using QuaviBex.UI.Controls;
     using Model;
-    using MenuTypes;
     using UI;
     using Reus.Actions;
     using QuaviBex.Font;
     using global::Reus.Settings.Model;
     using global::QuaviBex.Input;
-    using global::Game.View.Ambassadors;
-    using Game.View.Common;
+    using Reus.View.Ambassadors;
+    using Reus.View.Common;
 
     /// <summary>
     ///     Default performer. Used for camera  movemnet and tile selection

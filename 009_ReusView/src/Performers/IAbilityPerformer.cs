@@ -1,15 +1,11 @@
 using System;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Reus.Actions;
-using Reus.Instruments;
 using Reus.Model;
-using Reus.Model.Abilities;
 using Reus.View.Contours;
-using Reus.View.Performers.Abilities;
-using Reus.View.Performers.Abilities.StateMachine;
 using Reus.View.UI;
 using QuaviBex;
 using QuaviBex.Font;
@@ -27,7 +23,7 @@ namespace Reus.View.Performers
 	internal interface IAbilityPerformer
 	{
         event EventHandler HoverPatchChanged;
-        event EventHandler<SelectionEventArgs<Game.View.Common.IItemRepresentation<Model.IItem>>> HoverItemChanged;
+        event EventHandler<SelectionEventArgs<Reus.View.Common.IItemRepresentation<Model.IItem>>> HoverItemChanged;
         
 		void OnLeftMouseDown(Vector2 worldLocation, float polePosition, bool isDoubleClick);
 		void OnLeftMouseUp(Vector2 worldLocation, float polePosition);

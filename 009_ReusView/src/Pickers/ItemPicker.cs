@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
-using Reus.View.Flora;
 
 namespace Reus.View.Pickers
 {

@@ -18,7 +18,7 @@ using QuaviBex.UI.Controls;
 
 namespace Reus.View.UI
 {
-    using Game.View.Common;
+    using Reus.View.Common;
 
     /// <summary>
     /// A single notification card: the left button selects and moves the camera to the event's

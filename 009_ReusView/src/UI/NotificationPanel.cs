@@ -3,7 +3,7 @@ using System;
 using Microsoft.Xna.Framework;
 
 using Reus.Actions;
-using Game.View.Common;
+using Reus.View.Common;
 using Reus.Settings.View;
 
 using QuaviBex.Animation;

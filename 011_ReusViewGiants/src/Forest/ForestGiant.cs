@@ -6,18 +6,14 @@ using Reus.Settings.Model;
 using QuaviBex;
 using Reus.Model;
 using Reus.Model.Giants;
-using Reus.Model.Generators;
 using Reus.View.Components;
-using Game.View.Common;
-using Game.View.Common.Components;
-using QuaviBex.Utilities;
+using Reus.View.Common;
+using Reus.View.Components;
 using QuaviBex.Collections;
 using QuaviBex.Animation;
 using QuaviBex.Game;
 using QuaviBex.Game2D;
-using QuaviBex.Game.Messaging;
 using QuaviBex.Graphics;
-using Reus.View.Flora;
 
 namespace Reus.View.Giants.Forest
 {

@@ -6,9 +6,8 @@ namespace Reus.View.Giants.Savannah
     using Reus.View.Components;
 
     using QuaviBex;
-    using QuaviBex.Game.Components;
 
-    using IRepresentation = Game.View.Common.IRepresentation<Model.Giants.Giant>;
+    using IRepresentation = Reus.View.Common.IRepresentation<Model.Giants.Giant>;
 
     internal class SavannahGiant : SkeletalGiantRepresentation
     {

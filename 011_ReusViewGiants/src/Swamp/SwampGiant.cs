@@ -8,7 +8,6 @@ namespace Reus.View.Giants.Swamp
     using Reus.View.Components;
 
     using QuaviBex;
-    using QuaviBex.Game.Components;
     using QuaviBex.SkeletalAnimation.Events;
 
     internal class SwampGiant : SkeletalGiantRepresentation

@@ -2,7 +2,7 @@ using System;
 using QuaviBex.UI.Controls;
 using Reus.Model.Civilizations.Challenges;
 
-namespace Reus.View.UI.Civilization
+namespace Reus.View.UI.Civilizations
 {
 	public class ChallengeWindow : UIControl
 	{

@@ -9,18 +9,17 @@ namespace Reus.View.UI.Detail
 	using QuaviBex.Audio;
 	using QuaviBex.Game;
 	using QuaviBex.Input;
-	using QuaviBex.Services;
 	using QuaviBex.UI;
 	using QuaviBex.UI.Controls;
 
-	using Game.View.Common;
+	using Reus.View.Common;
 
 	using Reus.Actions;
 	using Reus.Model;
 	using Reus.Model.Civilizations.Challenges;
 	using Reus.View.UI.Detail.Asset;
 	using Reus.View.UI.Detail.Challenge;
-	using Reus.View.UI.Detail.Civilization;
+	using Reus.View.UI.Detail.Civilizations;
 
 	/// <summary>
 	/// UI window to display info about a patch that's been clicked on.
@@ -81,8 +80,8 @@ namespace Reus.View.UI.Detail
 			{
 				// Challenges come first: in-progress or unexplored ones get the active view and
 				// any other state the finished view. City centers and assets follow.
-				if (this.Model.HasChallenge && (this.Model.Challenge.State == CivChallengeState.Currently ||
-					this.Model.Challenge.State == CivChallengeState.Unexplored))
+				if (this.Model.HasChallenge && (this.Model.Challenge.State == CivChallengeState.ChallengeAccepted ||
+					this.Model.Challenge.State == CivChallengeState.Building))
 				{
 					this.currentControl = new ActiveChallengeDetailWindow(this.Model.Challenge);
 				}

@@ -87,7 +87,7 @@ namespace Reus.View.UI.Detail
 			else
 				durationText = string.Format("{0}:{1}", timeRemaining.Minutes, timeRemaining.Seconds);
 
-			ToolTip = L.Get(LHelper.Parse("UI_FERTILITY_" + patch.Boost.Level)) + @"\n\n" + L.Get(LocalizationData.UIFertilityBoostRemaining, durationText);
+			ToolTip = L.Get(LHelper.Parse("UI_FERTILITY_" + patch.Boost.Level)) + @"\n\n" + L.Get(LK.UI_FERTILITY_TIME_REMAINING, durationText);
 		}
 
 		/// <summary>

@@ -5,13 +5,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Actions;
-using Reus.Assets;
-using Reus.AssetsNameGenerator;
-using Reus.Controllers;
 using Reus.Localization;
 using Reus.Model;
 using Reus.Model.Animals;
-using Reus.Model.Actions;
 using Reus.Settings.Model;
 using Reus.View.Animals;
 using Reus.View.UI.PatchTooltip;
@@ -21,23 +17,14 @@ using QuaviBex.Extensions;
 using QuaviBex.Game;
 using QuaviBex.Graphics;
 using QuaviBex.Input;
-using QuaviBex.Localization;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
-using QuaviBex.UI.Controls.Buttons;
-using Reus.DataManagement;
-using QuaviBex.Settings;
-using Reus.View.Animals.Animations;
-using Game.View.Ambassadors;
-using Reus.View.Animals.Animations.Transformations;
-using Game.View.Common;
+using Reus.View.Ambassadors;
+using Reus.View.Common;
 using Reus.View.Nature;
 using Reus.View.Nature.Animals;
-using Reus.View.Flora;
 using Reus.Model.Flora;
-using Reus.Controllers.Cheats;
 using Space = QuaviBex;
-using QuaviBex.Geometry;
 
 namespace Reus.View.UI.Detail
 {
@@ -181,7 +168,7 @@ namespace Reus.View.UI.Detail
 			string type = Model.Type.ToString().ToUpper();
 
 			string text = "";
-			if (Model.Type == PatchType.Grassland)
+			if (Model.Type == PatchType.Grass)
 			{
 				// Grassland counts as wet only when Water is above zero; a Water of zero or less
 				// gives the dry text.

@@ -236,7 +236,7 @@ namespace Reus.View.UI.GiantList
 				int selection = key - Keys.D1;
 				// A second press of the same key within the system double-click time counts as a
 				// double selection.
-				bool twice = (lastKeySelection == selection && lastKeyPressTime + TimeSpan.FromMilliseconds(System.Windows.Forms.SystemInformation.DoubleClickTime) >= currentGameTime);
+				bool twice = (lastKeySelection == selection && lastKeyPressTime + TimeSpan.FromMilliseconds(500) >= currentGameTime);
 
 				OnSelected(this, new GiantSelectedEventArgs(planet.Giants[selection], twice));
 

@@ -114,14 +114,12 @@ namespace Reus.View.UI.GiantList {
 			switch (giant.Type) {
 				case GiantType.Forest:
 					return "Textures/Icons/forest_giant_portrait";
-				case GiantType.Stone:
+				case GiantType.Rock:
 					return "Textures/Icons/rock_giant_portrait";
 				case GiantType.Swamp:
 					return "Textures/Icons/swamp_giant_portrait";
 				// Desert, glacier, water and any unknown type share the ocean portrait.
-				case GiantType.Desert:
-				case GiantType.Glacier:
-				case GiantType.Water:
+				case GiantType.Ocean:
 				default:
 					return "Textures/Icons/ocean_giant_portrait";
 			}

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
-using Game.View.Ambassadors;
-using Game.View.Common;
+using Reus.View.Ambassadors;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
@@ -77,72 +77,72 @@ namespace Reus.View.UI.Giants {
 				// Fire, Slot4 for Storm and Slot2 for Frost and Plague. Keep each giant's seven
 				// keys distinct, or one press would fire two buttons.
 				switch (this.slot) {
-					case AbilitySlot.Slot1:
+					case AbilitySlot.Signature:
 						result = Keys.Q;
 						break;
-					case AbilitySlot.Slot2:
-					    if (ability.Giant.Type == GiantType.Fire) {
+					case AbilitySlot.RedSun:
+					    if (ability.Giant.Type == GiantType.Forest) {
 					        result = Keys.W;
-					    } else if (ability.Giant.Type == GiantType.Storm) {
+					    } else if (ability.Giant.Type == GiantType.Ocean) {
 					        result = Keys.D;
-					    } else if (ability.Giant.Type == GiantType.Frost) {
+					    } else if (ability.Giant.Type == GiantType.Rock) {
 					        result = Keys.E;
-					    } else if (ability.Giant.Type == GiantType.Plague) {
+					    } else if (ability.Giant.Type == GiantType.Swamp) {
 					        result = Keys.E;
 					    }
 					    break;
-					case AbilitySlot.Slot3:
-					    if (ability.Giant.Type == GiantType.Fire) {
+					case AbilitySlot.RedMoon:
+					    if (ability.Giant.Type == GiantType.Forest) {
 					        result = Keys.R;
-					    } else if (ability.Giant.Type == GiantType.Storm) {
+					    } else if (ability.Giant.Type == GiantType.Ocean) {
 					        result = Keys.R;
-					    } else if (ability.Giant.Type == GiantType.Frost) {
+					    } else if (ability.Giant.Type == GiantType.Rock) {
 					        result = Keys.D;
-					    } else if (ability.Giant.Type == GiantType.Plague) {
+					    } else if (ability.Giant.Type == GiantType.Swamp) {
 					        result = Keys.S;
 					    }
 					    break;
-					case AbilitySlot.Slot4:
-					    if (ability.Giant.Type == GiantType.Fire) {
+					case AbilitySlot.YellowSun:
+					    if (ability.Giant.Type == GiantType.Forest) {
 					        result = Keys.D;
-					    } else if (ability.Giant.Type == GiantType.Storm) {
+					    } else if (ability.Giant.Type == GiantType.Ocean) {
 					        result = Keys.E;
-					    } else if (ability.Giant.Type == GiantType.Frost) {
+					    } else if (ability.Giant.Type == GiantType.Rock) {
 					        result = Keys.W;
-					    } else if (ability.Giant.Type == GiantType.Plague) {
+					    } else if (ability.Giant.Type == GiantType.Swamp) {
 					        result = Keys.F;
 					    }
 						break;
-					case AbilitySlot.Slot5:
-					    if (ability.Giant.Type == GiantType.Fire) {
+					case AbilitySlot.YellowMoon:
+					    if (ability.Giant.Type == GiantType.Forest) {
 					        result = Keys.F;
-					    } else if (ability.Giant.Type == GiantType.Storm) {
+					    } else if (ability.Giant.Type == GiantType.Ocean) {
 					        result = Keys.S;
-					    } else if (ability.Giant.Type == GiantType.Frost) {
+					    } else if (ability.Giant.Type == GiantType.Rock) {
 					        result = Keys.R;
-					    } else if (ability.Giant.Type == GiantType.Plague) {
+					    } else if (ability.Giant.Type == GiantType.Swamp) {
 					        result = Keys.R;
 					    }
 						break;
-					case AbilitySlot.Slot6:
-					    if (ability.Giant.Type == GiantType.Fire) {
+					case AbilitySlot.BlueSun:
+					    if (ability.Giant.Type == GiantType.Forest) {
 					        result = Keys.E;
-					    } else if (ability.Giant.Type == GiantType.Storm) {
+					    } else if (ability.Giant.Type == GiantType.Ocean) {
 					        result = Keys.W;
-					    } else if (ability.Giant.Type == GiantType.Frost) {
+					    } else if (ability.Giant.Type == GiantType.Rock) {
 					        result = Keys.F;
-					    } else if (ability.Giant.Type == GiantType.Plague) {
+					    } else if (ability.Giant.Type == GiantType.Swamp) {
 					        result = Keys.W;
 					    }
 						break;
-					case AbilitySlot.Slot7:
-					    if (ability.Giant.Type == GiantType.Fire) {
+					case AbilitySlot.BlueMoon:
+					    if (ability.Giant.Type == GiantType.Forest) {
 					        result = Keys.S;
-					    } else if (ability.Giant.Type == GiantType.Storm) {
+					    } else if (ability.Giant.Type == GiantType.Ocean) {
 					        result = Keys.F;
-					    } else if (ability.Giant.Type == GiantType.Frost) {
+					    } else if (ability.Giant.Type == GiantType.Rock) {
 					        result = Keys.S;
-					    } else if (ability.Giant.Type == GiantType.Plague) {
+					    } else if (ability.Giant.Type == GiantType.Swamp) {
 					        result = Keys.D;
 					    }
 						break;
@@ -270,7 +270,7 @@ namespace Reus.View.UI.Giants {
 			}
 		}
 
-		private void OnLevelChanged(int oldLevel, int newLevel) {
+		private void OnLevelChanged(object sender, EventArgs e) {
 			// Passing the same model as old and new detaches and reattaches the handler, so it
 			// stays subscribed exactly once.
 			this.OnAbilityChanged(this.Model, this.Model);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -59,20 +59,20 @@ namespace Reus.View.UI.Giants {
             // Seven slots; LoadGiant repositions indexes 1 to 6 by giant type.
             this.abilities = new GiantAbility[7];
 
-            this.Children.Add(this.abilities[0] = new GiantAbility(new Vector2(205, 64), AbilitySlot.Left, this.actionPump));
-            this.Children.Add(this.abilities[1] = new GiantAbility(new Vector2(292, 64), AbilitySlot.TopLeft, this.actionPump));
-            this.Children.Add(this.abilities[2] = new GiantAbility(new Vector2(365, 64), AbilitySlot.Top, this.actionPump));
-            this.Children.Add(this.abilities[3] = new GiantAbility(new Vector2(429, 64), AbilitySlot.TopRight, this.actionPump));
-            this.Children.Add(this.abilities[4] = new GiantAbility(new Vector2(493, 64), AbilitySlot.Right, this.actionPump));
-            this.Children.Add(this.abilities[5] = new GiantAbility(new Vector2(568, 64), AbilitySlot.BottomRight, this.actionPump));
-            this.Children.Add(this.abilities[6] = new GiantAbility(new Vector2(632, 64), AbilitySlot.BottomLeft, this.actionPump));
+            this.Children.Add(this.abilities[0] = new GiantAbility(new Vector2(205, 64), AbilitySlot.Signature, this.actionPump));
+            this.Children.Add(this.abilities[1] = new GiantAbility(new Vector2(292, 64), AbilitySlot.RedSun, this.actionPump));
+            this.Children.Add(this.abilities[2] = new GiantAbility(new Vector2(365, 64), AbilitySlot.RedMoon, this.actionPump));
+            this.Children.Add(this.abilities[3] = new GiantAbility(new Vector2(429, 64), AbilitySlot.YellowSun, this.actionPump));
+            this.Children.Add(this.abilities[4] = new GiantAbility(new Vector2(493, 64), AbilitySlot.YellowMoon, this.actionPump));
+            this.Children.Add(this.abilities[5] = new GiantAbility(new Vector2(568, 64), AbilitySlot.BlueSun, this.actionPump));
+            this.Children.Add(this.abilities[6] = new GiantAbility(new Vector2(632, 64), AbilitySlot.BlueMoon, this.actionPump));
 
             this.Children.Add(this.ambassadors[0] = new AmbassadorControl(0) { X = 28, Y = 5 });
             this.Children.Add(this.ambassadors[1] = new AmbassadorControl(1) { X = 14, Y = 34 });
             this.Children.Add(this.ambassadors[2] = new AmbassadorControl(2) { X = 14, Y = 65 });
             this.Children.Add(this.ambassadors[3] = new AmbassadorControl(3) { X = 26, Y = 94 });
 
-            var walkAbility = this.abilityDescriptionCollection[Ability.Ability1];
+            var walkAbility = this.abilityDescriptionCollection[Ability.Move];
             var walkButton = new FancyButton { Style = "GiantUI.Move" };
             walkButton.Click += this.OnWalkClicked;
             // The tooltip text uses the first description entry of each ability.
@@ -81,7 +81,7 @@ namespace Reus.View.UI.Giants {
                 L.Get(LHelper.Parse(walkAbility.Descriptions.First().Description)));
             this.Children.Add(walkButton);
 
-            var moveAbility = this.abilityDescriptionCollection[Ability.Ability2];
+            var moveAbility = this.abilityDescriptionCollection[Ability.PickupAmbassador];
             this.pickupButton = new FancyButton { Style = "GiantUI.Pickup" };
             this.pickupButton.Click += this.OnPickupClicked;
             this.pickupButton.ToolTip += string.Format("{0} ([Hotkey:A])\\n{1}",
@@ -139,7 +139,7 @@ namespace Reus.View.UI.Giants {
                 this.abilities[6].X = 460;
                 this.abilities[3].X = 540;
                 this.abilities[4].X = 600;
-            } else if (giant.Type == GiantType.Mountain) {
+            } else if (giant.Type == GiantType.Ocean) {
                 this.abilities[5].X = 260;
                 this.abilities[3].X = 340;
                 this.abilities[2].X = 400;
@@ -198,7 +198,7 @@ namespace Reus.View.UI.Giants {
         /// Returns no texture for the App category, so that label shows nothing.
         /// </summary>
         private Texture2D LoadLabelTexture(string label, AbilityCategory category) {
-            if (category == AbilityCategory.App) return null;
+            if (category == AbilityCategory.None) return null;
 
             return this.Screen.Renderer.GetTexture(string.Format("GiantUI.Label.{0}.{1}", label, category));
         }
@@ -292,11 +292,11 @@ namespace Reus.View.UI.Giants {
         }
 
         private void OnWalkClicked(object sender, EventArgs e) {
-            this.actionPump.Queue(new SelectGiantAbility(this.Model, Ability.Ability1));
+            this.actionPump.Queue(new SelectGiantAbility(this.Model, Ability.Move));
         }
 
         private void OnPickupClicked(object sender, EventArgs e) {
-            this.actionPump.Queue(new SelectGiantAbility(this.Model, Ability.Ability2));
+            this.actionPump.Queue(new SelectGiantAbility(this.Model, Ability.PickupAmbassador));
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace Reus.View.UI.Giants {
         protected override bool OnKeyPressed(Keys key, bool repetition) {
             if (key == Keys.A && !repetition) {
                 if (this.pickupButton.ActualIsEnabled && this.giant != null) {
-                    this.actionPump.Queue(new SelectGiantAbility(this.Model, Ability.Ability2));
+                    this.actionPump.Queue(new SelectGiantAbility(this.Model, Ability.PickupAmbassador));
                     return true;
                 }
             }
@@ -347,7 +347,7 @@ namespace Reus.View.UI.Giants {
                         // A special ambassador offered to a slot holding Ability16 makes that slot
                         // the only highlighted one, discarding any slots found earlier in this
                         // loop and skipping the rest.
-                        if (giantAbilityInSlot.Model.Ability == Ability.Ability16 && ambassador.Definition.Type == AmbassadorType.Special) {
+                        if (giantAbilityInSlot.Model.Ability == Ability.PreciousMetals && ambassador.Definition.Type == AmbassadorType.Hax) {
                             upgradablesInSlots.Clear();
                             upgradablesInSlots.Add(giantAbilityInSlot, 1);
                             break;

@@ -19,9 +19,9 @@ internal class Portrait : Image
 	/// A getter, so the patch is looked up at click time rather than when the portrait is built.
 	/// </summary>
 	readonly Func<Patch> getPatch;
-	readonly Game.View.Common.ICameraController cameraController;
+	readonly Reus.View.Common.ICameraController cameraController;
 
-	public Portrait(Func<Patch> getPatch, Game.View.Common.ICameraController cameraController)
+	public Portrait(Func<Patch> getPatch, Reus.View.Common.ICameraController cameraController)
 	{
 		this.getPatch = getPatch;
 		this.cameraController = cameraController;

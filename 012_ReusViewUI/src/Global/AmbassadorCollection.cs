@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using QuaviBex.Game;
-using Game.View.Common;
+using Reus.View.Common;
 using Reus.Model;
 using QuaviBex.UI.Controls;
 using System.Collections.Specialized;

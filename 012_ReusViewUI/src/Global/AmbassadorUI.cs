@@ -5,7 +5,7 @@ namespace Reus.View.UI.Global
 	using QuaviBex.UI;
 	using QuaviBex.UI.Controls;
 
-	using Game.View.Common;
+	using Reus.View.Common;
 
 	using Reus.Actions;
 	using Reus.Localization;

@@ -1,7 +1,7 @@
 using System.Linq;
 using Reus.Model.Civilizations;
 using Reus.Actions;
-using Game.View.Common;
+using Reus.View.Common;
 using QuaviBex.Extensions;
 using QuaviBex.UI.Controls;
 

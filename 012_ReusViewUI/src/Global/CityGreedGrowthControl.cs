@@ -37,10 +37,10 @@ namespace Reus.View.UI.Global
 			base.OnLoad();
 			// These are the four properties that CalculateState reads from the model. Each one
 			// subscribed here is removed again in OnUnload.
-			civ.PropertyChanged[CivilizationProperties.APATHY_RR] += OnValueChanged;
-			civ.PropertyChanged[CivilizationProperties.TOTAL_VALUABLES] += OnValueChanged;
-			civ.PropertyChanged[CivilizationProperties.TOTAL_FOOD] += OnValueChanged;
-			civ.PropertyChanged[CivilizationProperties.TOTAL_MECHANICS] += OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.ApathyRR] += OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.TotalValuables] += OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.TotalFood] += OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.TotalMechanics] += OnValueChanged;
 
 			state = CalculateState();
 		}
@@ -52,10 +52,10 @@ namespace Reus.View.UI.Global
 
 		protected override void OnUnload()
 		{
-			civ.PropertyChanged[CivilizationProperties.APATHY_RR] -= OnValueChanged;
-			civ.PropertyChanged[CivilizationProperties.TOTAL_VALUABLES] -= OnValueChanged;
-			civ.PropertyChanged[CivilizationProperties.TOTAL_FOOD] -= OnValueChanged;
-			civ.PropertyChanged[CivilizationProperties.TOTAL_MECHANICS] -= OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.ApathyRR] -= OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.TotalValuables] -= OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.TotalFood] -= OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.TotalMechanics] -= OnValueChanged;
 
 			base.OnUnload();
 		}

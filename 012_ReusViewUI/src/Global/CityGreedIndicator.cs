@@ -34,7 +34,7 @@ namespace Reus.View.UI.Global
 
 			// The handler is removed again in OnUnload, so an unloaded icon stops reacting to the
 			// model.
-			civ.PropertyChanged[CivilizationProperties.IRRESPONSIBILITY] += OnIrrisponsibilityChanged;
+			civ.PropertyChanged[CivilizationProperties.Irrisponsibility] += OnIrrisponsibilityChanged;
 
 			SelectIcon();
 
@@ -43,7 +43,7 @@ namespace Reus.View.UI.Global
 
 		protected override void OnUnload()
 		{
-			civ.PropertyChanged[CivilizationProperties.IRRESPONSIBILITY] -= OnIrrisponsibilityChanged;
+			civ.PropertyChanged[CivilizationProperties.Irrisponsibility] -= OnIrrisponsibilityChanged;
 
 			base.OnUnload();
 		}

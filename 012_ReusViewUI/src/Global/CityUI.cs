@@ -3,7 +3,7 @@ using Reus.Model.Civilizations;
 using Reus.View.UI.Controls;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
-using Game.View.Common;
+using Reus.View.Common;
 using System;
 using System.Collections.Specialized;
 using System.Linq;
@@ -48,7 +48,7 @@ namespace Reus.View.UI.Global
 			this.healthBar.Maximum = Model.MaxHP;
 			this.healthBar.Value = Model.HP;
 
-			Model.PropertyChanged[Reus.Model.Civilizations.CivilizationProperties.MAXHP] +=
+			Model.PropertyChanged[Reus.Model.Civilizations.CivilizationProperties.MaxHP] +=
 				(object s, Model.PropertyChangedEventArgs<Reus.Model.Civilizations.CivilizationProperties> e) => {
 					healthBar.Maximum = Model.MaxHP;
 				};
@@ -102,7 +102,7 @@ namespace Reus.View.UI.Global
 			this.population = new RichTextBlock(BuildPopulationString());
 			this.population.Style = "CityUI.Population";
 
-			Model.PropertyChanged[Reus.Model.Civilizations.CivilizationProperties.POPULATION] +=
+			Model.PropertyChanged[Reus.Model.Civilizations.CivilizationProperties.Population] +=
 				(object s, Model.PropertyChangedEventArgs<Reus.Model.Civilizations.CivilizationProperties> e) => {
 					population.Text = BuildPopulationString();
 				};
@@ -112,7 +112,7 @@ namespace Reus.View.UI.Global
 			this.wealth = new RichTextBlock(BuildWealthString());
 			this.wealth.Style = "CityUI.Wealth";
 
-			Model.PropertyChanged[Reus.Model.Civilizations.CivilizationProperties.WEALTH] +=
+			Model.PropertyChanged[Reus.Model.Civilizations.CivilizationProperties.Wealth] +=
 				(object s, Model.PropertyChangedEventArgs<Reus.Model.Civilizations.CivilizationProperties> e) => {
 					wealth.Text = BuildWealthString();
 				};
@@ -122,7 +122,7 @@ namespace Reus.View.UI.Global
 			this.technology = new RichTextBlock(BuildTechnologyString());
 			this.technology.Style = "CityUI.Technology";
 
-			Model.PropertyChanged[Reus.Model.Civilizations.CivilizationProperties.TECHNOLOGY] +=
+			Model.PropertyChanged[Reus.Model.Civilizations.CivilizationProperties.Technology] +=
 				(object s, Model.PropertyChangedEventArgs<Reus.Model.Civilizations.CivilizationProperties> e) => {
 					technology.Text = BuildTechnologyString();
 				};

@@ -5,7 +5,7 @@ namespace Reus.View.UI.Global
 
 	using QuaviBex.UI.Controls;
 
-	using Game.View.Common;
+	using Reus.View.Common;
 
 	using Reus.Actions;
 	using Reus.Model.Civilizations.Challenges;
@@ -69,7 +69,7 @@ namespace Reus.View.UI.Global
 
 		private void AddCivChallenge(CivChallenge challenge)
 		{
-			if (challenge.State != CivChallengeState.Defeated && challenge.State != CivChallengeState.Success)
+			if (challenge.State != CivChallengeState.Failed && challenge.State != CivChallengeState.Completed)
 			{
 				this.VisualChildren.Add(new CivChallengeUI(challenge, this.actionPump));
 			}

@@ -1,5 +1,5 @@
 using System;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Reus.Actions;
 using Reus.Localization;
@@ -41,7 +41,7 @@ namespace Reus.View.UI.Global {
 		/// </summary>
 		private void OnChallengeStateChanged(object sender, PropertyChangedEventArgs<CivChallengeProperties> e) {
 			if (this.Model.State == CivChallengeState.Failed ||
-			    this.Model.State == CivChallengeState.Succeeded) {
+			    this.Model.State == CivChallengeState.Completed) {
 				this.Destroy();
 			}
 		}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -14,7 +14,6 @@ using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Challenges;
 using Reus.Settings.View;
 using Reus.View.UI.Controls;
-using Reus.View.UI.List;
 using QuaviBex;
 using QuaviBex.Animation;
 using QuaviBex.Animation.Easing;
@@ -100,7 +99,7 @@ namespace Reus.View.UI.Global
                 Style = "GlobalUI.Time",
                 Maximum = (float)planet.TimeLimit.TotalSeconds,
                 Value = (float)planet.GameTime.TotalSeconds,
-                IsVisible = this.Model.GameMode == GameMode.Conquest
+                IsVisible = this.Model.GameMode == GameMode.Era
             };
             this.Children.Add(this.timeProgress);
 
@@ -232,7 +231,7 @@ namespace Reus.View.UI.Global
             this.SetNomadProgress(false);
 
             planet.PropertyChanged[PlanetProperties.Prosperity] += this.OnProsperityChanged;
-            planet.PropertyChanged[PlanetProperties.ProsperityLevel] += this.OnProsperityChanged;
+            planet.PropertyChanged[PlanetProperties.ProsperityTriggers] += this.OnProsperityChanged;
             planet.PropertyChanged[PlanetProperties.AvailableNomads] += this.OnProsperityChanged;
             planet.PropertyChanged[PlanetProperties.GameMode] += this.OnGameModeChanged;
             planet.PropertyChanged[PlanetProperties.AdvertisedUnlocks] += this.OnAdvertisedUnlocksChanged;
@@ -307,10 +306,10 @@ namespace Reus.View.UI.Global
 
         private void OnGameModeChanged(object sender, PropertyChangedEventArgs<PlanetProperties> e)
         {
-            this.timeProgress.IsVisible = this.planet.GameMode == GameMode.Conquest;
+            this.timeProgress.IsVisible = this.planet.GameMode == GameMode.Era;
             // This hides the unlock panel outside Conquest mode. OnLoad never sets it, so it stays
             // visible until the game mode first changes.
-            this.unlocksPanel.IsVisible = this.planet.GameMode == GameMode.Conquest;
+            this.unlocksPanel.IsVisible = this.planet.GameMode == GameMode.Era;
         }
 
         private void OnCivCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -488,14 +487,14 @@ namespace Reus.View.UI.Global
             // button and for the number shown on it.
             this.challengeButton.IsEnabled =
                 this.Model.Challenges.Any(
-                    c => c.State != CivChallengeState.Success && c.State != CivChallengeState.Expired);
+                    c => c.State != CivChallengeState.Completed && c.State != CivChallengeState.Failed);
 
             if (!this.challengeButton.IsEnabled && this.currentActiveButton == this.challengeButton)
                 this.ToggleListView(this.challengeButton, this.challenges);
 
             this.challengeCountText.Text =
                 this.Model.Challenges.Count(
-                    c => c.State != CivChallengeState.Success && c.State != CivChallengeState.Expired).ToString(CultureInfo.InvariantCulture);
+                    c => c.State != CivChallengeState.Completed && c.State != CivChallengeState.Failed).ToString(CultureInfo.InvariantCulture);
             ((UIControl)this.challengeCountText.Parent).IsVisible = this.challengeButton.IsEnabled;
         }
 
@@ -569,7 +568,7 @@ namespace Reus.View.UI.Global
         {
             base.OnUnload();
             this.planet.PropertyChanged[PlanetProperties.Prosperity] -= this.OnProsperityChanged;
-            this.planet.PropertyChanged[PlanetProperties.ProsperityLevel] -= this.OnProsperityChanged;
+            this.planet.PropertyChanged[PlanetProperties.ProsperityTriggers] -= this.OnProsperityChanged;
             this.planet.PropertyChanged[PlanetProperties.AvailableNomads] -= this.OnProsperityChanged;
             this.planet.PropertyChanged[PlanetProperties.GameMode] -= this.OnGameModeChanged;
             this.planet.PropertyChanged[PlanetProperties.AdvertisedUnlocks] -= this.OnAdvertisedUnlocksChanged;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Game.View.Common;
+using Reus.View.Common;
 
 using Reus.Actions;
 using Reus.Model.Civilizations;

@@ -3,6 +3,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Reus.Model;
 using Reus.Model.Civilizations;
+using Reus.Model.Wars;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
 
@@ -82,8 +83,8 @@ internal class WarParticipant : UIControl
 		{
 			// Both defense values feed the strength text, so either one changing refreshes the
 			// bar.
-			this.civ.PropertyChanged[CivilizationProperties.TrueBaseDefense] += this.OnCivHPChanged;
-			this.civ.PropertyChanged[CivilizationProperties.TrueTechDefense] += this.OnCivHPChanged;
+			this.civ.PropertyChanged[CivilizationProperties.StatStrength] += this.OnCivHPChanged;
+			this.civ.PropertyChanged[CivilizationProperties.MaxHP] += this.OnCivHPChanged;
 			this.civ.PropertyChanged[CivilizationProperties.HP] += this.OnDefenseChanged;
 			this.civ.PropertyChanged[CivilizationProperties.Army] += this.OnArmyChanged;
 		}
@@ -122,8 +123,8 @@ internal class WarParticipant : UIControl
 		}
 		else
 		{
-			this.civ.PropertyChanged[CivilizationProperties.TrueBaseDefense] -= this.OnCivHPChanged;
-			this.civ.PropertyChanged[CivilizationProperties.TrueTechDefense] -= this.OnCivHPChanged;
+			this.civ.PropertyChanged[CivilizationProperties.StatStrength] -= this.OnCivHPChanged;
+			this.civ.PropertyChanged[CivilizationProperties.MaxHP] -= this.OnCivHPChanged;
 			this.civ.PropertyChanged[CivilizationProperties.HP] -= this.OnDefenseChanged;
 			this.civ.PropertyChanged[CivilizationProperties.Army] -= this.OnArmyChanged;
 		}
@@ -149,8 +150,8 @@ internal class WarParticipant : UIControl
 			// after the army is gone.
 			if (!this.model.IsDefensive)
 			{
-				this.civ.PropertyChanged[CivilizationProperties.TrueBaseDefense] += this.OnCivHPChanged;
-				this.civ.PropertyChanged[CivilizationProperties.TrueTechDefense] += this.OnCivHPChanged;
+				this.civ.PropertyChanged[CivilizationProperties.StatStrength] += this.OnCivHPChanged;
+				this.civ.PropertyChanged[CivilizationProperties.MaxHP] += this.OnCivHPChanged;
 				this.civ.PropertyChanged[CivilizationProperties.HP] += this.OnDefenseChanged;
 				this.civ.PropertyChanged[CivilizationProperties.Army] += this.OnArmyChanged;
 			}

@@ -10,7 +10,7 @@ namespace Reus.View.UI.MissionBoard
     using Reus.Actions;
     using Reus.Model.MissionBoard;
 
-    public class MissionBoard : UIControl, Game.View.Common.IRepresentation<Reus.Model.MissionBoard.MissionBoard>
+    public class MissionBoard : UIControl, Reus.View.Common.IRepresentation<Reus.Model.MissionBoard.MissionBoard>
     {
         private readonly UserActionPump actionPump;
         private StackPanel objectivePanel;
@@ -77,14 +77,14 @@ namespace Reus.View.UI.MissionBoard
         }
     }
 
-    class Objective : StackPanel, Game.View.Common.IRepresentation<Reus.Model.MissionBoard.Objective>
+    class Objective : StackPanel, Reus.View.Common.IRepresentation<Reus.Model.MissionBoard.Objective>
     {
         private readonly UserActionPump actionPump;
 
         /// <summary>
         /// Objectives start expanded unless the property is set otherwise.
         /// </summary>
-        public static readonly QuaviBex.Game.GamePropertyMetadata<bool> IsExpandedPropertyMeta = QuaviBex.Game.GamePropertyDatabase.CreateProperty("IsExpanded", group: "Appearance", defaultValue: true);
+        public static readonly QuaviBex.Game.GamePropertyMetadata<bool> IsExpandedPropertyMeta = QuaviBex.Game.GamePropertyDatabase.CreateProperty("IsExpanded", category: "Appearance", defaultValue: true);
         private CheckBox headerControl;
         private UIControl expandControl;
         private UIControl completedControl;
@@ -232,7 +232,7 @@ namespace Reus.View.UI.MissionBoard
         }
     }
 
-    class Task : StackPanel, Game.View.Common.IRepresentation<Reus.Model.MissionBoard.Task>
+    class Task : StackPanel, Reus.View.Common.IRepresentation<Reus.Model.MissionBoard.Task>
     {
         private RichTextBlock text;
         private RichTextBlock hyphen;

@@ -130,7 +130,7 @@ namespace Reus.View.UI.Missions
             Mission = planet.Mission;
         }
 
-        protected void AddHint(MissionBoard.Hint hint)
+        protected void AddHint(Model.MissionBoard.Hint hint)
         {
             var button = new Button();
             button.Style = "MissionUI.Hint";

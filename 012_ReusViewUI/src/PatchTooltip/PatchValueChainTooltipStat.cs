@@ -7,12 +7,11 @@ using QuaviBex.UI;
 using QuaviBex.UI.Controls;
 using Reus.Model.Mines;
 using Reus.Model.Animals;
-using Reus.View.UI.Stats;
 using Reus.Localization;
 
 namespace Reus.View.UI.PatchTooltip
 {
-    class PatchValueChainTooltipStat : SimpleValueChainTooltipStat
+    class PatchValueChainTooltipStat : ValueChainTooltipStat
     {
         private readonly ValueChain value;
         private string tooltipBase;
@@ -59,9 +58,9 @@ namespace Reus.View.UI.PatchTooltip
             StringBuilder builder = new StringBuilder();
             builder.Append(tooltipBase);
 
-            float rawValue = value.GetValueAfter(ValueChainModifierPriority.Raw);
-            float diplomacyValue = value.GetValueAfter(ValueChainModifierPriority.Diplomacy);
-            float culturalSymbiosisValue = value.GetValueAfter(ValueChainModifierPriority.CulturalSymbiosis);
+            float rawValue = value.GetValueAfter(ValueChainModifierPriority.InfluenceMul);
+            float diplomacyValue = value.GetValueAfter(ValueChainModifierPriority.InfluenceMul);
+            float culturalSymbiosisValue = value.GetValueAfter(ValueChainModifierPriority.RuleMul);
 
             // Adds up what the animal sources contribute to the stat picked by ImageName, so it
             // can be taken out of the raw value. With an unknown image name, cumulative stays 0.

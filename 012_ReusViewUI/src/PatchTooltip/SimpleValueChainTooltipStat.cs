@@ -4,7 +4,6 @@ using System.Text;
 using Reus.Localization;
 using Reus.Model;
 using Reus.View.Common;
-using Reus.View.Common.UI;
 
 namespace Reus.View.UI.PatchTooltip
 {
@@ -12,7 +11,7 @@ namespace Reus.View.UI.PatchTooltip
     /// Stat entry whose text is the chain's current value truncated to an integer and whose tooltip
     /// lists how much each modifier stage added.
     /// </summary>
-    internal class SimpleValueChainTooltipStat : PatchTooltipStat
+    internal class ValueChainTooltipStat : PatchTooltipStat
     {
         private readonly ValueChain value;
         private string tooltipBase;
@@ -22,7 +21,7 @@ namespace Reus.View.UI.PatchTooltip
         /// <summary>
         /// Constructor
         /// </summary>
-        public SimpleValueChainTooltipStat(string imageName, ValueChain value, string tooltip)
+        public ValueChainTooltipStat(string imageName, ValueChain value, string tooltip)
         {
             this.value = value;
             ImageName = imageName;
@@ -80,12 +79,12 @@ namespace Reus.View.UI.PatchTooltip
 
             // Each reading is the running value after that stage; a line shows the difference from
             // the stage before it, e.g. base 4 and explorer 6 give "Explorer: 2".
-            float b = value.GetValueAfter(ValueChainModifierPriority.Base);
+            float b = value.GetValueAfter(ValueChainModifierPriority.Initial);
             float ex = value.GetValueAfter(ValueChainModifierPriority.Explorer);
             float c = value.GetValueAfter(ValueChainModifierPriority.Creation);
             float a = value.GetValueAfter(ValueChainModifierPriority.Aspect);
-            float n = value.GetValueAfter(ValueChainModifierPriority.Specialization);
-            float p = value.GetValueAfter(ValueChainModifierPriority.WildLife);
+            float n = value.GetValueAfter(ValueChainModifierPriority.RuleMul);
+            float p = value.GetValueAfter(ValueChainModifierPriority.InfluenceMul);
 
             s.Append(InitialTooltip + "\\n");
 

@@ -195,6 +195,9 @@ namespace QuaviBex.Game2D
             None,
             Depth,
             Layer,
+            QueueSortMode = None,
+            Y = Depth,
+            SortByY = Depth,
         }
 
         public RenderableSortMode SortMode

@@ -1,5 +1,4 @@
 using Reus.Model;
-using Reus.Model.Scenario;
 using QuaviBex;
 using QuaviBex.Game;
 using Microsoft.Xna.Framework.Content;

@@ -137,7 +137,7 @@ namespace Reus.View
 			move.X = move.X * Math.Sign(this.position.Scale.X);
 
 			// Rotates from the bird's local frame into world space, then scales by the frame time.
-			var rot = move.Rotate(rotation - MathHelper.PiOver2);
+			var rot = VectorEx.Rotate(move, rotation - MathHelper.PiOver2);
 
 			rot *= (float)(gameTime.ElapsedGameTime.TotalSeconds);
 

@@ -1,7 +1,7 @@
 using System;
 using Reus.IO;
 
-namespace Reus.Achievements.Local;
+namespace Reus.Achievement.Local;
 
 /// <summary>
 /// Achievement held in memory and saved through its manager after every change.

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using Reus.IO;
 
-namespace Reus.Achievements.Local;
+namespace Reus.Achievement.Local;
 
 /// <summary>
 /// Keeps one achievement per value of the enum T, stored in the user data folder and always

@@ -1,6 +1,6 @@
 using System;
 
-namespace Reus.Achievements.Local;
+namespace Reus.Achievement.Local;
 
 /// <summary>
 /// Placeholder achievement that stores IsSet but raises no event and saves nothing.

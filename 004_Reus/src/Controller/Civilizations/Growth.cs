@@ -214,7 +214,7 @@ namespace Reus.Controller.Civilizations
 				maxArmy += parameters.ArmyForestBonus;
 			else if (patchType == PatchType.Desert)
 				maxArmy += parameters.ArmyDesertBonus;
-			else if (patchType == PatchType.Grassland)
+			else if (patchType == PatchType.Grass)
 				maxArmy += parameters.ArmyGrasslandBonus;
 
 			// War multiplies the army cap after the terrain bonus, so ArmyWarBonus 0.5 turns 10
@@ -334,7 +334,7 @@ namespace Reus.Controller.Civilizations
 			{
 				switch (patch.Type)
 				{
-					case PatchType.Mountains:
+					case PatchType.Mountain:
 						cost += this.parameters.ReachExpandMountainCost;
 						break;
 					case PatchType.Ocean:

@@ -23,7 +23,7 @@ namespace Reus.Controller.Civilizations
         private Happening CreateHappening(Vector2 location)
         {
             // Radius is uniform between 10 and 50.
-            var happening = new Happening(location,radius:10 + RandomHelper.NextFloat() * 40);
+            var happening = new Happening(location,duration:10 + RandomHelper.NextFloat() * 40);
             Civilization.Happenings.Add(happening);
 
             return happening;

@@ -109,7 +109,7 @@ namespace Reus.Controller.Civilizations
 				}
 			}
 
-			var currentChallenge = this.Civilization.Challenges.FirstOrDefault(c => c.State == CivChallengeState.WorkInProgress);
+			var currentChallenge = this.Civilization.Challenges.FirstOrDefault(c => c.State == CivChallengeState.ChallengeAccepted);
 
 			// add some building tasks
 			if (currentChallenge != null && !currentChallenge.Description.AllowedPatchTypes.Contains(PatchType.Ocean) && 
@@ -172,7 +172,7 @@ namespace Reus.Controller.Civilizations
 						return false;
 
 					// choose a better building
-					var choice = possibilities.RandomElement();
+					var choice = possibilities.RandomEntry();
 
 					if (choice != null)
 					{

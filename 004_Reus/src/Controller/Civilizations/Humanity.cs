@@ -33,7 +33,7 @@ namespace Reus.Controller.Civilizations {
             parameters = civilization.Parameters.Humanity;
             Civilization = civilization;
             // Clamps the allowed villager count to 0..MaxGuysPerCity whatever other modifiers add.
-            Civilization.AllowedNoGuys.Add(new RangeValueChainModifier(0, MaxGuysPerCity, ValueChainModifierPriority.Clamp));
+            Civilization.AllowedNoGuys.Add(new RangeValueChainModifier(0, MaxGuysPerCity, ValueChainModifierPriority.Validation));
             planet = Civilization.Planet;
             spawnAlarm = 0;
         }
@@ -112,7 +112,7 @@ namespace Reus.Controller.Civilizations {
                     if(military.HP <= 0) {
                         // A soldier killed by a giant, or on giant ground, raises giant hate and,
                         // while hunting, drains the penalty bar that ends the hunt.
-                        if(military.HurtByGiant || military.Patch.Type == PatchType.Giant) {
+                        if(military.HurtByGiant || military.Patch.Type == PatchType.Mountain) {
                             military.Civilization.GiantHate += Civilization.Parameters.GiantHunting.MilitaryUnitDeathGiantHate;
                             if(military.Civilization.IsGiantHunting) {
                                 military.Civilization.Penalty -= Civilization.Parameters.GiantHunting.MilitaryUnitDeathPenaltyBarGiant;

@@ -107,7 +107,7 @@ namespace Reus.Controller.Giants {
 				if (!giant.IsDying) {
 					context = giant.Animation.Play("Dead", 0.3f, false, true);
 
-					Game.MoveCamera(giant.Patch, SetCameraTargetZoom.CenterBetween, toEvent: false);
+					Game.MoveCamera(giant.Patch, SetCameraTargetZoom.CenterBetween, allowZoomOut: false);
 					Game.EnableCameraControl(false);
 					Game.EnableUserInput(false);
 					Game.ShowLetterBox(true);
@@ -121,7 +121,7 @@ namespace Reus.Controller.Giants {
 		private void OnNamedEvent (object sender, NamedEventArgs e) {
 			if (e.Name == "Slowmo") {
 				deathSlomo = true;
-				Game.ActionPump.PumpSingle(new EnablePostProcessAction(PostProcesser.BlackWhite, true, TimeSpan.FromSeconds(4)));
+				Game.ActionPump.PumpSingle(new EnablePostProcessAction(PostProcesser.Grayscale, true, TimeSpan.FromSeconds(4), GameplayActionBit.Game));
 			} else if (e.Name == "EnvShake") {
 				Game.ActionPump.PumpSingle(new CameraShakeAction(giant.Position, TimeSpan.FromSeconds(0.1), TimeSpan.FromSeconds(0.5), TimeSpan.FromSeconds(0.1), 1f));
 			}

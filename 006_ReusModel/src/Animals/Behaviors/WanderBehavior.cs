@@ -36,7 +36,7 @@ namespace Reus.Model.Animals.Behaviors
                         (1 + startPoint.X + relX)%1,
                         relY);
                     chancesLeft--;
-                } while (chancesLeft > 0 && Animal.Planet.Surface.GetPatchFromRelativeIndex(nextTarget.X).Type == PatchType.Land);
+                } while (chancesLeft > 0 && Animal.Planet.Surface.GetPatchFromRelativeIndex(nextTarget.X).Type != PatchType.Ocean);
 
                 yield return Animal.GoToLocation(nextTarget);
                 yield return new WaitForSeconds(Animal.Planet, 3 + RandomHelper.NextFloat()*2);

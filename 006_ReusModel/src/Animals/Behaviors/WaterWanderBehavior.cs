@@ -39,7 +39,7 @@ namespace Reus.Model.Animals.Behaviors
                         (1 + startPoint.X + relX)%1,
                         RandomHelper.NextFloat());
                     chancesLeft--;
-                } while (chancesLeft > 0 && Animal.Planet.Surface.GetPatchFromRelativeIndex(nextTarget.X).Type != PatchType.Land);
+                } while (chancesLeft > 0 && Animal.Planet.Surface.GetPatchFromRelativeIndex(nextTarget.X).Type == PatchType.Ocean);
 
                 yield return Animal.GoToLocation(nextTarget);
                 // Pauses 3 to 5 seconds of planet time between moves.

@@ -1,6 +1,5 @@
 using System;
 using Reus.Model.Animals;
-using Reus.Model.Planets.Journey;
 
 namespace Reus.Model.Aspects.Animals {
     /// <summary>

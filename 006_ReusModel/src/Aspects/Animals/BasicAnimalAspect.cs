@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using QuaviBex;
 using Microsoft.Xna.Framework.Content;
 using Reus.Model.Aspects.Requirements;
-using Reus.Model.Planets.Journey;
 using Reus.Settings.Model;
 
 namespace Reus.Model.Aspects.Animals {

@@ -6,7 +6,6 @@ using QuaviBex;
 using Microsoft.Xna.Framework.Content;
 using Reus.Model.Aspects.Requirements;
 using Reus.Model.Civilizations;
-using Reus.Model.Planets.Journey;
 using Reus.Settings.Model;
 using Reus.Model.Requirements;
 
@@ -71,8 +70,8 @@ namespace Reus.Model.Aspects.Animals {
                 // change finds influence to remove.
                 this.AddAssetBoost();
                 this.UpdateRange();
-                this.patch.PropertyChanged[Patches.Planets.PatchProperties.Owner] += OnOwnerChanged;
-                this.patch.PropertyChanged[Patches.Planets.PatchProperties.Type] += OnPatchChanged;
+                this.patch.PropertyChanged[PatchProperties.Owner] += OnOwnerChanged;
+                this.patch.PropertyChanged[PatchProperties.Type] += OnPatchChanged;
             }
 
             protected override void AddInfluence(Patch patch) {
@@ -146,11 +145,11 @@ namespace Reus.Model.Aspects.Animals {
                 }
             }
 
-            private void OnOwnerChanged(object sender, PropertyChangedEventArgs<Patches.Planets.PatchProperties> e) {
+            private void OnOwnerChanged(object sender, PropertyChangedEventArgs<PatchProperties> e) {
                 this.UpdateRange();
             }
 
-            private void OnPatchChanged(object sender, PropertyChangedEventArgs<Patches.Planets.PatchProperties> e) {
+            private void OnPatchChanged(object sender, PropertyChangedEventArgs<PatchProperties> e) {
                 this.UpdateRange();
             }
 

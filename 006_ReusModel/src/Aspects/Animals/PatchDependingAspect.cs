@@ -4,13 +4,10 @@ namespace Reus.Model.Aspects.Animals
     using System.Collections.Generic;
     using Microsoft.Xna.Framework.Content;
     using Reus.Model.Aspects.Requirements;
-    using Reus.Model.Assets;
     using Reus.Model.Civilizations;
     using Reus.Settings;
     using Reus.Settings.Model;
     using QuaviBex.Extensions;
-    using Patch = Reus.Model.Planets.Patch;
-    using Planet = Reus.Model.Planets.Planet;
 
     internal class PatchDependingAspect : IAnimalAspectHandleProvider
     {

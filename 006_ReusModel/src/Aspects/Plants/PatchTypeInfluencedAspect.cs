@@ -1,10 +1,8 @@
 using Microsoft.Xna.Framework.Content;
-using Reus.Model.Reus.Settings.Model.Enums;
 using Reus.Settings.Model;
 using QuaviBex;
 using System;
 using System.Collections.Generic;
-using Game.Settings.Grammar.Ast;
 
 namespace Reus.Model.Aspects.Plants
 {

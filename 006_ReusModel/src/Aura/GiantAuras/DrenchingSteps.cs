@@ -5,7 +5,6 @@ namespace Reus.Model.Aura.GiantAuras
     using Microsoft.Xna.Framework;
 
     using Reus.Model.Giants; 
-    using Reus.Model.Resources;
     using Reus.Settings.Model;
 
     internal class DrenchingSteps : GiantAura

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework.Content;
-using Reus.Logic;
 
 namespace Reus.Model.Civilizations.Challenges
 {

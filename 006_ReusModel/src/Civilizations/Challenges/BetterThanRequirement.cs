@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Content;
-using Reus.Collections;
 using Reus.IO;
 
 namespace Reus.Model.Civilizations.Challenges
@@ -55,7 +54,7 @@ namespace Reus.Model.Civilizations.Challenges
 				: base(requirement, challenge)
 			{
 				this.requirement = requirement;
-				civProperty = Reus.Model.Civilization.GetProperty(requirement.CivilizationVariable);
+				civProperty = Civilization.GetProperty(requirement.CivilizationVariable);
 				// Computed before subscribing, so IsActive is valid right after construction.
 				Recalculate();
 				ListenToCivilization(OwningCivilization);

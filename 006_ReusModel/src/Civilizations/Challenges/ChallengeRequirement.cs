@@ -1,8 +1,6 @@
 using System.Collections.Specialized;
 using System.Linq;
 using Microsoft.Xna.Framework.Content;
-using Reus.Collections;
-using Reus.Logic;
 
 namespace Reus.Model.Civilizations.Challenges
 {

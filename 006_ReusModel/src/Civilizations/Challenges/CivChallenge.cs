@@ -14,7 +14,6 @@ namespace Reus.Model.Civilizations.Challenges
     using Reus.Model.AssetRules;
     using Reus.Settings.Model;
 
-    using Game.Settings.Grammar;
 
     [Guid("80D40A72-EE04-4235-9086-C136A4F37690")]
     public class CivChallenge : ProvidingAsset, INamedObject, INotifyPropertyChanged<CivChallengeProperties>, IGloballyLockable
@@ -222,7 +221,7 @@ namespace Reus.Model.Civilizations.Challenges
 
             this.AddBoosts();
 
-            this.OnAdded(new AssetAddedEventArgs(this, previousAsset));
+            base.OnAdded(patch, slot, previousAsset);
 
             // Watches terrain changes so the challenge can fail when its patch becomes a type it
             // does not allow.
@@ -234,10 +233,12 @@ namespace Reus.Model.Civilizations.Challenges
         {
             // Fails when the patch turns into Towers and Towers is not allowed. It also fails when
             // the challenge expects Towers or Full and the new type is not in its allowed list.
-            if (((this.Patch.Type == PatchType.Towers) &&
+            // This version has no Towers or Full patch type; NumPatchTypes, which no patch has,
+            // stands for both.
+            if (((this.Patch.Type == PatchType.NumPatchTypes) &&
                  !Description.AllowedPatchTypes.Contains(this.Patch.Type)) ||
-                ((Description.AllowedPatchTypes.Contains(PatchType.Towers) ||
-                  Description.AllowedPatchTypes.Contains(PatchType.Full)) &&
+                ((Description.AllowedPatchTypes.Contains(PatchType.NumPatchTypes) ||
+                  Description.AllowedPatchTypes.Contains(PatchType.NumPatchTypes)) &&
                  !Description.AllowedPatchTypes.Contains(this.Patch.Type)))
             {
                 this.State = CivChallengeState.Failed;

@@ -9,5 +9,13 @@ namespace Reus.Model.Civilizations.Challenges
         ChallengeAccepted,
         Failed,
         Completed,
+        // The names the controllers and the interface use for the same states.
+        Ongoing = ChallengeAccepted,
+        WorkInProgress = ChallengeAccepted,
+        Done = Completed,
+        Success = Completed,
+        Dead = Failed,
+        Defeated = Failed,
+        Expired = Failed,
     }
 }

@@ -92,7 +92,7 @@ namespace Reus.Model.Civilizations.Challenges
 
 			public void Deserialize(Token token)
 			{
-				TargetCivilization = token.GetValue<Civilization>(null);
+				TargetCivilization = token.GetValue<Civilization>();
 			}
 
 			public void Dispose()

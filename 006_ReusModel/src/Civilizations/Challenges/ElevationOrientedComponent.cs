@@ -6,7 +6,7 @@ using QuaviBex.Game2D;
 namespace Reus.Model.Civilizations.Challenges
 {
 	// Flips the owner horizontally depending on the slope of the surrounding elevation
-	public class ElevationOrientedComponent : GameComponent
+	public class ElevationOrientedComponent : QuaviBex.Game.GameComponent
 	{
 		TransformComponent transform;
 		Patch centerPatch;
@@ -28,7 +28,7 @@ namespace Reus.Model.Civilizations.Challenges
 			InvalidateElevation();
 		}
 
-		protected override void AfterLoad()
+		protected internal override void AfterLoad()
 		{
 			base.AfterLoad();
 			transform = Owner.Components.FindComponent<TransformComponent>();

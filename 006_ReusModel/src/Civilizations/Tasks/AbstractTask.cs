@@ -20,7 +20,9 @@ namespace Reus.Model.Civilizations.Tasks
 
         public enum TaskProgress
         {
-            Unhandled = 0, Appointed = 1, Busy = 2, Finished = 3, Voided = 4
+            Unhandled = 0, Appointed = 1, Busy = 2, Finished = 3, Voided = 4,
+            // The names the settlement's foreman and policies use for the same states.
+            Queued = Unhandled, WaitingForRessources = Unhandled, Scheduled = Appointed, Terminated = Finished, ToDissipate = Voided
         }
 
         protected AbstractTask(Planet planet) : this()
@@ -59,7 +61,7 @@ namespace Reus.Model.Civilizations.Tasks
             while (!Worker.OnGoal)
             {
                 // A soldier stops walking once it is standing on a sea patch.
-                if (Worker is MilitaryGuy && Worker.Patch.Type == Settings.Model.PatchType.Sea)
+                if (Worker is MilitaryGuy && Worker.Patch.Type == Settings.Model.PatchType.Ocean)
                 {
                     break;
                 }

@@ -60,7 +60,7 @@ namespace Reus.Model.Civilizations.Tasks {
                 if (giant != null) {
                     // Begging stops on icy patches, for the worker here and for the giant in the
                     // stop condition below.
-                    while (GiantInRange && Worker.Patch.Type != PatchType.Icy) {
+                    while (GiantInRange && Worker.Patch.Type != PatchType.Mountain) {
                         Worker.FacingDirection = 0;
                         Worker.Thought = "";
 
@@ -71,7 +71,7 @@ namespace Reus.Model.Civilizations.Tasks {
 
                         Worker.SetAnimationState(Worker.WalkAnimationName, 0);
                         yield return new Follow(Worker, FindGiantToFollow,
-                            () => !GiantInRange || Worker.Patch.Type == PatchType.Icy ||
+                            () => !GiantInRange || Worker.Patch.Type == PatchType.Mountain ||
                                   Worker.GetDistance(giant.Position) < begRange/Planet.PlanetPatchCount);
 
                         if (GiantInRange) {
@@ -90,7 +90,7 @@ namespace Reus.Model.Civilizations.Tasks {
                                 float signedDistance = Worker.GetSignedDistance(giant.Position);
                                 Worker.FacingDirection = Math.Sign(signedDistance);
                                 return Math.Abs(signedDistance) >
-                                       begRange*1.2/Planet.PlanetPatchCount && giant.Patch.Type != PatchType.Icy ||
+                                       begRange*1.2/Planet.PlanetPatchCount && giant.Patch.Type != PatchType.Mountain ||
                                        !GiantInRange;
                             });
                             Worker.KillAllSounds();

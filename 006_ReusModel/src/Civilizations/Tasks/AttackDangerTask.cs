@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Reus.Utility;
 using Reus.IO;
 using Microsoft.Xna.Framework;
 using Reus.Model.Mines;
@@ -76,7 +75,7 @@ namespace Reus.Model.Civilizations.Tasks
 					this.NatureAsset == null ||
 					this.NatureAsset.Patch == null ||
 					this.Planet.Distance(this.Worker.Position, this.Worker.GoalPosition) < 1f / this.Planet.PlanetPatchCount ||
-					this.Worker.Civilization.DangerState < DangerState.Attack
+					this.Worker.Civilization.DangerState < CivilizationDangerStates.Patrolling
 				);
 			};
 			// Follow is skipped when a stop condition already holds, since its target lambda
@@ -92,7 +91,7 @@ namespace Reus.Model.Civilizations.Tasks
 			}
 			// Spears are thrown once per frame until the target is gone or dead, the task
 			// finishes, or the danger state drops below Attack.
-			while (this.NatureAsset != null && this.NatureAsset.Patch != null && this.NatureAsset.Health > 0f && this.Progress != TaskProgress.Finished && this.Worker.Civilization.DangerState >= DangerState.Attack)
+			while (this.NatureAsset != null && this.NatureAsset.Patch != null && this.NatureAsset.Health > 0f && this.Progress != TaskProgress.Finished && this.Worker.Civilization.DangerState >= CivilizationDangerStates.Patrolling)
 			{
 				this.TryThrowSpear();
 				yield return null;

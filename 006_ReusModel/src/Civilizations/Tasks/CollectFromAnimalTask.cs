@@ -23,14 +23,14 @@ namespace Reus.Model.Civilizations.Tasks {
         /// Dangerous animal sources are refused while the civilization is not safe.
         /// </summary>
         public override bool CheckValidity(Civilization civ) {
-            if (civ.DangerState != CivDangerState.Safe && Source.Danger > 0) {
+            if (civ.DangerState != CivilizationDangerStates.Accepting && Source.Danger > 0) {
                 return false;
             }
             return base.CheckValidity(civ);
         }
 
         public override IEnumerator Execute() {
-            Block houseToGoTo = Worker.Civilization.MyRealEstate.ActualBuildings.Shuffle().FirstOrDefault();
+            Block houseToGoTo = Worker.Civilization.MyRealEstate.ActualBuildings.Shuffle(RandomHelper.Random).FirstOrDefault();
             if (houseToGoTo == null) {
                 Progress = TaskProgress.Voided;
                 yield return null;

@@ -28,7 +28,7 @@ namespace Reus.Model.Civilizations.Tasks {
             float mineX = (Asset.Patch.Index + posInPatch.X)/Planet.PlanetPatchCount;
             float mineY = posInPatch.Y - 0.02f;
 
-            Block houseToGoTo = Worker.Civilization.MyRealEstate.ActualBuildings.Shuffle().FirstOrDefault();
+            Block houseToGoTo = Worker.Civilization.MyRealEstate.ActualBuildings.Shuffle(RandomHelper.Random).FirstOrDefault();
             if (houseToGoTo == null) {
                 Progress = TaskProgress.Voided;
                 yield return null;

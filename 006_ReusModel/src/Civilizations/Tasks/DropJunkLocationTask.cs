@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Reus.Cast;
 
 namespace Reus.Model.Civilizations.Tasks
 {

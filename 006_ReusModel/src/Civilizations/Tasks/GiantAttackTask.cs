@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
-using Reus.Cast;
 using Reus.IO;
 using Reus.Model.Giants;
 using Reus.Settings.Model;
@@ -84,7 +83,7 @@ namespace Reus.Model.Civilizations.Tasks
                 // Faces toward the giant: the sign of the signed distance gives -1, 0 or 1.
                 Worker.FacingDirection = Math.Sign(Worker.GetSignedDistance(Giant.Position));
 
-                if (Worker.Patch.Type == PatchType.Water)
+                if (Worker.Patch.Type == PatchType.Ocean)
                 {
                     yield return EnterBoat();
                 }

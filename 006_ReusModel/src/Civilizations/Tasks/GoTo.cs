@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Reus.Model.PathFinding;
 using QuaviBex.Coroutines;
 
 namespace Reus.Model.Civilizations.Tasks

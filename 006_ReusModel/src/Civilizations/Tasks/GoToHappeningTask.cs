@@ -6,7 +6,6 @@ namespace Reus.Model.Civilizations.Tasks
     using Microsoft.Xna.Framework;
 
     using QuaviBex;
-    using Reus.Utils;
 
     public class GoToHappeningTask : AbstractTask
     {

@@ -3,7 +3,6 @@ namespace Reus.Model.Civilizations.Tasks
     using System.Collections;
 
     using QuaviBex;
-    using Reus.Utils;
 
     public class PanicTask : AbstractTask
     {

@@ -34,7 +34,7 @@ namespace Reus.Model.Civilizations.Tasks
                 this.Worker.FacingDirection = Math.Sign((this.Patch.Index + 0.5f) / this.Planet.PlanetPatchCount - this.Worker.Position.X);
                 this.Worker.Thought = string.Empty;
 
-                GuyReaction reaction = GuyReaction.Hurray;
+                GuyReaction reaction = GuyReaction.Happy;
                 this.Worker.SetAnimationState(reaction.ToString(), 0.0);
 
                 while (this.TimeLeft())

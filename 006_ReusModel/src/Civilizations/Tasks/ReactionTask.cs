@@ -8,7 +8,6 @@ namespace Reus.Model.Civilizations.Tasks
     using Microsoft.Xna.Framework;
 
     using QuaviBex;
-    using Reus.Utils;
 
     public class ReactionTask : AbstractTask
     {
@@ -45,18 +44,18 @@ namespace Reus.Model.Civilizations.Tasks
             
             switch (reaction)
             {
-                // Random durations in seconds: FollowObject 1–3, Observe 3–5, Catch 4–8, Flinch
+                // Random durations in seconds: Surprised 1–3, Amaze_01 3–5, Amaze_02 4–8, Fearful
                 // 4–16, Panic 6–8.
-                case GuyReaction.FollowObject:
+                case GuyReaction.Surprised:
                     reactionDuration = 1.0f + RandomHelper.NextFloat() * 2.0f;
                     break;
-                case GuyReaction.Observe:
+                case GuyReaction.Amaze_01:
                     reactionDuration = 3.0f + RandomHelper.NextFloat() * 2.0f;
                     break;
-                case GuyReaction.Catch:
+                case GuyReaction.Amaze_02:
                     reactionDuration = 4.0f + RandomHelper.NextFloat() * 4.0f;
                     break;
-                case GuyReaction.Flinch:
+                case GuyReaction.Fearful:
                     reactionDuration = 4.0f + RandomHelper.NextFloat() * 12.0f;
                     break;
                 case GuyReaction.Panic:
@@ -95,7 +94,7 @@ namespace Reus.Model.Civilizations.Tasks
                 yield return new WaitForSeconds(this.Planet, (float)reactionDuration);
             }
 
-            if (reaction == GuyReaction.Observe)
+            if (reaction == GuyReaction.Amaze_01)
             {
                 // After observing, the worker steps one patch width away from the event, opposite
                 // to where it faces.

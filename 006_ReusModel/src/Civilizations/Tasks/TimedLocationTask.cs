@@ -1,6 +1,5 @@
 using System.Collections;
 using Microsoft.Xna.Framework;
-using Reus.Cast;
 
 namespace Reus.Model.Civilizations.Tasks
 {

@@ -3,8 +3,8 @@ using System.Collections;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
-using Reus.Cast;
 using Reus.IO;
+using Reus.Model.Wars;
 using Reus.Settings.Model;
 using QuaviBex.Extensions;
 
@@ -66,11 +66,11 @@ namespace Reus.Model.Civilizations.Tasks
 			var gunPerc = MathHelper.Clamp((Worker.Civilization.StatStrength - parameters.WarGunMinBound) / (parameters.WarGunMaxBound - parameters.WarGunMinBound), 0, 1);
 
 			// Any positive gun share gives the lieutenant a GrandDad, otherwise a Fyr.
-			Lieutenant.Item = gunPerc > 0 ? Item.GrandDad : Item.Fyr;
+			Lieutenant.Item = gunPerc > 0 ? Item.Gun : Item.Sword;
 			Lieutenant.Group.Foreach (guy => guy.Item = Item.Spear);
 			// Everyone gets a spear first, then a random fraction (rounded down) is switched to
 			// guns.
-			Lieutenant.Group.Shuffle ().Take ((int)(gunPerc * Lieutenant.Group.Count)).Foreach (guy => guy.Item = Item.Gun);
+			Lieutenant.Group.Shuffle (QuaviBex.RandomHelper.Random).Take ((int)(gunPerc * Lieutenant.Group.Count)).Foreach (guy => guy.Item = Item.Gun);
         }
 
         public override IEnumerator Execute()
@@ -104,7 +104,7 @@ namespace Reus.Model.Civilizations.Tasks
                 otherUnit =
                     War.MilitaryUnits.FirstOrDefault(g => g.Civilization != Worker.Civilization);
 
-                if (Worker.Patch.Type == PatchType.Water)
+                if (Worker.Patch.Type == PatchType.Ocean)
                 {
                     yield return EnterBoat();
                 }
@@ -191,7 +191,7 @@ namespace Reus.Model.Civilizations.Tasks
             if(otherUnit != null)
             {
                 // A random group member is aimed at, or the leader itself if the group is empty.
-                var target = otherUnit.Group.Any() ? otherUnit.Group.Shuffle().First() : (Guy)otherUnit;
+                var target = otherUnit.Group.Any() ? otherUnit.Group.Shuffle(QuaviBex.RandomHelper.Random).First() : (Guy)otherUnit;
                 spear.TargetGuy = target;
                 return target.Position.X;
             }

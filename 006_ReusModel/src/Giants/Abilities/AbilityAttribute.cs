@@ -1,11 +1,9 @@
 using System;
 using Microsoft.Xna.Framework;
-using Reus.Model.Events.Effects;
 using Reus.Settings.Model;
 using Reus.Settings.Model.Giants;
 using QuaviBex;
 using QuaviBex.Extensions;
-using Reus.Settings.Model.Giants.Conditions;
 
 namespace Reus.Model.Giants.Abilities
 {

@@ -1,4 +1,3 @@
-using Game.IO;
 using Microsoft.Xna.Framework.Content;
 using Reus.Settings.Model;
 using System;

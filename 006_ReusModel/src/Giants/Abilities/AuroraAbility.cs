@@ -1,7 +1,6 @@
 using Reus.Model.Giants.Settings;
 using Reus.Model.Giants.States;
 using Reus.Settings.Model;
-using Reus.Settings.Model.Values;
 
 namespace Reus.Model.Giants.Abilities
 {

@@ -11,7 +11,7 @@ namespace Reus.Model.Giants.Abilities
         protected readonly Reus.Settings.Model.Ability ability;
         protected readonly IAbilitySettingsContainer<Reus.Model.Giants.Settings.CreateAnimalSettingsLevel, Reus.Model.Giants.Settings.CreateAnimalSettings> settings;
 
-        public abstract Reus.Model.IState CreateState(Giant giant, Patch patch);
+        public abstract IState CreateState(Giant giant, Patch patch);
 
         protected CreateAnimalAbility(Reus.Settings.Model.Ability ability, IAbilitySettingsContainer<Reus.Model.Giants.Settings.CreateAnimalSettingsLevel, Reus.Model.Giants.Settings.CreateAnimalSettings> settings)
         {

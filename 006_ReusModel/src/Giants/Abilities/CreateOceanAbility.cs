@@ -107,10 +107,10 @@ namespace Reus.Model.Giants.Abilities
 		{
 			switch (patch.Type)
 			{
-				case Reus.Settings.Model.PatchType.Sand:
-				case Reus.Settings.Model.PatchType.Normal:
-				case Reus.Settings.Model.PatchType.Sewage:
-				case Reus.Settings.Model.PatchType.Snow:
+				case Reus.Settings.Model.PatchType.Wasteland:
+				case Reus.Settings.Model.PatchType.Forest:
+				case Reus.Settings.Model.PatchType.Grass:
+				case Reus.Settings.Model.PatchType.Swamp:
 				case Reus.Settings.Model.PatchType.Desert:
 				case Reus.Settings.Model.PatchType.Mountain:
 					return true;

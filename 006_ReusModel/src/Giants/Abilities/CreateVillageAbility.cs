@@ -1,4 +1,3 @@
-using Reus.Model.Giants.Placements;
 using Reus.Model.Giants.States;
 using Reus.Settings.Model;
 

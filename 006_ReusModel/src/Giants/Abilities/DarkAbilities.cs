@@ -65,17 +65,17 @@ namespace Reus.Model.Giants.Abilities
             {
                 case Reus.Settings.Model.PatchType.Ocean:
                     return (patch.Water > 0);
-                case Reus.Settings.Model.PatchType.Plains:
+                case Reus.Settings.Model.PatchType.Grass:
                     return true;
                 case Reus.Settings.Model.PatchType.Forest:
                     return true;
-                case Reus.Settings.Model.PatchType.Rocky:
+                case Reus.Settings.Model.PatchType.Wasteland:
                     return false;
                 case Reus.Settings.Model.PatchType.Swamp:
                     return false;
                 case Reus.Settings.Model.PatchType.Desert:
                     return false;
-                case Reus.Settings.Model.PatchType.Volcano:
+                case Reus.Settings.Model.PatchType.Mountain:
                     return false;
                 default:
                     // An unlisted patch type throws, so adding a type requires a case here.

@@ -5,10 +5,10 @@ namespace Reus.Model.Giants.Abilities
     /// <summary>
     /// Registers this class as the handler for the DomesticLife ability.
     /// </summary>
-    [Model.Ability(Reus.Settings.Model.Ability.DomesticLife, name: "DomesticLife")]
+    [Ability(Reus.Settings.Model.Ability.DomesticLife, "DomesticLife")]
     class DomesticLifeAbility : CreateAnimalAbility
     {
-        public DomesticLifeAbility(Reus.Model.IAbilitySettingsContainer<Reus.Model.Giants.Settings.CreateAnimalSettingsLevel, Reus.Model.Giants.Settings.CreateAnimalSettings> settings) 
+        public DomesticLifeAbility(IAbilitySettingsContainer<Reus.Model.Giants.Settings.CreateAnimalSettingsLevel, Reus.Model.Giants.Settings.CreateAnimalSettings> settings) 
             : base(Reus.Settings.Model.Ability.DomesticLife, settings) { }
 
         /// <summary>

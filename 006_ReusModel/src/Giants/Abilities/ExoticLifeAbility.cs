@@ -3,10 +3,10 @@ namespace Reus.Model.Giants.Abilities
     /// <summary>
     /// Registers this class as the handler for the ExoticAnimals ability.
     /// </summary>
-    [Model.Ability(Reus.Settings.Model.Ability.ExoticAnimals, name: "ExoticAnimals")]
+    [Ability(Reus.Settings.Model.Ability.ExoticAnimals, "ExoticAnimals")]
     class ExoticLifeAbility : CreateAnimalAbility
     {
-        public ExoticLifeAbility(Reus.Model.IAbilitySettingsContainer<Reus.Model.Giants.Settings.CreateAnimalSettingsLevel, Reus.Model.Giants.Settings.CreateAnimalSettings> settings) 
+        public ExoticLifeAbility(IAbilitySettingsContainer<Reus.Model.Giants.Settings.CreateAnimalSettingsLevel, Reus.Model.Giants.Settings.CreateAnimalSettings> settings) 
             : base(Reus.Settings.Model.Ability.ExoticAnimals, settings) { }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using Reus.Model.Giants.Settings;
 using Reus.Model.Giants.States;
-using Reus.Model.Giants.States.AssetStates;
 
-using Reus.Settings.Model.Values;
 
 namespace Reus.Model.Giants.Abilities
 {

@@ -1,4 +1,3 @@
-using Reus.Model.CelestialObjects;
 using Reus.Model.Civilizations;
 using Reus.Model.Giants.Thought;
 using Reus.Settings.Model;
@@ -66,7 +65,7 @@ namespace Reus.Model.Giants.Abilities
         }
     }
 
-    [Ability(Ability.MoveToPatch, "Move")]
+    [Ability(Ability.Move, "Move")]
     internal class MoveAbility : ActiveAbility, IActivePatchAbility
     {
         private readonly IAbilitySettingsContainer<AbilitySettingsLevel, AbilitySettings> settings;

@@ -74,11 +74,11 @@ namespace Reus.Model.Giants.Abilities
     }
 
     // ReSharper disable once InconsistentNaming
-    [Ability(Reus.Settings.Model.Ability.PlantIngenuiTree, "PlantIngenuiTree")]
+    [Ability(Reus.Settings.Model.Ability.PlantHerbs, "PlantIngenuiTree")]
     internal class PlantIngenuiTreeAbility : CreateFloraAbility
     {
         public PlantIngenuiTreeAbility(IAbilitySettingsContainer<CreateFloraSettingsLevel, CreateFloraSettings> settings)
-            : base(Reus.Settings.Model.Ability.PlantIngenuiTree, settings)
+            : base(Reus.Settings.Model.Ability.PlantHerbs, settings)
         {
         }
 

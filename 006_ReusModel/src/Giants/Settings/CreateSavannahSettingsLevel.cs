@@ -1,6 +1,5 @@
 using Reus.Settings.Model;
 using Reus.IO;
-using Reus.Model.Settings;
 
 namespace Reus.Model.Giants.Settings
 {

@@ -1,4 +1,3 @@
-using Settings.Grammar;
 
 
 namespace Reus.Model.Giants.Settings

@@ -1,5 +1,4 @@
 using Reus.Model.Giants.Settings;
-using Reus.Model.Giants.States.AssetStates;
 using Reus.Settings.Model;
 using System.Runtime.InteropServices;
 using System.Collections;

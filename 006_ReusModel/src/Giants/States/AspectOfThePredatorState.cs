@@ -21,17 +21,17 @@ namespace Reus.Model.Giants.States
 
 		public override IEnumerator OnProcess(Giant giant)
 		{
-			var settingsLevel = this.settings.GetLevel(giant, ability);
+			var settingsLevel = this.settings.GetLevel(giant, Ability);
 			yield return new MoveState(Destination);
 			// Charges are checked after arrival. With none left, the walk ends with no effect.
-			if (giant.Abilities[ability].HasCharges)
+			if (giant.Abilities[Ability].HasCharges)
 			{
 				var context = giant.Animation.Play("Aspect of the Predator", 0.3f, false);
 				// The state cannot be overridden once the animation starts, so a charge is not
 				// wasted.
 				IsOverridable = false;
 				yield return context.WaitForNamedEvent("Predator");
-				giant.Abilities[ability].NumCharges--;
+				giant.Abilities[Ability].NumCharges--;
 				PlantGenes(giant);
 				giant.Patch.Trigger("AspectOfThePredator_Planted");
 				yield return context.WaitForEnd();

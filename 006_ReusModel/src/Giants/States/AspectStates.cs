@@ -125,11 +125,11 @@ namespace Reus.Model.Giants.States
         public AspectOfTheLeafState(
             Patch patch,
             IAbilitySettingsContainer<AspectOfTheLeafSettingsLevel, AspectOfTheLeafSettings> settings
-            ) : base(settings, Reus.Settings.Model.Ability.AspectOfTheMedicine, patch)
+            ) : base(settings, Reus.Settings.Model.Ability.AspectOfTheLeaf, patch)
         {
             this.patch = patch;
             this.settings = settings;
-            ability = Reus.Settings.Model.Ability.AspectOfTheMedicine;
+            ability = Reus.Settings.Model.Ability.AspectOfTheLeaf;
         }
 
         public override IEnumerator OnProcess(Giant giant)
@@ -245,8 +245,8 @@ namespace Reus.Model.Giants.States
             // is the priority; globally locked types are skipped.
             foreach (var def in possibilities.Where(def => !def.IsGloballyLocked))
             {
-                var reason = Mines.MineLogic.MeetsRequirements(def, patch);
-                if (reason == FailureReason.Null)
+                var reason = Mines.MineLogic.MeetsRequirements(def, patch, patch.Mine);
+                if (reason == FailureReason.None)
                 {
                     mine = def;
                     break;
@@ -305,7 +305,7 @@ namespace Reus.Model.Giants.States
                 patch.Trigger("ForceMedium");
                 // The mineral effect spreads from the giant's own tile with the value 2, and the
                 // mine is placed only after it finishes.
-                yield return TriggerHelper.OutwardsIn(giant.Patch, 2, "CreateMineralEffect");
+                yield return TriggerHelper.OutwardsIn(giant.Patch, 2, "CreateMineralEffect", 0.3f);
                 yield return base.OnProcess(giant);
                 yield return context.WaitForEnd();
             }

@@ -1,6 +1,5 @@
 using Reus.Model.Giants.Settings;
 using Reus.Settings.Model;
-using Reus.Settings.Model.Values;
 
 using System.Runtime.InteropServices;
 using System.Collections;

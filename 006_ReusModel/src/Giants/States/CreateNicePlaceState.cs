@@ -56,7 +56,7 @@ namespace Reus.Model.Giants.States
             // If no asset has this visual name, flora is null and gets passed on as is.
             var flora = giant.Planet.Flora.Assets.Definitions.FirstOrDefault(a => a.VisualName == "Blueberry");
             var p2 = planet.Surface[giant.Patch.Index + 10];
-            giant.Planet.Flora.SpawnFloraAsset(flora, p2);
+            giant.Planet.Flora.SpawnFloraAsset(flora, p2, new ScalableAssetStatWrapper(0, 0, 0, 0, 0));
             // The settlers spawn far enough beyond the flora patch to fit a civilization's radius
             // and minimum reach.
             p2 = planet.Surface[p2.Index + Civilization.Radius + Civilization.MinimumReach];

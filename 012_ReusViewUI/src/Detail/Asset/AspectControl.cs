@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -9,7 +9,6 @@ using Reus.Localization;
 using Reus.Model;
 using Reus.Model.Aspects;
 using Reus.Model.Flora;
-using Reus.View.Flora;
 using QuaviBex;
 using QuaviBex.Collections;
 using QuaviBex.Extensions;
@@ -165,13 +164,13 @@ namespace Reus.View.UI.Detail.Asset {
 
 		private string GetRarityBorderIcon(AspectRarity rarity) {
 			switch (rarity) {
-				case AspectRarity.Fragment:
+				case AspectRarity.Common:
 					return "Fragment_Border";
-				case AspectRarity.Essence:
+				case AspectRarity.Uncommon:
 					return "Essence_Border";
-				case AspectRarity.Element:
+				case AspectRarity.Rare:
 					return "Element_Border";
-				case AspectRarity.Epitome:
+				case AspectRarity.SuperRare:
 					return "Epitome_Border";
 			}
 			return "None";

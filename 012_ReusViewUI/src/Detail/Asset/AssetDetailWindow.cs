@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using Game.View.Ambassadors;
-using Game.View.Common;
+using Reus.View.Ambassadors;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -41,7 +41,7 @@ namespace Reus.View.UI.Detail.Asset
 
         public bool HasAsset { get { return Model != null; } }
 
-        public AssetDetailWindow(Patch patch, NatureAsset model, IAssetRepresentationMap< Asset> assetRepresentations, UserActionPump actionPump)
+        public AssetDetailWindow(Patch patch, NatureAsset model, IAssetRepresentationMap<Model.Asset> assetRepresentations, UserActionPump actionPump)
         {
             this.actionPump = actionPump;
             Model = model;
@@ -145,7 +145,7 @@ namespace Reus.View.UI.Detail.Asset
 
             if (mineAsset != null)
             {
-                mineAsset.PropertyChanged[MineProperties.MineType] += OnMineUseChanged;
+                mineAsset.PropertyChanged[MineProperties.InUse] += OnMineUseChanged;
             }
 
             // Every subscription made here must be mirrored in OnUnload, or the patch and model
@@ -158,7 +158,7 @@ namespace Reus.View.UI.Detail.Asset
             }
 
             Patch.PropertyChanged[PatchProperties.Challenge] += OnChallengeChanged;
-            Patch.PropertyChanged[PatchProperties.Civilization] += OnOwnerChanged;
+            Patch.PropertyChanged[PatchProperties.Owner] += OnOwnerChanged;
         }
 
         /// <summary>
@@ -221,11 +221,11 @@ namespace Reus.View.UI.Detail.Asset
 
             if (mineAsset != null)
             {
-                mineAsset.PropertyChanged[MineProperties.MineType] -= OnMineUseChanged;
+                mineAsset.PropertyChanged[MineProperties.InUse] -= OnMineUseChanged;
             }
 
             Patch.PropertyChanged[PatchProperties.Challenge] -= OnChallengeChanged;
-            Patch.PropertyChanged[PatchProperties.Civilization] -= OnOwnerChanged;
+            Patch.PropertyChanged[PatchProperties.Owner] -= OnOwnerChanged;
 
             Patch.Slots.AssetAdded -= OnAssetAdded;
         }

@@ -19,6 +19,7 @@ using Reus.Model.Mines;
 using QuaviBex;
 using QuaviBex.Graphics;
 using QuaviBex.Game;
+using QuaviBex.UI;
 using QuaviBex.UI.Controls;
 using Reus.Settings.Controller;
 
@@ -166,7 +167,7 @@ namespace Reus.View.UI.Detail.Asset
 			}
 
 			string strippedBaseText = L.Get(LHelper.Parse(advertiser.Tooltip));
-			string effectLine = L.Get(LocalizationData.UIEffect);
+			string effectLine = L.Get(LK.UI_EFFECTS);
 
 			// Only the text before the first blank line of the advertiser tooltip is kept,
 			// followed by the effect heading, the stat lines and the rule descriptions.
@@ -199,11 +200,11 @@ namespace Reus.View.UI.Detail.Asset
 			{
 				icon = floraRepresentationDatabase[evolution.VisualName].CreateIcon(contentManager);
 			}
-			else if (asset.AssetType.HasFlag(NatureAssetType.Fauna))
+			else if (asset.AssetType.HasFlag(NatureAssetType.Animals))
 			{
 				icon = animalRepresentationDatabase[evolution.VisualName].Icon.CreateIcon(contentManager);
 			}
-			else if (asset.AssetType.HasFlag(NatureAssetType.Mine))
+			else if (asset.AssetType.HasFlag(NatureAssetType.Mines))
 			{
 				icon = mineRepresentationDatabase[evolution.VisualName].Icon.CreateIcon(contentManager);
 			}

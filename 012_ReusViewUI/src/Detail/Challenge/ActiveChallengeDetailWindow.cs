@@ -12,7 +12,7 @@ using Reus.Localization;
 using Reus.View.UI.Detail.Asset;
 using Reus.View.Nature;
 
-using Game.View.Common;
+using Reus.View.Common;
 
 namespace Reus.View.UI.Detail.Challenge
 {
@@ -115,7 +115,7 @@ namespace Reus.View.UI.Detail.Challenge
 			}
 
 			dropdown.VisualChildren.Add(objectives);
-			dropdown.VisualChildren.Add(new PatchDetailControl(this.Model.Asset.Patch));
+			dropdown.VisualChildren.Add(new PatchDetailControl(this.Model.Patch));
 			Children.Add(dropdown);
 
 			progressBar = new ProgressBar();
@@ -152,7 +152,7 @@ namespace Reus.View.UI.Detail.Challenge
 			// the challenge and patch hold on to a closed window.
 			this.Model.PropertyChanged[CivChallengeProperties.Progress] += OnProgressChanged;
 			this.Model.PropertyChanged[CivChallengeProperties.State] += OnStateChanged;
-			Model.Asset.Patch.PropertyChanged[PatchProperties.Challenge] += OnChallengeChanged;
+			Model.Patch.PropertyChanged[PatchProperties.Challenge] += OnChallengeChanged;
 		}
 
 		/// <summary>
@@ -165,7 +165,7 @@ namespace Reus.View.UI.Detail.Challenge
 
 		private void OnStateChanged(object sender, PropertyChangedEventArgs<CivChallengeProperties> e) {
 			// Only the two end states close the window; any other state change keeps it open.
-			if (this.Model.State == CivChallengeState.Complete || this.Model.State == CivChallengeState.Failed) {
+			if (this.Model.State == CivChallengeState.Completed || this.Model.State == CivChallengeState.Failed) {
 				Destroy();
 			}
 		}
@@ -174,7 +174,7 @@ namespace Reus.View.UI.Detail.Challenge
 			base.OnUnload();
 			this.Model.PropertyChanged[CivChallengeProperties.Progress] -= OnProgressChanged;
 			this.Model.PropertyChanged[CivChallengeProperties.State] -= OnStateChanged;
-			Model.Asset.Patch.PropertyChanged[PatchProperties.Challenge] -= OnChallengeChanged;
+			Model.Patch.PropertyChanged[PatchProperties.Challenge] -= OnChallengeChanged;
 		}
 
 		private void OnProgressChanged(object sender, PropertyChangedEventArgs<CivChallengeProperties> e) {

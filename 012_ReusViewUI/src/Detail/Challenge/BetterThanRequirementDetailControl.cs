@@ -62,9 +62,9 @@ namespace Reus.View.UI.Detail.Challenge {
 
 		private string GetVariableText(CivilizationVariable var) {
 			switch (var) {
-				case CivilizationVariable.Happiness: return L.Get(LK.CivilizationVariable_Happiness);
-				case CivilizationVariable.Knowledge: return L.Get(LK.CivilizationVariable_Knowledge);
-				case CivilizationVariable.Welfare: return L.Get(LK.CivilizationVariable_Welfare);
+				case CivilizationVariable.FoodInUse: return L.Get(LK.CivilizationVariable_Happiness);
+				case CivilizationVariable.TechnologyInUse: return L.Get(LK.CivilizationVariable_Knowledge);
+				case CivilizationVariable.WealthInUse: return L.Get(LK.CivilizationVariable_Welfare);
 				// Variables without a localized name fall back to the enum name followed by a
 				// colon.
 				default: return var + ":";

@@ -47,7 +47,7 @@ namespace Reus.View.UI.Detail.Challenge {
 		/// </summary>
 		public override void Initialize() {
 			civ.ClimateChanged += OnValueChanged;
-			civ.PropertyChanged[CivilizationProperties.Happiness] += OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.Reach] += OnValueChanged;
 		}
 
 		private void OnValueChanged(object sender, EventArgs eventArgs) {
@@ -66,7 +66,7 @@ namespace Reus.View.UI.Detail.Challenge {
 		/// </summary>
 		public override void Dispose() {
 			civ.ClimateChanged -= OnValueChanged;
-			civ.PropertyChanged[CivilizationProperties.Happiness] -= OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.Reach] -= OnValueChanged;
 		}
 
 		#endregion

@@ -1,5 +1,5 @@
 using System;
-using Game.View.Common;
+using Reus.View.Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Reus.Localization;
@@ -156,7 +156,7 @@ namespace Reus.View.UI.Detail.Challenge
             Children.Add(label);
 
             // Attach dying event
-            Model.Patch.PropertyChanged[PatchProperties.IsDead] += OnChallengeChanged;
+            Model.Patch.PropertyChanged[PatchProperties.Challenge] += OnChallengeChanged;
         }
 
         /// <summary>

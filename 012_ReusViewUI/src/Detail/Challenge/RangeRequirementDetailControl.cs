@@ -72,39 +72,39 @@ namespace Reus.View.UI.Detail.Challenge
         {
             switch (requirement.Target)
             {
-                case CivilizationVariable.Population:
+                case CivilizationVariable.FoodInUse:
                     civ.PropertyChanged[CivilizationProperties.Population] += OnValueChanged;
                     break;
-                case CivilizationVariable.Wealth:
+                case CivilizationVariable.WealthInUse:
                     civ.PropertyChanged[CivilizationProperties.Wealth] += OnValueChanged;
                     break;
-                case CivilizationVariable.Technology:
-                    civ.PropertyChanged[CivilizationProperties.TechnologyPercentage] += OnValueChanged;
+                case CivilizationVariable.TechnologyInUse:
+                    civ.PropertyChanged[CivilizationProperties.Technology] += OnValueChanged;
                     break;
-                case CivilizationVariable.Apathy:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedApathyCauseCount] += OnValueChanged;
+                case CivilizationVariable.FoodGreed:
+                    civ.PropertyChanged[CivilizationProperties.Apathy] += OnValueChanged;
                     break;
-                case CivilizationVariable.Greed:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedGreedCauseCount] += OnValueChanged;
+                case CivilizationVariable.WealthGreed:
+                    civ.PropertyChanged[CivilizationProperties.Greed] += OnValueChanged;
                     break;
-                case CivilizationVariable.Toxicity:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedToxicityCauseCount] += OnValueChanged;
+                case CivilizationVariable.TechGreed:
+                    civ.PropertyChanged[CivilizationProperties.Toxicity] += OnValueChanged;
                     break;
                 // Subscribes to all three displayed cause counts, so Unlisten must remove the same
                 // three handlers.
-                case CivilizationVariable.Irresponsibility:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedApathyCauseCount] += OnValueChanged;
-                    civ.PropertyChanged[CivilizationProperties.DisplayedGreedCauseCount] += OnValueChanged;
-                    civ.PropertyChanged[CivilizationProperties.DisplayedToxicityCauseCount] += OnValueChanged;
+                case CivilizationVariable.Greed:
+                    civ.PropertyChanged[CivilizationProperties.Apathy] += OnValueChanged;
+                    civ.PropertyChanged[CivilizationProperties.Greed] += OnValueChanged;
+                    civ.PropertyChanged[CivilizationProperties.Toxicity] += OnValueChanged;
                     break;
-                case CivilizationVariable.TotalDanger:
+                case CivilizationVariable.Danger:
                     civ.PropertyChanged[CivilizationProperties.TotalDanger] += OnValueChanged;
                     break;
-                case CivilizationVariable.ApathyRR:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedApathyRRCount] += OnValueChanged;
+                case CivilizationVariable.Awe:
+                    civ.PropertyChanged[CivilizationProperties.ApathyRR] += OnValueChanged;
                     break;
                 case CivilizationVariable.Flora:
-                    civ.PropertyChanged[CivilizationProperties.Flora] += OnValueChanged;
+                    civ.PropertyChanged[CivilizationProperties.TotalFlora] += OnValueChanged;
                     break;
                 // A target with no case here throws, so a new CivilizationVariable needs a case in
                 // this switch, in UnlistenToValues and in GetCurrentValue.
@@ -120,37 +120,37 @@ namespace Reus.View.UI.Detail.Challenge
         {
             switch (requirement.Target)
             {
-                case CivilizationVariable.Population:
+                case CivilizationVariable.FoodInUse:
                     civ.PropertyChanged[CivilizationProperties.Population] -= OnValueChanged;
                     break;
-                case CivilizationVariable.Wealth:
+                case CivilizationVariable.WealthInUse:
                     civ.PropertyChanged[CivilizationProperties.Wealth] -= OnValueChanged;
                     break;
-                case CivilizationVariable.Technology:
-                    civ.PropertyChanged[CivilizationProperties.TechnologyPercentage] -= OnValueChanged;
+                case CivilizationVariable.TechnologyInUse:
+                    civ.PropertyChanged[CivilizationProperties.Technology] -= OnValueChanged;
                     break;
-                case CivilizationVariable.Apathy:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedApathyCauseCount] -= OnValueChanged;
+                case CivilizationVariable.FoodGreed:
+                    civ.PropertyChanged[CivilizationProperties.Apathy] -= OnValueChanged;
+                    break;
+                case CivilizationVariable.WealthGreed:
+                    civ.PropertyChanged[CivilizationProperties.Greed] -= OnValueChanged;
+                    break;
+                case CivilizationVariable.TechGreed:
+                    civ.PropertyChanged[CivilizationProperties.Toxicity] -= OnValueChanged;
                     break;
                 case CivilizationVariable.Greed:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedGreedCauseCount] -= OnValueChanged;
+                    civ.PropertyChanged[CivilizationProperties.Apathy] -= OnValueChanged;
+                    civ.PropertyChanged[CivilizationProperties.Greed] -= OnValueChanged;
+                    civ.PropertyChanged[CivilizationProperties.Toxicity] -= OnValueChanged;
                     break;
-                case CivilizationVariable.Toxicity:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedToxicityCauseCount] -= OnValueChanged;
-                    break;
-                case CivilizationVariable.Irresponsibility:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedApathyCauseCount] -= OnValueChanged;
-                    civ.PropertyChanged[CivilizationProperties.DisplayedGreedCauseCount] -= OnValueChanged;
-                    civ.PropertyChanged[CivilizationProperties.DisplayedToxicityCauseCount] -= OnValueChanged;
-                    break;
-                case CivilizationVariable.TotalDanger:
+                case CivilizationVariable.Danger:
                     civ.PropertyChanged[CivilizationProperties.TotalDanger] -= OnValueChanged;
                     break;
-                case CivilizationVariable.ApathyRR:
-                    civ.PropertyChanged[CivilizationProperties.DisplayedApathyRRCount] -= OnValueChanged;
+                case CivilizationVariable.Awe:
+                    civ.PropertyChanged[CivilizationProperties.ApathyRR] -= OnValueChanged;
                     break;
                 case CivilizationVariable.Flora:
-                    civ.PropertyChanged[CivilizationProperties.Flora] -= OnValueChanged;
+                    civ.PropertyChanged[CivilizationProperties.TotalFlora] -= OnValueChanged;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -181,23 +181,23 @@ namespace Reus.View.UI.Detail.Challenge
 
             switch (requirement.Target)
             {
-                case CivilizationVariable.Population:
+                case CivilizationVariable.FoodInUse:
                     return civ.Population;
-                case CivilizationVariable.Wealth:
+                case CivilizationVariable.WealthInUse:
                     return civ.Wealth;
-                case CivilizationVariable.Technology:
+                case CivilizationVariable.TechnologyInUse:
                     return civ.Technology;
-                case CivilizationVariable.Apathy:
+                case CivilizationVariable.FoodGreed:
                     return civ.Apathy;
-                case CivilizationVariable.Greed:
+                case CivilizationVariable.WealthGreed:
                     return civ.Greed;
-                case CivilizationVariable.Toxicity:
+                case CivilizationVariable.TechGreed:
                     return civ.Toxicity;
-                case CivilizationVariable.Irresponsibility:
+                case CivilizationVariable.Greed:
                     return civ.Irresponsibility;
-                case CivilizationVariable.TotalDanger:
+                case CivilizationVariable.Danger:
                     return civ.TotalDanger;
-                case CivilizationVariable.ApathyRR:
+                case CivilizationVariable.Awe:
                     return civ.ApathyRR;
                 case CivilizationVariable.Flora:
                     return civ.TotalFlora;
@@ -227,13 +227,13 @@ namespace Reus.View.UI.Detail.Challenge
         {
             switch (requirement.Target)
             {
-                case CivilizationVariable.Population:
+                case CivilizationVariable.FoodInUse:
                     return L.Get(LK.IconPopulationShort);
-                case CivilizationVariable.Wealth:
+                case CivilizationVariable.WealthInUse:
                     return L.Get(LK.IconWealthShort);
-                case CivilizationVariable.Technology:
+                case CivilizationVariable.TechnologyInUse:
                     return L.Get(LK.IconTechnologyShort);
-                case CivilizationVariable.ApathyRR:
+                case CivilizationVariable.Awe:
                     return L.Get(LK.IconApathyRRShort);
                 case CivilizationVariable.Flora:
                     return L.Get(LK.IconFloraShort);

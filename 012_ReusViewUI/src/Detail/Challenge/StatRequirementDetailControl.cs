@@ -86,11 +86,11 @@ namespace Reus.View.UI.Detail.Challenge
 		{
 			switch (variable)
 			{
-				case CivilizationVariable.Food:
+				case CivilizationVariable.FoodInUse:
 					return L.Get(LK.CivilizationVariableFood);
-				case CivilizationVariable.Culture:
+				case CivilizationVariable.TechnologyInUse:
 					return L.Get(LK.CivilizationVariableCulture);
-				case CivilizationVariable.Happiness:
+				case CivilizationVariable.WealthInUse:
 					return L.Get(LK.CivilizationVariableHappiness);
 				default:
 					// A variable with no translation falls back to its enum name plus a colon, for

@@ -45,13 +45,13 @@ namespace Reus.View.UI.Detail.Challenge
       
       protected override string BuildTooltip()
       {
-      	return L.Get(LocalizationData.UIChallengeTooltipWarMarkRequirements, requirement.WarMarksRequired, civ.WarMarks.Count);
+      	return L.Get(LK.UI_PROJECT_REQ_WARMARK_TALLY, requirement.WarMarksRequired, civ.WarMarks.Count);
       }
 
       protected override string BuildText()
 		{
 			StringBuilder sb = new StringBuilder();
-			sb.AppendFormat(L.Get(LocalizationData.UIChallengeWarMark,
+			sb.AppendFormat(L.Get(LK.UI_PROJECT_REQ_WARMARK,
 				requirement.WarMarksRequired,
 				civ.WarMarks.Count));
 			           

@@ -1,4 +1,4 @@
-namespace Reus.View.UI.Detail.Civilization
+namespace Reus.View.UI.Detail.Civilizations
 {
 	using System;
 

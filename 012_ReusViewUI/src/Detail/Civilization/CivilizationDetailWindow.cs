@@ -13,10 +13,9 @@ using QuaviBex.Graphics;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
 
-namespace Reus.View.UI.Detail.Civilization
+namespace Reus.View.UI.Detail.Civilizations
 {
-	using Game;
-	using Game.View.Common;
+	using Reus.View.Common;
 
 	/// <summary>
 	/// Detail panel bound to one settlement. It subscribes to the settlement's property-change
@@ -270,15 +269,15 @@ namespace Reus.View.UI.Detail.Civilization
 			overlayBox.VisualChildren.Add(dangerHeaderControl);
 
 			overlayBox.VisualChildren.Add(new DangerIndicatorControl(civ));
-			Model.PropertyChanged[CivilizationProperties.DangerLevel] += OnDangerChanged;
+			Model.PropertyChanged[CivilizationProperties.TotalDanger] += OnDangerChanged;
 			Model.PropertyChanged[CivilizationProperties.DangerAcceptance] += OnDangerChanged;
 			Model.PropertyChanged[CivilizationProperties.DangerPatrollingLevel] += OnDangerChanged;
-			Model.PropertyChanged[CivilizationProperties.AttackedWarmarks] += OnWarMarksChanged;
-			Model.PropertyChanged[CivilizationProperties.CivilizationStrength] += OnCityStrengthChanged;
+			Model.PropertyChanged[CivilizationProperties.WarMarks] += OnWarMarksChanged;
+			Model.PropertyChanged[CivilizationProperties.StatStrength] += OnCityStrengthChanged;
 			Model.PropertyChanged[CivilizationProperties.Army] += OnArmyChanged;
 			Model.PropertyChanged[CivilizationProperties.MaxArmy] += OnArmyChanged;
 			Model.PropertyChanged[CivilizationProperties.ApathyRR] +=OnAweChanged;
-			Model.PropertyChanged[CivilizationProperties.Irresponsibility] += OnIrrisponsibilityChanged;
+			Model.PropertyChanged[CivilizationProperties.Irrisponsibility] += OnIrrisponsibilityChanged;
 
 			Model.Destroyed +=OnDestroyed;
 		}
@@ -293,7 +292,7 @@ namespace Reus.View.UI.Detail.Civilization
 			// A lower GiantHuntingWarning margin shortens the warning band. A value of zero means
 			// the warning appears only once Irresponsibility exceeds the threshold itself.
 			giantHuntingIndicator.State = civ.IsGiantHunting ? GreedIndicatorControl.GreedState.Evil :
-				civ.Irresponsibility > civ.Parameters.GiantHunting.IrresponsibilityThresholdMin - civ.Parameters.GiantHunting.GiantHuntingWarning ? GreedIndicatorControl.GreedState.Warning : GreedIndicatorControl.GreedState.Normal;
+				civ.Irresponsibility > civ.Parameters.GiantHunting.IrresponsibilityThresholdMin - civ.Parameters.GiantHunting.GiantHuntingWarning ? GreedIndicatorControl.GreedState.Warning : GreedIndicatorControl.GreedState.Neutral;
 			// The tooltip key is built from the state name in upper case, such as
 			// UI_CIV_GIANT_HUNTING_WARNING. Renaming a GreedState value breaks the lookup.
 			giantHuntingIndicator.ToolTip = L.Get(LHelper.Parse("UI_CIV_GIANT_HUNTING_" + giantHuntingIndicator.State.ToString().ToUpper()));
@@ -302,7 +301,7 @@ namespace Reus.View.UI.Detail.Civilization
 		private void UpdateWarState()
 		{
 			warIndicator.State = civ.Wars.Any() ? GreedIndicatorControl.GreedState.Evil :
-				civ.Irresponsibility > civ.Parameters.War.WarApathyThreshold-civ.Parameters.War.WarWarning ? GreedIndicatorControl.GreedState.Warning : GreedIndicatorControl.GreedState.Normal;
+				civ.Irresponsibility > civ.Parameters.War.WarApathyThreshold-civ.Parameters.War.WarWarning ? GreedIndicatorControl.GreedState.Warning : GreedIndicatorControl.GreedState.Neutral;
 			// During a war the tooltip lists every opponent's name, joined by the localized
 			// separator. Otherwise it uses the state-named key.
 			warIndicator.ToolTip = civ.Wars.Any() ? string.Format(L.Get(LK.UI_CIV_WAR, string.Join(" " + L.Get(LK.UI_CIV_WAR_PARTICIPANT_SEPARATOR) + " ", civ.Wars.Select(w => w.OtherCivilization(civ).Name)))) : L.Get(LHelper.Parse("UI_CIV_WAR_" + warIndicator.State.ToString().ToUpper()));
@@ -317,7 +316,7 @@ namespace Reus.View.UI.Detail.Civilization
 			// Evil is checked before Warning, so threat above the patrolling level wins even when
 			// it is also above acceptance. Both comparisons are strict, so a threat equal to a
 			// limit does not raise the state.
-			dangerIndicator.State = threatLevel > patrolling ? GreedIndicatorControl.GreedState.Evil : threatLevel > acceptance ? GreedIndicatorControl.GreedState.Warning : GreedIndicatorControl.GreedState.Normal;
+			dangerIndicator.State = threatLevel > patrolling ? GreedIndicatorControl.GreedState.Evil : threatLevel > acceptance ? GreedIndicatorControl.GreedState.Warning : GreedIndicatorControl.GreedState.Neutral;
 			dangerIndicator.ToolTip = L.Get(LHelper.Parse("UI_CIV_DANGER_" + dangerIndicator.State.ToString().ToUpper()));
 		}
 
@@ -428,13 +427,13 @@ namespace Reus.View.UI.Detail.Civilization
 
 			Model.PropertyChanged[CivilizationProperties.HP]					-= OnHPChanged;
 			Model.PropertyChanged[CivilizationProperties.MaxHP]					-= OnMaxHPChanged;
-			Model.PropertyChanged[CivilizationProperties.Irresponsibility]		-= OnIrrisponsibilityChanged;
+			Model.PropertyChanged[CivilizationProperties.Irrisponsibility]		-= OnIrrisponsibilityChanged;
 			Model.PropertyChanged[CivilizationProperties.ApathyRR]				-= OnAweChanged;
 			Model.PropertyChanged[CivilizationProperties.Army]					-= OnArmyChanged;
 			Model.PropertyChanged[CivilizationProperties.MaxArmy]				-= OnArmyChanged;
-			Model.PropertyChanged[CivilizationProperties.CivilizationStrength]	-= OnCityStrengthChanged;
-			Model.PropertyChanged[CivilizationProperties.AttackedWarmarks]		-= OnWarMarksChanged;
-			Model.PropertyChanged[CivilizationProperties.DangerLevel]			-= OnDangerChanged;
+			Model.PropertyChanged[CivilizationProperties.StatStrength]	-= OnCityStrengthChanged;
+			Model.PropertyChanged[CivilizationProperties.WarMarks]		-= OnWarMarksChanged;
+			Model.PropertyChanged[CivilizationProperties.TotalDanger]			-= OnDangerChanged;
 			Model.PropertyChanged[CivilizationProperties.DangerAcceptance]		-= OnDangerChanged;
 			Model.PropertyChanged[CivilizationProperties.DangerPatrollingLevel]	-= OnDangerChanged;
 

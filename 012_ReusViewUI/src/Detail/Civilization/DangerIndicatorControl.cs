@@ -4,19 +4,16 @@ using System.Globalization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 
-using Reus.Controller.GameControllers;
 using Reus.Localization;
 using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.View.Common;
 
-using Renlelor.Tools;
-using Reus.View.Settings;
 using Reus.Settings;
 using QuaviBex.UI;
 using QuaviBex.UI.Controls;
 
-namespace Reus.View.UI.Detail.Civilization
+namespace Reus.View.UI.Detail.Civilizations
 {
     /// <summary>
     /// Properties window displaying a civilizations danger

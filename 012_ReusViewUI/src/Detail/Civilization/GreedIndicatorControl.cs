@@ -5,7 +5,7 @@ using QuaviBex.Animation.Easing;
 using QuaviBex.UI.Controls;
 using QuaviBex.UI;
 
-namespace Reus.View.UI.Detail.Civilization
+namespace Reus.View.UI.Detail.Civilizations
 {
 	internal class GreedIndicatorControl : UIControl
 	{

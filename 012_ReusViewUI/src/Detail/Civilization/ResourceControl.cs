@@ -9,7 +9,7 @@ using UIHorizontalAlignment = QuaviBex.UI.HorizontalAlignment;
 using UIVerticalAlignment = QuaviBex.UI.VerticalAlignment;
 
 
-namespace Reus.View.UI.Detail.Civilization
+namespace Reus.View.UI.Detail.Civilizations
 {
 
     /// <summary>

@@ -4,7 +4,7 @@ using QuaviBex.UI.Controls;
 using QuaviBex.Graphics;
 using QuaviBex.UI;
 
-namespace Reus.View.UI.Detail.Civilization
+namespace Reus.View.UI.Detail.Civilizations
 {
 	internal class ToleranceControl : UIControl
 	{

@@ -119,8 +119,8 @@ namespace Reus.Controller.Civilizations.High_Level
             for (var i = -Civilization.Radius; i < Civilization.Radius; i++)
             {
                 Patch patch = planet.Surface[center.Index + i];
-                if (patch.Type == PatchType.Lake
-                    || patch.Type == PatchType.Bear
+                if (patch.Type == PatchType.Wasteland
+                    || patch.Type == PatchType.Mountain
                     || patch.Type == PatchType.Ocean
                     || patch.Owner != null)
                 {
@@ -157,11 +157,11 @@ namespace Reus.Controller.Civilizations.High_Level
 
             switch (patch.Type)
             {
-                case PatchType.Tree:
+                case PatchType.Forest:
                     return 2 * patch.Abundance
                             + 2 * patch.Valuables
                             + 2 * patch.Mechanics;
-                case PatchType.Woods:
+                case PatchType.Swamp:
                     return 2 * patch.Abundance
                             + 2 * patch.Valuables
                             + 2 * patch.Mechanics;
@@ -169,15 +169,15 @@ namespace Reus.Controller.Civilizations.High_Level
                     return 2 * patch.Abundance
                             + 2 * patch.Valuables
                             + 2 * patch.Mechanics;
-                case PatchType.Shrubs:
+                case PatchType.Desert:
                     return 2 * patch.Abundance
                             + 2 * patch.Valuables
                             + 2 * patch.Mechanics;
-                case PatchType.Lake:
+                case PatchType.Wasteland:
                     return 2 * patch.Abundance
                             + 2 * patch.Valuables
                             + 2 * patch.Mechanics;
-                case PatchType.Bear:
+                case PatchType.Mountain:
                     return 2 * patch.Abundance
                             + 2 * patch.Valuables
                             + 2 * patch.Mechanics;

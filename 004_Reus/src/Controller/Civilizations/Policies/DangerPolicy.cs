@@ -20,9 +20,9 @@ namespace Reus.Controller.Civilizations.Policies
     {
         #region Growth
 
-        private MultiplierValueChainModifier popGrowth = new MultiplierValueChainModifier(0f);
-        private MultiplierValueChainModifier techGrowth = new MultiplierValueChainModifier(0f);
-        private MultiplierValueChainModifier wealthGrowth = new MultiplierValueChainModifier(0f);
+        private MultiplierValueChainModifier popGrowth = new MultiplierValueChainModifier(0f, ValueChainModifierPriority.RuleMul);
+        private MultiplierValueChainModifier techGrowth = new MultiplierValueChainModifier(0f, ValueChainModifierPriority.RuleMul);
+        private MultiplierValueChainModifier wealthGrowth = new MultiplierValueChainModifier(0f, ValueChainModifierPriority.RuleMul);
 
         #endregion
 
@@ -159,18 +159,18 @@ namespace Reus.Controller.Civilizations.Policies
             if (Civilization.DangerState == CivilizationDangerStates.Struggling)
             {
                 // Struggling halves population, technology and wealth growth.
-                popGrowth = new MultiplierValueChainModifier(0.5f);
-                techGrowth = new MultiplierValueChainModifier(0.5f);
-                wealthGrowth = new MultiplierValueChainModifier(0.5f);
+                popGrowth = new MultiplierValueChainModifier(0.5f, ValueChainModifierPriority.RuleMul);
+                techGrowth = new MultiplierValueChainModifier(0.5f, ValueChainModifierPriority.RuleMul);
+                wealthGrowth = new MultiplierValueChainModifier(0.5f, ValueChainModifierPriority.RuleMul);
                 AddGrowthValues();
             }
 
             if (Civilization.DangerState == CivilizationDangerStates.Panic)
             {
                 // Panic stops those three growths entirely.
-                popGrowth = new MultiplierValueChainModifier(0.0f);
-                techGrowth = new MultiplierValueChainModifier(0.0f);
-                wealthGrowth = new MultiplierValueChainModifier(0.0f);
+                popGrowth = new MultiplierValueChainModifier(0.0f, ValueChainModifierPriority.RuleMul);
+                techGrowth = new MultiplierValueChainModifier(0.0f, ValueChainModifierPriority.RuleMul);
+                wealthGrowth = new MultiplierValueChainModifier(0.0f, ValueChainModifierPriority.RuleMul);
                 AddGrowthValues();
             }
         }

@@ -44,7 +44,7 @@ namespace Reus.Controller.Civilizations.Policies {
                 Civilization.GiantHate = Math.Max(0, newHate);
             }
             Civilization.PenalizedCooldown = MathHelper.Max(0, Civilization.PenalizedCooldown - (float)gameTime.ElapsedGameTime.TotalSeconds);
-            if (!Civilization.IsGiantHunting && Civilization.PenalizedCooldown <= 0 && Civilization.Planet.GameMode != GameMode.Peaceful) {
+            if (!Civilization.IsGiantHunting && Civilization.PenalizedCooldown <= 0 && Civilization.Planet.GameMode != GameMode.Tutorial) {
                 // Recklessness starts a hunt only while not at war; enough hate starts one
                 // regardless.
                 if ((Civilization.Irresponsibility >= parameters.IrresponsibilityThresholdMin + Civilization.GiantTolerance

@@ -1,6 +1,6 @@
 using System;
 using Reus.Unlock.Unlocks;
-using Reus.Unlock.UnlockConditions.UnlockTriggers;
+using Reus.Controller.Unlock.UnlockConditions.UnlockTriggers;
 using Reus.Actions;
 using Reus.Unlock.Unlockables;
 using Reus.Model;
@@ -22,9 +22,9 @@ namespace Reus.Controller.Unlock.Unlocks
             // limits it to one cast.
             Condition = new GiantAbilityUnlockCondition()
             {
-                AbilityName = Ability.CreateNovaForest,
+                AbilityName = Ability.CreateForest,
                 MaxCastAmount = 1,
-                Type = GiantType.LifeGoddess
+                Type = GiantType.Forest
             };
 
             // Unlocks "Deer" early; ForestTribe also grants it at era end.

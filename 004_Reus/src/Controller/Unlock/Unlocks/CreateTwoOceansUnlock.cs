@@ -1,6 +1,6 @@
 using System;
 using Reus.Unlock.Unlocks;
-using Reus.Unlock.UnlockConditions.UnlockTriggers;
+using Reus.Controller.Unlock.UnlockConditions.UnlockTriggers;
 using Reus.Actions;
 using Reus.Unlock.Unlockables;
 using Reus.Model;
@@ -22,9 +22,9 @@ namespace Reus.Controller.Unlock.Unlocks
             // Triggers on a single TwoOceans cast by the OceanGoddess.
             Condition = new GiantAbilityUnlockCondition()
             {
-                AbilityName = Ability.TwoOceans,
+                AbilityName = Ability.CreateOcean,
                 MaxCastAmount = 1,
-                Type = GiantType.OceanGoddess
+                Type = GiantType.Ocean
             };
         }
     }

@@ -62,8 +62,8 @@ namespace Reus.Unlock.UnlockConditions.InGame
       base.Initialize(controller);
 
       // Single throws unless exactly one giant has this Type.
-      trigger = new GiantAbilityUnlockTrigger(Reus.Giants.Single(giant => giant.Type == Type), AbilityName,
-                                              controller.ReceiveActionPump);
+      trigger = new GiantAbilityUnlockTrigger(controller.ReceiveActionPump,
+                                              controller.Planet.Giants.Single(giant => giant.Type == Type), AbilityName);
       trigger.Initialize();
       trigger.OnTriggerFired += TriggerOnFire;
     }

@@ -1,6 +1,7 @@
 using System.Linq;
 using Reus.Model;
 using Reus.Model.Civilizations;
+using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
 
@@ -19,7 +20,7 @@ namespace Reus.Unlock.Unlocks.EndGame
       Condition = new EvaluationCondition(planet => planet.Civilizations.Sum(c => c.Population) >= 1000);
       ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Tuna"), new NatureAssetUnlockable("Great Tuna"));
 
-      Achievement = Achievements.AbundantWorld;
+      Achievement = Achievements.Abundant_World;
     }
   }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
 using Reus.Model;
 using Reus.Model.Civilizations;
+using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
 
@@ -18,7 +19,7 @@ namespace Reus.Unlock.Unlocks.EndGame
       Condition = new EvaluationCondition(planet => planet.Civilizations.Sum(c => c.Technology) >= 1000);
       ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Zinc"), new NatureAssetUnlockable("Great Zinc"));
       
-      Achievement = Achievements.AdvancedWorld;
+      Achievement = Achievements.Advanced_World;
     }
   }
 }

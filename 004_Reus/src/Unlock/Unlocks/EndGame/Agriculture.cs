@@ -3,6 +3,7 @@ using Reus.Controller;
 using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Settings.Model;
+using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
 

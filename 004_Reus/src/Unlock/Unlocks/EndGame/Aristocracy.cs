@@ -3,13 +3,14 @@ using Reus.Controller;
 using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Settings.Model;
+using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
   /// <summary>
-  /// Needs one civilization with prosperity of at least 150 and no Ani special asset in its reach.
+  /// Needs one civilization with prosperity of at least 150 and no animal special asset in its reach.
   /// </summary>
   internal class Aristocracy : Unlockable<EndGameUnlockCondition>
   {
@@ -22,7 +23,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                                                               !c.GetReach(0).Any(
                                                                 p =>
                                                                 p.HasSpecialAsset &&
-                                                                p.SpecialAsset.AssetType == NatureAssetType.Ani)));
+                                                                p.SpecialAsset.AssetType == NatureAssetType.Animals)));
 
       ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Musk Deer"), new NatureAssetUnlockable("Great Musk Deer"), new NatureAssetUnlockable("Superior Musk Deer"));
 

@@ -1,5 +1,6 @@
 using Reus.Model;
 using Reus.Model.Civilizations;
+using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
 
@@ -17,7 +18,7 @@ namespace Reus.Unlock.Unlocks.EndGame
 
       ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Aluminium"), new NatureAssetUnlockable("Great Aluminium"));
 
-      Achievement = Achievements.BoomingEra;
+      Achievement = Achievements.Booming_Era;
 
     }
   }

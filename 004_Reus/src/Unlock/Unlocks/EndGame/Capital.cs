@@ -1,6 +1,7 @@
 using System.Linq;
 using Reus.Model;
 using Reus.Model.Civilizations;
+using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
 

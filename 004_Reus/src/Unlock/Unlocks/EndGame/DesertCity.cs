@@ -19,7 +19,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 500 && c.CivilizationType == PatchType.Desert));
             // A single unlock grants two nature assets, the regular and the great variant.
             ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Platinum"), new NatureAssetUnlockable("Great Platinum"));
-            Achievement = Achievements.DesertCity;
+            Achievement = Achievements.Desert_City;
         }
     }
 }

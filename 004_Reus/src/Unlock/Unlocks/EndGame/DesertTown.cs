@@ -19,7 +19,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 300 && c.CivilizationType == PatchType.Desert));
             // Unlocks both the regular and the great variant together.
             ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Gold"), new NatureAssetUnlockable("Great Gold"));
-            Achievement = Achievements.DesertTown;
+            Achievement = Achievements.Desert_Town;
         }
     }
 }

@@ -6,9 +6,6 @@ using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Unlock.Unlockables;
 using Reus.Unlock.UnlockConditions.EndGame;
-using Reus.Resources;
-using Reus.Controller.NatureAssets.Carrier;
-using Reus.Model.NatureAssets;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -19,7 +16,7 @@ namespace Reus.Unlock.Unlocks.EndGame
         {
             // Checked at era end. One dry civilization at prosperity 100 or more is enough, since
             // Any stops at the first match; with no civilizations it is false.
-            Condition = new EvaluationCondition((planet) => planet.Civilizations.Any((c) => c.Propsperity >= 100f && c.CivilizationType == Settings.Model.PatchType.Dry));
+            Condition = new EvaluationCondition((planet) => planet.Civilizations.Any((c) => c.Propsperity >= 100f && c.CivilizationType == Settings.Model.PatchType.Desert));
             // All three tiers unlock together, so the great and superior forms never arrive
             // without the base one.
             ActualUnlockable = new UnlockablesCollection(
@@ -27,7 +24,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Great Onyx"),
                 new NatureAssetUnlockable("Superior Onyx"));
 
-            Achievement = Model.Achievements.DesertTribe;
+            Achievement = Model.Achievements.Desert_Tribe;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             Condition = new EvaluationCondition(planet => planet.Prosperity >= 800);
             // Grants both Marlin variants as one unlock.
             ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Marlin"), new NatureAssetUnlockable("Great Marlin"));
-            Achievement = Achievements.DevelopingEra;
+            Achievement = Achievements.Developing_Era;
         }
     }
 }

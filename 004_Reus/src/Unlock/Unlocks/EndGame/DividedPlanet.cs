@@ -17,7 +17,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // never qualify.
             Condition = new EvaluationCondition(planet => planet.Civilizations.Count(c => c.Propsperity >= 150) >= 6);
             ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Hemp"), new NatureAssetUnlockable("Great Hemp"));
-            Achievement = Achievements.DividedPlanet;
+            Achievement = Achievements.Divided_Planet;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Superior Javelina")
             );
 
-            this.Achievement = Achievements.GoToSleep;
+            this.Achievement = Achievements.Chosen_People;
         }
     }
 
@@ -54,7 +54,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Superior Tapir")
             );
 
-            this.Achievement = Achievements.TimeFlies;
+            this.Achievement = Achievements.Classical_Era;
         }
     }
 
@@ -80,7 +80,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Superior Kiwifruit")
             );
 
-            this.Achievement = Achievements.IWasHereFirst;
+            this.Achievement = Achievements.Ancient_Civilization;
         }
     }
 
@@ -93,15 +93,15 @@ namespace Reus.Unlock.Unlocks.EndGame
         public SwampChallengeBronze()
             : base("Swamp Challenge: Bronze")
         {
-            // This counts every ambassador whose type is not Essence, summed over all giants, and
-            // the total must be at most 4. Essence ambassadors are unlimited. The cap applies to
+            // This counts every ambassador whose type is not Swamp, summed over all giants, and
+            // the total must be at most 4. Swamp ambassadors are unlimited. The cap applies to
             // the sum, so giants holding 3, 1 and 0 such ambassadors still pass with 4.
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 2000 &&
                 planet.TimeLimit == TimeSpan.FromMinutes(60) &&
-                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Essence))) <= 4); // <= 2 for each giant = 4 for each planet
+                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Swamp))) <= 4); // <= 2 for each giant = 4 for each planet
 
-            this.Achievement = Achievements.GettingYourFeetWet;
+            this.Achievement = Achievements.Swamp_Challenge_Bronze;
         }
     }
 
@@ -113,9 +113,9 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 3000 &&
                 planet.TimeLimit == TimeSpan.FromMinutes(60) &&
-                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Essence))) <= 4); // <= 2 for each giant = 4 for each planet
+                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Swamp))) <= 4); // <= 2 for each giant = 4 for each planet
             
-            this.Achievement = Achievements.MoreChallenging;
+            this.Achievement = Achievements.Swamp_Challenge_Silver;
         }
     }
 
@@ -127,14 +127,14 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 4000 &&
                 planet.TimeLimit == TimeSpan.FromMinutes(60) &&
-                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Essence))) <= 4); // <= 2 for each giant = 4 for each planet
+                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Swamp))) <= 4); // <= 2 for each giant = 4 for each planet
 
-            this.Achievement = Achievements.GraduatedLily;
+            this.Achievement = Achievements.Swamp_Challenge_Gold;
         }
     }
 
     /// <summary>
-    /// Same shape as the swamp tiers, but Angry ambassadors are the free type and every other type
+    /// Same shape as the swamp tiers, but Desert ambassadors are the free type and every other type
     /// counts toward the cap of 4.
     /// </summary>
     class DesertChallengeBronze : Unlockable<EndGameUnlockCondition>
@@ -142,14 +142,14 @@ namespace Reus.Unlock.Unlocks.EndGame
         public DesertChallengeBronze()
             : base("Desert Challenge: Bronze")
         {
-            // One session scoring 4000 in 60 minutes with at most 4 non-Angry ambassadors meets
+            // One session scoring 4000 in 60 minutes with at most 4 non-Desert ambassadors meets
             // the Bronze, Silver and Gold checks together.
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 2000 &&
                 planet.TimeLimit == TimeSpan.FromMinutes(60) &&
-                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Angry))) <= 4); // <= 2 for each giant = 4 for each planet
+                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Desert))) <= 4); // <= 2 for each giant = 4 for each planet
 
-            this.Achievement = Achievements.Itches;
+            this.Achievement = Achievements.Desert_Challenge_Bronze;
         }
     }
 
@@ -161,9 +161,9 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 3000 &&
                 planet.TimeLimit == TimeSpan.FromMinutes(60) &&
-                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Angry))) <= 4); // <= 2 for each giant = 4 for each planet
+                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Desert))) <= 4); // <= 2 for each giant = 4 for each planet
 
-            this.Achievement = Achievements.IWantMore;
+            this.Achievement = Achievements.Desert_Challenge_Silver;
         }
     }
 
@@ -175,14 +175,14 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 4000 &&
                 planet.TimeLimit == TimeSpan.FromMinutes(60) &&
-                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Angry))) <= 4); // <= 2 for each giant = 4 for each planet
+                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Desert))) <= 4); // <= 2 for each giant = 4 for each planet
 
-            this.Achievement = Achievements.NoMore;
+            this.Achievement = Achievements.Desert_Challenge_Gold;
         }
     }
 
     /// <summary>
-    /// Forest tiers leave Confrontational ambassadors uncounted and cap all others at 4 across the
+    /// Forest tiers leave Forest ambassadors uncounted and cap all others at 4 across the
     /// planet.
     /// </summary>
     class ForestChallengeBronze : Unlockable<EndGameUnlockCondition>
@@ -193,9 +193,9 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 2000 &&
                 planet.TimeLimit == TimeSpan.FromMinutes(60) &&
-                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Confrontational))) <= 4); // <= 2 for each giant = 4 for each planet
+                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Forest))) <= 4); // <= 2 for each giant = 4 for each planet
 
-            this.Achievement = Achievements.MischiefManaged;
+            this.Achievement = Achievements.Forest_Challenge_Bronze;
         }
     }
 
@@ -207,9 +207,9 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 3000 &&
                 planet.TimeLimit == TimeSpan.FromMinutes(60) &&
-                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Confrontational))) <= 4); // <= 2 for each giant = 4 for each planet
+                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Forest))) <= 4); // <= 2 for each giant = 4 for each planet
 
-            this.Achievement = Achievements.MakingTheJumpToLightspeed;
+            this.Achievement = Achievements.Forest_Challenge_Silver;
         }
     }
 
@@ -221,9 +221,9 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 4000 &&
                 planet.TimeLimit == TimeSpan.FromMinutes(60) &&
-                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Confrontational))) <= 4); // <= 2 for each giant = 4 for each planet
+                planet.Giants.Sum(g => g.Ambassadors.Count(a => !(a.Definition.Type == AmbassadorType.Forest))) <= 4); // <= 2 for each giant = 4 for each planet
 
-            this.Achievement = Achievements.GraduatedCountry;
+            this.Achievement = Achievements.Forest_Challenge_Gold;
         }
     }
 
@@ -239,7 +239,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 3000 && planet.TimeLimit == TimeSpan.FromMinutes(60));
 
-            this.Achievement = Achievements.SomethingAgainstTime;
+            this.Achievement = Achievements.One_H_Bronze;
         }
     }
 
@@ -251,7 +251,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 4000 && planet.TimeLimit == TimeSpan.FromMinutes(60));
 
-            this.Achievement = Achievements.GraduatedHour;
+            this.Achievement = Achievements.One_H_Silver;
         }
     }
 
@@ -263,7 +263,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             this.Condition = new EvaluationCondition(planet =>
                 planet.Prosperity >= 5000 && planet.TimeLimit == TimeSpan.FromMinutes(60));
 
-            this.Achievement = Achievements.HourglassMan;
+            this.Achievement = Achievements.One_H_Gold;
         }
     }
 
@@ -293,7 +293,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Superior Pangolin")
             );
 
-            this.Achievement = Achievements.BringYourFriends;
+            this.Achievement = Achievements.Diverse_Town;
         }
     }
 
@@ -308,7 +308,7 @@ namespace Reus.Unlock.Unlocks.EndGame
         {
             this.Condition = new ProjectCompletedCondition("Tradepost");
 
-            this.Achievement = Achievements.GaslessStation;
+            this.Achievement = Achievements.Commerce;
         }
     }
 
@@ -323,7 +323,7 @@ namespace Reus.Unlock.Unlocks.EndGame
         {
             this.Condition = new ProjectCompletedCondition("Workshop");
 
-            this.Achievement = Achievements.Compound;
+            this.Achievement = Achievements.Construction;
         }
     }
 
@@ -345,7 +345,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Superior Date Palm")
             );
 
-            this.Achievement = Achievements.JustGettingStarted;
+            this.Achievement = Achievements.Civilized;
         }
     }
 
@@ -363,7 +363,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Coal")
             );
 
-            this.Achievement = Achievements.Buffed;
+            this.Achievement = Achievements.Canyon_City;
         }
     }
 
@@ -381,7 +381,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Fluorite")
             );
 
-            this.Achievement = Achievements.RepoAttempt;
+            this.Achievement = Achievements.Utopia;
         }
     }
 
@@ -399,7 +399,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Orangutan")
             );
 
-            this.Achievement = Achievements.AngrySmash;
+            this.Achievement = Achievements.Peaceful;
         }
     }
 
@@ -417,7 +417,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Cacao Tree")
             );
 
-            this.Achievement = Achievements.LoadOfThem;
+            this.Achievement = Achievements.Mass_Production;
         }
     }
 }

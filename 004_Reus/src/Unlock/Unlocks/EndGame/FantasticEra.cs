@@ -15,7 +15,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // Planet prosperity of at least 1600; the unlock hands out both Chili Pepper variants.
             Condition = new EvaluationCondition(planet => planet.Prosperity >= 1600);
             ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Chili Pepper"), new NatureAssetUnlockable("Great Chili Pepper"));
-            Achievement = Achievements.FantasticEra;
+            Achievement = Achievements.Fantastic_Era;
         }
     }
 }

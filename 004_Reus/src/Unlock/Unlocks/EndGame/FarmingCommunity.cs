@@ -4,19 +4,13 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Reus.Model;
-using Reus.Utility;
 using Reus.Actions;
 using Reus.Settings.Model;
 using Reus.Unlock.Unlocks;
 using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
-using Reus.Unlock.Unlockables.CheatCommands;
-using Reus.Unlock.Unlockables.PlanetEffects;
 
-using QuaviBex.Graphics.Assets;
-using QuaviBex.Lib.VisualEffects;
-using QuaviBex.Lib.VisualEffects.Filters;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -36,15 +30,15 @@ namespace Reus.Unlock.Unlocks.EndGame
                 planet => planet.Civilizations.Any(c =>
                     c.Propsperity >= 250f
                     && !c.GetReach(0).Any(p => p.HasSpecialAsset
-                        && (p.SpecialAsset.AssetType == NatureAssetType.Mineral
-                            || p.SpecialAsset.AssetType == NatureAssetType.Animal))));
+                        && (p.SpecialAsset.AssetType == NatureAssetType.Mines
+                            || p.SpecialAsset.AssetType == NatureAssetType.Animals))));
 
             // The reward is the plain and the Great form of the species.
             ActualUnlockable = new UnlockablesCollection(
                 new NatureAssetUnlockable("Desert Lime"),
                 new NatureAssetUnlockable("Great Desert Lime"));
 
-            Achievement = Achievements.Unlock_Farming_Community;
+            Achievement = Achievements.Farming_Community;
         }
     }
 }

@@ -15,9 +15,9 @@ internal class FirstWorld : Unlockable<EndGameUnlockCondition>
     {
         // Needs at least two challenges of level four or higher in the succeeded state; failed or
         // unfinished ones are ignored.
-        Condition = new EvaluationCondition(planet => planet.Challenges.Count(c => c.Description.Level >= 4 && c.State == CivChallengeState.Successed) >= 2);
+        Condition = new EvaluationCondition(planet => planet.Challenges.Count(c => c.Description.Level >= 4 && c.State == CivChallengeState.Success) >= 2);
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Ginkgo"));
-        Achievement = Achievements.FirstWorld;
+        Achievement = Achievements.First_World;
     }
 }
 }

@@ -5,19 +5,13 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Reus.Model;
-using Reus.Utility;
 using Reus.Actions;
 using Reus.Settings.Model;
 using Reus.Unlock.Unlocks;
 using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
-using Reus.Unlock.Unlockables.CheatCommands;
-using Reus.Unlock.Unlockables.PlanetEffects;
 
-using QuaviBex.Graphics.Assets;
-using QuaviBex.Lib.VisualEffects;
-using QuaviBex.Lib.VisualEffects.Filters;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -33,7 +27,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // in its Reach; for example 200 prosperity with three coast patches fails.
             Condition = new EvaluationCondition(
                 planet => planet.Civilizations.Any(c => c.Propsperity >= 200f
-                    && c.Reach.Count(p => p.Type == PatchType.Coast) >= 4));
+                    && c.Reach.Count(p => p.Type == PatchType.Ocean) >= 4));
 
             // The reward is the plain, Great and Superior forms of Phosphorus.
             ActualUnlockable = new UnlockablesCollection(
@@ -41,7 +35,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Great Phosphorus"),
                 new NatureAssetUnlockable("Superior Phosphorus"));
 
-            Achievement = Achievements.A_Feast_For_Peasants;
+            Achievement = Achievements.Fishing_Village;
         }
     }
 }

@@ -4,19 +4,13 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Reus.Model;
-using Reus.Utility;
 using Reus.Actions;
 using Reus.Settings.Model;
 using Reus.Unlock.Unlocks;
 using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
-using Reus.Unlock.Unlockables.CheatCommands;
-using Reus.Unlock.Unlockables.PlanetEffects;
 
-using QuaviBex.Graphics.Assets;
-using QuaviBex.Lib.VisualEffects;
-using QuaviBex.Lib.VisualEffects.Filters;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -39,7 +33,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Plum Tree"),
                 new NatureAssetUnlockable("Great Plum Tree"));
 
-            Achievement = Achievements.Mythological_Places_II;
+            Achievement = Achievements.Forest_City;
         }
     }
 }

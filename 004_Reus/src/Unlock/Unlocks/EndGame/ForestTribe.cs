@@ -6,9 +6,6 @@ using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Unlock.Unlockables;
 using Reus.Unlock.UnlockConditions.EndGame;
-using Reus.Resources;
-using Reus.Controller.NatureAssets.Carrier;
-using Reus.Model.NatureAssets;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -19,7 +16,7 @@ namespace Reus.Unlock.Unlocks.EndGame
         {
             // Needs one green civilization at prosperity 100 or more; 99.9 does not count. False
             // when the planet has no civilizations.
-            Condition = new EvaluationCondition((planet) => planet.Civilizations.Any((c) => c.Propsperity >= 100f && c.CivilizationType == Settings.Model.PatchType.Green));
+            Condition = new EvaluationCondition((planet) => planet.Civilizations.Any((c) => c.Propsperity >= 100f && c.CivilizationType == Settings.Model.PatchType.Forest));
 
             // "Deer" is also the reward of CreateForestUnlock, so either path can unlock it, and
             // this one also adds the higher tiers.
@@ -28,7 +25,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Great Deer"),
                 new NatureAssetUnlockable("Superior Deer"));
 
-            Achievement = Model.Achievements.ForestTribe;
+            Achievement = Model.Achievements.Forest_Tribe;
         }
     }
 }

@@ -2,18 +2,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Reus.Model;
-using Reus.Utility;
 using Reus.Actions;
-using Reus.Actions.GameActions.GeneralActions;
 using Reus.Settings.Model;
 using Reus.Unlock.Unlocks;
 using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.InGame;
 using Reus.Unlock.Unlockables;
-using Reus.Unlock.Unlockables.CheatCommands;
 using Reus.Settings.View;
 
-using QuaviBex.Graphics.Assets;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {

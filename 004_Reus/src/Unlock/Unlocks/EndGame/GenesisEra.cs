@@ -2,10 +2,7 @@ using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.InGame;
 using Reus.Unlock;
 using Reus.Model;
-using Reus.Controller.NatureAssets.Carrier;
 using Reus.Unlock.Unlockables;
-using Reus.Resources;
-using Reus.Model.NatureAssets;
 using Reus.Unlock.UnlockConditions.EndGame;
 
 namespace Reus.Unlock.Unlocks.EndGame
@@ -23,7 +20,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Great Dragonfruit"),
                 new NatureAssetUnlockable("Superior Dragonfruit"));
 
-            Achievement = Model.Achievements.GenesisEra;
+            Achievement = Model.Achievements.Genesis_Era;
         }
     }
 }

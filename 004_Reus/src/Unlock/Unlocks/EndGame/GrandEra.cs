@@ -15,7 +15,7 @@ internal class GrandEra : Unlockable<EndGameUnlockCondition>
         // above Great Era's 3500.
         Condition = new EvaluationCondition(planet => planet.Prosperity >= 5000);
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Sunflower"));
-        Achievement = Achievements.GrandEra;
+        Achievement = Achievements.Grand_Era;
     }
 }
 }

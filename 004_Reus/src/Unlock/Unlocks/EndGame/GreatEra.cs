@@ -14,7 +14,7 @@ internal class GreatEra : Unlockable<EndGameUnlockCondition>
         // Planet prosperity of at least 3500, between Fantastic Era's 1600 and Grand Era's 5000.
         Condition = new EvaluationCondition(planet => planet.Prosperity >= 3500);
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Moose"));
-        Achievement = Achievements.GreatEra;
+        Achievement = Achievements.Great_Era;
     }
 }
 }

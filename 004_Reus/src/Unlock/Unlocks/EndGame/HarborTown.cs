@@ -5,19 +5,13 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Reus.Model;
-using Reus.Utility;
 using Reus.Actions;
 using Reus.Settings.Model;
 using Reus.Unlock.Unlocks;
 using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
-using Reus.Unlock.Unlockables.CheatCommands;
-using Reus.Unlock.Unlockables.PlanetEffects;
 
-using QuaviBex.Graphics.Assets;
-using QuaviBex.Lib.VisualEffects;
-using QuaviBex.Lib.VisualEffects.Filters;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -34,14 +28,14 @@ namespace Reus.Unlock.Unlocks.EndGame
             // civilization's Reach, twice FishingVillage's four.
             Condition = new EvaluationCondition(
                 planet => planet.Civilizations.Any(c => c.Propsperity >= 400f
-                    && c.Reach.Count(p => p.Type == PatchType.Coast) >= 8));
+                    && c.Reach.Count(p => p.Type == PatchType.Ocean) >= 8));
 
             // The reward is the plain and the Great form of Anglerfish.
             ActualUnlockable = new UnlockablesCollection(
                 new NatureAssetUnlockable("Anglerfish"),
                 new NatureAssetUnlockable("Great Anglerfish"));
 
-            Achievement = Achievements.Historic_Places_I;
+            Achievement = Achievements.Harbor_Town;
         }
     }
 }

@@ -4,19 +4,13 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Reus.Model;
-using Reus.Utility;
 using Reus.Actions;
 using Reus.Settings.Model;
 using Reus.Unlock.Unlocks;
 using Reus.Unlock.UnlockConditions;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Unlock.Unlockables;
-using Reus.Unlock.Unlockables.CheatCommands;
-using Reus.Unlock.Unlockables.PlanetEffects;
 
-using QuaviBex.Graphics.Assets;
-using QuaviBex.Lib.VisualEffects;
-using QuaviBex.Lib.VisualEffects.Filters;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -35,15 +29,15 @@ namespace Reus.Unlock.Unlocks.EndGame
             Condition = new EvaluationCondition(
                 planet => planet.Civilizations.Any(c => c.Propsperity >= 250f
                     && !c.GetReach(0).Any(p => p.HasSpecialAsset
-                        && (p.SpecialAsset.AssetType == NatureAssetType.Mineral
-                            || p.SpecialAsset.AssetType == NatureAssetType.Plant))));
+                        && (p.SpecialAsset.AssetType == NatureAssetType.Mines
+                            || p.SpecialAsset.AssetType == NatureAssetType.Flora))));
 
             // The reward is the plain and the Great form of Coyote.
             ActualUnlockable = new UnlockablesCollection(
                 new NatureAssetUnlockable("Coyote"),
                 new NatureAssetUnlockable("Great Coyote"));
 
-            Achievement = Achievements.Unlock_Hunter_Community;
+            Achievement = Achievements.Hunter_Community;
         }
     }
 }

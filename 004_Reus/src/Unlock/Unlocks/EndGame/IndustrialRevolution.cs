@@ -16,7 +16,7 @@ internal class IndustrialRevolution : Unlockable<EndGameUnlockCondition>
         // threshold.
         Condition = new EvaluationCondition(planet => planet.Civilizations.Sum(c => c.Technology) >= 2000);
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Oil"));
-        Achievement = Achievements.IndustrialRevolution;
+        Achievement = Achievements.Industrial_Revolution;
     }
 }
 }

@@ -15,7 +15,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // to trigger.
             Condition = new ProjectCompletedCondition("Island Town");
             Achievement =
-                Model.Achievements.LordsOfTheSea;
+                Model.Achievements.Lords_Of_The_Sea;
         }
     }
 }

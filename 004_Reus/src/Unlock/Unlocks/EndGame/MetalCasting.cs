@@ -14,7 +14,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // to this unlock.
             Condition = new ProjectCompletedCondition("Toolshop");
             Achievement =
-                Model.Achievements.MetalCasting;
+                Model.Achievements.Metal_Casting;
         }
     }
 }

@@ -12,11 +12,11 @@ internal class ModernAgriculture : Unlockable<EndGameUnlockCondition>
     /// </summary>
     public ModernAgriculture() : base("Modern Agriculture")
     {
-        // One civilization with at least 1500 prosperity and no Regular4 special asset in
+        // One civilization with at least 1500 prosperity and no mineral special asset in
         // GetReach(0) is enough to unlock.
-        Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1500f && !c.GetReach(0).Any(p => p.HasSpecialAsset && p.SpecialAsset.AssetType == NatureAssetType.Regular4)));
+        Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1500f && !c.GetReach(0).Any(p => p.HasSpecialAsset && p.SpecialAsset.AssetType == NatureAssetType.Mines)));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Bear"));
-        Achievement = Achievements.ModernAgriculture;
+        Achievement = Achievements.Modern_Agriculture;
     }
 }
 }

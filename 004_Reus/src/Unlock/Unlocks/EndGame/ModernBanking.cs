@@ -16,7 +16,7 @@ internal class ModernBanking : Unlockable<EndGameUnlockCondition>
         // 2000.
         Condition = new EvaluationCondition(planet => planet.Civilizations.Sum(c => c.Wealth) >= 2000);
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Bobcat"));
-        Achievement = Achievements.ModernBanking;
+        Achievement = Achievements.Modern_Banking;
     }
 }
 }

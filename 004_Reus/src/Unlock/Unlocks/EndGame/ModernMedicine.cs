@@ -14,7 +14,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // Completing an "Apothecary" project grants this achievement; no asset is attached to
             // this unlock.
             Condition = new ProjectCompletedCondition("Apothecary");
-            Achievement = Model.Achievements.ModernMedicine;
+            Achievement = Model.Achievements.Modern_Medicine;
         }
     }
 }

@@ -12,11 +12,11 @@ internal class ModernPhysics : Unlockable<EndGameUnlockCondition>
     /// </summary>
     public ModernPhysics() : base("Modern Physics")
     {
-        // Any one civilization must reach 1500 prosperity without a Regular2 special asset among
+        // Any one civilization must reach 1500 prosperity without an animal special asset among
         // the patches returned by GetReach(0).
-        Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1500f && !c.GetReach(0).Any(p => p.HasSpecialAsset && p.SpecialAsset.AssetType == NatureAssetType.Regular2)));
+        Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1500f && !c.GetReach(0).Any(p => p.HasSpecialAsset && p.SpecialAsset.AssetType == NatureAssetType.Animals)));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Rubber Tree"));
-        Achievement = Achievements.ModernPhysics;
+        Achievement = Achievements.Modern_Physics;
     }
 }
 }

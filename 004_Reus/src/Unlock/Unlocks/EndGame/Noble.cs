@@ -16,9 +16,7 @@ internal class Noble : Unlockable<EndGameUnlockCondition>
         // ApathyRR of at least 200.
         Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1000 && c.ApathyRR >= 200));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Bighorn"));
-        // The achievement field is set to Achievements.MArs, which differs from the class name
-        // Noble.
-        Achievement = Achievements.MArs;
+        Achievement = Achievements.Noble;
     }
 }
 }

@@ -16,7 +16,7 @@ internal class NuclearEnergy : Unlockable<EndGameUnlockCondition>
         // Revolution's planet-wide sum.
         Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Technology >= 1000));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Uranium"));
-        Achievement = Achievements.NuclearEnergy;
+        Achievement = Achievements.Nuclear_Energy;
     }
 }
 }

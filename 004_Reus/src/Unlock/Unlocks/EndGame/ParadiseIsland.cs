@@ -17,7 +17,7 @@ internal class ParadiseIsland : Unlockable<EndGameUnlockCondition>
         // eight of them and 1000 prosperity.
         Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1000 && c.Reach.Count(p => p.Type == PatchType.SmallIsland) >= 8));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("White Shark"));
-        Achievement = Achievements.ParadiseIsland;
+        Achievement = Achievements.Paradise_Island;
     }
 }
 }

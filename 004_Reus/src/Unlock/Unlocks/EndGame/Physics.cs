@@ -20,7 +20,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                     civ.Propsperity >= 150.0f &&
                     !civ.GetReach(0).Any((p) =>
                         p.HasSpecialAsset &&
-                        p.SpecialAsset.AssetType == Model.NatureAssetType.Mineral )));
+                        p.SpecialAsset.AssetType == Model.NatureAssetType.Mines )));
 
             ActualUnlockable = new UnlockablesCollection(
                 new NatureAssetUnlockable("Iron"),

@@ -15,7 +15,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // can never be granted.
             Condition = new ProjectCompletedCondition("Opera");
             Achievement =
-                Model.Achievements.PinnacleOfCulture;
+                Model.Achievements.Pinnacle_Of_Culture;
         }
     }
 }

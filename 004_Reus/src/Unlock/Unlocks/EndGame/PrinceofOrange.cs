@@ -16,7 +16,7 @@ internal class PrinceofOrange : Unlockable<EndGameUnlockCondition>
         // unlock; compare Overgrowth's planet-wide sum.
         Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Population >= 1000));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Orange Tree"));
-        Achievement = Achievements.PrinceofOrange;
+        Achievement = Achievements.Prince_of_Orange;
     }
 }
 }

@@ -14,7 +14,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // "Mad Scientist" must match the project's name exactly, including the space; the
             // achievement is the only reward.
             Condition = new ProjectCompletedCondition("Mad Scientist");
-            Achievement = Model.Achievements.QuestionableEthics;
+            Achievement = Model.Achievements.Questionable_Ethics;
         }
     }
 }

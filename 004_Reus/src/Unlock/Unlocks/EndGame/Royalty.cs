@@ -13,8 +13,8 @@ internal class Royalty : Unlockable<EndGameUnlockCondition>
     public Royalty() : base("Royalty")
     {
         // Same shape as ModernPhysics, but the asset type that must be absent from GetReach(0) is
-        // Regular1.
-        Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1500f && !c.GetReach(0).Any(p => p.HasSpecialAsset && p.SpecialAsset.AssetType == NatureAssetType.Regular1)));
+        // Flora.
+        Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1500f && !c.GetReach(0).Any(p => p.HasSpecialAsset && p.SpecialAsset.AssetType == NatureAssetType.Flora)));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Ruby"));
         Achievement = Achievements.Royalty;
     }

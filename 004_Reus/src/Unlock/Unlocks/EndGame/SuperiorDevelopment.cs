@@ -14,9 +14,9 @@ internal class SuperiorDevelopment : Unlockable<EndGameUnlockCondition>
     public SuperiorDevelopment() : base("Superior Development")
     {
         // One succeeded challenge of level four or higher unlocks this; First World asks for two.
-        Condition = new EvaluationCondition(planet => planet.Challenges.Any(c => c.Description.Level >= 4 && c.State == CivChallengeState.Successed));
+        Condition = new EvaluationCondition(planet => planet.Challenges.Any(c => c.Description.Level >= 4 && c.State == CivChallengeState.Success));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Panda"));
-        Achievement = Achievements.SuperiorDevelopment;
+        Achievement = Achievements.Superior_Development;
     }
 }
 }

@@ -16,7 +16,7 @@ internal class SuperiorVitality : Unlockable<EndGameUnlockCondition>
         // civilizations does not count.
         Condition = new EvaluationCondition(planet => planet.Civilizations.Any(civ => civ.Population >= 300 && civ.Technology >= 300 && civ.Wealth >= 300));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Cardon Cactus"));
-        Achievement = Achievements.SuperiorVitality;
+        Achievement = Achievements.Superior_Vitality;
     }
 }
 }

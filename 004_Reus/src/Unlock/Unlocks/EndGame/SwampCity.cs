@@ -6,9 +6,6 @@ using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Unlock.Unlockables;
 using Reus.Unlock.UnlockConditions.EndGame;
-using Reus.Resources;
-using Reus.Controller.NatureAssets.Carrier;
-using Reus.Model.NatureAssets;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -24,7 +21,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Komodo Dragon"),
                 new NatureAssetUnlockable("Great Komodo Dragon"));
 
-            Achievement = Model.Achievements.SwampCity;
+            Achievement = Model.Achievements.Swamp_City;
         }
     }
 }

@@ -6,9 +6,6 @@ using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Unlock.Unlockables;
 using Reus.Unlock.UnlockConditions.EndGame;
-using Reus.Resources;
-using Reus.Controller.NatureAssets.Carrier;
-using Reus.Model.NatureAssets;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -25,7 +22,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Great White Willow"),
                 new NatureAssetUnlockable("Superior White Willow"));
 
-            Achievement = Model.Achievements.SwampTribe;
+            Achievement = Model.Achievements.Swamp_Tribe;
         }
     }
 }

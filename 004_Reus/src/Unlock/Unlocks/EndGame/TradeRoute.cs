@@ -14,7 +14,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // Completing a "Market" project grants this achievement; there is no asset in this
             // unlock.
             Condition = new ProjectCompletedCondition("Market");
-            Achievement = Model.Achievements.TradeRoute;
+            Achievement = Model.Achievements.Trade_Route;
         }
     }
 }

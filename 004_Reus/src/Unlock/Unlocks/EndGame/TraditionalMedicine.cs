@@ -13,7 +13,7 @@ namespace Reus.Unlock.Unlocks.EndGame
         {
             // Fires on a completed "Druid" project; the name must match exactly to trigger.
             Condition = new ProjectCompletedCondition("Druid");
-            Achievement = Model.Achievements.TraditionalMedicine;
+            Achievement = Model.Achievements.Traditional_Medicine;
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             ActualUnlockable = new UnlockablesCollection(
                 new NatureAssetUnlockable("Blueberry"));
 
-            Achievement = Model.Achievements.Tutorial1;
+            Achievement = Model.Achievements.Tutorial_1;
         }
     }
 }

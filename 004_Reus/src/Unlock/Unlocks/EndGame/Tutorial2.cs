@@ -4,8 +4,6 @@ using Reus.Unlock;
 using Reus.Model;
 using Reus.Unlock.Unlockables;
 using Reus.Unlock.UnlockConditions.EndGame;
-using Reus.Unlock.UnlockConditions.UnlockTriggers;
-using Reus.Model.Requests;
 using Game;
 
 namespace Reus.Unlock.Unlocks.EndGame
@@ -20,7 +18,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             ActualUnlockable = new UnlockablesCollection(
                 new NatureAssetUnlockable("Tomato"));
 
-            Achievement = Model.Achievements.Tutorial2;
+            Achievement = Model.Achievements.Tutorial_2;
         }
     }
 }

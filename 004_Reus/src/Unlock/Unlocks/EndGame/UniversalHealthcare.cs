@@ -14,7 +14,7 @@ namespace Reus.Unlock.Unlocks.EndGame
             // Only the "Hospital" project counts; the string must match the project name exactly
             // for the condition to fire.
             Condition = new ProjectCompletedCondition("Hospital");
-            Achievement = Model.Achievements.UniversalHealthcare;
+            Achievement = Model.Achievements.Universal_Healthcare;
         }
     }
 }

@@ -3,9 +3,6 @@ using Reus.Unlock.UnlockConditions.InGame;
 using Reus.Unlock;
 using Reus.Model;
 using Reus.Unlock.Unlockables;
-using Reus.Resources;
-using Reus.Controller.NatureAssets.Carrier;
-using Reus.Model.NatureAssets;
 using Reus.Unlock.UnlockConditions.EndGame;
 
 namespace Reus.Unlock.Unlocks.EndGame
@@ -22,7 +19,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Cherry Tree"),
                 new NatureAssetUnlockable("Great Cherry Tree"));
 
-            Achievement = Model.Achievements.VibrantEra;
+            Achievement = Model.Achievements.Vibrant_Era;
         }
     }
 }

@@ -16,7 +16,7 @@ internal class ViolentVictory : Unlockable<EndGameUnlockCondition>
         // civilizations count the same as twelve held by one.
         Condition = new EvaluationCondition(planet => planet.Civilizations.Sum(c => c.WarMarks.Count()) >= 12);
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Crocodile"));
-        Achievement = Achievements.ViolentVictory;
+        Achievement = Achievements.Violent_Victory;
     }
 }
 }

@@ -5,9 +5,6 @@ using Reus.Unlock;
 using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Unlock.Unlockables;
-using Reus.Resources;
-using Reus.Controller.NatureAssets.Carrier;
-using Reus.Model.NatureAssets;
 using Reus.Unlock.UnlockConditions.EndGame;
 
 namespace Reus.Unlock.Unlocks.EndGame

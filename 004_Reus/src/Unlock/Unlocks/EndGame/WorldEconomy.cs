@@ -7,9 +7,6 @@ using Reus.Model;
 using Reus.Unlock.Unlockables;
 using Reus.Unlock.UnlockConditions.EndGame;
 using Reus.Model.Civilizations.Challenges;
-using Reus.Resources;
-using Reus.Controller.NatureAssets.Carrier;
-using Reus.Model.NatureAssets;
 
 namespace Reus.Unlock.Unlocks.EndGame
 {
@@ -29,7 +26,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                 new NatureAssetUnlockable("Tea Plant"),
                 new NatureAssetUnlockable("Great Tea Plant"));
 
-            Achievement = Model.Achievements.WorldEconomy;
+            Achievement = Model.Achievements.World_Economy;
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Reus.Settings.Model
 		{
 			// Relies on the enum ordering: only specializations declared after _ASPECT_STEP3 count
 			// as special, which also turns on genes and sole patch ownership.
-			get { return this.Specialization > AssetSpecialization._ASPECT_STEP3 ; }
+			get { return this.Specialization > AssetSpecialization.NoneLarge ; }
 		}
 		
 		/// <summary>

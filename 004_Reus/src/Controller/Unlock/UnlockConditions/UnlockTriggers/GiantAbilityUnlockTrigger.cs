@@ -10,5 +10,12 @@ namespace Reus.Controller.Unlock.UnlockConditions.UnlockTriggers
     {
         protected readonly Giant Giant;
         protected readonly Settings.Model.Ability GiantAbility;
+
+        public GiantAbilityUnlockTrigger(UserActionPump pump, Giant giant, Settings.Model.Ability giantAbility)
+            : base(pump, a => a.Giant == giant && a.AbilityDescription.Ability == giantAbility)
+        {
+            Giant = giant;
+            GiantAbility = giantAbility;
+        }
     }
 }

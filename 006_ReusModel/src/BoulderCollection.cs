@@ -1,0 +1,16 @@
+using System.Collections.ObjectModel;
+
+namespace Reus.Model
+{
+    public class BoulderCollection : ObservableCollection<Boulder>
+    {
+        private readonly Planet planet;
+
+        public Planet Planet { get { return planet; } }
+
+        public BoulderCollection(Planet planet)
+        {
+            this.planet = planet;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Reus.Model.Giants;
+
+namespace Reus.Model.Buffs
+{
+    /// <summary>
+    /// A buff held by a giant, in its Buffs.
+    /// </summary>
+    public interface IGiantBuff : ITargetedBuff<Giant>
+    {
+    }
+}

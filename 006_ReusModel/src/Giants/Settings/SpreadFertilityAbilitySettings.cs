@@ -1,0 +1,6 @@
+namespace Reus.Model.Giants.Settings
+{
+    internal class SpreadFertilityAbilitySettings : AbilitySettings
+    {
+    }
+}

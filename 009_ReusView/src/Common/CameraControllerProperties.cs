@@ -1,0 +1,8 @@
+namespace Reus.View.Common
+{
+	public enum CameraControllerProperties
+	{
+		CameraPosition,
+		CameraZoom
+	}
+}
