@@ -96,9 +96,9 @@ namespace Reus.View.Nature {
             patch.PropertyChanged[PatchProperties.Type] += OnPatchTypeChanged;
             patch.Previous.PropertyChanged[PatchProperties.Type] += OnNeighborTypeChanged;
             patch.Next.PropertyChanged [PatchProperties.Type] += OnNeighborTypeChanged;
-            patch.PropertyChanged[PatchProperties.PatchColor] += OnPatchTypeChanged;
+            patch.PropertyChanged[PatchProperties.TintColor] += OnPatchTypeChanged;
             patch.PropertyChanged[PatchProperties.InOcean] += OnPatchTypeChanged;
-            patch.PropertyChanged[PatchProperties.PatchElevation] += OnPatchElevationChanged;
+            patch.PropertyChanged[PatchProperties.Elevation] += OnPatchElevationChanged;
             patch.Triggered += OnTriggered;
             patch.PropertyChanged[PatchProperties.AmbassadorCrit] += AmbassadorUpgradeChanged;
 

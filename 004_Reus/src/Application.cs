@@ -164,7 +164,7 @@ namespace Reus
             loadingComponent.Add(new LoadContentItem<Reus.View.Nature.Mines.MineVisualDescriptionDatabase>(this.Content, "Settings/View/Mines"));
             loadingComponent.Add(new LoadContentItem<Reus.View.Nature.Mines.MineVisualDescriptionDatabase>(this.Content, "Settings/View/Mines"));
             loadingComponent.Add(new LoadContentItem<Dictionary<string, string>>(this.Content, "Settings/View/DevNameToVisual"));
-            loadingComponent.Add(new LoadContentItem<Reus.View.Settings.ThoughtSchedulerSettings>(this.Content, "Settings/View/Thoughts"));
+            loadingComponent.Add(new LoadContentItem<Reus.Settings.View.ThoughtSchedulerSettings>(this.Content, "Settings/View/Thoughts"));
             loadingComponent.Add(new LoadContentItem<global::Game.Settings.Grammar.Ruleset>(this.Content, "Settings/Controller/NameGenerator/Wars"));
             loadingComponent.Add(new LoadContentItem<global::Game.Settings.Grammar.Ruleset>(this.Content, "Settings/Controller/NameGenerator/CityNames"));
 
@@ -557,7 +557,7 @@ namespace Reus
                 // The cursor texture is loaded before any loading screen, since the cursor is
                 // needed at once.
                 var cursor_nocircle = this.Content.Load<Texture2D>("Textures/Cursors/cursor_nocircle_white");
-                this.DefaultCursor = MouseCursor.FromTexture2D(cursor_nocircle, CursorManager.CursorHotspot.X, CursorManager.CursorHotspot.Y);
+                this.DefaultCursor = CursorManager.CreateCursor(cursor_nocircle, CursorManager.CursorHotspot.X, CursorManager.CursorHotspot.Y);
                 Mouse.SetCursor(this.DefaultCursor);
             }
             // The OS cursor is shown in both cases: the custom one when fancy mouse is enabled,

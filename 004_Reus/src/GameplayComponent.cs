@@ -182,9 +182,10 @@ namespace Reus
 
             this.controller.Update(gameTime);
 
-            // An era ends when its time runs out; a tutorial or a lost game when the gameplay says
-            // it is finished. Either shows the end-game menu once.
-            if (!this.endGameShown && (this.controller.Gameplay.TutorialFinished || (this.planet.HasTimeLimit && this.planet.GameTime >= this.planet.TimeLimit)))
+            // An era ends when the minute the interface counts down after its time limit is over;
+            // a tutorial or a lost game when the gameplay says it is finished. Either shows the
+            // end-game menu once.
+            if (!this.endGameShown && (this.controller.Gameplay.TutorialFinished || (this.planet.HasTimeLimit && this.planet.GameTime >= this.planet.TimeLimit + TimeSpan.FromMinutes(1))))
             {
                 this.endGameShown = true;
                 this.menu.ShowEndGameMenu(this.planet, this.tutorialIndex);

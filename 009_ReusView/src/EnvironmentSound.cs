@@ -38,11 +38,11 @@ namespace Reus.View
 			this.soundScapes[(int)PatchType.Desert] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/DesertScape");
 			this.soundScapes[(int)PatchType.Forest] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/ForestScape");
 			this.soundScapes[(int)PatchType.Grass] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/FieldScape");
-			this.soundScapes[(int)PatchType.Hills] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/MountainScape");
-			this.soundScapes[(int)PatchType.Water] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/OceanScape");
+			this.soundScapes[(int)PatchType.Mountain] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/MountainScape");
+			this.soundScapes[(int)PatchType.Ocean] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/OceanScape");
 			this.soundScapes[(int)PatchType.Swamp] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/SwampScape");
 			// Ice shares the mountain instance, so that instance is updated twice per tick.
-			this.soundScapes[(int)PatchType.Ice] = this.soundScapes[(int)PatchType.Hills];
+			this.soundScapes[(int)PatchType.Ice] = this.soundScapes[(int)PatchType.Mountain];
 
 			foreach (SoundEventInstance s in this.soundScapes)
 			{

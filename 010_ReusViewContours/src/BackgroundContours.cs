@@ -76,9 +76,9 @@ namespace Reus.View.Contours
             foreach (var edge in BackBackgroundContour) {
                 // A patch counts as MTBS territory when it or either neighbour is MTBS, so the
                 // flattening below also covers the two adjoining edges.
-                var mtbs = surface.GetPatchUnsafe(edge.Index).Type == PatchType.MTBS ||
-                           surface.GetPatchUnsafe(edge.Previous.Index).Type == PatchType.MTBS ||
-                           surface.GetPatchUnsafe(edge.Next.Index).Type == PatchType.MTBS;
+                var mtbs = surface.GetPatchUnsafe(edge.Index).Type == PatchType.Ocean ||
+                           surface.GetPatchUnsafe(edge.Previous.Index).Type == PatchType.Ocean ||
+                           surface.GetPatchUnsafe(edge.Next.Index).Type == PatchType.Ocean;
                 if (mtbs) {
                     var contr = gameplayContour[edge.Index].Control;
                     // Keeps only the direction, so around MTBS patches the wave rides on sea level
@@ -104,9 +104,9 @@ namespace Reus.View.Contours
 
             foreach (var edge in BackDropContour)
             {
-                var mtbs = surface.GetPatchUnsafe(edge.Index).Type == PatchType.MTBS ||
-                           surface.GetPatchUnsafe(edge.Previous.Index).Type == PatchType.MTBS ||
-                           surface.GetPatchUnsafe(edge.Next.Index).Type == PatchType.MTBS;
+                var mtbs = surface.GetPatchUnsafe(edge.Index).Type == PatchType.Ocean ||
+                           surface.GetPatchUnsafe(edge.Previous.Index).Type == PatchType.Ocean ||
+                           surface.GetPatchUnsafe(edge.Next.Index).Type == PatchType.Ocean;
                 if (mtbs)
                 {
                     var contr = gameplayContour[edge.Index].Control;

@@ -144,7 +144,7 @@ namespace Reus.View.Contours
                                             {
                                                 var patch = surface[i];
                                                 SurfaceContourEdge edge = Contour[i];
-                                                if (patch.Type == PatchType.Normal && patch.Next.Type == PatchType.Normal) {
+                                                if (patch.Type != PatchType.Ocean && patch.Next.Type != PatchType.Ocean) {
                                                     // Pushes the shared end point between normal patches
                                                     // 0.1% inward on concave edges and outward on convex
                                                     // ones, slightly accentuating the bend.

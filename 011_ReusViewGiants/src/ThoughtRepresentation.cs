@@ -132,12 +132,12 @@ namespace Reus.View.Giants
         {
             switch (reason)
             {
-                case FailureReason.PlanetMaxTemperature:
+                case FailureReason.TooHot:
                     StartMissingAnimation();
 
                     return Content.LoadSwapable<Texture2D>("Textures/Icons/warm");
 
-                case FailureReason.PlanetMinTemperature:
+                case FailureReason.TooCold:
                     StartMissingAnimation();
 
                     return Content.LoadSwapable<Texture2D>("Textures/Icons/cold");
@@ -152,7 +152,7 @@ namespace Reus.View.Giants
 
                     return Content.LoadSwapable<Texture2D>("Textures/Icons/flora");
 
-                case FailureReason.PlanetSoilTypeConditions:
+                case FailureReason.IsNotPatchType:
                     StartMissingAnimation();
 
                     return Content.LoadSwapable<Texture2D>("Textures/Icons/fertility");

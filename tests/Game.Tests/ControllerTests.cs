@@ -69,7 +69,9 @@ namespace Game.Tests
 
         private static readonly Type GameType = typeof(PlanetController).Assembly.GetType("Reus.Game");
 
-        static ControllerTests()
+        private static readonly ModelSettings Model = NewModelSettings();
+
+        private static ModelSettings NewModelSettings()
         {
             var settings = (ModelSettings)RuntimeHelpers.GetUninitializedObject(typeof(ModelSettings));
             Set(Blueberry, "Requirements", new IAssetRequirement[0]);
@@ -81,19 +83,27 @@ namespace Game.Tests
             Set(mines, "DefinitionSerializer", new CategorizableCollection<MineDefinition>(new[] { Gold }));
             var animals = new AnimalDefinitionDatabase();
             Set(animals, "DefinitionSerializer", new CategorizableCollection<AnimalDefinition>());
-            var giants = Enum.GetValues(typeof(GiantType)).Cast<GiantType>().ToDictionary(t => t, t => new GiantSettings
+            var giants = Enum.GetValues(typeof(GiantType)).Cast<GiantType>().Distinct().ToDictionary(t => t, t => new GiantSettings
                 { BaseHP = 100, BaseSpeed = 20, GiantWidth = 1, AbilitySignature = Ability.CreateSwamp, AbilityRedSun = Ability.PlantFruitTree, AbilityRedMoon = Ability.RaiseMountain });
-            var civs = new CivilizationParameters { Growth = new GrowthParameters(), Nomad = new NomadParameters(), Housing = new HousingParameters(), Humanity = new HumanityParameters(),
-                GiantHunting = new GiantHuntingParameters(), War = new WarParameters(), Danger = new DangerParameters() };
-            foreach (var (name, value) in new (string, object)[] { ("PlanetParams", Handle(new Parameters { PatchSettings = new PatchSettings(), Flora = new FloraSettings() })),
+            var civs = new CivilizationParameters { Growth = new GrowthParameters { BaseHP = 100, IrresponsibilityCap = 100 }, Nomad = new NomadParameters(), Housing = new HousingParameters { StatMax = 1000 },
+                Humanity = new HumanityParameters(), GiantHunting = new GiantHuntingParameters(), War = new WarParameters { TruceTime = 30, HPBase = 10, Range = 1, SpeedBase = 1 }, Danger = new DangerParameters() };
+            var parameters = new Parameters { PatchSettings = new PatchSettings(), Flora = new FloraSettings(), CivilizationRadius = 2, MinimumReach = 1 };
+            foreach (var (name, value) in new (string, object)[] { ("PlanetParams", Handle(parameters)),
                 ("AspectParams", new AspectDefinitionDatabase()), ("MineDefinitions", mines), ("AnimalDefinitions", animals), ("FloraDefinitions", flora), ("GiantType2Settings", giants),
                 ("GiantAbilityParams", new GiantAbilityParameters()), ("AmbassadorDefinitions", new AmbassadorDefinitionDatabase()), ("CivParams", civs),
                 ("ChallengeDefinitions", new CivChallengeDefinitionDatabase()) })
                 Set(settings, name, value);
-            typeof(ModelSettings).GetProperty("Instance").SetValue(null, settings);
-            new AbilityReflectory(new AbilityContent());
+            return settings;
+        }
 
-            // The program's parts a session reads: the sound (the FMOD stand-in), unlock settings and hints off.
+        /// <summary>
+        /// The model's and the program's parts a session reads are process-wide, so each test sets them anew:
+        /// the sound (the FMOD stand-in), unlock settings and hints off.
+        /// </summary>
+        public ControllerTests()
+        {
+            typeof(ModelSettings).GetProperty("Instance").SetValue(null, Model);
+            new AbilityReflectory(new AbilityContent());
             var app = (Application)RuntimeHelpers.GetUninitializedObject(typeof(Application));
             Set(app, "AudioManager", new AudioManager("Audio/"));
             typeof(Application).GetProperty("Instance").SetValue(null, app);
@@ -101,6 +111,7 @@ namespace Game.Tests
             Set(controllerSettings, "UnlockSettings", Handle(new UnlockSettings()));
             typeof(ControllerSettings).GetProperty("Instance").SetValue(null, controllerSettings);
             new GlobalSettings().Hints.Hints = false;
+            planet = new Planet(new TokenDictionary(), true, GameMode.Freeplay, new GameSettings { PlanetSize = PlanetSize.Tiny });
         }
 
         private static AssetHandle<T> Handle<T>(T asset)
@@ -127,7 +138,7 @@ namespace Game.Tests
         /// <summary>
         /// A tiny planet taken as loaded, so the normal session starts without its scripted opening.
         /// </summary>
-        private readonly Planet planet = new Planet(new TokenDictionary(), true, GameMode.Freeplay, new GameSettings { PlanetSize = PlanetSize.Tiny });
+        private readonly Planet planet;
 
         private void Run(PlanetController controller, Giant giant, double seconds)
         {

@@ -60,8 +60,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// An era planet at the end of its 30 minutes; the model knows the two metals Booming Era
-        /// opens.
+        /// An era planet of 30 minutes at its end, a minute past the limit; the model knows the two
+        /// metals Booming Era opens.
         /// </summary>
         private static Planet EraPlanetAtItsEnd()
         {
@@ -89,7 +89,7 @@ namespace Game.Tests
 
             var planet = new Planet(new TokenDictionary(), false, GameMode.Era, new GameSettings { PlanetSize = PlanetSize.Tiny });
             planet.TimeLimit = TimeSpan.FromMinutes(30);
-            planet.GameTime = planet.TimeLimit;
+            planet.GameTime = planet.TimeLimit + TimeSpan.FromMinutes(1);
             return planet;
         }
 

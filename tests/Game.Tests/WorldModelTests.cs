@@ -129,14 +129,16 @@ namespace Game.Tests
             var outOfRange = Plant(planet, SpecialFlora("Far"), planet.Surface[13]);
             var source = Plant(planet, provider, planet.Surface[10]);
 
+            var synergy = source.RuleHandles.Single();
             Assert.Equal(3, inRange.Abundance.Value);
             Assert.Equal(0, outOfRange.Abundance.Value);
-            Assert.True(source.RuleHandles.Single().IsActive);
-            Assert.Equal(3, source.RuleHandles.Single().ProvidedBonusSet[BonusProperty.Food]);
+            Assert.True(synergy.IsActive);
+            Assert.Equal(3, synergy.ProvidedBonusSet[BonusProperty.Food]);
 
             source.Remove();
 
             Assert.Equal(0, inRange.Abundance.Value);
+            Assert.False(synergy.IsActive);
             Assert.Null(planet.Surface[10].SpecialAsset);
         }
 

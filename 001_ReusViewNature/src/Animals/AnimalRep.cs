@@ -45,7 +45,7 @@ namespace Reus.View.Nature.Animals
         {
             this.animal = animal;
             // Any change to Alive turns the animal over; the handler never checks the new value.
-            this.animal.PropertyChanged[MoveableProperties.Alive] += TurnUpsideDown;
+            this.animal.PropertyChanged[MoveableProperties.Dead] += TurnUpsideDown;
             this.animation = animation;
             this.Name = this.animal.SourceAsset.Definition.Name + ".Instance";
             float waterDepth = this.animal.SourceAsset.Definition.WaterDepth;

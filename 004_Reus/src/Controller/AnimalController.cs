@@ -179,7 +179,7 @@ namespace Reus.Controller
                     // gets the doubled speed. Animals already attacking are left alone, so the
                     // boost is added once per attack.
                     asset.Animals.Where(a => a.Behavior != null && a.Behavior.GetType() != typeof (AttackBehavior)).
-                        ToList().ForEach(a => { a.Behavior = new AttackBehavior(a, owner.Guys.Shuffle().First()); a.MaxSpeed.Add(panicSpeedBoost); });
+                        ToList().ForEach(a => { a.Behavior = new AttackBehavior(a, owner.Guys.Shuffle(RandomHelper.Random).First()); a.MaxSpeed.Add(panicSpeedBoost); });
                 }
 
                 // It's not hostile towards us anymore

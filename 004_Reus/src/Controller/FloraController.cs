@@ -287,7 +287,7 @@ namespace Reus.Controller {
             int lowestLevel = (int)distinctFloraAssets.Min(f => f.Level);
 
             FloraAsset assetToEvolve = distinctFloraAssets
-                .Where(f => (int)f.Level == lowestLevel).Shuffle()
+                .Where(f => (int)f.Level == lowestLevel).Shuffle(RandomHelper.Random)
                 .FirstOrDefault(a => a.Definition.Evolutions.Chance >= RandomHelper.NextFloat());
 
             if (assetToEvolve == null) {

@@ -350,7 +350,7 @@ namespace Reus.Controller
 			// yielding until the state changes.
 			while (wisdoms.State != CivChallengeState.Completed)
 			{
-				if (wisdoms.State == CivChallengeState.Failed)
+				if (wisdoms.State == CivChallengeState.Dead)
 				{
 					fadeAsync = Game.Show(
 						Localization.L.Get(LK.Tut2Dialogue6),
@@ -656,7 +656,7 @@ namespace Reus.Controller
 			// Same fail-and-restart handling as the granary challenge.
 			while (shrine.State != CivChallengeState.Completed)
 			{
-				if (shrine.State == CivChallengeState.Failed)
+				if (shrine.State == CivChallengeState.Dead)
 				{
 					fadeAsync = Game.Show(
 						Localization.L.Get(LK.Tut2Dialogue6),

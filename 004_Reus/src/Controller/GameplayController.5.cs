@@ -337,7 +337,7 @@ namespace Reus.Controller
             // A failed challenge shows the restart dialog and then calls Game.Restart. The loop
             // keeps yielding until the coroutine stops, so no further tutorial steps run after a
             // failure.
-            while (challenge1.State != CivChallengeState.Completed)
+            while (challenge1.State != CivChallengeState.Done)
             {
                 if (challenge1.State == CivChallengeState.Failed)
                 {
@@ -710,7 +710,7 @@ namespace Reus.Controller
             this.swampGiant.Abilities[AbilitySlot.R].IsEnabled = true;
             this.swampGiant.Abilities[AbilitySlot.V].IsEnabled = true;
 
-            while (challenge2.State != CivChallengeState.Completed)
+            while (challenge2.State != CivChallengeState.Done)
             {
                 if (challenge2.State == CivChallengeState.Failed)
                 {

@@ -112,7 +112,7 @@ namespace Reus.Controller
 				InitializeNormalGameplay();
 				// Assumes a SpeakTech giant exists on a new game. If none does, FirstOrDefault
 				// returns null and reading Patch throws.
-				Game.MoveCamera(planet.Giants.FirstOrDefault(g => g.Type == GiantType.SpeakTech).Patch, SetCameraTargetZoom.Towards, true, TimeSpan.FromSeconds(2.4f), null);
+				Game.MoveCamera(planet.Giants.FirstOrDefault(g => g.Type == GiantType.Ocean).Patch, SetCameraTargetZoom.Towards, true, TimeSpan.FromSeconds(2.4f), null);
 			}
 			// Yields one frame after the camera move so the camera target is set before any hint
 			// dialog can appear.
@@ -132,7 +132,7 @@ namespace Reus.Controller
 
 			var prosperity = planet.ProsperityLevel;
 
-			var speaktechAvailable = planet.Giants.FirstOrDefault(g => g.Type == GiantType.SpeakTech) != null;
+			var speaktechAvailable = planet.Giants.FirstOrDefault(g => g.Type == GiantType.Ocean) != null;
 
 			while (true)
 			{
@@ -174,7 +174,7 @@ namespace Reus.Controller
 					}
 					// Fires when an ongoing challenge is more than three quarters done. For
 					// example, with a Duration of 100, that means Progress above 75.
-					if (planet.Challenges.Any(c => c.Progress > c.Duration * 0.75 && c.State == CivChallengeState.ChallengeAccepted) && GlobalSettings.Instance.Hints.HintAspects && !awarenessOfChallengeAspects)
+					if (planet.Challenges.Any(c => c.Progress > c.Duration * 0.75 && c.State == CivChallengeState.Ongoing) && GlobalSettings.Instance.Hints.HintAspects && !awarenessOfChallengeAspects)
 					{
 						Game.Controller.IsGameplayPaused = true;
     						var box = Game.Show(HintHelper(LK.GENERAL_MESSAGE_INTRO_HINTS_ASPECT_CHALLENGE),
@@ -280,7 +280,7 @@ namespace Reus.Controller
 					{
 						// This warning's flag is local only. HintDoSomething is written but never
 						// read here, so the warning can come back in a later session.
-						if (!planet.Challenges.Any(c => c.State == CivChallengeState.ChallengeAccepted) && awarenessOfBG == false)
+						if (!planet.Challenges.Any(c => c.State == CivChallengeState.Ongoing) && awarenessOfBG == false)
 						{
 							Game.Controller.IsGameplayPaused = true;
 							var box = Game.Show(Localization.L.Get(LK.GENERAL_MESSAGE_INTRO_HINTS_NOTHINGTODO),

@@ -63,16 +63,19 @@ namespace Reus.Model.AssetRules
         }
 
         /// <summary>
-        /// Destroying the handles takes back every bonus they gave.
+        /// Destroying the handles takes back every bonus they gave; listeners see the set turn
+        /// inactive before it stops following the handles.
         /// </summary>
         public void Destroy()
         {
             foreach (var handle in handles)
             {
-                handle.ProvidedBonuses.Changed -= OnHandleBonusChanged;
                 handle.Destroy();
             }
-            isActive = false;
+            foreach (var handle in handles)
+            {
+                handle.ProvidedBonuses.Changed -= OnHandleBonusChanged;
+            }
         }
 
         private void OnHandleBonusChanged(object sender, EventArgs e)

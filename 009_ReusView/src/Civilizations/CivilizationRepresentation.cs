@@ -187,12 +187,12 @@ namespace Reus.View.Civilizations
             greedSound.Play();
 
             Model.PropertyChanged[CivilizationProperties.Propsperity] += OnProsperityChanged;
-            Model.PropertyChanged[CivilizationProperties.NumberOfGuys] += OnProsperityChanged;
+            Model.PropertyChanged[CivilizationProperties.Population] += OnProsperityChanged;
             Model.PropertyChanged[CivilizationProperties.SmileyFactor] += OnProsperityChanged;
 
             Model.PropertyChanged[CivilizationProperties.NumberOfPanicingGuys] += OnNumberOfPanicingGuysChanged;
 
-            Model.PropertyChanged[CivilizationProperties.Irresponsibility] += OnIrresponsibilityChanged;
+            Model.PropertyChanged[CivilizationProperties.Irrisponsibility] += OnIrresponsibilityChanged;
 
 
         }
@@ -209,10 +209,10 @@ namespace Reus.View.Civilizations
             this.cityHum.Stop();
             this.greedSound.Stop();
             Model.PropertyChanged[CivilizationProperties.Propsperity] -= OnProsperityChanged;
-            Model.PropertyChanged[CivilizationProperties.NumberOfGuys] -= OnProsperityChanged;
+            Model.PropertyChanged[CivilizationProperties.Population] -= OnProsperityChanged;
             Model.PropertyChanged[CivilizationProperties.SmileyFactor] -= OnProsperityChanged;
             Model.PropertyChanged[CivilizationProperties.NumberOfPanicingGuys] -= OnNumberOfPanicingGuysChanged;
-            Model.PropertyChanged[CivilizationProperties.Irresponsibility] -= OnIrresponsibilityChanged;
+            Model.PropertyChanged[CivilizationProperties.Irrisponsibility] -= OnIrresponsibilityChanged;
             UpdatePanicSound(true);
         }
 

@@ -184,9 +184,9 @@ namespace Reus.View.Civilizations
 
 				thoughtSprite.Visible = false;
 
-				model.PropertyChanged[GuyProperties.IsOnFire] += OnFireChanged;
+				model.PropertyChanged[GuyProperties.OnFire] += OnFireChanged;
 				model.PropertyChanged[GuyProperties.Thought] += OnThoughtChanged;
-				model.PropertyChanged[GuyProperties.Dying] += OnDied;
+				model.PropertyChanged[GuyProperties.Dead] += OnDied;
 
 				this.Model.EnteredMine += OnMineEnteredOrLeft;
 				this.Model.GatherFromPlant += OnGatherFromPlant;

@@ -57,11 +57,11 @@ namespace Reus.View.Civilizations
 			// Negative X scale mirrors the boat sheet; Tick flips it again by movement direction.
 			this.boatObject.SetValue(QuaviBex.Game2D.Spatial2D.ScalePropertyMeta, new Vector2(-0.8f, 0.8f));
 			// Initial visibility only; Tick rechecks the patch type every frame.
-			this.boatObject.SetValue(SpriteComponent.VisiblePropertyMeta, this.Model.Patch.Type == PatchType.Water);
+			this.boatObject.SetValue(SpriteComponent.VisiblePropertyMeta, this.Model.Patch.Type == PatchType.Ocean);
 			this.spriteObject.Children.Add(this.boatObject);
 
 
-			this.Model.PropertyChanged[GuyProperties.Died] += this.OnDied;
+			((Guy)this.Model).PropertyChanged[GuyProperties.Dead] += this.OnDied;
 		}
 
 		protected override void OnDied(object sender, PropertyChangedEventArgs<GuyProperties> e)
@@ -103,7 +103,7 @@ namespace Reus.View.Civilizations
 				this.CreateBattlecrieSound();
 
 			// Hook up all events
-			this.Model.PropertyChanged[MilitaryGuyProperties.Count] += this.OnArmySizeChanged;
+			this.Model.PropertyChanged[MilitaryGuyProperties.BatallionSize] += this.OnArmySizeChanged;
 			this.Model.PropertyChanged[MilitaryGuyProperties.IsAttacking] += this.OnIsAttackingChanged;
 
 
@@ -180,7 +180,7 @@ namespace Reus.View.Civilizations
 			// Stop boat animaiton
 			this.AnimationService.StopAnimation(this.boatObject.Properties.Get<TextureAtlasSprite>(TextureAtlasSpriteComponent.SpritePropertyMeta));
 			// Only the count handler is removed here; the IsAttacking handler stays subscribed.
-			this.Model.PropertyChanged[MilitaryGuyProperties.Count] -= this.OnArmySizeChanged;
+			this.Model.PropertyChanged[MilitaryGuyProperties.BatallionSize] -= this.OnArmySizeChanged;
 
 			if (this.marchingSound != null)
 				this.marchingSound.Stop();
@@ -195,7 +195,7 @@ namespace Reus.View.Civilizations
 		{
 			base.Tick(gameTime);
 
-			this.boatSprite.Visible = this.Model.Patch.Type == PatchType.Water;
+			this.boatSprite.Visible = this.Model.Patch.Type == PatchType.Ocean;
 
 			// Set boat-sprite direction
 			if (this.Model.Speed.X != 0)

@@ -114,13 +114,13 @@ namespace Reus.View.Civilizations
 
 			// Only HorizontalPosition changes are observed; Direction changes do not refresh the
 			// mirroring.
-			Model.PropertyChanged[NomadProperties.HorizontalPosition] += OnModelPropertyChanged;
+			Model.PropertyChanged[NomadProperties.Position] += OnModelPropertyChanged;
 		}
 
 		protected override void OnUnload()
 		{
 			// Unsubscribe so the model does not keep calling into an unloaded view.
-			Model.PropertyChanged[NomadProperties.HorizontalPosition] -= OnModelPropertyChanged;
+			Model.PropertyChanged[NomadProperties.Position] -= OnModelPropertyChanged;
 
 			base.OnUnload();
 		}
@@ -153,14 +153,14 @@ namespace Reus.View.Civilizations
 			// selects index 20. A value of exactly 1 would equal Count.
 			var patch = Model.GoalPatch.Planet.Surface [(int)(Model.HorizontalPosition * Model.GoalPatch.Planet.Surface.Count)];
 
-			if (patch.Type == Settings.Model.PatchType.Water && !isBoat) {
+			if (patch.Type == Settings.Model.PatchType.Ocean && !isBoat) {
 				
 				FadeInBoat (animationService, fadeTime);
 				FadeOutNomad (animationService, fadeTime);
 
 				isBoat = true;
 
-			} else if (patch.Type != Settings.Model.PatchType.Water && isBoat) {
+			} else if (patch.Type != Settings.Model.PatchType.Ocean && isBoat) {
 
 				FadeOutBoat (animationService, fadeTime);
 				FadeInNomad (animationService, fadeTime);

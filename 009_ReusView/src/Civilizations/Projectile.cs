@@ -276,13 +276,13 @@ namespace Reus.View.Civilizations
                         // none.
                         switch(this.giant.Type)
                         {
-                            case GiantType.Boulder:
+                            case GiantType.Rock:
                                 AttachPfx("giantimpact_rock");
                                 break;
-                            case GiantType.Polynome:
+                            case GiantType.Swamp:
                                 AttachPfx("giantimpact_swamp");
                                 break;
-                            case GiantType.AnasAssou:
+                            case GiantType.Ocean:
                                 AttachPfx("giantimpact_ocean");
                                 break;
                         }

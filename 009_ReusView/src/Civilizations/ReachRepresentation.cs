@@ -76,7 +76,7 @@ namespace Reus.View.Civilizations
 					case PatchType.Forest:
 						stringType = "Border/Forest_tower";
 						break;
-					case PatchType.SwampWater:
+					case PatchType.Swamp:
 						stringType = "Border/Swamp_tower_horizon";
 						break;
 					case PatchType.Desert:
@@ -91,7 +91,7 @@ namespace Reus.View.Civilizations
 					case PatchType.Forest:
 						stringType = "Border/Forest_bunker";
 						break;
-					case PatchType.SwampWater:
+					case PatchType.Swamp:
 						stringType = "Border/Swamp_bunker";
 						break;
 					case PatchType.Desert:
@@ -124,7 +124,7 @@ namespace Reus.View.Civilizations
 		{
 			base.OnUnload();
 			// Assumes OnLoad has run, since listenedPatch stays null until then.
-			listenedPatch.PropertyChanged[Reus.Model.PatchProperties.Civilization] -= InvalidateSprite;
+			listenedPatch.PropertyChanged[Reus.Model.PatchProperties.Owner] -= InvalidateSprite;
 		}
 		public void OnReachChanged()
 		{
@@ -134,10 +134,10 @@ namespace Reus.View.Civilizations
 			// Move the subscription to the new patch so only one patch at a time can trigger a
 			// redraw.
 			if (listenedPatch != null)
-				listenedPatch.PropertyChanged[Reus.Model.PatchProperties.Civilization] -= InvalidateSprite;
-			newPatch.PropertyChanged[Reus.Model.PatchProperties.Civilization] += InvalidateSprite;
+				listenedPatch.PropertyChanged[Reus.Model.PatchProperties.Owner] -= InvalidateSprite;
+			newPatch.PropertyChanged[Reus.Model.PatchProperties.Owner] += InvalidateSprite;
 			listenedPatch = newPatch;
-			bool newWaterStatus = newPatch.Type == PatchType.Water;
+			bool newWaterStatus = newPatch.Type == PatchType.Ocean;
 			// Skip the redraw when the water status has not changed; a patch's civilisation change
 			// still redraws through the subscription.
 			if (inWater != newWaterStatus)
@@ -151,7 +151,7 @@ namespace Reus.View.Civilizations
 		{
 			// The index is recomputed from the model, not taken from listenedPatch.
 			int patchIndex = Model.Center.Index + (this.Left ? Model.ReachLeft.Span : -Model.ReachRight.Span);
-			inWater = Model.Planet.Surface[patchIndex].Type == PatchType.Water;
+			inWater = Model.Planet.Surface[patchIndex].Type == PatchType.Ocean;
 			if (inWater)
 			{
 				borderObjectLand.Components.FindComponent<SpriteComponent>().Visible = false;

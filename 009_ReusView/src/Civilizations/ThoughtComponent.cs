@@ -95,21 +95,21 @@ namespace Reus.View.Civilizations
         {
             switch (thoughtType)
             {
-                case ThoughtType.FoodBad:
+                case ThoughtType.FoodEvil:
                     return "Textures/Icons/Thoughts/thought_food_evil";
-                case ThoughtType.FoodGood:
+                case ThoughtType.FoodHappy:
                     return "Textures/Icons/Thoughts/thought_food_happy";
-                case ThoughtType.HuntGood:
+                case ThoughtType.GiantHunt:
                     return "Textures/Icons/Thoughts/thought_gianthunt";
-                case ThoughtType.TechBad:
+                case ThoughtType.TechEvil:
                     return "Textures/Icons/Thoughts/thought_tech_evil";
-                case ThoughtType.TechGood:
+                case ThoughtType.TechHappy:
                     return "Textures/Icons/Thoughts/thought_tech_happy";
-                case ThoughtType.WarBad:
+                case ThoughtType.War:
                     return "Textures/Icons/Thoughts/thought_war";
-                case ThoughtType.WealthBad:
+                case ThoughtType.WealthEvil:
                     return "Textures/Icons/Thoughts/thought_wealth_evil";
-                case ThoughtType.WealthGood:
+                case ThoughtType.WealthHappy:
                     return "Textures/Icons/Thoughts/thought_wealth_happy";
             }
             // Thought types without an icon throw rather than showing nothing.

@@ -80,7 +80,7 @@ namespace Reus.View.Components
 			foreach (var patch in Surface) {
 				// Any patch height change marks the mesh stale; it is rebuilt lazily on the next
 				// Render, not inside the event.
-				patch.PropertyChanged[PatchProperties.Height] += (s, e) => dirty = true;
+				patch.PropertyChanged[PatchProperties.Elevation] += (s, e) => dirty = true;
 			}
 		}
 

@@ -94,7 +94,7 @@ namespace Reus.View.Giants.Forest
                 // just the basic footstep.
                 switch (this.Model.Patch.Surface[this.Model.Patch.Index + sign].Type)
                 {
-                    case PatchType.Sand:
+                    case PatchType.Desert:
                         modifierPath = "FootCrunch";
                         break;
                     case PatchType.Ocean:

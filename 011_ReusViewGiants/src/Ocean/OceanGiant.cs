@@ -72,7 +72,7 @@ namespace Reus.View.Giants.Ocean
                     case PatchType.Desert:
                         bypatchstring = "Desert";
                         break;
-                    case PatchType.Water:
+                    case PatchType.Ocean:
                         bypatchstring = "Water";
                         break;
                     case PatchType.Forest:

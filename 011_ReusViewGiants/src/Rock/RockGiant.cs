@@ -55,7 +55,7 @@ namespace Reus.View.Giants.Rock
                     case PatchType.Desert:
                         bypatchstring = "Desert";
                         break;
-                    case PatchType.Water:
+                    case PatchType.Ocean:
                         bypatchstring = "Water";
                         break;
                     case PatchType.Forest:
@@ -94,7 +94,7 @@ namespace Reus.View.Giants.Rock
                     case PatchType.Forest:
                         bypatchstring = "FootCrunch";
                         break;
-                    case PatchType.Water:
+                    case PatchType.Ocean:
                         bypatchstring = "Underwater";
                         break;
                 }

@@ -62,7 +62,7 @@ namespace Reus.View.Giants.Swamp
                     case PatchType.Desert:
                         bypatchstring = "Desert";
                         break;
-                    case PatchType.Water:
+                    case PatchType.Ocean:
                         bypatchstring = "Water";
                         break;
                     case PatchType.Forest:

@@ -44,7 +44,7 @@ namespace Reus.Controller.Civilizations
             // by 0 gives infinity or NaN, and the check fails.
             if (floraDatas.Any() && (float)Civilization.TaskList.OfType<RemoveFloraTask>().Count() / Civilization.Guys.Count < WorkForce)
             {
-                var nextFlora = floraDatas.Shuffle().First();
+                var nextFlora = floraDatas.Shuffle(QuaviBex.RandomHelper.Random).First();
                 // The plant is flagged before its task is queued, so that later scans skip it.
                 nextFlora.IsGettingRemoved = true;
                 CreateTask(new RemoveFloraTask(nextFlora));

@@ -75,7 +75,7 @@ namespace Reus.Controller.Civilizations
         {
             // One reaction is picked at random from the ability's list, and it replaces whatever
             // task the guy had.
-            var task = new ReactionTask(Planet, patch, guyReactions.Shuffle().First());
+            var task = new ReactionTask(Planet, patch, guyReactions.Shuffle(QuaviBex.RandomHelper.Random).First());
             guy.ReplaceTask(task);
         }
     }

@@ -109,7 +109,7 @@ namespace Reus.Controller.Civilizations
 				}
 			}
 
-			var currentChallenge = this.Civilization.Challenges.FirstOrDefault(c => c.State == CivChallengeState.ChallengeAccepted);
+			var currentChallenge = this.Civilization.Challenges.FirstOrDefault(c => c.State == CivChallengeState.WorkInProgress);
 
 			// add some building tasks
 			if (currentChallenge != null && !currentChallenge.Description.AllowedPatchTypes.Contains(PatchType.Ocean) && 
@@ -153,7 +153,7 @@ namespace Reus.Controller.Civilizations
 				if (hRatio < vRatio)
 				{
 					// Shuffling first makes ties on MaxHeight random among empty blocks.
-					block = this.GetEmptyBlocks().Shuffle().ArgMax(b => (int)b.MaxHeight);
+					block = this.GetEmptyBlocks().Shuffle(RandomHelper.Random).ArgMax(b => (int)b.MaxHeight);
 
 					if (block != null)
 					{

@@ -73,7 +73,7 @@ namespace Reus.Controller.Civilizations {
             // random city-centre patch, as a fraction of the planet's circumference.
             if (civ.WorkingGuys.Count() < Math.Min(civ.AllowedNoGuys, MaxGuysPerCity)) {
                 float prosperity = RandomHelper.NextFloat();
-                civ.Guys.Add(new Guy(civ, (civ.CityCenter.Shuffle().First().Index+RandomHelper.NextFloat())/planet.PlanetPatchCount, prosperity, false));
+                civ.Guys.Add(new Guy(civ, (civ.CityCenter.Shuffle(RandomHelper.Random).First().Index+RandomHelper.NextFloat())/planet.PlanetPatchCount, prosperity, false));
                 return;
             }
             // Sends idle, non-dedicated workers away until the count drops to 1.2 times (allowed +

@@ -83,7 +83,7 @@ namespace Reus.Controller.Giants {
 			giant.State = action.AbilityState;
 			// Only the ambassador pickup and Decomposition abilities leave the target position
 			// unchanged.
-			if (action.AbilityDescription.Ability != Settings.Model.Ability.PickupAmbassador && action.AbilityDescription.Ability != Settings.Model.Ability.Decomposition)
+			if (action.AbilityDescription.Ability != Settings.Model.Ability.PickupAmbassador && action.AbilityDescription.Ability != Settings.Model.Ability.Void)
 				giant.TargetPosition = action.Position;
 			// The ambassador records which giants are heading for it only when this giant accepts
 			// ambassadors.

@@ -41,7 +41,7 @@ namespace Reus.Controller.Civilizations.Policies
             {
                 // One candidate is chosen at random; an asset that is not a mine, animal source or
                 // flora creates no task.
-                var nature = attractors.Shuffle().First();
+                var nature = attractors.Shuffle(QuaviBex.RandomHelper.Random).First();
                 if (nature is MineAsset)
                 {
                     CreateTask(new CollectFromMineTask(nature as MineAsset));

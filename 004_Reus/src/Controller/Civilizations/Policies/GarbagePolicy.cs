@@ -44,7 +44,7 @@ namespace Reus.Controller.Civilizations.Policies
 				    this.Civilization.Junk.Count * 20 - 2)
 				{
 					// Retrieve junk
-					this.Civilization.Junk.Remove(this.Civilization.Junk.Shuffle().First());
+					this.Civilization.Junk.Remove(this.Civilization.Junk.Shuffle(RandomHelper.Random).First());
 				}
 			}
 		}

@@ -63,7 +63,7 @@ namespace Reus.Controller.Civilizations.Policies {
                         TimeToUpdate = Civilization.Planet.GameTime + TimeSpan.FromSeconds(0.5),
                         Damage = (float)(gameTime.ElapsedGameTime.TotalSeconds * (Civilization.HP / Civilization.MaxHP) * (parameters.DamageBase+parameters.DamageModifier*Civilization.CivilizationDefenseStrength))
                     };
-                    spear.TargetGuy = enemy.Group.Any() ? enemy.Group.Shuffle().First() : enemy;
+                    spear.TargetGuy = enemy.Group.Any() ? enemy.Group.Shuffle(RandomHelper.Random).First() : enemy;
                     Civilization.Spears.AddSpear(spear);
                     lastSpearTime = Civilization.Planet.GameTime;
                     Civilization.Spears.ThrowSpearAt(spear.TargetGuy.Position, null);

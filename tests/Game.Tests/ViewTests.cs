@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Microsoft.Xna.Framework;
+using QuaviBex.Content;
+using QuaviBex.Game;
+using QuaviBex.Game2D;
+using Reus.IO;
+using Reus.Model;
+using Reus.Model.Animals;
+using Reus.Model.Aspects;
+using Reus.Model.Civilizations;
+using Reus.Model.Flora;
+using Reus.Model.Mines;
+using Reus.Settings.Model;
+using Reus.Settings.View;
+using Reus.View.Common;
+using Reus.View.Contours;
+using Reus.View.Pickers;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ViewTests
+    {
+        #region Set up: a tiny planet, content read from memory, the view's internal classes
+
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        private static readonly Assembly View = typeof(ModelManager<,>).Assembly;
+
+        private static object New(string type, params object[] args)
+        {
+            return Activator.CreateInstance(View.GetType(type, true), Any, null, args, null);
+        }
+
+        private static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, Any).Invoke(target, args);
+        }
+
+        private static T Get<T>(object target, string property)
+        {
+            return (T)target.GetType().GetProperty(property, Any).GetValue(target);
+        }
+
+        private static T Set<T>(T target, string property, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetProperty(property, Any | BindingFlags.DeclaredOnly);
+                if (info != null && info.CanWrite)
+                {
+                    info.SetValue(target, value);
+                    return target;
+                }
+            }
+            throw new MissingMemberException(target.GetType().Name, property);
+        }
+
+        private static Planet NewPlanet()
+        {
+            var handle = (AssetHandle<Parameters>)Activator.CreateInstance(typeof(AssetHandle<Parameters>), Any, null, new object[] { "Parameters" }, null);
+            typeof(AssetHandle).GetField("asset", Any).SetValue(handle, new Parameters { CivilizationRadius = 2, MinimumReach = 1 });
+            var settings = (ModelSettings)RuntimeHelpers.GetUninitializedObject(typeof(ModelSettings));
+            Set(settings, "PlanetParams", handle);
+            Set(settings, "AspectParams", new AspectDefinitionDatabase());
+            Set(settings, "FloraDefinitions", new FloraAssetDefinitionDatabase());
+            Set(settings, "AnimalDefinitions", new AnimalDefinitionDatabase());
+            Set(settings, "MineDefinitions", new MineDefinitionDatabase());
+            Set(settings, "CivParams", new CivilizationParameters
+            {
+                Growth = new GrowthParameters { BaseHP = 100, IrresponsibilityCap = 100 },
+                Housing = new HousingParameters { StatMax = 1000 },
+                War = new WarParameters { TruceTime = 30, HPBase = 10, Range = 1, SpeedBase = 1 },
+            });
+            typeof(ModelSettings).GetProperty("Instance").SetValue(null, settings);
+            return new Planet(new TokenDictionary(), false, GameMode.Freeplay, new GameSettings { PlanetSize = PlanetSize.Tiny });
+        }
+
+        /// <summary>
+        /// Hands out the given settings objects by type, and a new default object for any other.
+        /// </summary>
+        private class MemoryContent : ReferencedContentManager
+        {
+            private readonly Dictionary<Type, object> assets;
+
+            public MemoryContent(params object[] assets)
+                : base(new GameServiceContainer(), "", new string[0])
+            {
+                this.assets = assets.ToDictionary(a => a.GetType());
+            }
+
+            public override T Load<T>(string assetName)
+            {
+                object asset;
+                return this.assets.TryGetValue(typeof(T), out asset) ? (T)asset : Activator.CreateInstance<T>();
+            }
+        }
+
+        private static readonly CameraSettings Camera = new CameraSettings { MinZoom = 2f, MaxZoom = 0.25f, PlanetLevel = 0.7f, ScrollSpeed = 0.1f, ParallaxSettings = new ParallaxSettings() };
+
+        private static PlanetContours Contours(Planet planet)
+        {
+            var contours = new PlanetContours(planet.Surface, new MemoryContent());
+            contours.ValidateContour();
+            return contours;
+        }
+
+        private static object CameraController(Planet planet, out CameraComponent camera)
+        {
+            var cameraObject = new GameObject();
+            cameraObject.Components.AddComponent(new Spatial2D());
+            cameraObject.Components.AddComponent(camera = new CameraComponent { LocalExtends = new Vector2(1000, 1000) });
+            cameraObject.Initialize(new GameEnvironment());
+            return New("Reus.View.CameraController", planet, new MemoryContent(Camera), cameraObject, Contours(planet).Contour);
+        }
+
+        public class LabelView : GameObject
+        {
+            public LabelView(string label)
+                : base(label)
+            {
+            }
+        }
+
+        #endregion
+
+        [Fact]
+        public void CameraMapsTheTopOfTheScreenOutwardAboveItsPlanetAngle()
+        {
+            CameraComponent camera;
+            var controller = CameraController(NewPlanet(), out camera);
+            Call(controller, "Update", TimeSpan.FromSeconds(0.1), TimeSpan.FromSeconds(0.1));
+
+            var centre = camera.ConvertToWorld(new Vector2(0.5f, 0.5f));
+            var top = camera.ConvertToWorld(new Vector2(0.5f, 0f));
+            float angle = Get<float>(controller, "PlanetAngle");
+            var outward = new Vector2((float)Math.Sin(angle), -(float)Math.Cos(angle));
+
+            Assert.True(top.Length() > centre.Length());
+            Assert.Equal(1f, Vector2.Dot(Vector2.Normalize(top - centre), outward), 3);
+        }
+
+        [Fact]
+        public void CameraZoomStaysWithinTheSettingsLimits()
+        {
+            CameraComponent camera;
+            var controller = CameraController(NewPlanet(), out camera);
+            var zoomLevel = controller.GetType().GetProperty("ZoomLevel");
+
+            zoomLevel.SetValue(controller, 5f);
+            Assert.Equal(1f, (float)zoomLevel.GetValue(controller));
+            Assert.Equal(Camera.MaxZoom, camera.Zoom, 4);
+
+            zoomLevel.SetValue(controller, 0f);
+            Assert.Equal(Camera.MinZoom, camera.Zoom, 4);
+        }
+
+        [Fact]
+        public void PatchPickerTurnsAClickOverAPatchIntoThatPatch()
+        {
+            var planet = NewPlanet();
+            var contours = Contours(planet);
+            var picker = new PatchPicker(contours, planet.Surface);
+            int index = planet.Surface.Count / 4;
+            float horizontal = (index + 0.5f) / planet.Surface.Count;
+            var click = Vector2.Lerp(contours.Underground.Humus.Evaluate(horizontal), contours.Contour.Evaluate(horizontal), 0.5f);
+
+            Assert.Same(planet.Surface[index], picker.GetObjectsAt(click).Single());
+            Assert.Empty(picker.GetObjectsAt(click * 10));
+        }
+
+        [Fact]
+        public void RepresentationMapFollowsItsModels()
+        {
+            var models = new ObservableCollection<string> { "forest" };
+            var map = new ModelManager<string, LabelView>(models);
+            map.Initialize(new GameEnvironment());
+
+            models.Add("ocean");
+            var ocean = map["ocean"];
+            Assert.Equal(new[] { "forest", "ocean" }, map.Select(v => v.Name).OrderBy(n => n));
+            Assert.True(ocean.IsLoaded);
+
+            models.Remove("ocean");
+            Assert.False(ocean.IsLoaded);
+            Assert.Equal(new[] { "forest" }, map.Select(v => v.Name));
+        }
+
+        [Fact]
+        public void ColorGradingHistogramRanksThePatchTypesInView()
+        {
+            var planet = NewPlanet();
+            var patches = planet.Surface.Take(3).ToArray();
+            patches[0].DebugLockPatchType(PatchType.Desert);
+            patches[1].DebugLockPatchType(PatchType.Forest);
+            patches[2].DebugLockPatchType(PatchType.Forest);
+
+            var histogram = New("Reus.View.ColorGrading.PatchHistogram");
+            Call(histogram, "Initialize", new object[] { patches });
+            Call(histogram, "Normalize");
+            Call(histogram, "Sort");
+
+            var ranked = Get<Array>(histogram, "Histogram").Cast<object>().Take(2).ToArray();
+            Assert.Equal(PatchType.Forest, Get<PatchType>(ranked[0], "Key"));
+            Assert.Equal(2f / 3f, Get<float>(ranked[0], "Val"), 4);
+            Assert.Equal(PatchType.Desert, Get<PatchType>(ranked[1], "Key"));
+            Assert.Equal(1f / 3f, Get<float>(ranked[1], "Val"), 4);
+        }
+    }
+}
