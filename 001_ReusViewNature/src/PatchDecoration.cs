@@ -28,7 +28,7 @@ namespace Reus.View.Nature {
         private readonly Patch patch;
         private AudioManager audioManager;
         private GameObject upgrade;
-        private Settings.Model.PatchType lastType = Settings.Model.PatchType.Undefined;
+        private Settings.Model.PatchType lastType = Settings.Model.PatchType.NumPatchTypes;
         private PatchType oldPatchTypePrevious;
         private PatchType oldPatchTypeNext;
 
@@ -97,10 +97,9 @@ namespace Reus.View.Nature {
             patch.Previous.PropertyChanged[PatchProperties.Type] += OnNeighborTypeChanged;
             patch.Next.PropertyChanged [PatchProperties.Type] += OnNeighborTypeChanged;
             patch.PropertyChanged[PatchProperties.TintColor] += OnPatchTypeChanged;
-            patch.PropertyChanged[PatchProperties.InOcean] += OnPatchTypeChanged;
             patch.PropertyChanged[PatchProperties.Elevation] += OnPatchElevationChanged;
             patch.Triggered += OnTriggered;
-            patch.PropertyChanged[PatchProperties.AmbassadorCrit] += AmbassadorUpgradeChanged;
+            patch.PropertyChanged[PatchProperties.AmbassadorLevelUpgrade] += AmbassadorUpgradeChanged;
 
             // An upgrade that already exists at construction must be shown now, because the
             // AmbassadorCrit event only fires on later changes.
@@ -145,13 +144,13 @@ namespace Reus.View.Nature {
 
 
             switch (patch.AmbassadorLevelUpgrade) {
-                case AmbassadorLevelUpgrade.SpeedDamageBoosted:
+                case AmbassadorLevelUpgrade.Red:
                     upgrade.SetValue(SpriteComponent.TintColorPropertyMeta, Color.Red);
                     break;
-                case AmbassadorLevelUpgrade.SizePopulationBoosted:
+                case AmbassadorLevelUpgrade.Blue:
                     upgrade.SetValue(SpriteComponent.TintColorPropertyMeta, Color.Blue);
                     break;
-                case AmbassadorLevelUpgrade.ResistanceRangeBoosted:
+                case AmbassadorLevelUpgrade.Yellow:
                     upgrade.SetValue(SpriteComponent.TintColorPropertyMeta, Color.Yellow);
                     break;
                 default:
@@ -268,7 +267,7 @@ namespace Reus.View.Nature {
                 );
             }
 
-            if (patch.Type == Settings.Model.PatchType.Mine) {
+            if (patch.Type == Settings.Model.PatchType.Wasteland) {
                 if (!patch.IsCityCenter) {
                     DropDecals(new[] {
                         "Whites/decals_08",
@@ -311,7 +310,7 @@ namespace Reus.View.Nature {
                 }, DecorationType.SurfaceMask, new LocalRandomAmount( 0, 1f/3f ), MScale * 0.9f, 0.25f);
             }
 
-            if (patch.Type == Settings.Model.PatchType.GrimForest) {
+            if (patch.Type == Settings.Model.PatchType.Forest) {
                 if (!patch.IsCityCenter) {
                     DropDecals(new[] {
                         "Whites/decals_33",

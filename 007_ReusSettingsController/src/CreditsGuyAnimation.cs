@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Reus.Settings.View;
 using Reus.View.Civilizations;
-using Reus.View.Civilizations.GuyRep;
+using static Reus.View.Civilizations.GuyRep;
 using Reus.Model;
 using QuaviBex;
 using QuaviBex.Animation;

@@ -42,7 +42,7 @@ namespace Reus.View
 			this.soundScapes[(int)PatchType.Ocean] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/OceanScape");
 			this.soundScapes[(int)PatchType.Swamp] = audio.CreateEvent("GNT_Sounds", "GNT_Soundscapes/SwampScape");
 			// Ice shares the mountain instance, so that instance is updated twice per tick.
-			this.soundScapes[(int)PatchType.Ice] = this.soundScapes[(int)PatchType.Mountain];
+			this.soundScapes[(int)PatchType.Wasteland] = this.soundScapes[(int)PatchType.Mountain];
 
 			foreach (SoundEventInstance s in this.soundScapes)
 			{

@@ -142,17 +142,17 @@ namespace Reus.View.Giants
 
                     return Content.LoadSwapable<Texture2D>("Textures/Icons/cold");
 
-                case FailureReason.PlanetMaxGravity:
+                case FailureReason.IsNotPatchType:
                     StartMissingAnimation();
 
                     return Content.LoadSwapable<Texture2D>("Textures/Icons/terrain");
 
-                case FailureReason.PlanetMaxFlora:
+                case FailureReason.TooLittleFlora:
                     StartMissingAnimation();
 
                     return Content.LoadSwapable<Texture2D>("Textures/Icons/flora");
 
-                case FailureReason.IsNotPatchType:
+                case FailureReason.TooLittleFertility:
                     StartMissingAnimation();
 
                     return Content.LoadSwapable<Texture2D>("Textures/Icons/fertility");

@@ -53,8 +53,6 @@ namespace Game.Tests
                 var level = (AbilitySettingsLevel)Activator.CreateInstance(args[0], true);
                 level.Level = 1;
                 level.CooldownTime = 5f;
-                if (level is CreateFloraSettingsLevel flora)
-                    flora.Unlocks = new[] { "Blueberry" };
                 var levels = Array.CreateInstance(args[0], 1);
                 levels.SetValue(level, 0);
                 Set(container, "Levels", levels);
@@ -65,6 +63,9 @@ namespace Game.Tests
 
         private static readonly FloraAssetDefinition Blueberry = new FloraAssetDefinition { Name = "Blueberry", Specialization = AssetSpecialization.Fruits, FloraRange = 1 };
 
+        /// <summary>
+        /// A mine that a village only works once it has 1000 technology.
+        /// </summary>
         private static readonly MineDefinition Gold = new MineDefinition();
 
         private static readonly Type GameType = typeof(PlanetController).Assembly.GetType("Reus.Game");
@@ -77,6 +78,10 @@ namespace Game.Tests
             Set(Blueberry, "Requirements", new IAssetRequirement[0]);
             Set(Gold, "Name", "Gold");
             Set(Gold, "Requirements", new IAssetRequirement[0]);
+            var technology = new CivStatActivationRequirement();
+            Set(technology, "Stat", CivStatActivationRequirement.StatType.Technology);
+            Set(technology, "Min", 1000f);
+            Set(Gold.ActivationRequirements, "Requirements", new IMineActivationRequirement[] { technology });
             var flora = new FloraAssetDefinitionDatabase();
             Set(flora, "Definitions", new[] { Blueberry });
             var mines = new MineDefinitionDatabase();
@@ -103,14 +108,17 @@ namespace Game.Tests
         public ControllerTests()
         {
             typeof(ModelSettings).GetProperty("Instance").SetValue(null, Model);
-            new AbilityReflectory(new AbilityContent());
+            if (AbilityReflectory.Instance == null)
+                new AbilityReflectory(new AbilityContent());
             var app = (Application)RuntimeHelpers.GetUninitializedObject(typeof(Application));
             Set(app, "AudioManager", new AudioManager("Audio/"));
             typeof(Application).GetProperty("Instance").SetValue(null, app);
             var controllerSettings = (ControllerSettings)RuntimeHelpers.GetUninitializedObject(typeof(ControllerSettings));
             Set(controllerSettings, "UnlockSettings", Handle(new UnlockSettings()));
             typeof(ControllerSettings).GetProperty("Instance").SetValue(null, controllerSettings);
-            new GlobalSettings().Hints.Hints = false;
+            var global = new GlobalSettings();
+            global.Hints.Hints = false;
+            global.MakeGlobal();
             planet = new Planet(new TokenDictionary(), true, GameMode.Freeplay, new GameSettings { PlanetSize = PlanetSize.Tiny });
         }
 
@@ -169,6 +177,7 @@ namespace Game.Tests
             Run(controller, giant, 10);
             Assert.Equal(PatchType.Swamp, planet.Surface[11].Type);
 
+            ((AbilitySettingsContainer<CreateFloraSettingsLevel, CreateFloraSettings>)AbilityReflectory.Instance[Ability.PlantFruitTree].Settings).Levels[0].Unlocks = new[] { "Blueberry" };
             Do(controller, giant, Ability.PlantFruitTree, planet.Surface[11]);
             Run(controller, giant, 10);
             var plant = Assert.IsAssignableFrom<FloraAsset>(planet.Surface[11].SpecialAsset);

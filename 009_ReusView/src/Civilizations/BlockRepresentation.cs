@@ -264,7 +264,7 @@ namespace Reus.View.Civilizations
             // shadow.
             switch (this.Model.BuildingProperty.Height)
             {
-                case OcclusionHeight.NoneOrSmall:
+                case OcclusionHeight.Low:
                     this.Building.Components.AddComponent(new ShadowComponent("GeneralPurpose/s_5"));
                     break;
 

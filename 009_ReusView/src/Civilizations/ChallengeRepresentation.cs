@@ -145,9 +145,8 @@ namespace Reus.View.Civilizations
 			// States not listed here leave the current visuals unchanged.
 			switch(this.Model.State)
 			{
-			case CivChallengeState.Question:
-			case CivChallengeState.Presentation:
-			case CivChallengeState.Update:
+			case CivChallengeState.Building:
+			case CivChallengeState.ChallengeAccepted:
 				this.animationController.Speed = 0; 
 				this.scaffoldingSpriteComponent.Visible = true;
 				// Props and effects belong only to the completed state, so they are cleared

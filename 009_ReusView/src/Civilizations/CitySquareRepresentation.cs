@@ -22,20 +22,20 @@ namespace Reus.View.Civilizations
 	{
 		private const string DefaultCentre = @"Forest/centertree";
 		/// <summary>
-		/// Scale for each (type, prosperity level) pair. UpdateSprite looks up only Action, Forest
-		/// and Matter with levels 1 to 3, so these keys must cover every such pair.
+		/// Scale for each (type, prosperity level) pair. UpdateSprite looks up only Desert, Forest
+		/// and Swamp with levels 1 to 3, so these keys must cover every such pair.
 		/// </summary>
 		private Dictionary<Tuple<PatchType, int>, Vector2> scales = new Dictionary<Tuple<PatchType, int>,Vector2>()
 		{
-			{ new Tuple<PatchType, int>(PatchType.Action, 1),	new Vector2(0.8f) },
-			{ new Tuple<PatchType, int>(PatchType.Action, 2),	new Vector2(0.8f) },
-			{ new Tuple<PatchType, int>(PatchType.Action, 3),	new Vector2(0.95f) },
+			{ new Tuple<PatchType, int>(PatchType.Desert, 1),	new Vector2(0.8f) },
+			{ new Tuple<PatchType, int>(PatchType.Desert, 2),	new Vector2(0.8f) },
+			{ new Tuple<PatchType, int>(PatchType.Desert, 3),	new Vector2(0.95f) },
 			{ new Tuple<PatchType, int>(PatchType.Forest, 1),	new Vector2(0.75f) },
 			{ new Tuple<PatchType, int>(PatchType.Forest, 2),	new Vector2(0.75f) },
 			{ new Tuple<PatchType, int>(PatchType.Forest, 3),	new Vector2(1.00f) },
-			{ new Tuple<PatchType, int>(PatchType.Matter, 1),	new Vector2(0.8f) },
-			{ new Tuple<PatchType, int>(PatchType.Matter, 2),	new Vector2(0.8f) },
-			{ new Tuple<PatchType, int>(PatchType.Matter, 3),	new Vector2(1.00f) }
+			{ new Tuple<PatchType, int>(PatchType.Swamp, 1),	new Vector2(0.8f) },
+			{ new Tuple<PatchType, int>(PatchType.Swamp, 2),	new Vector2(0.8f) },
+			{ new Tuple<PatchType, int>(PatchType.Swamp, 3),	new Vector2(1.00f) }
 		};
 
 		public Microsoft.Xna.Framework.Vector3 SoundPosition
@@ -69,10 +69,10 @@ namespace Reus.View.Civilizations
 		{
 			// Must match the subscriptions added in OnLoad, otherwise the civilization keeps this
 			// object alive through the handlers.
-			this.civilization.PropertyChanged[CivilizationProperties.Prosperity] -= this.OnProsperityChanged;
-			this.civilization.PropertyChanged[CivilizationProperties.ProsperityBonus] -= this.OnProsperityChanged;
-			this.civilization.PropertyChanged[CivilizationProperties.ProsperityBase] -= this.OnProsperityChanged;
-			this.civilization.PropertyChanged[CivilizationProperties.Level] -= this.CheckSprite;
+			this.civilization.PropertyChanged[CivilizationProperties.Population] -= this.OnProsperityChanged;
+			this.civilization.PropertyChanged[CivilizationProperties.Wealth] -= this.OnProsperityChanged;
+			this.civilization.PropertyChanged[CivilizationProperties.Technology] -= this.OnProsperityChanged;
+			this.civilization.PropertyChanged[CivilizationProperties.CivType] -= this.CheckSprite;
 			
 			base.OnUnload();
 		}
@@ -107,7 +107,7 @@ namespace Reus.View.Civilizations
 
 			// Other civilization types use the first forest picture and keep their current scale,
 			// since the scales table has no entry for them.
-			if(this.civilization.CivilizationType != PatchType.Forest && this.civilization.CivilizationType != PatchType.Action && this.civilization.CivilizationType != PatchType.Matter)
+			if(this.civilization.CivilizationType != PatchType.Forest && this.civilization.CivilizationType != PatchType.Desert && this.civilization.CivilizationType != PatchType.Swamp)
 			{
 				sprite.SpriteName = @"Centers/Forest_1";
 
@@ -171,10 +171,10 @@ namespace Reus.View.Civilizations
 			// Must be set before UpdateSprite, because UpdateAnimations starts clips through it.
 			this.animationService = this.Environment.Services.GetService<IAnimationService>();
 
-			this.civilization.PropertyChanged[CivilizationProperties.Prosperity] += this.OnProsperityChanged;
-			this.civilization.PropertyChanged[CivilizationProperties.ProsperityBonus] += this.OnProsperityChanged;
-			this.civilization.PropertyChanged[CivilizationProperties.ProsperityBase] += this.OnProsperityChanged;
-			this.civilization.PropertyChanged[CivilizationProperties.Level] += this.CheckSprite;
+			this.civilization.PropertyChanged[CivilizationProperties.Population] += this.OnProsperityChanged;
+			this.civilization.PropertyChanged[CivilizationProperties.Wealth] += this.OnProsperityChanged;
+			this.civilization.PropertyChanged[CivilizationProperties.Technology] += this.OnProsperityChanged;
+			this.civilization.PropertyChanged[CivilizationProperties.CivType] += this.CheckSprite;
 
 			this.UpdateSprite();
 		}

@@ -186,9 +186,9 @@ namespace Reus.View.Civilizations
             greedSound.Parameters["Greed"] = MathHelper.Clamp(Model.Irresponsibility / 100f, 0, 1);
             greedSound.Play();
 
-            Model.PropertyChanged[CivilizationProperties.Propsperity] += OnProsperityChanged;
+            Model.PropertyChanged[CivilizationProperties.Wealth] += OnProsperityChanged;
             Model.PropertyChanged[CivilizationProperties.Population] += OnProsperityChanged;
-            Model.PropertyChanged[CivilizationProperties.SmileyFactor] += OnProsperityChanged;
+            Model.PropertyChanged[CivilizationProperties.Technology] += OnProsperityChanged;
 
             Model.PropertyChanged[CivilizationProperties.NumberOfPanicingGuys] += OnNumberOfPanicingGuysChanged;
 
@@ -208,9 +208,9 @@ namespace Reus.View.Civilizations
 
             this.cityHum.Stop();
             this.greedSound.Stop();
-            Model.PropertyChanged[CivilizationProperties.Propsperity] -= OnProsperityChanged;
+            Model.PropertyChanged[CivilizationProperties.Wealth] -= OnProsperityChanged;
             Model.PropertyChanged[CivilizationProperties.Population] -= OnProsperityChanged;
-            Model.PropertyChanged[CivilizationProperties.SmileyFactor] -= OnProsperityChanged;
+            Model.PropertyChanged[CivilizationProperties.Technology] -= OnProsperityChanged;
             Model.PropertyChanged[CivilizationProperties.NumberOfPanicingGuys] -= OnNumberOfPanicingGuysChanged;
             Model.PropertyChanged[CivilizationProperties.Irrisponsibility] -= OnIrresponsibilityChanged;
             UpdatePanicSound(true);
@@ -344,7 +344,7 @@ namespace Reus.View.Civilizations
             float time = 10;
             // Panic voices are stopped before the fade rather than left to follow the dying guys.
             UpdatePanicSound(true);
-            if (Model.Center.Type == PatchType.Buildable)
+            if (Model.Center.Type == PatchType.Wasteland)
             {
                 time = 0.05f;
             }

@@ -220,7 +220,7 @@ namespace Reus.View.Civilizations
 		{
 			switch (e.Plant.Definition.FloraType)
 			{
-			case FloraAssetType.Plant:
+			case FloraAssetType.Bush:
 				Model.SetAnimationState("Gatherer_Process_Stand");
 				break;
 			default:
@@ -370,7 +370,7 @@ namespace Reus.View.Civilizations
 					{
 						if (Model.IsSoldier)
 						{
-							componentIndex = Model.Item == Item.Bazooka ? 1 : 0;
+							componentIndex = Model.Item == Item.Gun ? 1 : 0;
 						}
 						else
 						{

@@ -131,6 +131,8 @@ namespace Reus.View.Civilizations
             Spear = 0,
             Pitchfork = 1,
             Bullet = 2,
+            Stone = 3,
+            Giant = 4,
         }
 
         #endregion

@@ -178,9 +178,9 @@ namespace Reus.View.Performers
 
                 switch (effectiveness)
                 {
-                    case AbilityEffectiveness.Ineffective:
+                    case AbilityEffectiveness.NoEffect:
                         return CursorManager.CursorState.Impossible;
-                    case AbilityEffectiveness.Questionable:
+                    case AbilityEffectiveness.Ineffective:
                         return CursorManager.CursorState.Questionable;
                     case AbilityEffectiveness.Effective:
                         return CursorManager.CursorState.Normal;
