@@ -719,7 +719,7 @@ namespace Reus
             // loses focus.
             if (this.GraphicsDevice != null && this.GraphicsDevice.PresentationParameters.IsFullScreen)
             {
-                this.AudioManager.FadeIn();
+                this.AudioManager?.FadeIn();
             }
         }
 
@@ -729,7 +729,7 @@ namespace Reus
 
             if (this.GraphicsDevice != null && this.GraphicsDevice.PresentationParameters.IsFullScreen)
             {
-                this.AudioManager.FadeOut();
+                this.AudioManager?.FadeOut();
             }
         }
 

@@ -102,5 +102,9 @@ namespace Reus.Settings.Model
         YellowSun, YellowMoon,
         BlueSun, BlueMoon,
         None,
+        // The tutorial scripts name the seven slots as another version did, in this order.
+        Absorb = Signature, Chill = RedSun, Conquer = RedMoon, Flood = YellowSun, Grow = YellowMoon, Plant = BlueSun, RockBuilder = BlueMoon,
+        SpreadDestroy = Signature, SubPatchSize = RedSun, SpawnClam = RedMoon, EffectImpact = YellowSun, RainPower = YellowMoon, Elevate = BlueSun, LightningSpawn = BlueMoon,
+        Q = Signature, V = RedSun, D = RedMoon, R = YellowSun,
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -68,6 +69,21 @@ namespace Game.Tests
         /// </summary>
         private static readonly MineDefinition Gold = new MineDefinition();
 
+        /// <summary>
+        /// A level 1 project built in a second, whose mission (a village of episode 5) must be met within two seconds.
+        /// </summary>
+        private static readonly CivChallengeDescription Granary = NewGranary();
+
+        private static CivChallengeDescription NewGranary()
+        {
+            var granary = new CivChallengeDescription();
+            foreach (var (name, value) in new (string, object)[] { ("Name", "Granary"), ("Level", 1), ("SelectionWeight", 1f), ("BuildDuration", 1f), ("MissionDuration", 2f),
+                ("AllowedPatchTypes", new PatchType[0]), ("StartRequirements", new ICivChallengeRequirement[0]), ("MissionRequirements", new ICivChallengeRequirement[] { new EpisodeRequirement { Episode = 5 } }),
+                ("LossRequirements", new ICivChallengeRequirement[0]), ("Rewards", new ICivChallengeEffectDescription[0]), ("Penalties", new ICivChallengeEffectDescription[0]) })
+                Set(granary, name, value);
+            return granary;
+        }
+
         private static readonly Type GameType = typeof(PlanetController).Assembly.GetType("Reus.Game");
 
         private static readonly ModelSettings Model = NewModelSettings();
@@ -89,14 +105,16 @@ namespace Game.Tests
             var animals = new AnimalDefinitionDatabase();
             Set(animals, "DefinitionSerializer", new CategorizableCollection<AnimalDefinition>());
             var giants = Enum.GetValues(typeof(GiantType)).Cast<GiantType>().Distinct().ToDictionary(t => t, t => new GiantSettings
-                { BaseHP = 100, BaseSpeed = 20, GiantWidth = 1, AbilitySignature = Ability.CreateSwamp, AbilityRedSun = Ability.PlantFruitTree, AbilityRedMoon = Ability.RaiseMountain });
-            var civs = new CivilizationParameters { Growth = new GrowthParameters { BaseHP = 100, IrresponsibilityCap = 100 }, Nomad = new NomadParameters(), Housing = new HousingParameters { StatMax = 1000 },
-                Humanity = new HumanityParameters(), GiantHunting = new GiantHuntingParameters(), War = new WarParameters { TruceTime = 30, HPBase = 10, Range = 1, SpeedBase = 1 }, Danger = new DangerParameters() };
+                { BaseHP = 100, BaseSpeed = 20, GiantWidth = 1, AbilitySignature = Ability.RaiseMountain, AbilityRedSun = Ability.PlantFruitTree });
+            var civs = new CivilizationParameters { Growth = new GrowthParameters { BaseHP = 100, IrresponsibilityCap = 100, TickTime = 1 }, Nomad = new NomadParameters(), Housing = new HousingParameters { StatMax = 1000 },
+                Humanity = new HumanityParameters { SpawnDelay = 4 }, GiantHunting = new GiantHuntingParameters { IrresponsibilityThresholdMin = 100, HateThreshold = 100 }, War = new WarParameters { TruceTime = 30, HPBase = 10, Range = 1, SpeedBase = 1 }, Danger = new DangerParameters() };
+            var challenges = new CivChallengeDefinitionDatabase();
+            Set(challenges, "SerializableChallanges", new CategorizableCollection<CivChallengeDescription>(new[] { Granary }));
             var parameters = new Parameters { PatchSettings = new PatchSettings(), Flora = new FloraSettings(), CivilizationRadius = 2, MinimumReach = 1 };
             foreach (var (name, value) in new (string, object)[] { ("PlanetParams", Handle(parameters)),
                 ("AspectParams", new AspectDefinitionDatabase()), ("MineDefinitions", mines), ("AnimalDefinitions", animals), ("FloraDefinitions", flora), ("GiantType2Settings", giants),
                 ("GiantAbilityParams", new GiantAbilityParameters()), ("AmbassadorDefinitions", new AmbassadorDefinitionDatabase()), ("CivParams", civs),
-                ("ChallengeDefinitions", new CivChallengeDefinitionDatabase()) })
+                ("ChallengeDefinitions", challenges) })
                 Set(settings, name, value);
             return settings;
         }
@@ -165,22 +183,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SessionStepsLetAGiantGrowASwampAndAPlantThatTheVillageNearbyGathersFrom()
+        public void SessionStepsLetAGiantRaiseAMountainAndAPlantThatTheVillageNearbyGathersFrom()
         {
             var controller = new PlanetController(Application.Instance, planet, Token.Null, -1);
-            var giant = new Giant(planet, GiantType.Swamp, false) { Position = planet.Surface[10].RelativeCenterIndex };
+            var giant = new Giant(planet, GiantType.Rock, false) { Position = planet.Surface[10].RelativeCenterIndex };
             planet.Giants.Add(giant);
             var village = new Civilization(planet, planet.Surface[14], 0.5f, "Village");
             planet.Civilizations.Add(village);
 
-            Do(controller, giant, Ability.CreateSwamp, planet.Surface[11]);
+            ((AbilitySettingsContainer<AbilitySettingsLevel, RaiseMountainSettings>)AbilityReflectory.Instance[Ability.RaiseMountain].Settings).Settings.Radius = 0;
+            Do(controller, giant, Ability.RaiseMountain, planet.Surface[12]);
             Run(controller, giant, 10);
-            Assert.Equal(PatchType.Swamp, planet.Surface[11].Type);
+            Assert.Equal(PatchType.Mountain, planet.Surface[12].Type);
 
             ((AbilitySettingsContainer<CreateFloraSettingsLevel, CreateFloraSettings>)AbilityReflectory.Instance[Ability.PlantFruitTree].Settings).Levels[0].Unlocks = new[] { "Blueberry" };
-            Do(controller, giant, Ability.PlantFruitTree, planet.Surface[11]);
+            Do(controller, giant, Ability.PlantFruitTree, planet.Surface[12]);
             Run(controller, giant, 10);
-            var plant = Assert.IsAssignableFrom<FloraAsset>(planet.Surface[11].SpecialAsset);
+            var plant = Assert.IsAssignableFrom<FloraAsset>(planet.Surface[12].SpecialAsset);
             Assert.Same(Blueberry, plant.Definition);
 
             Run(controller, giant, 5);
@@ -197,7 +216,9 @@ namespace Game.Tests
             Assert.False(mine.InUse);
             var policy = new CollectPolicy(village);
 
-            policy.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(policy.TickRate + 0.2)));
+            // A second tick would take the mine if the rule let it through: the plant already has its task.
+            for (int i = 0; i < 2; i++)
+                policy.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(policy.TickRate + 0.2)));
 
             var task = Assert.Single(village.TaskList.OfType<CollectFromNatureTask>());
             Assert.IsType<CollectFromPlantTask>(task);
@@ -205,10 +226,44 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ChallengeIsBuiltThenCompletedWhenItsMissionIsMet()
+        {
+            var village = new Civilization(planet, planet.Surface[14], 0.5f, "Village") { Episode = 5 };
+            planet.Civilizations.Add(village);
+            var challenges = new CivChallengeController(planet);
+
+            var granary = challenges.SpawnCivChallenge(village, "Granary");
+            Assert.Same(village, granary.Patch.Owner);
+            challenges.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(1.2)));
+            Assert.Equal(CivChallengeState.ChallengeAccepted, granary.State);
+            challenges.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(0.6)));
+
+            Assert.Equal(CivChallengeState.Completed, granary.State);
+            Assert.Contains(granary, planet.Challenges);
+        }
+
+        [Fact]
+        public void ChallengeFailsAndLeavesThePlanetWhenItsTimeRunsOut()
+        {
+            var village = new Civilization(planet, planet.Surface[14], 0.5f, "Village");
+            planet.Civilizations.Add(village);
+            var challenges = new CivChallengeController(planet);
+
+            var granary = challenges.SpawnCivChallenge(village, "Granary");
+            challenges.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(1.2)));
+            challenges.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(1.5)));
+            Assert.Equal(CivChallengeState.ChallengeAccepted, granary.State);
+            challenges.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(1)));
+
+            Assert.Equal(CivChallengeState.Failed, granary.State);
+            Assert.DoesNotContain(granary, planet.Challenges);
+        }
+
+        [Fact]
         public void QueuedActionRunsOnPumpInOrderAndCompletesItsFuture()
         {
             var pump = new UserActionPump();
-            var seen = new System.Collections.Generic.List<string>();
+            var seen = new List<string>();
             pump.AddSink<DialogBoxAction>(a => { seen.Add(a.Text); a.Result.OnResult(DialogBoxResult.Yes); });
             var first = new DialogBoxAction("first", true, DialogBoxButtons.YesNo);
             pump.Queue(first);
@@ -226,7 +281,7 @@ namespace Game.Tests
         public void SinkOnlyReceivesTheActionsItsSelectionAccepts()
         {
             var pump = new UserActionPump();
-            var paused = new System.Collections.Generic.List<bool>();
+            var paused = new List<bool>();
             pump.AddSink<PauseAction>(a => paused.Add(a.IsPaused), a => a.IsPaused);
 
             pump.Queue(new PauseAction(false));

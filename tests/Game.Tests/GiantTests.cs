@@ -90,7 +90,8 @@ namespace Game.Tests
                 ("FloraDefinitions", flora), ("GiantType2Settings", giants), ("GiantAbilityParams", new GiantAbilityParameters()), ("AmbassadorDefinitions", new AmbassadorDefinitionDatabase()) })
                 Set(settings, name, value);
             typeof(ModelSettings).GetProperty("Instance").SetValue(null, settings);
-            new AbilityReflectory(new AbilityContent());
+            if (AbilityReflectory.Instance == null)
+                new AbilityReflectory(new AbilityContent());
         }
 
         private static void Set(object obj, string property, object value)

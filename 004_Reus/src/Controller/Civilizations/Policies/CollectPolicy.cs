@@ -34,7 +34,7 @@ namespace Reus.Controller.Civilizations.Policies
                                         .Where(a => a.Slot.IsSpecial)
                                         .Where(a => !(a is MineAsset) || ((MineAsset) a).InUse)
                                         .Where(a => a.Danger <= 0 || Civilization.DangerState == CivilizationDangerStates.Guarded)
-                                        .Where(a => a.Patch.Type != PatchType.Wasteland && !collectionTasks.Any(t => t.Asset == a)));
+                                        .Where(a => a.Patch.Type != PatchType.NumPatchTypes && !collectionTasks.Any(t => t.Asset == a)));
             // At most four collection tasks run at once.
             if (collectionTasks.Count() >= 4) return;
             if (attractors.Any())

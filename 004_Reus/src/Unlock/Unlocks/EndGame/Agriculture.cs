@@ -10,7 +10,7 @@ using Reus.Unlock.Unlockables;
 namespace Reus.Unlock.Unlocks.EndGame
 {
   /// <summary>
-  /// Needs one civilization with prosperity of at least 150 and no Uni special asset in its reach.
+  /// Needs one civilization with prosperity of at least 150 and no plant special asset in its reach.
   /// </summary>
   internal class Agriculture : Unlockable<EndGameUnlockCondition>
   {
@@ -23,7 +23,7 @@ namespace Reus.Unlock.Unlocks.EndGame
                                                               !c.GetReach(0).Any(
                                                                 p =>
                                                                 p.HasSpecialAsset &&
-                                                                p.SpecialAsset.AssetType == NatureAssetType.Uni)));
+                                                                p.SpecialAsset.AssetType == NatureAssetType.Flora)));
 
       ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("Pear Tree"), new NatureAssetUnlockable("Great Pear Tree"), new NatureAssetUnlockable("Superior Pear Tree"));
 

@@ -354,9 +354,9 @@ namespace Reus.Unlock.Unlocks.EndGame
         public CanyonCity()
             : base("Canyon City")
         {
-            // One civilization needs both 1000 prosperity and at least 8 patches of type Abyss
-            // within its own reach. Abyss patches elsewhere on the planet do not count.
-            this.Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1000 && c.Reach.Count(p => p.Type == PatchType.Abyss) >= 8));
+            // One civilization needs both 1000 prosperity and at least 8 patches of type Mountain
+            // within its own reach. Mountain patches elsewhere on the planet do not count.
+            this.Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1000 && c.Reach.Count(p => p.Type == PatchType.Mountain) >= 8));
 
             this.ActualUnlockable = new UnlockablesCollection
             (

@@ -13,9 +13,9 @@ internal class ParadiseIsland : Unlockable<EndGameUnlockCondition>
     /// </summary>
     public ParadiseIsland() : base("Paradise Island")
     {
-        // Counts small island patches in Reach rather than GetReach(0); one civilization needs
+        // Counts ocean patches in Reach rather than GetReach(0); one civilization needs
         // eight of them and 1000 prosperity.
-        Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1000 && c.Reach.Count(p => p.Type == PatchType.SmallIsland) >= 8));
+        Condition = new EvaluationCondition(planet => planet.Civilizations.Any(c => c.Propsperity >= 1000 && c.Reach.Count(p => p.Type == PatchType.Ocean) >= 8));
         ActualUnlockable = new UnlockablesCollection(new NatureAssetUnlockable("White Shark"));
         Achievement = Achievements.Paradise_Island;
     }
