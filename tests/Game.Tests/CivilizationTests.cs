@@ -1,68 +1,24 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
-using QuaviBex.Content;
 using QuaviBex.Coroutines;
 using Reus.IO;
 using Reus.Model;
-using Reus.Model.Animals;
-using Reus.Model.Aspects;
 using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Challenges;
 using Reus.Model.Civilizations.Tasks;
-using Reus.Model.Flora;
-using Reus.Model.Mines;
 using Reus.Model.Requirements;
 using Reus.Model.Wars;
 using Reus.Settings.Model;
 using Xunit;
+using static Game.Tests.ModelFixture;
 
 namespace Game.Tests
 {
     public class CivilizationTests
     {
         #region Content, set up the way the content reader fills it
-
-        private static T Set<T>(T target, string property, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetProperty(property, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null && info.CanWrite)
-                {
-                    info.SetValue(target, value);
-                    return target;
-                }
-            }
-            throw new MissingMemberException(target.GetType().Name, property);
-        }
-
-        /// <summary>
-        /// A tiny planet whose settlements have a city centre of three patches and a reach of one
-        /// patch to either side.
-        /// </summary>
-        private static Planet NewPlanet()
-        {
-            var handle = (AssetHandle<Parameters>)Activator.CreateInstance(typeof(AssetHandle<Parameters>), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { "Parameters" }, null);
-            typeof(AssetHandle).GetField("asset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(handle, new Parameters { CivilizationRadius = 2, MinimumReach = 1 });
-            var settings = (ModelSettings)RuntimeHelpers.GetUninitializedObject(typeof(ModelSettings));
-            Set(settings, "PlanetParams", handle);
-            Set(settings, "AspectParams", new AspectDefinitionDatabase());
-            Set(settings, "FloraDefinitions", new FloraAssetDefinitionDatabase());
-            Set(settings, "AnimalDefinitions", new AnimalDefinitionDatabase());
-            Set(settings, "MineDefinitions", new MineDefinitionDatabase());
-            Set(settings, "CivParams", new CivilizationParameters
-            {
-                Growth = new GrowthParameters { BaseHP = 100, IrresponsibilityCap = 100 },
-                Housing = new HousingParameters { StatMax = 1000 },
-                War = new WarParameters { TruceTime = 30, HPBase = 10, Range = 1, SpeedBase = 1 },
-            });
-            typeof(ModelSettings).GetProperty("Instance").SetValue(null, settings);
-            return new Planet(new TokenDictionary(), false, GameMode.Freeplay, new GameSettings { PlanetSize = PlanetSize.Tiny });
-        }
 
         private static Civilization Found(Planet planet, int center, string name)
         {

@@ -13,7 +13,6 @@ using QuaviBex.Input;
 using QuaviBex.UI.Controls;
 using QuaviBex.UI.Rendering;
 using Reus.Actions;
-using Reus.IO;
 using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Model.Giants;
@@ -22,13 +21,14 @@ using Reus.View.Giants;
 using Reus.View.UI;
 using Reus.View.UI.Giants;
 using Xunit;
+using static Game.Tests.ModelFixture;
 using AbilityDescription = Reus.View.UI.AbilityDescription;
 
 namespace Game.Tests
 {
     /// <summary>
     /// The game's UI on an 800x600 screen with no graphics device, driven through the input manager;
-    /// its content comes from memory. The model settings and abilities are those of GiantTests.
+    /// its content comes from memory.
     /// </summary>
     public class GameUITests
     {
@@ -65,19 +65,10 @@ namespace Game.Tests
             }
         }
 
-        static GameUITests()
-        {
-            // GiantTests sets the model settings and builds the ability reflectory, which can be
-            // built once only; the UI adds the civilizations' parameters.
-            RuntimeHelpers.RunClassConstructor(typeof(GiantTests).TypeHandle);
-            if (ModelSettings.Instance.CivParams == null)
-                Set(ModelSettings.Instance, "CivParams", new CivilizationParameters { Growth = new GrowthParameters() });
-        }
-
         private readonly InputManager input = new InputManager(new GameServiceContainer(), IntPtr.Zero);
         private readonly UIScreen screen;
         private readonly UserActionPump pump = new UserActionPump();
-        private readonly Planet planet = new Planet(new TokenDictionary(), false, GameMode.Freeplay, new GameSettings { PlanetSize = PlanetSize.Tiny });
+        private readonly Planet planet = NewPlanet();
 
         public GameUITests()
         {
@@ -255,16 +246,6 @@ namespace Game.Tests
             for (var i = 0; i < namesAndValues.Length; i += 2)
                 Set(item, (string)namesAndValues[i], namesAndValues[i + 1]);
             return item;
-        }
-
-        private static void Set(object obj, string property, object value)
-        {
-            for (var type = obj.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetProperty(property, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null) { info.SetValue(obj, value); return; }
-            }
-            throw new MissingMemberException(obj.GetType().Name, property);
         }
     }
 }

@@ -3,24 +3,18 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using QuaviBex.Content;
 using QuaviBex.Game;
 using QuaviBex.Game2D;
-using Reus.IO;
 using Reus.Model;
-using Reus.Model.Animals;
-using Reus.Model.Aspects;
-using Reus.Model.Civilizations;
-using Reus.Model.Flora;
-using Reus.Model.Mines;
 using Reus.Settings.Model;
 using Reus.Settings.View;
 using Reus.View.Common;
 using Reus.View.Contours;
 using Reus.View.Pickers;
 using Xunit;
+using static Game.Tests.ModelFixture;
 
 namespace Game.Tests
 {
@@ -45,40 +39,6 @@ namespace Game.Tests
         private static T Get<T>(object target, string property)
         {
             return (T)target.GetType().GetProperty(property, Any).GetValue(target);
-        }
-
-        private static T Set<T>(T target, string property, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetProperty(property, Any | BindingFlags.DeclaredOnly);
-                if (info != null && info.CanWrite)
-                {
-                    info.SetValue(target, value);
-                    return target;
-                }
-            }
-            throw new MissingMemberException(target.GetType().Name, property);
-        }
-
-        private static Planet NewPlanet()
-        {
-            var handle = (AssetHandle<Parameters>)Activator.CreateInstance(typeof(AssetHandle<Parameters>), Any, null, new object[] { "Parameters" }, null);
-            typeof(AssetHandle).GetField("asset", Any).SetValue(handle, new Parameters { CivilizationRadius = 2, MinimumReach = 1 });
-            var settings = (ModelSettings)RuntimeHelpers.GetUninitializedObject(typeof(ModelSettings));
-            Set(settings, "PlanetParams", handle);
-            Set(settings, "AspectParams", new AspectDefinitionDatabase());
-            Set(settings, "FloraDefinitions", new FloraAssetDefinitionDatabase());
-            Set(settings, "AnimalDefinitions", new AnimalDefinitionDatabase());
-            Set(settings, "MineDefinitions", new MineDefinitionDatabase());
-            Set(settings, "CivParams", new CivilizationParameters
-            {
-                Growth = new GrowthParameters { BaseHP = 100, IrresponsibilityCap = 100 },
-                Housing = new HousingParameters { StatMax = 1000 },
-                War = new WarParameters { TruceTime = 30, HPBase = 10, Range = 1, SpeedBase = 1 },
-            });
-            typeof(ModelSettings).GetProperty("Instance").SetValue(null, settings);
-            return new Planet(new TokenDictionary(), false, GameMode.Freeplay, new GameSettings { PlanetSize = PlanetSize.Tiny });
         }
 
         /// <summary>

@@ -2,19 +2,16 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using QuaviBex.Content;
 using Reus.IO;
 using Reus.Model;
-using Reus.Model.Animals;
 using Reus.Model.AssetRules;
 using Reus.Model.Aspects;
 using Reus.Model.Flora;
-using Reus.Model.Mines;
 using Reus.Model.Requirements;
 using Reus.Settings.Model;
 using Reus.Settings.Model.Ambassadors;
 using Xunit;
+using static Game.Tests.ModelFixture;
 
 namespace Game.Tests
 {
@@ -24,37 +21,9 @@ namespace Game.Tests
 
         private static readonly Assembly Model = typeof(Planet).Assembly;
 
-        private static T Set<T>(T target, string property, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetProperty(property, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null && info.CanWrite)
-                {
-                    info.SetValue(target, value);
-                    return target;
-                }
-            }
-            throw new MissingMemberException(target.GetType().Name, property);
-        }
-
         private static object Make(string typeName)
         {
             return Activator.CreateInstance(Model.GetType(typeName, true), true);
-        }
-
-        private static Planet NewPlanet()
-        {
-            var handle = (AssetHandle<Parameters>)Activator.CreateInstance(typeof(AssetHandle<Parameters>), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { "Parameters" }, null);
-            typeof(AssetHandle).GetField("asset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(handle, new Parameters { DangerToDamage = 1f });
-            var settings = (ModelSettings)RuntimeHelpers.GetUninitializedObject(typeof(ModelSettings));
-            Set(settings, "PlanetParams", handle);
-            Set(settings, "AspectParams", new AspectDefinitionDatabase());
-            Set(settings, "FloraDefinitions", new FloraAssetDefinitionDatabase());
-            Set(settings, "AnimalDefinitions", new AnimalDefinitionDatabase());
-            Set(settings, "MineDefinitions", new MineDefinitionDatabase());
-            typeof(ModelSettings).GetProperty("Instance").SetValue(null, settings);
-            return new Planet(new TokenDictionary(), false, GameMode.Freeplay, new GameSettings { PlanetSize = PlanetSize.Tiny });
         }
 
         private static FloraAssetDefinition SpecialFlora(string name, params IAssetRequirement[] requirements)

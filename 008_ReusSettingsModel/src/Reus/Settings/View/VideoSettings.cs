@@ -34,8 +34,6 @@ namespace Reus.Settings.View
 
         public VideoSettings()
         {
-            Fullscreen = true;
-            PreferMultisampling = true;
             SynchronizeWithVerticalRetrace = true;
         }
     }
