@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using QuaviBex.Coroutines;
+using Reus.Controller.Civilizations.Policies;
 using Reus.IO;
 using Reus.Model;
 using Reus.Model.Civilizations;
@@ -123,6 +124,28 @@ namespace Game.Tests
             Assert.Equal(40, civ.Irresponsibility);
             Assert.Equal(0.4f, civ.IrresponsibilityRatio);
             Assert.Equal(30, civ[CivilizationVariable.WealthGreed]);
+        }
+
+        [Fact]
+        public void DangerAboveTheAcceptanceSetsPatrollingAndStopsGreedGrowing()
+        {
+            var planet = NewPlanet();
+            var civ = Found(planet, 10, "Ur");
+            civ.DangerAcceptance = 2;
+            civ.DangerPatrollingLevel = 10;
+            civ.GreedGrowth.InitialValue = 3;
+            var policy = new DangerPolicy(civ);
+            var tick = new GameTime(planet.GameTime, TimeSpan.FromSeconds(policy.TickRate + 0.2));
+
+            planet.Surface[11].Danger.InitialValue = 2;
+            policy.Update(tick);
+            Assert.Equal(CivilizationDangerStates.Accepting, civ.DangerState);
+            Assert.Equal(3, civ.GreedGrowth.Value);
+
+            planet.Surface[11].Danger.InitialValue = 5;
+            policy.Update(tick);
+            Assert.Equal(CivilizationDangerStates.Patrolling, civ.DangerState);
+            Assert.Equal(0, civ.GreedGrowth.Value);
         }
 
         [Fact]

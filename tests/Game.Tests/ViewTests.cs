@@ -3,15 +3,19 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using QuaviBex.Content;
 using QuaviBex.Game;
 using QuaviBex.Game2D;
+using Reus.Actions;
 using Reus.Model;
+using Reus.Model.Giants;
 using Reus.Settings.Model;
 using Reus.Settings.View;
 using Reus.View.Common;
 using Reus.View.Contours;
+using Reus.View.Giants;
 using Reus.View.Pickers;
 using Xunit;
 using static Game.Tests.ModelFixture;
@@ -132,6 +136,29 @@ namespace Game.Tests
 
             Assert.Same(planet.Surface[index], picker.GetObjectsAt(click).Single());
             Assert.Empty(picker.GetObjectsAt(click * 10));
+        }
+
+        [Fact]
+        public void AbilityClickOverAPatchSelectsItAtOnceAndQueuesTheAbilityThere()
+        {
+            var planet = NewPlanet();
+            var giant = new Giant(planet, GiantType.Rock, false);
+            var view = (GiantRepresentation)RuntimeHelpers.GetUninitializedObject(typeof(SkeletalGiantRepresentation));
+            Set(view, "Model", giant);
+            UserActionPump actions = new UserActionPump(), viewActions = new UserActionPump();
+            var selected = new List<Patch>();
+            var done = new List<DoAbilityAction>();
+            viewActions.AddSink<SelectPatchAction>(a => selected.Add(a.Patch));
+            actions.AddSink<DoAbilityAction>(done.Add);
+            var performer = New("Reus.View.Performers.PatchAbilityPerformer", actions, viewActions, planet, view, giant.Abilities[Ability.RaiseMountain], null);
+
+            Call(performer, "OnLeftMouseUp", Vector2.Zero, 12.5f / planet.Surface.Count);
+
+            Assert.Same(planet.Surface[12], selected.Single());
+            Assert.Empty(done);
+            actions.Pump();
+            Assert.Same(giant, done.Single().Giant);
+            Assert.Equal(planet.Surface[12].RelativeCenterIndex, done.Single().Position);
         }
 
         [Fact]
