@@ -269,12 +269,6 @@ namespace FMOD
     {
         private float value;
 
-        public RESULT getValue(ref float value)
-        {
-            value = this.value;
-            return RESULT.OK;
-        }
-
         public RESULT setValue(float value)
         {
             this.value = value;
@@ -345,12 +339,6 @@ namespace FMOD
         public RESULT setSpeakerVolume(SPEAKER speaker, float volume)
         {
             this.speakerVolumes[(int)speaker] = volume;
-            return RESULT.OK;
-        }
-
-        public RESULT get3DAttributes(ref VECTOR position)
-        {
-            position = this.position;
             return RESULT.OK;
         }
 

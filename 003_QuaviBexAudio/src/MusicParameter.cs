@@ -14,12 +14,6 @@ namespace QuaviBex.Audio
 
         public float Value
         {
-            get
-            {
-                float value = 0f;
-                AudioException.ThrowOnError(this.parameter.getValue(ref value));
-                return value;
-            }
             set
             {
                 AudioException.ThrowOnError(this.parameter.setValue(value));

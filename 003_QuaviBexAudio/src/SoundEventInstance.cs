@@ -64,12 +64,6 @@ namespace QuaviBex.Audio
 
         public Vector3 Position
         {
-            get
-            {
-                VECTOR position = new VECTOR();
-                AudioException.ThrowOnError(this.fmodEvent.get3DAttributes(ref position));
-                return new Vector3(position.x, position.y, position.z);
-            }
             set
             {
                 VECTOR position = AudioListener.ToVector(value);

@@ -16,12 +16,6 @@ namespace QuaviBex.Audio
 
         public float this[string name]
         {
-            get
-            {
-                float value = 0f;
-                AudioException.ThrowOnError(this.Get(name).getValue(ref value));
-                return value;
-            }
             set
             {
                 AudioException.ThrowOnError(this.Get(name).setValue(value));

@@ -6,8 +6,6 @@ namespace Reus.Model
     {
         private readonly Planet planet;
 
-        public Planet Planet { get { return planet; } }
-
         public BoulderCollection(Planet planet)
         {
             this.planet = planet;

@@ -315,7 +315,7 @@ namespace Reus.Model.Giants
         {
             var available = Ambassadors.ToList();
             int any = 0;
-            foreach (var type in required ?? new Reus.Settings.Model.Ambassadors.AmbassadorType[0])
+            foreach (var type in required)
             {
                 var match = available.FirstOrDefault(a => a.Definition.Type == type);
                 if (type == Reus.Settings.Model.Ambassadors.AmbassadorType.Any) any++;

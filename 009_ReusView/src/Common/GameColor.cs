@@ -42,7 +42,7 @@ namespace Reus.View.Common
 
 		public static Color Get(PatchType type, TerrainColorIndex index)
 		{
-			return terrain[(int)type % terrain.GetLength(0), (int)index];
+			return terrain[(int)type, (int)index];
 		}
 
 		public static Color Get(Patch patch, TerrainColorIndex index)
@@ -53,7 +53,7 @@ namespace Reus.View.Common
 		public static Color Get(ColorIndex index, int shade)
 		{
 			if (index == ColorIndex.Soil)
-				return soil[MathHelper.Clamp(shade, 0, soil.Length - 1)];
+				return soil[shade];
 			return Get(index);
 		}
 

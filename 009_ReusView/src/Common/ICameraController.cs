@@ -16,12 +16,10 @@ namespace Reus.View.Common
 		float PlanetAngle { get; }
 		float PatchPlanetAngle { get; }
 		int NumVisiblePatches { get; }
-		bool AllowUserInteraction { get; set; }
 		ParallaxSettings ParallaxSettings { get; }
 		ParallaxParameters ParallaxParameters { get; }
 
 		void SetTarget(Patch target, SetCameraTargetZoom setCameraTargetZoom, bool allowZoomOut = false, TimeSpan? duration = null, IEasingFunction easingFunction = null, bool fromUI = false);
-		void SetTarget(float angle, SetCameraTargetZoom setCameraTargetZoom, bool allowZoomOut = false, TimeSpan? duration = null, IEasingFunction easingFunction = null, bool fromUI = false);
 		void CreateCameraShakeEvent(float position, TimeSpan fadeInTime, TimeSpan duration, TimeSpan fadeOutTime, float intensity);
 	}
 }

@@ -1,5 +1,3 @@
-using Reus.Model;
-
 namespace Reus.View.Common
 {
 	/// <summary>
@@ -7,8 +5,6 @@ namespace Reus.View.Common
 	/// </summary>
 	public interface IItemRepresentation<out T> : IRepresentation<T>, IHitTestable
 	{
-		Patch Patch { get; }
-
 		void Highlight(bool highlight);
 	}
 }

@@ -19,8 +19,6 @@ namespace Reus.View.Common
 
 		public ModelManager(ObservableCollection<TModel> models)
 		{
-			if (models == null)
-				throw new ArgumentNullException("models");
 			this.models = models;
 		}
 

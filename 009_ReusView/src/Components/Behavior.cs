@@ -20,11 +20,6 @@ namespace Reus.View.Components
 			return this.coroutines.StartCoroutine(routine, name);
 		}
 
-		public void StopCoroutine(ICoroutine coroutine)
-		{
-			this.coroutines.StopCoroutine(coroutine);
-		}
-
 		protected override void OnLoad()
 		{
 			base.OnLoad();

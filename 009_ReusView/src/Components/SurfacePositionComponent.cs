@@ -226,11 +226,6 @@ namespace Reus.View.Components
 			this.transformValid = true;
 		}
 
-		public Vector2 TransformPoint(Vector2 point)
-		{
-			return Vector2.Transform(point, WorldTransform);
-		}
-
 		protected override Vector2 GetPosition()
 		{
 			this.ValidateTransform();

@@ -11,9 +11,6 @@ namespace QuaviBex.Extensions
         /// </summary>
         public static T NextWeighted<T>(this Random random, T[] items, Func<T, float> weightFunc)
         {
-            if (items.Length == 0)
-                throw new InvalidOperationException("Sequence contains no elements");
-
             var remaining = (float)random.NextDouble() * items.Sum(weightFunc);
             var picked = items[items.Length - 1];
             foreach (var item in items)

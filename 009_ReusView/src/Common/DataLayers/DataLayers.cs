@@ -27,6 +27,7 @@ namespace Reus.View.Common.DataLayers
 		private readonly DataLayerComponent component;
 		private readonly IAbilitySelectionContext abilitySelection;
 		private bool enabled;
+		private int currentLayer;
 
 		public DataLayers(GameEnvironment environment, Planet planet, IAbilitySelectionContext abilitySelection, bool enabled)
 		{
@@ -38,8 +39,6 @@ namespace Reus.View.Common.DataLayers
 			this.Toggle(enabled);
 		}
 
-		public int CurrentLayer { get; private set; }
-
 		public void Toggle(bool enable)
 		{
 			this.enabled = enable;
@@ -48,7 +47,7 @@ namespace Reus.View.Common.DataLayers
 
 		public void Cycle()
 		{
-			this.CurrentLayer = (this.CurrentLayer + 1) % layers.Length;
+			this.currentLayer = (this.currentLayer + 1) % layers.Length;
 			this.Toggle(true);
 		}
 
@@ -65,7 +64,7 @@ namespace Reus.View.Common.DataLayers
 
 		private void Update()
 		{
-			this.component.Current = this.enabled && this.abilitySelection.Ability == Ability.Void ? layers[this.CurrentLayer] : null;
+			this.component.Current = this.enabled && this.abilitySelection.Ability == Ability.Void ? layers[this.currentLayer] : null;
 		}
 
 		private class DataLayer

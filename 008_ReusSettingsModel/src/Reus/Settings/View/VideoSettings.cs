@@ -4,9 +4,9 @@ namespace Reus.Settings.View
 {
     public class VideoSettings : QuaviBex.Settings<VideoSettings>
     {
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         public bool Fullscreen { get; set; }
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         public bool PreferMultisampling { get; set; }
         [DefaultValue(true)]
         public bool SynchronizeWithVerticalRetrace { get; set; }
