@@ -39,7 +39,7 @@ namespace Steamworks
 
         public static ulong GetAppID()
         {
-            return 296970;
+            return 1;
         }
 
         public static string GetCurrentGameLanguage()
