@@ -34,8 +34,6 @@ namespace Game.Tests
     {
         private const string DejaVuSans = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
 
-        private static readonly Assembly Game = typeof(GiantBar).Assembly;
-
         /// <summary>
         /// Every atlas holds the sprites the UI asks for by name; any other content is made empty.
         /// </summary>
@@ -131,7 +129,7 @@ namespace Game.Tests
         public void PatchTooltipStatFollowsTheValueChainOfTheAssetOnThePatch()
         {
             var abundance = new ValueChain(2);
-            var stat = Add(New<UIControl>("Reus.View.UI.PatchTooltip.PatchValueChainTooltipStat", "Icons.Abundance", abundance, "Abundance", planet.Surface[10]));
+            var stat = Add((UIControl)New("Reus.View.UI.PatchTooltip.PatchValueChainTooltipStat", "Icons.Abundance", abundance, "Abundance", planet.Surface[10]));
             var symbiosis = new AdditiveValueChainModifier(3, ValueChainModifierPriority.Rule);
 
             abundance.Add(symbiosis);
@@ -150,7 +148,7 @@ namespace Game.Tests
         public void CityListFollowsVillagesAddedAndRemoved()
         {
             var villages = new CivilizationCollection(planet);
-            var list = Add(New<StackPanel>("Reus.View.UI.Global.CityCollectionUI", villages, pump));
+            var list = Add((StackPanel)New("Reus.View.UI.Global.CityCollectionUI", villages, pump));
             var first = Village();
             var second = Village();
 
@@ -225,27 +223,6 @@ namespace Game.Tests
                 atlas.Sprites.Add(sprite);
             }
             return atlas;
-        }
-
-        /// <summary>
-        /// Makes one of the UI's internal controls.
-        /// </summary>
-        private static T New<T>(string typeName, params object[] args)
-        {
-            return (T)Activator.CreateInstance(Game.GetType(typeName, true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
-        }
-
-        private static object Get(object obj, string property)
-        {
-            return obj.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(obj);
-        }
-
-        private static T Make<T>(params object[] namesAndValues) where T : new()
-        {
-            var item = new T();
-            for (var i = 0; i < namesAndValues.Length; i += 2)
-                Set(item, (string)namesAndValues[i], namesAndValues[i + 1]);
-            return item;
         }
     }
 }

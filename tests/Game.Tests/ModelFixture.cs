@@ -106,7 +106,8 @@ namespace Game.Tests
                 Humanity = new HumanityParameters { SpawnDelay = 4 }, GiantHunting = new GiantHuntingParameters { IrresponsibilityThresholdMin = 100, HateThreshold = 100 }, War = new WarParameters { TruceTime = 30, HPBase = 10, Range = 1, SpeedBase = 1 }, Danger = new DangerParameters() };
             foreach (var (name, value) in new (string, object)[] { ("PlanetParams", Handle(parameters)),
                 ("AspectParams", Set(new AspectDefinitionDatabase(), "GeneSerializer", new CategorizableCollection<IAspectHandleProvider>(new IAspectHandleProvider[] { new DeepAspect() }))),
-                ("MineDefinitions", Set(new MineDefinitionDatabase(), "DefinitionSerializer", new CategorizableCollection<MineDefinition>(new[] { Gold }))),
+                ("MineDefinitions", Set(new MineDefinitionDatabase(), "DefinitionSerializer", new CategorizableCollection<MineDefinition>(new[] { Gold,
+                    Set(new MineDefinition(), "Name", "Aluminium"), Set(new MineDefinition(), "Name", "Great Aluminium") }))),
                 ("AnimalDefinitions", Set(new AnimalDefinitionDatabase(), "DefinitionSerializer", new CategorizableCollection<AnimalDefinition>())),
                 ("FloraDefinitions", Set(new FloraAssetDefinitionDatabase(), "Definitions", new[] { Blueberry })), ("GiantType2Settings", giants),
                 ("GiantAbilityParams", new GiantAbilityParameters()), ("AmbassadorDefinitions", new AmbassadorDefinitionDatabase()), ("CivParams", civs),
@@ -117,13 +118,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Makes the shared settings the model's again (another test may have put in its own) and
-        /// returns a tiny planet; a loaded one starts its session without the scripted opening.
+        /// Makes the shared settings the model's again and returns a tiny planet; a loaded one starts
+        /// its session without the scripted opening.
         /// </summary>
-        public static Planet NewPlanet(bool loaded = false)
+        public static Planet NewPlanet(bool loaded = false, GameMode mode = GameMode.Freeplay)
         {
             typeof(ModelSettings).GetProperty("Instance").SetValue(null, Settings);
-            return new Planet(new TokenDictionary(), loaded, GameMode.Freeplay, new GameSettings { PlanetSize = PlanetSize.Tiny });
+            return new Planet(new TokenDictionary(), loaded, mode, new GameSettings { PlanetSize = PlanetSize.Tiny });
         }
 
         public static AssetHandle<T> Handle<T>(T asset)
@@ -133,18 +134,57 @@ namespace Game.Tests
             return handle;
         }
 
-        public static T Set<T>(T target, string property, object value)
+        public static T Set<T>(T target, string member, object value)
         {
             for (var type = target.GetType(); type != null; type = type.BaseType)
             {
-                var info = type.GetProperty(property, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null && info.CanWrite)
+                var property = type.GetProperty(member, Any | BindingFlags.DeclaredOnly);
+                if (property != null && property.CanWrite)
                 {
-                    info.SetValue(target, value);
+                    property.SetValue(target, value);
+                    return target;
+                }
+                if (type.GetField(member, Any | BindingFlags.DeclaredOnly) is FieldInfo field)
+                {
+                    field.SetValue(target, value);
                     return target;
                 }
             }
-            throw new MissingMemberException(target.GetType().Name, property);
+            throw new MissingMemberException(target.GetType().Name, member);
+        }
+
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>
+        /// Makes one of the program's internal classes, by name.
+        /// </summary>
+        public static object New(string typeName, params object[] args)
+        {
+            return New(typeof(Planet).Assembly.GetType(typeName, true), args);
+        }
+
+        public static object New(Type type, params object[] args)
+        {
+            return Activator.CreateInstance(type, Any, null, args, null);
+        }
+
+        public static object Get(object target, string member)
+        {
+            var property = target.GetType().GetProperty(member, Any);
+            return property != null ? property.GetValue(target) : target.GetType().GetField(member, Any).GetValue(target);
+        }
+
+        public static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, Any).Invoke(target, args);
+        }
+
+        public static T Make<T>(params object[] namesAndValues) where T : new()
+        {
+            var item = new T();
+            for (var i = 0; i < namesAndValues.Length; i += 2)
+                Set(item, (string)namesAndValues[i], namesAndValues[i + 1]);
+            return item;
         }
     }
 }

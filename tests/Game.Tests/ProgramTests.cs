@@ -2,98 +2,31 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using QuaviBex;
-using QuaviBex.Content;
 using Reus.Achievement;
 using Reus.Controller;
 using Reus.IO;
 using Reus.Model;
-using Reus.Model.Animals;
-using Reus.Model.Aspects;
-using Reus.Model.Flora;
-using Reus.Model.Mines;
-using Reus.Settings.Model;
 using Reus.Unlock;
 using Reus.Unlock.UnlockConditions;
 using Xunit;
+using static Game.Tests.ModelFixture;
 
 namespace Game.Tests
 {
     public class ProgramTests
     {
-        #region The program's internal classes, reached by name
-
-        private static readonly Assembly Program = typeof(Achievements).Assembly;
-
-        private static object New(Type type, params object[] args)
-        {
-            return Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
-        }
-
-        private static object New(string typeName, params object[] args)
-        {
-            return New(Program.GetType(typeName, true), args);
-        }
-
-        private static object Get(object target, string member)
-        {
-            var type = target.GetType();
-            return type.GetProperty(member) != null ? type.GetProperty(member).GetValue(target) : type.GetField(member).GetValue(target);
-        }
-
-        private static void Set(object target, string member, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-                if (type.GetProperty(member, flags) is PropertyInfo property) { property.SetValue(target, value); return; }
-                if (type.GetField(member, flags) is FieldInfo field) { field.SetValue(target, value); return; }
-            }
-            throw new MissingMemberException(target.GetType().Name, member);
-        }
-
-        private static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method).Invoke(target, args);
-        }
-
         /// <summary>
         /// An era planet of 30 minutes at its end, a minute past the limit; the model knows the two
         /// metals Booming Era opens.
         /// </summary>
         private static Planet EraPlanetAtItsEnd()
         {
-            var parameters = (AssetHandle<Parameters>)Activator.CreateInstance(typeof(AssetHandle<Parameters>), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { "Parameters" }, null);
-            typeof(AssetHandle).GetField("asset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(parameters, new Parameters());
-            var mines = new MineDefinitionDatabase();
-            Set(mines, "DefinitionSerializer", new CategorizableCollection<MineDefinition>(new[] { "Aluminium", "Great Aluminium" }.Select(name =>
-            {
-                var mine = new MineDefinition();
-                Set(mine, "Name", name);
-                return mine;
-            })));
-            var flora = new FloraAssetDefinitionDatabase();
-            Set(flora, "Definitions", new FloraAssetDefinition[0]);
-            var animals = new AnimalDefinitionDatabase();
-            Set(animals, "DefinitionSerializer", new CategorizableCollection<AnimalDefinition>());
-            var settings = (ModelSettings)RuntimeHelpers.GetUninitializedObject(typeof(ModelSettings));
-            Set(settings, "PlanetParams", parameters);
-            Set(settings, "AspectParams", new AspectDefinitionDatabase());
-            Set(settings, "FloraDefinitions", flora);
-            Set(settings, "AnimalDefinitions", animals);
-            Set(settings, "MineDefinitions", mines);
-            Set(settings, "CivParams", new CivilizationParameters());
-            typeof(ModelSettings).GetProperty("Instance").SetValue(null, settings);
-
-            var planet = new Planet(new TokenDictionary(), false, GameMode.Era, new GameSettings { PlanetSize = PlanetSize.Tiny });
+            var planet = NewPlanet(mode: GameMode.Era);
             planet.TimeLimit = TimeSpan.FromMinutes(30);
             planet.GameTime = planet.TimeLimit + TimeSpan.FromMinutes(1);
             return planet;
         }
-
-        #endregion
 
         [Fact]
         public void EndGameUnlockIsGrantedWhenItsConditionHoldsAtTheEndOfAnEra()
@@ -134,7 +67,7 @@ namespace Game.Tests
         public void PrestigeAchievementIsReachedAtItsStageAndNotBefore()
         {
             // The achievements kept by the Steam stand-in, as the program uses them.
-            var manager = New(Program.GetType("Reus.Achievement.SteamAchievementManager`1", true).MakeGenericType(typeof(Achievements)), Achievements.None);
+            var manager = New(typeof(Achievements).Assembly.GetType("Reus.Achievement.SteamAchievementManager`1", true).MakeGenericType(typeof(Achievements)), Achievements.None);
             Call(manager, "Reset");
             Func<Achievements, IAchievement> achievement = name => (IAchievement)manager.GetType().GetProperty("Item", new[] { typeof(string) }).GetValue(manager, new object[] { name.ToString() });
             New("Reus.Achievement.PrestigeAchievement", manager, Achievements.Genesis_Titan);

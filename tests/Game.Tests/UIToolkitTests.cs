@@ -11,6 +11,7 @@ using QuaviBex.UI;
 using QuaviBex.UI.Controls;
 using QuaviBex.UI.Rendering;
 using Xunit;
+using static Game.Tests.ModelFixture;
 
 namespace Game.Tests
 {
@@ -164,19 +165,6 @@ namespace Game.Tests
             foreach (var state in states)
                 style.States.Add(Make<ThemeState>("Name", state));
             return style;
-        }
-
-        private static T Make<T>(params object[] namesAndValues) where T : new()
-        {
-            var item = new T();
-            for (var i = 0; i < namesAndValues.Length; i += 2)
-                Set(item, (string)namesAndValues[i], namesAndValues[i + 1]);
-            return item;
-        }
-
-        private static void Set(object target, string property, object value)
-        {
-            target.GetType().GetProperty(property).SetValue(target, value);
         }
     }
 }

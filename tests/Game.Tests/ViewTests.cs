@@ -26,25 +26,6 @@ namespace Game.Tests
     {
         #region Set up: a tiny planet, content read from memory, the view's internal classes
 
-        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-        private static readonly Assembly View = typeof(ModelManager<,>).Assembly;
-
-        private static object New(string type, params object[] args)
-        {
-            return Activator.CreateInstance(View.GetType(type, true), Any, null, args, null);
-        }
-
-        private static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, Any).Invoke(target, args);
-        }
-
-        private static T Get<T>(object target, string property)
-        {
-            return (T)target.GetType().GetProperty(property, Any).GetValue(target);
-        }
-
         /// <summary>
         /// Hands out the given settings objects by type, and a new default object for any other.
         /// </summary>
@@ -102,7 +83,7 @@ namespace Game.Tests
 
             var centre = camera.ConvertToWorld(new Vector2(0.5f, 0.5f));
             var top = camera.ConvertToWorld(new Vector2(0.5f, 0f));
-            float angle = Get<float>(controller, "PlanetAngle");
+            float angle = (float)Get(controller, "PlanetAngle");
             var outward = new Vector2((float)Math.Sin(angle), -(float)Math.Cos(angle));
 
             Assert.True(top.Length() > centre.Length());
@@ -192,11 +173,11 @@ namespace Game.Tests
             Call(histogram, "Normalize");
             Call(histogram, "Sort");
 
-            var ranked = Get<Array>(histogram, "Histogram").Cast<object>().Take(2).ToArray();
-            Assert.Equal(PatchType.Forest, Get<PatchType>(ranked[0], "Key"));
-            Assert.Equal(2f / 3f, Get<float>(ranked[0], "Val"), 4);
-            Assert.Equal(PatchType.Desert, Get<PatchType>(ranked[1], "Key"));
-            Assert.Equal(1f / 3f, Get<float>(ranked[1], "Val"), 4);
+            var ranked = ((Array)Get(histogram, "Histogram")).Cast<object>().Take(2).ToArray();
+            Assert.Equal(PatchType.Forest, (PatchType)Get(ranked[0], "Key"));
+            Assert.Equal(2f / 3f, (float)Get(ranked[0], "Val"), 4);
+            Assert.Equal(PatchType.Desert, (PatchType)Get(ranked[1], "Key"));
+            Assert.Equal(1f / 3f, (float)Get(ranked[1], "Val"), 4);
         }
     }
 }
