@@ -190,10 +190,7 @@ namespace QuaviBex.Audio
         /// </summary>
         internal void CheckError(RESULT result)
         {
-            if (result != RESULT.OK)
-            {
-                throw new AudioException(result);
-            }
+            AudioException.ThrowOnError(result);
         }
 
         /// <summary>
