@@ -147,4 +147,26 @@ namespace Game.Pipeline
             return typeof(QuaviBex.Content.CategorizableCollectionContentReader<T>).AssemblyQualifiedName;
         }
     }
+
+    /// <summary>A video for the video playback stand-in (stubs/Video.cs): its length and frame size.</summary>
+    public class VideoContent
+    {
+        public double Seconds;
+        public int Width;
+        public int Height;
+    }
+
+    [ContentTypeWriter]
+    public class VideoWriter : ContentTypeWriter<VideoContent>
+    {
+        protected override void Write(ContentWriter output, VideoContent value)
+        {
+            output.Write(value.Seconds);
+            output.Write(value.Width);
+            output.Write(value.Height);
+        }
+
+        public override string GetRuntimeReader(TargetPlatform targetPlatform) { return "StandIns.Media.VideoReader, Stubs"; }
+        public override string GetRuntimeType(TargetPlatform targetPlatform) { return "StandIns.Media.Video, Stubs"; }
+    }
 }

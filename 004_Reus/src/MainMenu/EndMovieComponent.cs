@@ -3,6 +3,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using QuaviBex;
+using Video = StandIns.Media.Video;
+using VideoPlayer = StandIns.Media.VideoPlayer;
 
 namespace Reus.MainMenu
 {
