@@ -1,7 +1,7 @@
 // Stand-in for the Steam client (Steamworks.Steam): a sign-in, stats and overlay service that
 // can't be had here. One local user is signed in, the game language is English, stats and
 // achievements are kept in memory, requesting stats raises SteamUserStatsReceivedEvent, and web
-// pages asked for are recorded, not opened.
+// pages asked for are recorded and printed to the standard output, not opened.
 using System;
 using System.Collections.Generic;
 
@@ -50,6 +50,7 @@ namespace Steamworks
         public static void ActivateWebPage(string url)
         {
             ActivatedWebPages.Add(url);
+            Console.WriteLine("Steam overlay: web page " + url);
         }
 
         internal static void RaiseStatsReceived()
