@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using QuaviBex;
 using Reus.Localization;
@@ -52,6 +54,23 @@ namespace Game.Tests
             Assert.Equal("***PARSE ARMENIA", L.Get(LK.ARMENIA, 1));
             Assert.Equal("New", L.Get("mn_header", "default"));
             Assert.Equal("default", L.Get("NotAKey", "default"));
+        }
+
+        [Fact]
+        public void ShippedEnglishTableHasATextForEveryKeyThatFormats()
+        {
+            var table = new L();
+            table.Load(Path.Combine(AppContext.BaseDirectory, "Settings", "Localization", "en", "Language.csv"));
+            var lookup = (Dictionary<LK, string>)ModelFixture.Get(table, "lookup");
+
+            foreach (LK key in Enum.GetValues(typeof(LK)))
+            {
+                if (key == LK.UNDEFINED)
+                    continue;
+                Assert.True(lookup.TryGetValue(key, out var text) && text.Trim().Length > 0, key.ToString());
+                string.Format(text, 1, 2, 3, 4, 5);
+            }
+            Assert.Equal("Ash declares war on Elm!", string.Format(lookup[LK.NS_WarAnnounced], "Ash", "Elm"));
         }
     }
 }
