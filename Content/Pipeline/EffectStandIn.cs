@@ -3,6 +3,8 @@
 // parameters that the program sets or reads, written as an MGFX effect (MonoGame's own format,
 // as its EffectReader reads it) whose passes carry no shader of their own: drawing goes on with
 // the shaders already set, such as the sprite batch's.
+// Counts, annotation counts and shader indices are Int32 as MonoGame 3.8.3's Effect reads them,
+// and the effect ends with the MGFX signature once more.
 //
 // The list, one entry a line ('#' starts a comment):
 //   technique <name> <pass> [<pass> ...]
@@ -55,31 +57,32 @@ namespace Game.Pipeline
             writer.Write((byte)10);
             writer.Write((byte)0);
             writer.Write(string.Join("\n", input.Lines.ConvertAll(l => string.Join(" ", l))).GetHashCode());
-            writer.Write((byte)0); // constant buffers
-            writer.Write((byte)0); // shaders
-            writer.Write((byte)parameters.Count);
+            writer.Write(0); // constant buffers
+            writer.Write(0); // shaders
+            writer.Write(parameters.Count);
             foreach (var parameter in parameters)
             {
                 var elements = parameter.Length > 3 ? int.Parse(parameter[3]) : 0;
                 WriteParameter(writer, parameter[1], parameter[2], elements);
             }
-            writer.Write((byte)techniques.Count);
+            writer.Write(techniques.Count);
             foreach (var technique in techniques)
             {
                 writer.Write(technique[1]);
-                writer.Write((byte)0); // annotations
-                writer.Write((byte)(technique.Length - 2));
+                writer.Write(0); // annotations
+                writer.Write(technique.Length - 2);
                 for (var p = 2; p < technique.Length; p++)
                 {
                     writer.Write(technique[p]);
-                    writer.Write((byte)0); // annotations
-                    writer.Write((byte)255); // no vertex shader
-                    writer.Write((byte)255); // no pixel shader
+                    writer.Write(0); // annotations
+                    writer.Write(-1); // no vertex shader
+                    writer.Write(-1); // no pixel shader
                     writer.Write(false); // blend state
                     writer.Write(false); // depth-stencil state
                     writer.Write(false); // rasterizer state
                 }
             }
+            writer.Write(Encoding.ASCII.GetBytes("MGFX")); // the reader checks the signature again at the end
             writer.Flush();
             return new CompiledEffectContent(stream.ToArray());
         }
@@ -109,13 +112,13 @@ namespace Game.Pipeline
             writer.Write((byte)parameterType);
             writer.Write(name);
             writer.Write(""); // semantic
-            writer.Write((byte)0); // annotations
+            writer.Write(0); // annotations
             writer.Write((byte)rows);
             writer.Write((byte)columns);
-            writer.Write((byte)elements);
+            writer.Write(elements);
             for (var e = 0; e < elements; e++)
                 WriteParameter(writer, "", type, 0);
-            writer.Write((byte)0); // struct members
+            writer.Write(0); // struct members
             if (elements == 0 && parameterClass != EffectParameterClass.Object)
                 for (var v = 0; v < rows * columns; v++)
                     writer.Write(0f);
