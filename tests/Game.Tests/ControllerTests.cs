@@ -33,16 +33,13 @@ namespace Game.Tests
 
         /// <summary>
         /// The model's and the program's parts a session reads are process-wide, so each test sets them anew:
-        /// the sound (the FMOD stand-in), unlock settings and hints off.
+        /// the sound (the FMOD stand-in) and hints off.
         /// </summary>
         public ControllerTests()
         {
             var app = (Application)RuntimeHelpers.GetUninitializedObject(typeof(Application));
             Set(app, "AudioManager", new AudioManager("Audio/"));
             typeof(Application).GetProperty("Instance").SetValue(null, app);
-            var controllerSettings = (ControllerSettings)RuntimeHelpers.GetUninitializedObject(typeof(ControllerSettings));
-            Set(controllerSettings, "UnlockSettings", Handle(new UnlockSettings()));
-            typeof(ControllerSettings).GetProperty("Instance").SetValue(null, controllerSettings);
             var global = new GlobalSettings();
             global.Hints.Hints = false;
             global.MakeGlobal();
@@ -88,7 +85,7 @@ namespace Game.Tests
             Run(controller, giant, 10);
             Assert.Equal(PatchType.Mountain, planet.Surface[12].Type);
 
-            ((AbilitySettingsContainer<CreateFloraSettingsLevel, CreateFloraSettings>)AbilityReflectory.Instance[Ability.PlantFruitTree].Settings).Levels[0].Unlocks = new[] { "Blueberry" };
+            giant.Abilities.Add(Ability.PlantFruitTree);
             Do(controller, giant, Ability.PlantFruitTree, planet.Surface[12]);
             Run(controller, giant, 10);
             var plant = Assert.IsAssignableFrom<FloraAsset>(planet.Surface[12].SpecialAsset);
@@ -117,6 +114,19 @@ namespace Game.Tests
             Assert.Same(plant, task.Asset);
         }
 
+        /// <summary>
+        /// A level 1 project built in a second, whose mission (a village of episode 5) must be met within two seconds.
+        /// </summary>
+        private static CivChallengeDescription NewGranary()
+        {
+            var granary = new CivChallengeDescription();
+            foreach (var (name, value) in new (string, object)[] { ("Name", "Granary"), ("Level", 1), ("SelectionWeight", 1f), ("BuildDuration", 1f), ("MissionDuration", 2f),
+                ("AllowedPatchTypes", new PatchType[0]), ("StartRequirements", new ICivChallengeRequirement[0]), ("MissionRequirements", new ICivChallengeRequirement[] { new EpisodeRequirement { Episode = 5 } }),
+                ("LossRequirements", new ICivChallengeRequirement[0]), ("Rewards", new ICivChallengeEffectDescription[0]), ("Penalties", new ICivChallengeEffectDescription[0]) })
+                Set(granary, name, value);
+            return granary;
+        }
+
         [Fact]
         public void ChallengeIsBuiltThenCompletedWhenItsMissionIsMet()
         {
@@ -124,7 +134,7 @@ namespace Game.Tests
             planet.Civilizations.Add(village);
             var challenges = new CivChallengeController(planet);
 
-            var granary = challenges.SpawnCivChallenge(village, "Granary");
+            var granary = (CivChallenge)Call(challenges, "Spawn", village, NewGranary());
             Assert.Same(village, granary.Patch.Owner);
             challenges.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(1.2)));
             Assert.Equal(CivChallengeState.ChallengeAccepted, granary.State);
@@ -141,7 +151,7 @@ namespace Game.Tests
             planet.Civilizations.Add(village);
             var challenges = new CivChallengeController(planet);
 
-            var granary = challenges.SpawnCivChallenge(village, "Granary");
+            var granary = (CivChallenge)Call(challenges, "Spawn", village, NewGranary());
             challenges.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(1.2)));
             challenges.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(1.5)));
             Assert.Equal(CivChallengeState.ChallengeAccepted, granary.State);
