@@ -17,8 +17,6 @@ using Reus.Model.Civilizations.Challenges;
 using Reus.Model.Civilizations.Tasks;
 using Reus.Model.Giants;
 using Reus.Model.Giants.Abilities;
-using Reus.Model.Giants.Settings;
-using Reus.Settings.Controller;
 using Reus.Settings.Model;
 using Xunit;
 using static Game.Tests.ModelFixture;

@@ -1,7 +1,5 @@
 using System;
 using System.Reflection;
-using Microsoft.Xna.Framework.Content;
-using QuaviBex.Content;
 using Reus.Controller;
 using Reus.IO;
 using Reus.Model;
@@ -54,13 +52,6 @@ namespace Game.Tests
         {
             typeof(ModelSettings).GetProperty("Instance").SetValue(null, Settings);
             return new Planet(new TokenDictionary(), loaded, mode, new GameSettings { PlanetSize = PlanetSize.Tiny });
-        }
-
-        public static AssetHandle<T> Handle<T>(T asset)
-        {
-            var handle = (AssetHandle<T>)Activator.CreateInstance(typeof(AssetHandle<T>), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { typeof(T).Name }, null);
-            typeof(AssetHandle).GetField("asset", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(handle, asset);
-            return handle;
         }
 
         public static T Set<T>(T target, string member, object value)
