@@ -41,7 +41,10 @@ namespace Reus.View.UI
 			// arrange children
 			foreach (UIControl child in Children)
 			{
-				UIControl.Arrange(child, position, size);
+				// The child is laid out at its unscaled size and placed so that its render scale,
+				// about its transform origin, brings it back within this panel.
+				var childSize = size / child.RenderScale;
+				UIControl.Arrange(child, position - (childSize - size) * child.RenderTransformOrigin, childSize);
 			}
 		}
 
