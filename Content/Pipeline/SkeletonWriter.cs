@@ -38,7 +38,7 @@ namespace Game.Pipeline
         /// <summary>The sprite's texture, relative to the skeleton.</summary>
         public string Image;
         [ContentSerializer(Optional = true)] public bool IsVisible = true;
-        [ContentSerializer(Optional = true)] public Rectangle Source = new Rectangle(0, 0, 4, 4);
+        [ContentSerializer(Optional = true)] public Rectangle Source = new Rectangle(0, 0, 32, 32);
         [ContentSerializer(Optional = true)] public Vector2 Origin;
         [ContentSerializer(Optional = true)] public int RenderOrder;
     }

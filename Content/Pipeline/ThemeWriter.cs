@@ -65,7 +65,7 @@ namespace Game.Pipeline
         [ContentSerializer(Optional = true)] public bool IsOverlay;
         [ContentSerializer(Optional = true)] public Vector4 Margin;
         [ContentSerializer(Optional = true)] public string Texture;
-        [ContentSerializer(Optional = true)] public Rectangle Source = new Rectangle(0, 0, 4, 4);
+        [ContentSerializer(Optional = true)] public Rectangle Source = new Rectangle(0, 0, 32, 32);
         [ContentSerializer(Optional = true)] public int VerticalAlignment;
     }
 

@@ -23,7 +23,7 @@ namespace Game.Pipeline
     {
         public string Name;
         [ContentSerializer(Optional = true)] public int Page;
-        [ContentSerializer(Optional = true)] public Rectangle Source = new Rectangle(0, 0, 4, 4);
+        [ContentSerializer(Optional = true)] public Rectangle Source = new Rectangle(0, 0, 32, 32);
         [ContentSerializer(Optional = true)] public Vector2 Origin;
     }
 
