@@ -27,6 +27,7 @@ namespace QuaviBex.UI.Controls
                     Children.Add(e.NewValue);
                     ApplyContentStyle();
                 }
+                InvalidateMeasure();
             };
             Properties.Get(ContentStylePropertyMeta).Changed += (s, e) => ApplyContentStyle();
         }
