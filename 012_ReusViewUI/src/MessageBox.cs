@@ -148,11 +148,11 @@ namespace Reus.View.UI
             switch (result) {
                 case DialogBoxResult.No:
                     // No gets its own icon; Ok and Yes share one, and any other result throws.
-                    return this.contentManager.Load<Texture2D>("Textures/Icons/MessageBox/NO_Icon");
+                    return this.contentManager.Load<Texture2D>("Textures/Icons/MessageBox/NO_icon");
 
                 case DialogBoxResult.Ok:
                 case DialogBoxResult.Yes:
-                    return this.contentManager.Load<Texture2D>("Textures/Icons/MessageBox/OK_Icon");
+                    return this.contentManager.Load<Texture2D>("Textures/Icons/MessageBox/OK_icon");
 
             default:
                 throw new ArgumentOutOfRangeException("result");
