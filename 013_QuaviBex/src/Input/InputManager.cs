@@ -125,15 +125,15 @@ namespace QuaviBex.Input
         }
 
         /// <summary>
-        /// The character a key types on a plain layout: letters, digits, space and a few signs;
+        /// The character a key types on a plain US layout: letters, digits, space and the signs;
         /// '\0' for keys that type none.
         /// </summary>
         private static char ToCharacter(Keys key, bool shift, bool capsLock)
         {
             if (key >= Keys.A && key <= Keys.Z)
                 return shift != capsLock ? (char)key : char.ToLowerInvariant((char)key);
-            if (key >= Keys.D0 && key <= Keys.D9 && !shift)
-                return (char)('0' + (key - Keys.D0));
+            if (key >= Keys.D0 && key <= Keys.D9)
+                return shift ? ")!@#$%^&*("[key - Keys.D0] : (char)('0' + (key - Keys.D0));
             if (key >= Keys.NumPad0 && key <= Keys.NumPad9)
                 return (char)('0' + (key - Keys.NumPad0));
 
@@ -141,8 +141,16 @@ namespace QuaviBex.Input
             {
                 case Keys.Space: return ' ';
                 case Keys.OemMinus: return shift ? '_' : '-';
-                case Keys.OemPeriod: return '.';
-                case Keys.OemComma: return ',';
+                case Keys.OemPeriod: return shift ? '>' : '.';
+                case Keys.OemComma: return shift ? '<' : ',';
+                case Keys.OemQuestion: return shift ? '?' : '/';
+                case Keys.OemSemicolon: return shift ? ':' : ';';
+                case Keys.OemQuotes: return shift ? '"' : '\'';
+                case Keys.OemPlus: return shift ? '+' : '=';
+                case Keys.OemOpenBrackets: return shift ? '{' : '[';
+                case Keys.OemCloseBrackets: return shift ? '}' : ']';
+                case Keys.OemPipe: return shift ? '|' : '\\';
+                case Keys.OemTilde: return shift ? '~' : '`';
                 default: return '\0';
             }
         }
