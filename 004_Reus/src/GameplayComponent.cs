@@ -55,6 +55,9 @@ namespace Reus
 
         public override void Initialize()
         {
+            // The loading screen initializes the session, and adding it to the game's components
+            // afterwards initializes it again: the second time does nothing.
+            if (this.menu != null) return;
             base.Initialize();
 
             // A save holds the planet, the controller state and the camera in one token tree, so
