@@ -225,7 +225,7 @@ namespace QuaviBex.UI.Rendering
                 if (control.VisualClip)
                 {
                     EndBatch();
-                    var newClip = contentBoundsRounded.ToRectangle();
+                    var newClip = context.RenderTransform.Transform(contentBoundsRounded).ToRectangle();
                     // The scissor rectangle is in render-target pixels, so the viewport origin is
                     // added to the viewport-relative bounds.
                     newClip.X += GraphicsDevice.Viewport.X;
