@@ -17,6 +17,7 @@ using Reus.Model.Civilizations.Challenges;
 using Reus.Model.Civilizations.Tasks;
 using Reus.Model.Giants;
 using Reus.Model.Giants.Abilities;
+using Reus.Model.Giants.Settings;
 using Reus.Settings.Model;
 using Xunit;
 using static Game.Tests.ModelFixture;
@@ -91,6 +92,27 @@ namespace Game.Tests
 
             Run(controller, giant, 5);
             Assert.Contains(village.TaskList.OfType<CollectFromNatureTask>(), t => t.Asset == plant);
+        }
+
+        [Fact]
+        public void AspectAbilityPlantsAnAspectOfItsLevelThatTheSessionActivates()
+        {
+            var controller = new PlanetController(Application.Instance, planet, Token.Null, -1);
+            var giant = new Giant(planet, GiantType.Rock, false) { Position = planet.Surface[10].RelativeCenterIndex };
+            planet.Giants.Add(giant);
+            ((AbilitySettingsContainer<CreateMineSettingsLevel, AspectAbilitySettings>)AbilityReflectory.Instance[Ability.PreciousMetals].Settings).Levels[0].MineTypes = new[] { "Gold" };
+            var deep = (IActivePatchAbility)AbilityReflectory.Instance[Ability.AspectOfTheDeep];
+            ((AspectAbilitySettingsLevel)deep.Settings.Levels[0]).Aspects = new[] { "Deep" };
+            Assert.Equal(AbilityEffectiveness.NoEffect, deep.CalculateEffectiveness(giant, planet.Surface[10]));
+            Do(controller, giant, Ability.PreciousMetals, planet.Surface[10]);
+            Run(controller, giant, 10);
+
+            Do(controller, giant, Ability.AspectOfTheDeep, planet.Surface[10]);
+            Run(controller, giant, 10);
+
+            var aspect = Assert.Single(planet.Surface[10].Mine.Aspects);
+            Assert.Equal("Deep", aspect.Logic.Name);
+            Assert.True(aspect.IsActive);
         }
 
         [Fact]

@@ -83,23 +83,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AspectAbilityPlantsAnAspectOfItsLevelOnTheAsset()
-        {
-            Settings<AbilitySettingsContainer<CreateMineSettingsLevel, AspectAbilitySettings>>(Ability.PreciousMetals).Levels[0].MineTypes = new[] { "Gold" };
-            var giant = NewGiant(10);
-            var deep = (IActivePatchAbility)AbilityReflectory.Instance[Ability.AspectOfTheDeep];
-            ((AspectAbilitySettingsLevel)deep.Settings.Levels[0]).Aspects = new[] { "Deep" };
-            Assert.Equal(AbilityEffectiveness.NoEffect, deep.CalculateEffectiveness(giant, planet.Surface[10]));
-            Cast(giant, Ability.PreciousMetals, planet.Surface[10]);
-
-            Cast(giant, Ability.AspectOfTheDeep, planet.Surface[10]);
-
-            var aspect = Assert.Single(planet.Surface[10].Mine.Aspects);
-            Assert.Equal("Deep", aspect.Logic.Name);
-            Assert.True(aspect.IsActive);
-        }
-
-        [Fact]
         public void SpentChargeStopsASecondCastUntilTheCooldownHasRun()
         {
             Settings<AbilitySettingsContainer<AbilitySettingsLevel, RaiseMountainSettings>>(Ability.RaiseMountain).Settings.Radius = 0;

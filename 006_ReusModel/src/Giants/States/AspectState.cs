@@ -27,7 +27,8 @@ namespace Reus.Model.Giants.States
 
         /// <summary>
         /// Adds the given aspect, or else a random one of the giant's level that fits, to the
-        /// destination's special asset and activates it; an asset with no free aspect slot, or no
+        /// destination's special asset, due now: the genes controller activates it, as it does
+        /// every aspect added to an asset on the surface. An asset with no free aspect slot, or no
         /// fitting aspect, gets nothing.
         /// </summary>
         protected void PlantGenes(Giant giant, IAspectHandleProvider aspect = null)
@@ -45,7 +46,6 @@ namespace Reus.Model.Giants.States
             }
             var gene = new Aspect(Destination, aspect, giant.Planet.GameTime);
             asset.Aspects.Add(gene);
-            gene.Activate(giant.Planet);
         }
     }
 }
