@@ -121,7 +121,11 @@ namespace Reus
         private void ShowMenu()
         {
             this.menuVisible = true;
-            this.menu.Show();
+            // The start-game menu the menu prepared is already up; Show would put the pause menu over it.
+            if (!this.menu.ShowStartMenu)
+            {
+                this.menu.Show();
+            }
             this.view.UIScreen.EnableUserInput = false;
             this.controller.IsUserPaused = true;
             this.controller.SendActionPump.Queue(new PauseAction(true));
