@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Reus.Actions;
 using Reus.Controller.Giants;
@@ -21,9 +22,9 @@ namespace Game.Tests
 
         private readonly Planet planet = NewPlanet();
 
-        private Giant NewGiant(int patch)
+        private Giant NewGiant(int patch, GiantType type = GiantType.Rock)
         {
-            var giant = new Giant(planet, GiantType.Rock, false) { Position = planet.Surface[patch].RelativeCenterIndex };
+            var giant = new Giant(planet, type, false) { Position = planet.Surface[patch].RelativeCenterIndex };
             planet.Giants.Add(giant);
             return giant;
         }
@@ -97,6 +98,45 @@ namespace Game.Tests
                 controller.Update(new GameTime(planet.GameTime, Step));
             Cast(giant, Ability.RaiseMountain, planet.Surface[20]);
             Assert.Equal(PatchType.Mountain, planet.Surface[20].Type);
+        }
+
+        [Fact]
+        public void CreateSwampOnDesertIsRefusedAndLeavesThePatchesDesert()
+        {
+            var giant = NewGiant(10, GiantType.Swamp);
+            var target = planet.Surface[12];
+            var ability = (IActivePatchAbility)AbilityReflectory.Instance[Ability.CreateSwamp];
+            var range = ((IActiveRangeAbility)ability).GetRange(giant, target).ToArray();
+            foreach (var patch in range)
+            {
+                patch.Water = 0;
+                patch.IsWasteland = false;
+            }
+            Assert.All(range, p => Assert.Equal(PatchType.Desert, p.Type));
+
+            Assert.Equal(AbilityEffectiveness.NoEffect, ability.CalculateEffectiveness(giant, target));
+            Cast(giant, Ability.CreateSwamp, target);
+
+            Assert.Equal(target, giant.Patch);
+            Assert.All(range, p => Assert.Equal(PatchType.Desert, p.Type));
+        }
+
+        [Fact]
+        public void AmbassadorPickedUpIsCarriedAndRaisesTheAbilityItsTypePaysFor()
+        {
+            var giant = NewGiant(10);
+            var ambassador = new Ambassador(ModelSettings.Instance.AmbassadorDefinitions["Forest Ambassador"], planet.Surface[14]);
+            planet.Ambassadors.Add(ambassador);
+            Assert.Equal(1, giant.Abilities[Ability.PreciousMetals].Level);
+
+            giant.State = ((IItemAbility<Ambassador>)AbilityReflectory.Instance[Ability.PickupAmbassador]).CreateState(giant, ambassador);
+            Run(giant);
+
+            Assert.Same(giant, Assert.Single(giant.Ambassadors).Giant);
+            Assert.Empty(planet.Ambassadors);
+            Assert.Null(planet.Surface[14].Ambassador);
+            Assert.Equal(2, giant.Abilities[Ability.PreciousMetals].Level);
+            Assert.Equal(1f, (float)giant.PopA);
         }
 
         [Fact]
