@@ -5,7 +5,7 @@ using Reus.Model.Giants.States;
 namespace Reus.Model.Giants.Abilities
 {
 	[Ability(Reus.Settings.Model.Ability.HealingTotem, "HealingTotem")]
-	internal class HealingTotemAbility : ActiveAbility
+	internal class HealingTotemAbility : ActiveAbility, IActivePatchAbility
 	{
 		private readonly IAbilitySettingsContainer<AbilitySettingsLevel, AbilitySettings> settings;
 
@@ -15,6 +15,11 @@ namespace Reus.Model.Giants.Abilities
 		public IState CreateState(Giant giant, Patch patch)
 		{
 			return new HealingTotemState(Reus.Settings.Model.Ability.HealingTotem,patch);
+		}
+
+		public AbilityEffectiveness CalculateEffectiveness(Giant giant, Patch patch)
+		{
+			return AbilityEffectiveness.Effective;
 		}
 
 		public HealingTotemAbility(
