@@ -72,6 +72,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CreateForestTurnsTheLandInItsRangeIntoForestAndLeavesTheMountain()
+        {
+            Settings<AbilitySettingsContainer<CreateSwampSettingsAbilityLevel, AbilitySettings>>(Ability.CreateForest).Levels[0].Range = 1;
+            var giant = NewGiant(10, GiantType.Forest);
+            planet.Surface[13].Elevation = Patch.MountainHeightThreshold + 1;
+
+            Cast(giant, Ability.CreateForest, planet.Surface[12]);
+
+            Assert.All(new[] { 11, 12 }, i => Assert.Equal(PatchType.Forest, planet.Surface[i].Type));
+            Assert.Equal(PatchType.Mountain, planet.Surface[13].Type);
+            Assert.Equal(0, giant.Abilities[Ability.CreateForest].NumCharges);
+        }
+
+        [Fact]
         public void CreateMineAbilityPlacesTheMineralOfItsLevel()
         {
             Settings<AbilitySettingsContainer<CreateMineSettingsLevel, AspectAbilitySettings>>(Ability.PreciousMetals).Levels[0].MineTypes = new[] { "Gold" };
