@@ -3,12 +3,15 @@ using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using QuaviBex.Coroutines;
+using Reus.Controller.Civilizations.High_Level;
 using Reus.Controller.Civilizations.Policies;
 using Reus.IO;
 using Reus.Model;
 using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Challenges;
 using Reus.Model.Civilizations.Tasks;
+using Reus.Model.Giants;
+using Reus.Model.Giants.Abilities;
 using Reus.Model.Requirements;
 using Reus.Model.Wars;
 using Reus.Settings.Model;
@@ -53,6 +56,54 @@ namespace Game.Tests
         }
 
         #endregion
+
+        [Fact]
+        public void CreateVillageAbilityFoundsAVillageOnThePatchForEachCharge()
+        {
+            var planet = NewPlanet();
+            var giant = new Giant(planet, GiantType.Rock, false) { Position = planet.Surface[8].RelativeCenterIndex };
+            planet.Giants.Add(giant);
+            giant.Abilities.Add(Ability.CreateVillage);
+            var ability = (IActivePatchAbility)AbilityReflectory.Instance[Ability.CreateVillage];
+
+            for (var cast = 0; cast < 2; cast++)
+            {
+                giant.State = ability.CreateState(giant, planet.Surface[12]);
+                for (int i = 0; i < 200 && giant.State != null; i++)
+                    giant.ProcessState(planet.GameTime, TimeSpan.FromSeconds(0.1));
+            }
+
+            var village = Assert.Single(planet.Civilizations);
+            Assert.Same(planet.Surface[12], village.Center);
+            Assert.Same(village, planet.Surface[12].Owner);
+            Assert.False(giant.Abilities[Ability.CreateVillage].HasCharges);
+        }
+
+        [Fact]
+        public void NomadsSettleAtTheirGoalOnlyWhereTheCoreIsFertile()
+        {
+            var planet = NewPlanet();
+            for (var i = 0; i < planet.PlanetPatchCount; i++)
+                planet.Surface[i].DebugLockPatchType(PatchType.Forest);
+            planet.Surface[30].DebugLockPatchType(PatchType.Mountain);
+            planet.Surface[14].Abundance.InitialValue = 1;
+            planet.Surface[33].Abundance.InitialValue = 1;
+            planet.AvailableNomads = 2;
+            planet.Nomads.Add(new Nomads(planet.Surface[5], planet.Surface[12]));
+            planet.Nomads.Add(new Nomads(planet.Surface[25], planet.Surface[31]));
+            var controller = new NomadController(planet, ModelSettings.Instance.CivParams.Nomad);
+
+            for (int i = 0; i < 200 && planet.Nomads.Any(); i++)
+            {
+                planet.GameTime += TimeSpan.FromSeconds(0.1);
+                controller.Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(0.1)));
+            }
+
+            Assert.Empty(planet.Nomads);
+            var village = Assert.Single(planet.Civilizations);
+            Assert.Same(planet.Surface[12], village.Center);
+            Assert.Equal(1, planet.AvailableNomads);
+        }
 
         [Fact]
         public void VillageSumsTheResourcesOfTheAssetsInItsReach()
