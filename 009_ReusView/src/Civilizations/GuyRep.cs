@@ -411,7 +411,7 @@ namespace Reus.View.Civilizations
 				// Rescales every started controller so one pass of the first body clip lasts
 				// AnimationDuration seconds; e.g. a 2 s clip with AnimationDuration 4 gives speed
 				// factor 0.5.
-				currentControllers.ForEach(c => c.Speed *= (float)(animation[GuyAnimationComponent.Body][0].Duration.Value.TotalSeconds / ev.AnimationDuration));
+				currentControllers.ForEach(c => c.Speed *= (float)(animation[GuyAnimationComponent.Body][0].Animation.TotalDuration.TotalSeconds / ev.AnimationDuration));
 			}
 
 			else if (ev.Speed != 1)
