@@ -67,7 +67,7 @@ namespace Reus.Model.Civilizations
                     case SpearStatus.Held:
                         spear.OnSpearLaunched(EventArgs.Empty);
 
-                        spear.Thrower.SetAnimationState(spear.Thrower.IdleAnimationName, 0);
+                        spear.Thrower?.SetAnimationState(spear.Thrower.IdleAnimationName, 0);
 
                         spear.Status = SpearStatus.InAir;
                         // A held spear is due again SpearDuration, 1.2 seconds, after its
