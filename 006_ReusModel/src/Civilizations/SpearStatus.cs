@@ -8,8 +8,9 @@ namespace Reus.Model.Civilizations
         Held,
         InAir,
         /// <summary>
-        /// The name the city's own defence uses for a held spear.
+        /// The name the city's own defence uses for its spears: no guy holds them, they are thrown
+        /// at once.
         /// </summary>
-        Throwing = Held
+        Throwing = InAir
     }
 }
