@@ -99,8 +99,9 @@ namespace Reus.Controller.Giants {
 		private void ProcessDamage (GameTime gameTime) {
 			// Regen is a fraction of max health per second; HPRegen 0.01 with MaxHealth 200 gives
 			// 2 HP per second.
-			Giant.Health += Giant.HPRegen * Giant.MaxHealth * (float)gameTime.ElapsedGameTime.TotalSeconds;
-			Giant.Health = MathHelper.Clamp(Giant.Health, 0, Giant.MaxHealth);
+			// Clamped in the same step, so a giant at full health never goes over and back down,
+			// which its hurt notice would take for damage.
+			Giant.Health = MathHelper.Clamp(Giant.Health + Giant.HPRegen * Giant.MaxHealth * (float)gameTime.ElapsedGameTime.TotalSeconds, 0, Giant.MaxHealth);
 			if (Giant.Health <= 0) {
 				// The death setup (animation, camera, input lock, music, event hooks) runs only on
 				// the first frame health reaches zero.
