@@ -138,6 +138,7 @@ namespace Reus.Model.Civilizations.Tasks
         {
             base.CleanUp();
             Lieutenant.IsAttacking = false;
+            Lieutenant.Spears.UnregisterEvents();
         }
 
         public override TokenDictionary Serialize()
