@@ -3693,6 +3693,14 @@ namespace Reus.Localization
         WelcomeMissionDescription,
         WelcomeMissionTitle,
         WikiSubtitle,
-        WikiTitle
+        WikiTitle,
+        /// <summary>
+        /// The keys the content's ability and aspect descriptions name that the lists above lack.
+        /// </summary>
+        ABILITY_CREATEVILLAGE_NAME,
+        ABILITY_CREATEVILLAGE_DESCRIPTION_1,
+        ABILITY_HEALINGTOTEM_NAME,
+        ASPECT_LESSER_DEEP_ASPECT_NAME,
+        ASPECT_LESSER_DEEP_ASPECT_DESCRIPTION
     }
 }
