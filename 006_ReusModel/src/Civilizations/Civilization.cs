@@ -526,12 +526,13 @@ namespace Reus.Model.Civilizations
         }
 
         /// <summary>
-        /// Raises a soldier in the city centre and gives him the task.
+        /// Raises a soldier and his group in the city centre and gives him the task.
         /// </summary>
         public void SendMilitaryGuy(MilitaryTask task)
         {
             var guy = new MilitaryGuy(this, RandomPositionInCenter().X);
             task.Worker = guy;
+            task.RaiseGroup();
             guy.Task = task;
             task.Progress = AbstractTask.TaskProgress.Appointed;
             Guys.Add(guy);

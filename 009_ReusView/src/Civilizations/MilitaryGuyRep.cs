@@ -145,7 +145,7 @@ namespace Reus.View.Civilizations
 				this.marchingSound = this.audioManager.CreateEvent("GNT_Sounds", "Footsteps/Marching");
 
 			this.marchingSound.Position = new Vector3(this.positionComponent.WorldPosition, 0);
-			this.marchingSound.Parameters["ArmySize"] = MathHelper.Clamp((this.Model.Group == null ? 0 : this.Model.Group.Count) / LargeArmySize, 0.01f, 0.99f);
+			this.marchingSound.Parameters["ArmySize"] = MathHelper.Clamp(this.Model.Group.Count / LargeArmySize, 0.01f, 0.99f);
 			this.marchingSound.Play();
 			// Stopped and Stolen both clear the field, so the switch checks in
 			// OnIsAttackingChanged can create a fresh event later.

@@ -50,24 +50,30 @@ namespace Reus.Model.Civilizations.Tasks
         }
 
         /// <summary>
-        /// Raises the group, one follower per ten population up to the maximum army size, sets
-        /// them following the leader and gives everyone this task's animations; the subclass
-        /// then leads them.
+        /// Raises the group, one follower per ten population up to the maximum army size. The
+        /// civilization does this as it sends the soldier out, so he is never seen without one.
+        /// </summary>
+        public void RaiseGroup()
+        {
+            var civ = Worker.Civilization;
+            Lieutenant.Group = CreateGroup(Lieutenant);
+            var size = (int)Math.Min(civ.Parameters.War.MaxArmySize, civ.Population / 10);
+            for (int i = 0; i < size; i++)
+            {
+                var follower = new Guy(civ, Worker.Position.X, Worker.Position.Y, false);
+                civ.Guys.Add(follower);
+                Lieutenant.Group.Add(follower);
+            }
+        }
+
+        /// <summary>
+        /// Raises the group if a loaded task has none, sets them following the leader and gives
+        /// everyone this task's animations; the subclass then leads them.
         /// </summary>
         public override IEnumerator Execute()
         {
-            var civ = Worker.Civilization;
             if (Lieutenant.Group == null)
-            {
-                Lieutenant.Group = CreateGroup(Lieutenant);
-                var size = (int)Math.Min(civ.Parameters.War.MaxArmySize, civ.Population / 10);
-                for (int i = 0; i < size; i++)
-                {
-                    var follower = new Guy(civ, Worker.Position.X, Worker.Position.Y, false);
-                    civ.Guys.Add(follower);
-                    Lieutenant.Group.Add(follower);
-                }
-            }
+                RaiseGroup();
             foreach (var guy in Lieutenant.Group.Where(g => !(g.Task is FollowLeaderTask)))
                 guy.ReplaceTask(new FollowLeaderTask(Lieutenant));
             foreach (var guy in Lieutenant.Group.Concat(new Guy[] { Lieutenant }))
