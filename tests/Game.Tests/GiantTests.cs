@@ -98,6 +98,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PlantAbilityCastOnAPatchWithAMineTakesTheMinesPlace()
+        {
+            Settings<AbilitySettingsContainer<CreateMineSettingsLevel, AspectAbilitySettings>>(Ability.PreciousMetals).Levels[0].MineTypes = new[] { "Gold" };
+            Settings<AbilitySettingsContainer<CreateFloraSettingsLevel, CreateFloraSettings>>(Ability.PlantFruitTree).Levels[0].Unlocks = new[] { "Blueberry" };
+            Cast(NewGiant(10), Ability.PreciousMetals, planet.Surface[10]);
+
+            Cast(NewGiant(10, GiantType.Forest), Ability.PlantFruitTree, planet.Surface[10]);
+
+            Assert.Same(Blueberry, planet.Surface[10].SpecialAsset.Definition);
+            Assert.Null(planet.Surface[10].Mine);
+        }
+
+        [Fact]
         public void SpentChargeStopsASecondCastUntilTheCooldownHasRun()
         {
             Settings<AbilitySettingsContainer<AbilitySettingsLevel, RaiseMountainSettings>>(Ability.RaiseMountain).Settings.Radius = 0;

@@ -53,7 +53,7 @@ namespace Reus.Model.Giants.States
                 var aspects = ModelSettings.Instance.AspectParams.GetByNameAndValid(level.Aspects, definition, patch, null).ToArray();
                 giant.Planet.Flora.SpawnFloraAsset(definition, patch, new ScalableAssetStatWrapper(
                     level.AbundanceBonus, level.MechanicsBonus, level.ValuablesBonus, level.DangerBonus, level.FloraBonus),
-                    patch.FloraAsset, aspects);
+                    (Asset)patch.SpecialAsset, aspects);
                 yield break;
             }
             if (failures.Count > 0)
