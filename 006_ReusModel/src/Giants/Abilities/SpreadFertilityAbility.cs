@@ -21,10 +21,6 @@ namespace Reus.Model.Giants.Abilities
 
 		public override IAbilitySettingsContainer<AbilitySettingsLevel, AbilitySettings> Settings { get { return settings; } }
 
-		public override void OnUpgraded(int oldLevel, int newLevel, Giant giant) { }
-
-		public override void OnDowngraded(int oldLevel, int newLevel, Giant giant) { }
-
 		public IState CreateState(Giant giant, Patch patch)
 		{
 			return new SpreadFertilityState(Reus.Settings.Model.Ability.SpreadFertility, patch, settings);
