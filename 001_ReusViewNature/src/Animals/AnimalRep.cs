@@ -83,9 +83,9 @@ namespace Reus.View.Nature.Animals
             {
                 if (Math.Abs(this.animal.Speed.X) > float.Epsilon)
                 {
-                    // X scale is proportional to speed, e.g. speed 2 gives -2/9, so a faster
-                    // animal is drawn wider; Tick later sets the position component scale to ±1/9.
-                    this.SetValue(Spatial2D.ScalePropertyMeta, new Vector2(-this.animal.Speed.X * 1f / 9f, 1f / 9f));
+                    // X scale follows only the sign of speed, e.g. speed 2 gives -1/9; Tick later
+                    // sets the position component scale to ±1/9.
+                    this.SetValue(Spatial2D.ScalePropertyMeta, new Vector2(-Math.Sign(this.animal.Speed.X) * scale.X, scale.Y));
                     sign = Math.Sign(this.animal.Speed.X);
                 }
             }
