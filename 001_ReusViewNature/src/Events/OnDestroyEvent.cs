@@ -11,22 +11,22 @@ namespace Reus.View.Nature.Events
     /// </summary>
     class OnDestroyEvent : Event
     {
-        private Asset asset;
-
         public override void Initialize(GameObject representation, Asset asset, NatureAssetRepresentation assetRepresentation, bool isRuntimeAdd)
         {
             // Assets present at load get no handler, so a full unload does not fire actions for
             // them.
             if (!isRuntimeAdd) { return; }
 
-            representation.Unloaded += OnRepresentationUnloaded;
+            // One event instance serves every child of every representation, so the asset and
+            // the child are captured per subscription, as OnSpawnEvent does.
+            representation.Unloaded += (s, e) => this.OnRepresentationUnloaded(asset, representation);
         }
 
-        private void OnRepresentationUnloaded(object sender, EventArgs e)
+        private void OnRepresentationUnloaded(Asset asset, GameObject representation)
         {
             foreach (var action in Actions)
             {
-                action.Fire(asset, (NatureAssetRepresentation)sender);
+                action.Fire(asset, representation);
             }
         }
     }
