@@ -125,10 +125,13 @@ namespace Reus.View.Nature {
             // Assumes an upgrade object exists whenever the level returns to None.
             if (patch.AmbassadorLevelUpgrade == AmbassadorLevelUpgrade.None) {
                 upgrade.Destroy();
+                upgrade = null;
             }
             else {
-                // A new sprite is created on each change; the reference to the earlier one is
-                // overwritten.
+                if (upgrade != null) {
+                    upgrade.Destroy();
+                }
+                // A new sprite is created on each change; the earlier one is destroyed first.
                 CreateAmbassadorUpgrade();
             }
         }
@@ -445,7 +448,7 @@ namespace Reus.View.Nature {
                 // Roughly a third of desert patches whose third predecessor is also desert get a
                 // sandstorm, so storms appear only inside longer deserts.
                 if (RandomHelper.NextDouble(0, 1) < 0.33 && patch.Previous.Previous.Previous.Type == Settings.Model.PatchType.Desert) {
-                    AttachParticleSystem("sandstorm", 0.5f, (float) RandomHelper.NextDouble(0.3, 0.7), new Vector2(1.2f), float.PositiveInfinity);
+                    AttachParticleSystem("sandstorm", 0.5f, (float) RandomHelper.NextDouble(0.3, 0.7), new Vector2(1.2f), destroyAfter: float.PositiveInfinity);
                 }
             }
 
