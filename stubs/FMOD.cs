@@ -48,6 +48,15 @@ namespace FMOD
     {
     }
 
+    /// <summary>Reverb presets; the stand-in's reverb has no properties, so each is empty.</summary>
+    public static class PRESET
+    {
+        public static REVERB_PROPERTIES OFF()
+        {
+            return new REVERB_PROPERTIES();
+        }
+    }
+
     /// <summary>Declared because the game names it; it has no members.</summary>
     public class NetEventSystem
     {

@@ -227,7 +227,7 @@ namespace QuaviBex.Audio
 
                 this.CheckError(eventSystem.getReverbPreset("Forest2", ref prop, ref dstInstance));
                 this.CheckError(system.setReverbProperties(ref prop));
-                
+                this.reverbOn = prop;
             }
 
             // The effects category is the "SFX" child of "master" and is fetched again after every
@@ -259,7 +259,6 @@ namespace QuaviBex.Audio
         {
             SoundEventInstance eventInstance = this.CreateEvent(projectPath, eventPath);
             eventInstance.Volume = volume;
-            this.OnEventCreated(new EventCreatedEventArgs(eventInstance));
             eventInstance.Play();
         }
 
@@ -269,7 +268,6 @@ namespace QuaviBex.Audio
             eventInstance.Position = position;
 
             eventInstance.Volume = volume;
-            this.OnEventCreated(new EventCreatedEventArgs(eventInstance));
             eventInstance.Play();
         }
 
@@ -331,7 +329,8 @@ namespace QuaviBex.Audio
 
         public void EnableReverb(bool enable)
         {
-            system.setReverbProperties(ref reverbOn);
+            REVERB_PROPERTIES prop = enable ? reverbOn : PRESET.OFF();
+            system.setReverbProperties(ref prop);
         }
     }
 }
