@@ -57,8 +57,8 @@ namespace Reus.Controller.Civilizations
 		public HousingPolicy(Civilization model) : base(model)
 		{
 			this.popNumHouses = Parameters.PopSlotsUsed * this.Civilization.MyRealEstate.Count();
-			this.wealthNumHouses = Parameters.PopSlotsUsed * this.Civilization.MyRealEstate.Count();
-			this.techNumHouses = Parameters.PopSlotsUsed * this.Civilization.MyRealEstate.Count();
+			this.wealthNumHouses = Parameters.WealthSlotsUsed * this.Civilization.MyRealEstate.Count();
+			this.techNumHouses = Parameters.TechSlotsUsed * this.Civilization.MyRealEstate.Count();
 
 			this.timeSinceLastStructure = 0;
 			
