@@ -565,10 +565,9 @@ namespace Reus.Controller
 
             firstCiv.Episode = 4;
 
-            // The second civilization is taken as the first one that is not highly apathetic. If
-            // the first civilization were the only one not highly apathetic, this would return it;
-            // if none qualify, First throws.
-            var secondCiv = planet.Civilizations.Where(c => !c.IsHighlyApathetic).First();
+            // The second civilization is taken as the first one, other than the first civilization,
+            // that is not highly apathetic. If none qualify, First throws.
+            var secondCiv = planet.Civilizations.Where(c => c != firstCiv && !c.IsHighlyApathetic).First();
 
             Game.EnableUserInput(false, GameplayActionBit.Move);
             Game.ShowLetterBox(true, giantAbilityDisabled: GameplayActionBit.Move);
