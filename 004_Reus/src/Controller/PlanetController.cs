@@ -314,6 +314,7 @@ namespace Reus.Controller
                 patchItemController.Update(scaledGameTime);
 
                 tickGenesController.Update(scaledGameTime);
+                tickRulesController.Update(scaledGameTime);
                 mineController.Update(scaledGameTime);
                 _moveableController.Update(scaledGameTime);
                 
@@ -351,6 +352,7 @@ namespace Reus.Controller
             patchItemController.Update(scaledGameTime);
 
             tickGenesController.Update(scaledGameTime);
+            tickRulesController.Update(scaledGameTime);
             mineController.Update(scaledGameTime);
             _moveableController.Update(scaledGameTime);
 
