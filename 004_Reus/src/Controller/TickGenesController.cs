@@ -15,6 +15,7 @@ namespace Reus.Controller {
 		private List<Aspect> tickableGenes = new List<Aspect>();
 		private readonly List<Aspect> aspectsToAdd = new List<Aspect>();
 		private readonly List<Aspect> aspectsToActivate = new List<Aspect>();
+		private readonly HashSet<Aspect> removedAspects = new HashSet<Aspect>();
 		#region Constructor
 		public TickGenesController(Planet planet) {
 			this.planet = planet;
@@ -54,6 +55,7 @@ namespace Reus.Controller {
 				aspectsToAdd.Remove(aspect);
 				aspectsToActivate.Remove(aspect);
 				tickableGenes.Remove(aspect);
+				removedAspects.Add(aspect);
 			}
 		}
 		#endregion
@@ -79,10 +81,13 @@ namespace Reus.Controller {
 				aspectsToActivate.RemoveRange(remaining, aspectsToActivate.Count - remaining);
 			// A tickable aspect is kept only while Tick returns true; it gets the time since its
 			// activation.
+			removedAspects.Clear();
 			tickableGenes =
 				tickableGenes.Concat(aspectsToAdd).ToArray()
-					.Where(t => ((ITickableAspectHandle)t.LogicHandle).Tick(planet.GameTime - t.ActivationTime))
+					.Where(t => !removedAspects.Contains(t) && ((ITickableAspectHandle)t.LogicHandle).Tick(planet.GameTime - t.ActivationTime))
 					.ToList();
+			tickableGenes.RemoveAll(removedAspects.Contains);
+			removedAspects.Clear();
 			aspectsToAdd.Clear();
 		}
 		#endregion
