@@ -19,6 +19,8 @@ namespace Reus.Controller
     {
         private readonly List<KeyValuePair<NatureAsset, ITickableAssetRuleHandle>> tickableRules = new List<KeyValuePair<NatureAsset, ITickableAssetRuleHandle>>();
         private readonly Planet planet;
+        private readonly HashSet<NatureAsset> removedDuringUpdate = new HashSet<NatureAsset>();
+        private Boolean updating;
 
         public TickRulesController(Planet planet)
         {
@@ -55,6 +57,10 @@ namespace Reus.Controller
                 return;
             }
             // Drops every pair keyed by the removed asset, whether or not its rules have finished.
+            if (updating) {
+                removedDuringUpdate.Add(a);
+                return;
+            }
             tickableRules.RemoveAll(r => r.Key == a);
         }
 
@@ -62,9 +68,13 @@ namespace Reus.Controller
         {
             // Compacts in place: i is the next write position, and pairs whose Tick returns true
             // are shifted down to it, keeping their order.
+            updating = true;
             Int32 i = 0;
             for (Int32 c = 0; c < tickableRules.Count; c++) {
                 KeyValuePair<NatureAsset, ITickableAssetRuleHandle> kv = tickableRules[c];
+                if (removedDuringUpdate.Contains(kv.Key)) {
+                    continue;
+                }
                 // Tick gets the asset's age on the planet clock. Returning false means the rule is
                 // done and its pair is not kept.
                 if (kv.Value.Tick(planet.GameTime - kv.Key.SpawnTime)) { 
@@ -73,8 +83,13 @@ namespace Reus.Controller
             }
             // Whatever lies past i is either finished or has already been copied lower, so it can
             // be cut in one range removal.
+            updating = false;
             if (i < tickableRules.Count) {
                 tickableRules.RemoveRange(i, tickableRules.Count - i);
+            }
+            if (removedDuringUpdate.Count > 0) {
+                tickableRules.RemoveAll(r => removedDuringUpdate.Contains(r.Key));
+                removedDuringUpdate.Clear();
             }
         }
     }
