@@ -20,8 +20,8 @@ namespace Reus.LoadingScreen
 
         public void Load()
         {
-            // The loaded asset is not stored, so Result keeps its default value.
-            this.contentManager.Load<T>(this.name);
+            // The loaded asset is stored in Result.
+            this.Result = this.contentManager.Load<T>(this.name);
         }
     }
 }
