@@ -118,6 +118,7 @@ namespace Reus.MainMenu
         {
             UIControl virtualScreen = control.GetVirtualScreen();
             return virtualScreen == null ||
+                   !(virtualScreen.Parent is VirtualScreenCollection) ||
                    virtualScreen.Properties.Get<bool>(VirtualScreenCollection.IsVirtualActivePropertyMeta).Value;
         }
 
