@@ -323,9 +323,10 @@ namespace Reus.MainMenu {
                 buttonPanelExtra.Properties.Get(OpacityPropertyMeta),
                 new SnapshotAndReplace()
             );
-            // quitPanel is read when the fade ends, not when it starts.
+            // The dialog being closed is captured when the fade starts, not read when it ends.
+            ConfirmDialog closingPanel = quitPanel;
             hideQuit.AnimationFinished += (s, ev) => {
-                quitPanel.Destroy();
+                closingPanel.Destroy();
             };
             // The stacks become usable at once while their opacity is still rising back to 1.
             control.IsEnabled = true;
