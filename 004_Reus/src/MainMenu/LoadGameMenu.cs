@@ -189,9 +189,9 @@ namespace Reus.MainMenu
             stack.VisualChildren.Add(new TextBlock(string.Format(Localization.L.Get(LK.LoadGameWindowPlanetsConqueredDesc, entry.Stats.NumCities))) { Style = "LoadGameStat" });
             if (entry.Stats.HasTimeLimit)
             {
-                // Only the Minutes component of TimeLimit is passed, so a limit of 1 hour 30
-                // minutes would be passed as 30.
-                string limitText = Localization.L.Get(LK.MainMenuTimeLimitMinutes, entry.Stats.TimeLimit.Minutes);
+                // The whole TimeLimit is passed in minutes, so a limit of 1 hour 30
+                // minutes is passed as 90.
+                string limitText = Localization.L.Get(LK.MainMenuTimeLimitMinutes, (int)entry.Stats.TimeLimit.TotalMinutes);
                 stack.VisualChildren.Add(new TextBlock(Localization.L.Get(LK.TimeLimitDesc, limitText)) { Style = "LoadGameStat" });
             }
             content.Children.Add(stack);
