@@ -310,9 +310,9 @@ namespace Reus.MainMenu
 
             if (entry.Stats.HasTimeLimit)
             {
-                // Only the Minutes component of the time limit is shown. A limit of 1h 30m
-                // displays as 30.
-                string duration = L.Get(LK.SaveGameMenu_TimeLimitMinutes, entry.Stats.TimeLimit.Minutes);
+                // The time limit is shown in whole total minutes. A limit of 1h 30m
+                // displays as 90.
+                string duration = L.Get(LK.SaveGameMenu_TimeLimitMinutes, (int)entry.Stats.TimeLimit.TotalMinutes);
                 stats.VisualChildren.Add(new TextBlock(L.Get(LK.SaveGameMenu_TimeLimitDuration_N, duration)) { Style = "LoadGameStat" });
             }
 
