@@ -247,9 +247,10 @@ namespace Reus.MainMenu
 				buttonPanelExtra.Properties.Get(UIControl.OpacityPropertyMeta),
 				new SnapshotAndReplace());
 
+			var closingPanel = this.quitPanel;
 			animationController0.AnimationFinished += (s, ev) =>
 			{
-				this.quitPanel.Destroy();
+				closingPanel.Destroy();
 			};
 
 			// Buttons are re-enabled at once, while they are still fading back from 0.2 to 1.
