@@ -427,12 +427,12 @@ namespace Reus.Controller {
 
 		public string[] LockedUnlocks { 
 			get { 
-				return this.endGameUnlocks.Where(u => !u.IsUnlocked).OrderBy(u => u.Level).ThenBy(u => u.Description.SubLevel).Select(u => u.Name).ToArray(); }
+				return this.endGameUnlocks.Where(u => !u.IsUnlocked).OrderBy(u => u.Level).ThenBy(u => u.Description == null ? 0 : u.Description.SubLevel).Select(u => u.Name).ToArray(); }
 		}
 
 		public string[] UnlockedUnlocks { 
 			get { 
-				return this.endGameUnlocks.Where(u => u.IsUnlocked).OrderBy(u => u.Level).ThenBy(u => u.Description.SubLevel).Select(u => u.Name).ToArray(); }
+				return this.endGameUnlocks.Where(u => u.IsUnlocked).OrderBy(u => u.Level).ThenBy(u => u.Description == null ? 0 : u.Description.SubLevel).Select(u => u.Name).ToArray(); }
 		}
 
 		public int GetLevelupAchievementCount() {

@@ -313,9 +313,9 @@ namespace Reus.MainMenu
 		private IEnumerable<IUnlockable> GetLockedUnlocks()
 		{                         
 			if (UnlockManager.Instance.EndGameUnlocks.Count(u => u.Level < 4 && !u.IsUnlocked && u.Enabled) > 0)
-				return UnlockManager.Instance.EndGameUnlocks.Where(unlock => !unlock.IsUnlocked && unlock.Enabled && unlock.Level <= UnlockManager.Instance.Level && unlock.Description.SubLevel < 100).OrderBy(u => u.Level).ThenBy(u => u.Description.SubLevel);
+				return UnlockManager.Instance.EndGameUnlocks.Where(unlock => !unlock.IsUnlocked && unlock.Enabled && unlock.Level <= UnlockManager.Instance.Level && (unlock.Description == null || unlock.Description.SubLevel < 100)).OrderBy(u => u.Level).ThenBy(u => u.Description == null ? 0 : u.Description.SubLevel);
 			else
-                return UnlockManager.Instance.EndGameUnlocks.Where(unlock => !unlock.IsUnlocked && unlock.Enabled && unlock.Level == 4).OrderBy(u => u.Level).ThenBy(u => u.Description.SubLevel);
+                return UnlockManager.Instance.EndGameUnlocks.Where(unlock => !unlock.IsUnlocked && unlock.Enabled && unlock.Level == 4).OrderBy(u => u.Level).ThenBy(u => u.Description == null ? 0 : u.Description.SubLevel);
 		}
 
 		protected override bool OnKeyPressed(Microsoft.Xna.Framework.Input.Keys key, bool repetition)

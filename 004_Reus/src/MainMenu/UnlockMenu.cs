@@ -157,7 +157,7 @@ namespace Reus.MainMenu
 				// and level 2 gives -23.
 				rowPanel.Margin = new Vector4(0, grouping.Key <= 0 ? 10 : -23, 0,0);
 
-				foreach(var unlock in grouping.OrderBy(k => k.Description.SubLevel))
+				foreach(var unlock in grouping.OrderBy(k => k.Description == null ? null : (object)k.Description.SubLevel))
 				{
 					rowPanel.Children.Add(GetUnlockControl(unlock));
 				}
@@ -426,7 +426,7 @@ namespace Reus.MainMenu
 			}
 			else
 			{
-				asset.ToolTip = string.Format("[Bold:{0}]", unlock.Description.DisplayName == null ? unlock.Description.Name : L.Get(LHelper.Parse(unlock.Description.DisplayName)));
+				asset.ToolTip = string.Empty;
 			}
 
 			return asset;
