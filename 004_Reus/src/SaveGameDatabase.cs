@@ -118,9 +118,9 @@ namespace Reus
             var savePath = Path.Combine(saveGameLocation, EncodeSaveFileName(name)
                 + (stats.IsQuickSave ? AutoSaveGameExtension : SaveGameExtension));
 
-            // File.OpenWrite does not truncate, so overwriting a longer file with shorter data
-            // leaves old bytes past the new end.
-            using(var saveStream = File.OpenWrite(savePath))
+            // FileMode.Create truncates an existing file, so no old bytes remain past the new end
+            // when overwriting a longer file with shorter data.
+            using(var saveStream = File.Open(savePath, FileMode.Create, FileAccess.Write))
             {
                 using(var tokenSerializer = new TokenSerializer())
                 {
