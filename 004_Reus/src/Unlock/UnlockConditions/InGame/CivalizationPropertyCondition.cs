@@ -57,9 +57,8 @@ namespace Reus.Unlock.UnlockConditions.InGame
     {
       if (args.Property == property)
       {
-        // T is a reference type, so == compares references unless T defines its own operator. An
-        // equal but distinct instance does not match.
-        if (TriggerValue == propertyGetter((Civilization) sender))
+        // Values are compared with Equals, so an equal but distinct instance also matches.
+        if (Equals(TriggerValue, propertyGetter((Civilization) sender)))
         {
           FireConditionFullfilledEvent();
         }
