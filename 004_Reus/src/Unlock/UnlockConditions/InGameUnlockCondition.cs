@@ -96,9 +96,8 @@ namespace Reus.Unlock.UnlockConditions
         public override void Deserialize(Token input)
         {
             base.Deserialize(input);
-            // A condition loaded as not fulfilled is re-initialized through the setter, which
-            // needs a controller.
-            IsFullfilled = input.GetValue<bool>("IsFullfilled", false);
+            // The loaded flag is stored directly; initialization is left to the caller.
+            isFullfilled = input.GetValue<bool>("IsFullfilled", false);
         }
 
         public override Token Serialize()
