@@ -57,18 +57,19 @@ namespace Reus.Unlock.UnlockConditions
 
       for (var i = 0; i < list.Count; i++)
       {
-        // Each child is given the whole dictionary, not list[i].
-        UnlockConditions[i].Deserialize(dict);
-        // This subscribes the last child again on every loop pass, not child i.
-        UnlockConditions.Last().Fullfilled += ActOnConditionFullfilled;
+        // Each child is given its own entry, list[i].
+        UnlockConditions[i].Deserialize((TokenDictionary)list[i]);
+        // Child i is left subscribed exactly once.
+        UnlockConditions[i].Fullfilled -= ActOnConditionFullfilled;
+        UnlockConditions[i].Fullfilled += ActOnConditionFullfilled;
       }
     }
 
     public void ActOnConditionFullfilled(InGameUnlockCondition condition)
     {
-      // Fires the parent only while every child reports IsFullfilled false. Otherwise the
+      // Fires the parent only when every child reports IsFullfilled true. Otherwise the
       // reporting child is unsubscribed.
-      if (UnlockConditions.TrueForAll(unlockCondition => !unlockCondition.IsFullfilled))
+      if (UnlockConditions.TrueForAll(unlockCondition => unlockCondition.IsFullfilled))
       {
         parent.FireConditionFullfilledEvent();
       }
