@@ -15,12 +15,12 @@ namespace Reus.Unlock.Unlocks.EndGame
         public WorldEconomy()
             : base("World Economy")
         {
-            // Counts level 3 challenges only when completed, but any challenge above level 3
-            // counts whatever its state. At least three are needed; two completed level 3 plus one
-            // level 4 passes.
+            // Counts level 3 challenges only when completed, and challenges above level 3
+            // likewise only when completed. At least three are needed; two completed level 3 plus one
+            // completed level 4 passes.
             Condition = new EvaluationCondition((planet) => planet.Challenges.Count((c) => 
                 ( c.Description.Level == 3 && c.State == CivChallengeState.Completed ) ||
-                c.Description.Level > 3 ) >= 3);
+                ( c.Description.Level > 3 && c.State == CivChallengeState.Completed ) ) >= 3);
 
             ActualUnlockable = new UnlockablesCollection(
                 new NatureAssetUnlockable("Tea Plant"),
