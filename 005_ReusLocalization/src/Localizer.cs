@@ -56,9 +56,9 @@ namespace Reus.Localization
                     LK key;
                     if (Enum.TryParse(strLK, out key))
                     {
-                        // Add throws on a duplicate key, so a repeated key in the file or a second
-                        // Load of the same file aborts loading midway.
-                        lookup.Add(key, strValue);
+                        // A repeated key in the file or a second Load of the same file replaces
+                        // the earlier text.
+                        lookup[key] = strValue;
                     }
                 }
             }
@@ -94,7 +94,7 @@ namespace Reus.Localization
                                 strValue = line.Substring(delim + 1, delim2 - delim - 1);
                             }
 
-                            lookup.Add(key, strValue);
+                            lookup[key] = strValue;
                         }
                     }
                 }
