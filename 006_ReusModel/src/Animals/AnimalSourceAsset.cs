@@ -189,6 +189,7 @@ namespace Reus.Model.Animals
         
          protected override void RemoveBoosts()
          {
+            this.Range.PropertyChanged -= OnRangeChanged;
             this.boostedRange.Foreach(p => this.RemoveBoosts(p));
         }
         
