@@ -169,11 +169,14 @@ namespace Reus.Model.Aspects.Animals {
             }
 
             /// <summary>
-            /// Hides rather than overrides the base Destroy, so a call through the base type skips
-            /// this and leaves the asset boost.
+            /// Overrides the base Destroy, so the asset boost and the host tile's listeners are
+            /// dropped before the base removes range influence.
             /// </summary>
-            public new void Destroy() {
+            public override void Destroy() {
                 this.RemoveAssetBoost();
+                this.patch.PropertyChanged[PatchProperties.Owner] -= OnOwnerChanged;
+                this.patch.PropertyChanged[PatchProperties.Type] -= OnPatchChanged;
+                base.Destroy();
             }
         }
 

@@ -217,6 +217,7 @@ namespace Reus.Model.Aspects.Animals
             private readonly NatureAsset asset;
             private readonly Patch patch;
             private Civilization owner;
+            private float addedHealth;
 
             public StatDependingAspectHandle(PatchDependingAspect aspect, Aspect superAspect, Patch patch, NatureAsset asset)
                 : base(superAspect, patch.Planet)
@@ -256,8 +257,8 @@ namespace Reus.Model.Aspects.Animals
                 else
                 {
                     patch.Abundance.Add(aspect.abundanceModifierBonus);
-                    patch.Abundance.Add(aspect.valuablesModifierBonus);
-                    patch.Abundance.Add(aspect.mechanicsModifierBonus);
+                    patch.Valuables.Add(aspect.valuablesModifierBonus);
+                    patch.Mechanics.Add(aspect.mechanicsModifierBonus);
                 }
             }
 
@@ -273,8 +274,8 @@ namespace Reus.Model.Aspects.Animals
                 patch.Valuables.Remove(aspect.valuablesModifier);
 
                 patch.Abundance.Remove(aspect.abundanceModifierBonus);
-                patch.Abundance.Remove(aspect.valuablesModifierBonus);
-                patch.Abundance.Remove(aspect.mechanicsModifierBonus);
+                patch.Valuables.Remove(aspect.valuablesModifierBonus);
+                patch.Mechanics.Remove(aspect.mechanicsModifierBonus);
             }
 
             /// <summary>
@@ -286,28 +287,27 @@ namespace Reus.Model.Aspects.Animals
             {
                 patch.Danger.Add(aspect.dangerModifier);
                 asset.Health += aspect.HP;
+                addedHealth = aspect.HP;
 
                 if (IsBonusPatchType(asset.Patch))
                 {
                     patch.Danger.Add(aspect.dangerModifierBonus);
                     asset.Health += aspect.HPBonus;                
+                    addedHealth += aspect.HPBonus;
                 }
             }
 
             /// <summary>
-            /// Both danger modifiers are removed regardless of terrain. Which health amount is
-            /// taken back depends on the host tile's terrain at removal time, not at the time it
-            /// was added.
+            /// Both danger modifiers are removed regardless of terrain. The health taken back is
+            /// the amount added by the last AddAssetBoost.
             /// </summary>
             public void RemoveAssetBoost()
             {
                 patch.Danger.Remove(aspect.dangerModifier);
                 patch.Danger.Remove(aspect.dangerModifierBonus);
 
-                if (!IsBonusPatchType(asset.Patch))
-                    asset.Health -= aspect.HP;
-                else
-                    asset.Health -= aspect.HPBonus;                
+                asset.Health -= addedHealth;
+                addedHealth = 0;
 
             }
 
@@ -372,12 +372,15 @@ namespace Reus.Model.Aspects.Animals
             }
 
             /// <summary>
-            /// Destroy only undoes the host boost. Range influence and event subscriptions are left
-            /// as they are.
+            /// Destroy undoes the host boost, removes range influence and drops event subscriptions.
             /// </summary>
-            public void Destroy()
+            public override void Destroy()
             {
                 RemoveAssetBoost();
+                Range.Foreach((p) => { p.PropertyChanged[PatchProperties.Type] -= OnPatchTypeChanged; });
+                patch.PropertyChanged[PatchProperties.Owner] -= OnOwnerChanged;
+                patch.PropertyChanged[PatchProperties.Type] -= OnPatchChanged;
+                base.Destroy();
             }
 
 
