@@ -39,6 +39,7 @@ namespace Reus.Model.Aspects.Animals
             private AdditiveValueChainModifier valuablesModifier;
             private AdditiveValueChainModifier apathyRRModifier;
             private AdditiveValueChainModifier mechanicsModifier;
+            private bool bonusApplied;
 
             public StatDependingAspectHandle(StatDependingAspect aspect, Aspect superAspect, Patch patch, NatureAsset asset) : 
                 base (superAspect, patch.Planet)
@@ -61,7 +62,8 @@ namespace Reus.Model.Aspects.Animals
                 // The threshold test is inclusive. For example, with Low = 5 and the watched
                 // statistic at exactly 5, the *Bonus set is applied; at 4.9 the base set is
                 // applied.
-                if (HasBonus ())
+                bonusApplied = HasBonus ();
+                if (bonusApplied)
                 {
                     // A modifier is created only for a strictly positive value, so a zero or
                     // negative bonus in content adds nothing to that chain. Health has no such
@@ -196,9 +198,9 @@ namespace Reus.Model.Aspects.Animals
                     apathyRRModifierBonus = null;
                 }
 
-                // The amount of health subtracted is chosen by the threshold test as it evaluates
-                // now, not by a record of which set was added.
-                if (HasBonus ())
+                // The amount of health subtracted is chosen by the record of which set was added,
+                // not by the threshold test as it evaluates now.
+                if (bonusApplied)
                 {
                     asset.Health -= aspect.HPBonus;
                 }
@@ -452,22 +454,22 @@ namespace Reus.Model.Aspects.Animals
                         patch.SpecialAsset.Danger.PropertyChanged -= OnPatchChanged;
                         break;
                     case StatType.Population:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Population] -= OnOwnerChanged;
+                        owner.PropertyChanged[CivilizationProperties.Population] -= OnOwnerChanged;
                         break;
                     case StatType.Wealth:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Wealth] -= OnOwnerChanged;
+                        owner.PropertyChanged[CivilizationProperties.Wealth] -= OnOwnerChanged;
                         break;
                     case StatType.Technology:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Technology] -= OnOwnerChanged;
+                        owner.PropertyChanged[CivilizationProperties.Technology] -= OnOwnerChanged;
                         break;
                     case StatType.Apathy:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Apathy] -= OnOwnerChanged;
+                        owner.PropertyChanged[CivilizationProperties.Apathy] -= OnOwnerChanged;
                         break;
                     case StatType.Greed:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Greed] -= OnOwnerChanged;
+                        owner.PropertyChanged[CivilizationProperties.Greed] -= OnOwnerChanged;
                         break;
                     case StatType.Toxicity:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Toxicity] -= OnOwnerChanged;
+                        owner.PropertyChanged[CivilizationProperties.Toxicity] -= OnOwnerChanged;
                         break;
                     case StatType.Flora:
                         patch.PropertyChanged[PatchProperties.Flora] -= OnPatchChanged;
