@@ -89,7 +89,7 @@ namespace Reus.Model.Aspects
 						req => req.CanAddTo(
 							definition,
 							patch,
-							null))));
+							existingInstance))));
 		}
 
 		// We have to calculate this on the fly as the distribution is valid relative to number of genes to provide
@@ -107,13 +107,13 @@ namespace Reus.Model.Aspects
 		}
 
 		/// <summary>
-		/// Gives count items of one rarity. Throws when that rarity has no candidates, even when
-		/// count is zero. With 2 candidates and a count of 5 it yields a,b,a,b,a.
+		/// Gives count items of one rarity. Throws when that rarity has no candidates and count
+		/// is above zero. With 2 candidates and a count of 5 it yields a,b,a,b,a.
 		/// </summary>
 		public IEnumerable<IAspectHandleProvider> GetNumberOfRarity (IEnumerable<IAspectHandleProvider> providers, AspectRarity rarity, int count)
 		{
 			var candidates = providers.Where (g => g.Rarity == rarity).ToArray ();
-			if (candidates.Length == 0) {
+			if (candidates.Length == 0 && count > 0) {
 				throw new Exception ("There are no Aspects of rarity " + rarity);
 			}
 					
