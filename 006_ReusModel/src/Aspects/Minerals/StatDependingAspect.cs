@@ -101,7 +101,7 @@ namespace Reus.Model.Aspects.Minerals
         {
             private readonly MineAsset asset;
             private readonly StatDependingAspect aspect;
-            private readonly Civilization owner;
+            private Civilization owner;
             private readonly Patch patch;
 
             /// <summary>
@@ -139,6 +139,7 @@ namespace Reus.Model.Aspects.Minerals
             {
                 //should be toggled only by an svent fired by owner
                 UnregisterListener();
+                owner = patch.Owner;
                 UpdateBoosts();
             }
 
@@ -177,13 +178,15 @@ namespace Reus.Model.Aspects.Minerals
             }
 
             /// <summary>
-            /// Takes back this handle's modifiers, then detaches its stat listener.
+            /// Takes back this handle's modifiers, then detaches its listeners.
             /// </summary>
             public void Destroy()
             {
 
                 RemoveBoost();
                 UnregisterListener();
+                this.patch.PropertyChanged[PatchProperties.Owner] -= OnOwnerChanged;
+                this.patch.PropertyChanged[PatchProperties.Type] -= OnPatchChanged;
             }
             #region Boost selection
             /// <summary>
@@ -355,6 +358,10 @@ namespace Reus.Model.Aspects.Minerals
             private void UnregisterListener()
             {
 				Has1 = true;
+				if (!hasHandler)
+				{
+					return;
+				}
 				if (aspect.Stat == StatType.Abundance)
 				{
 					patch.PropertyChanged[PatchProperties.Abundance] -= OnPatchChanged;
