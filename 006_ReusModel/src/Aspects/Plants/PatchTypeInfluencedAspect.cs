@@ -423,6 +423,7 @@ namespace Reus.Model.Aspects.Plants
             /// </summary>
             public void Destroy()
             {
+                patch.PropertyChanged[PatchProperties.Type] -= OnPatchChanged;
                 RemoveBoosts();
             }
 
