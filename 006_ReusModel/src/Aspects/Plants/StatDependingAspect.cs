@@ -79,11 +79,11 @@ namespace Reus.Model.Aspects.Plants {
             private readonly FloraAsset asset;
             private readonly StatDependingAspect aspect;
             /// <summary>
-            /// The owner is captured once at construction and is never reassigned. After an
-            /// ownership change, civilization stats are still read from and subscribed on this
-            /// captured civilization, not on patch.Owner.
+            /// The owner is captured at construction and read again from patch.Owner on each
+            /// ownership change; when the patch loses its owner the last one is kept. Civilization
+            /// stats are read from and subscribed on this civilization.
             /// </summary>
-            private readonly Civilization owner;
+            private Civilization owner;
             private readonly Patch patch;
             /// <summary>
             /// Starts at 0, meaning no modifiers have been applied yet. CheckValues then always
@@ -140,6 +140,7 @@ namespace Reus.Model.Aspects.Plants {
                 // The listener is removed before CheckValues so that CheckValues subscribes again
                 // instead of skipping because hasHandlers is set.
                 UnregisterListeners();
+                this.owner = patch.Owner ?? this.owner;
                 CheckValues();
                 // Rebuilds the current level's modifiers even when the level did not change. The
                 // BoostLevel setter alone would skip that.
