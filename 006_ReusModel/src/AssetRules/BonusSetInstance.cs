@@ -23,6 +23,8 @@ namespace Reus.Model.AssetRules
 
         private int applied;
 
+        private readonly List<object> appliedTo = new List<object>();
+
         public BonusSetInstance(BonusSet bonusSet)
         {
             this.set = bonusSet;
@@ -157,8 +159,8 @@ namespace Reus.Model.AssetRules
 
         private void AddTo(object asset)
         {
-            // Once the cap is reached the call does nothing and the applied count is not raised,
-            // so later removals can drive it below the number of real additions.
+            // Once the cap is reached the call does nothing and the applied count is not raised;
+            // the asset is not recorded, so a later removal of it is ignored.
             if (this.MaxSourceApply != 0 && this.applied >= this.MaxSourceApply)
             {
                 return;
@@ -175,11 +177,17 @@ namespace Reus.Model.AssetRules
                     valueChain.Add(bonus);
                 }
             }
+            this.appliedTo.Add(asset);
             this.applied++;
         }
 
         private void RemoveFrom(object asset)
         {
+            if (!this.appliedTo.Remove(asset))
+            {
+                return;
+            }
+
             for (int i = 0; i < this.bonusses.Length; i++)
             {
                 var bonus = this.bonusses[i];
@@ -189,8 +197,7 @@ namespace Reus.Model.AssetRules
                     valueChain.Remove(bonus);
                 }
             }
-            // Decremented even when nothing was removed, so removes must match earlier adds one
-            // for one.
+            // Decremented only for assets that an earlier AddTo actually applied to.
             this.applied--;
         }
 
