@@ -56,8 +56,8 @@ namespace Reus.Model.AssetRules
             }
 
             /// <summary>
-            /// Moves the reach subscription to the new owner but does not mark the cached range
-            /// invalid or raise RangeChanged.
+            /// Moves the reach subscription to the new owner, marks the cached range
+            /// invalid and raises RangeChanged.
             /// </summary>
             private void OnOwnerChanged(object sender, PropertyChangedEventArgs<PatchProperties> e)
             {
@@ -70,6 +70,7 @@ namespace Reus.Model.AssetRules
                 {
                     this.civ.PropertyChanged[CivilizationProperties.Reach] += this.OnCivReachChanged;
                 }
+                this.OnRangeChanged();
             }
 
             /// <summary>
