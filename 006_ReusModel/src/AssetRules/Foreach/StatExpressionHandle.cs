@@ -167,9 +167,9 @@ namespace Reus.Model.AssetRules.Foreach
 
                     if (this.patch.FloraAsset != null)
                     {
-                        // The cached field holds the special asset here, while the Flora listener
-                        // is attached to FloraAsset.
-                        this.specialAsset = this.patch.SpecialAsset;
+                        // The cached field holds the flora asset here, the same one the Flora
+                        // listener is attached to.
+                        this.specialAsset = this.patch.FloraAsset;
                         this.patch.FloraAsset.Flora.PropertyChanged += this.OnValueChainChanged;
                     }
                     break;
@@ -294,8 +294,7 @@ namespace Reus.Model.AssetRules.Foreach
         }
 
         /// <summary>
-        /// Moves listeners between sources as the collection changes, but the value is not
-        /// recomputed here.
+        /// Moves listeners between sources as the collection changes, and recomputes the value.
         /// </summary>
         private void OnInfluencingAnimalsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -308,6 +307,8 @@ namespace Reus.Model.AssetRules.Foreach
             {
                 e.NewItems.OfType<AnimalSourceAsset>().Foreach(a => this.GetAnimalChain(a).PropertyChanged += this.OnValueChainChanged);
             }
+
+            this.Value = this.valueGetter();
         }
 
         /// <summary>
