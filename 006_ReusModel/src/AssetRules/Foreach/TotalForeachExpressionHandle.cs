@@ -59,8 +59,8 @@ namespace Reus.Model.AssetRules.Foreach
                     return this.stats.Sum(s => s.Value);
 
                 case TotalOperation.Max:
-                    // Max throws on an empty range.
-                    return this.stats.Max(s => s.Value);
+                    // An empty range gives 0, as with Sum.
+                    return this.stats.Length == 0 ? 0 : this.stats.Max(s => s.Value);
 
                 default:
                     throw new ArgumentOutOfRangeException();
