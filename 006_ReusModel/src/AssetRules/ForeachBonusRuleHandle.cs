@@ -114,7 +114,7 @@ namespace Reus.Model.AssetRules
             {
                 if (this.challenge != null)
                 {
-                    for (int i = 0; i < this.matchCount; i++)
+                    for (int i = 0; i < this.BoostsGiven; i++)
                     {
                         this.bonus.RemoveFrom(this.challenge);
                         this.providedBonus.RemoveBonusSet(this.bonus, this.challenge);
@@ -122,7 +122,7 @@ namespace Reus.Model.AssetRules
                 }
                 else if (this.specialAsset != null)
                 {
-                    for (int i = 0; i < this.matchCount; i++)
+                    for (int i = 0; i < this.BoostsGiven; i++)
                     {
                         this.bonus.RemoveFrom(this.specialAsset);
                         this.providedBonus.RemoveBonusSet(this.bonus, this.specialAsset);
@@ -132,7 +132,7 @@ namespace Reus.Model.AssetRules
                 this.challenge = this.Patch.Challenge;
                 if (this.challenge != null)
                 {
-                    for (int i = 0; i < this.matchCount; i++)
+                    for (int i = 0; i < this.BoostsGiven; i++)
                     {
                         this.bonus.AddTo(this.challenge);
                         this.providedBonus.AddBonusSet(this.bonus, this.challenge);
@@ -140,7 +140,7 @@ namespace Reus.Model.AssetRules
                 }
                 else if (this.specialAsset != null)
                 {
-                    for (int i = 0; i < this.matchCount; i++)
+                    for (int i = 0; i < this.BoostsGiven; i++)
                     {
                         this.bonus.AddTo(this.specialAsset);
                         this.providedBonus.AddBonusSet(this.bonus, this.specialAsset);
@@ -155,7 +155,7 @@ namespace Reus.Model.AssetRules
                 var hasChallenge = challenge != null;
                 if (this.specialAsset != null && !hasChallenge)
                 {
-                    for (int i = 0; i < this.matchCount; i++)
+                    for (int i = 0; i < this.BoostsGiven; i++)
                     {
                         this.bonus.RemoveFrom(this.specialAsset);
                         this.providedBonus.RemoveBonusSet(this.bonus, this.specialAsset);
@@ -166,7 +166,7 @@ namespace Reus.Model.AssetRules
 
                 if (this.specialAsset != null && !hasChallenge)
                 {
-                    for (int i = 0; i < this.matchCount; i++)
+                    for (int i = 0; i < this.BoostsGiven; i++)
                     {
                         this.bonus.AddTo(this.specialAsset);
                         this.providedBonus.AddBonusSet(this.bonus, this.specialAsset);
@@ -292,18 +292,17 @@ namespace Reus.Model.AssetRules
                         this.BoostsGiven--;
                         break;
                     case ForeachTarget.Source:
-                        // Removal checks the special asset first while AddBoost checks the
-                        // challenge first.
-                        if (this.Patch.SpecialAsset != null)
-                        {
-                            this.bonus.RemoveFrom(this.patch.SpecialAsset);
-                            this.providedBonus.RemoveBonusSet(this.bonus, this.patch.SpecialAsset);
-                            this.BoostsGiven--;
-                        }
-                        else if (this.Patch.HasChallenge)
+                        // Removal checks the challenge first, as AddBoost does.
+                        if (this.Patch.HasChallenge)
                         {
                             this.bonus.RemoveFrom(this.Patch.Challenge);
                             this.providedBonus.RemoveBonusSet(this.bonus, this.patch.Challenge);
+                            this.BoostsGiven--;
+                        }
+                        else if (this.Patch.SpecialAsset != null)
+                        {
+                            this.bonus.RemoveFrom(this.patch.SpecialAsset);
+                            this.providedBonus.RemoveBonusSet(this.bonus, this.patch.SpecialAsset);
                             this.BoostsGiven--;
                         }
                         break;
@@ -335,7 +334,9 @@ namespace Reus.Model.AssetRules
                 // Foreach mode keeps a single handler keyed by the source patch and swaps in a new
                 // expression handle; the setter re-counts matches.
                 var existing = this.currentRange[this.patch];
+                var oldHandle = existing.Handle;
                 existing.Handle = this.expression.CreateHandle(rangeItems);
+                oldHandle.Destroy();
             }
             else if (this.mode == ForeachMode.Oneach)
             {
