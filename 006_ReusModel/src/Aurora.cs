@@ -50,10 +50,12 @@ namespace Reus.Model
 
             set
             {
-                // Wraps a position that has gone negative back into the 0 to 1 range, for example
-                // -0.02 becomes 0.98. Values at or above 1 are not wrapped.
+                // Wraps a position that has left the 0 to 1 range back into it, for example
+                // -0.02 becomes 0.98 and 1.02 becomes 0.02.
                 if (value < 0)
                     this.position = value + 1;
+                else if (value >= 1)
+                    this.position = value - 1;
                 else
                     this.position = value;
             }
