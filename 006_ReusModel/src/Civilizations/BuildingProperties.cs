@@ -86,7 +86,8 @@ namespace Reus.Model.Civilizations
             {
                 // None counts as zero, so from None the candidates are everything with Value above
                 // 0, which leaves out props.
-                if (p.Value > (prevBuildingProperty != None ? prevBuildingProperty.Value : 0) && p.Height <= maxHeight)
+                if (p.Value > (prevBuildingProperty != None ? prevBuildingProperty.Value : 0) && p.Height <= maxHeight
+                    && (p.Height != OcclusionHeight.Prop || prevBuildingProperty.Height == OcclusionHeight.Prop))
                     options.Add(p);
             }
 
