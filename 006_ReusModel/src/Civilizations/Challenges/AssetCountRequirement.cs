@@ -26,9 +26,10 @@ namespace Reus.Model.Civilizations.Challenges
 
 		private bool IsMatchingAsset(NatureAsset asset)
 		{
-			// An empty AssetNames accepts any name, but the asset type must still equal AssetType.
+			// An empty AssetNames accepts any name; AssetType is a set of flags, so Living accepts
+			// plants and animals and All accepts any asset type.
 			return (AssetNames.Length == 0 || AssetNames.Contains(asset.Definition.Name)) &&
-				   asset.AssetType == AssetType;
+				   (asset.AssetType & AssetType) != 0;
 		}
 
 		[ContentSerializer(Optional = true)]
