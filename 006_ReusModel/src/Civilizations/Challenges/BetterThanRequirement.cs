@@ -93,9 +93,9 @@ namespace Reus.Model.Civilizations.Challenges
 			{
 				// Only the difference between the old and new selection is rewired, leaving
 				// handlers on civilizations present in both.
-				foreach (var civ in oldCivs.Except(OtherCivilizations))
+				foreach (var civ in oldCivs.Except(OtherCivilizations).Where(civ => civ != OwningCivilization))
 					UnlistenToCivilization(civ);
-				foreach (var civ in OtherCivilizations.Except(oldCivs))
+				foreach (var civ in OtherCivilizations.Except(oldCivs).Where(civ => civ != OwningCivilization))
 					ListenToCivilization(civ);
 				Recalculate();
 			}
