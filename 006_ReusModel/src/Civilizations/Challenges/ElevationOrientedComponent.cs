@@ -56,8 +56,8 @@ namespace Reus.Model.Civilizations.Challenges
 			var elevSlopeDown = centerPatch.Previous.Elevation - centerPatch.Elevation;
 			int signUp;
 			// Flips only when both slopes share a sign, so a peak or a valley keeps its current
-			// orientation; flat ground gives sign 0 and sets scale X to zero.
-			if ((signUp = Math.Sign(elevSlopeUp)) == Math.Sign(elevSlopeDown))
+			// orientation; flat ground gives sign 0 and also keeps its current orientation.
+			if ((signUp = Math.Sign(elevSlopeUp)) == Math.Sign(elevSlopeDown) && signUp != 0)
 			{
 				var scale = Owner.GetValue<Vector2>(Spatial2D.ScalePropertyMeta);
 				Owner.SetValue(Spatial2D.ScalePropertyMeta, new Vector2(-signUp * Math.Abs(scale.X), scale.Y));
