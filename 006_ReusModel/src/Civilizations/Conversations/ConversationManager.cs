@@ -61,9 +61,10 @@ namespace Reus.Model.Civilizations.Conversations
             // creates a new one.
             var conversation = this.conversations.FirstOrDefault(c => c.Participants.Contains(participant1) && c.Participants.Contains(participant2)) ?? new Conversation(participant1, participant2);
 
-            // A reused conversation is added again here, so the list can hold the same
-            // conversation more than once.
-            this.conversations.Add(conversation);
+            // Only a newly created conversation is added, so the list holds each
+            // conversation once.
+            if (!this.conversations.Contains(conversation))
+                this.conversations.Add(conversation);
 
                 return conversation;
         }
