@@ -33,7 +33,7 @@ namespace Reus.Model.Civilizations.Tasks {
             Block houseToGoTo = Worker.Civilization.MyRealEstate.ActualBuildings.Shuffle(RandomHelper.Random).FirstOrDefault();
             if (houseToGoTo == null) {
                 Progress = TaskProgress.Voided;
-                yield return null;
+                yield break;
             }
 
             Progress = TaskProgress.Busy;
