@@ -32,6 +32,7 @@ namespace Reus.Model.Civilizations.Tasks {
             if (houseToGoTo == null) {
                 Progress = TaskProgress.Voided;
                 yield return null;
+                yield break;
             }
 
             Progress = TaskProgress.Busy;
