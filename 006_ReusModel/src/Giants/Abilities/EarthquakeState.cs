@@ -73,7 +73,7 @@ namespace Reus.Model.Giants.Abilities
 		{
 			// Each city is hurt at most once per wave, on the first city-center patch found in
 			// range.
-			bool hurtCiv = false;
+			var hurtCivs = new HashSet<object>();
 			foreach(var p in giant.Planet.Surface.GetRange(patch, radius))
 			{
 				// Far from the centre the damage can go negative; it is passed on unclamped.
@@ -84,11 +84,10 @@ namespace Reus.Model.Giants.Abilities
 					// Challenges take the civ damage value.
 					p.Challenge.Hurt(civdam);
 				}
-				if(p.IsCityCenter && !hurtCiv)
+				if(p.IsCityCenter && hurtCivs.Add(p.Owner))
 				{
 					p.Owner.Hurt(civdam);
 					p.Owner.RumbleBuildings(2f);
-					hurtCiv = true;
 				}
 				if(p.SpecialAsset != null)
 				{
