@@ -50,8 +50,7 @@ namespace Reus.Model
 		}
 		
 		/// <summary>
-		/// Capped at MaxGiantAbilityLevel. A locked ability with nothing unlocked also returns the
-		/// maximum, since TryGetValue fails.
+		/// Capped at MaxGiantAbilityLevel. A locked ability with nothing unlocked returns 0.
 		/// </summary>
 		public int GetMaxGiantAbilityLevel(string ability)
 		{
@@ -62,6 +61,7 @@ namespace Reus.Model
 				{
 					return Math.Min(unlockedUpto, MaxGiantAbilityLevel);
 				}
+				return 0;
 			}
 			
 			return MaxGiantAbilityLevel;
