@@ -95,6 +95,10 @@ namespace Reus.Model.Mines {
                 activationListener = null;
                 InUse = false;
             } else {
+                if (activationListener != null) {
+                    activationListener.ActivationStateChanged -= OnActivationStateChanged;
+                    activationListener.Dispose();
+                }
                 activationListener = Definition.ActivationRequirements.CreateListener(this);
                 activationListener.ActivationStateChanged += OnActivationStateChanged;
                 InUse = Definition.ActivationRequirements.CouldActivate(this);
