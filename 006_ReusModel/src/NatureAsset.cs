@@ -449,20 +449,19 @@ namespace Reus.Model
 
 		public void Heal(float hp)
 		{
-			// Sets Health to the smaller of hp and MaxHealth; it does not add hp to the current
-			// Health.
-			this.Health = Math.Min(hp, (float)MaxHealth);
+			// Adds hp to the current Health, capped at MaxHealth.
+			this.Health = Math.Min(this.Health + hp, (float)MaxHealth);
 		}
 		
 		public bool HasCollision(float center, float width)
 		{
 			// Tolerance is two patch widths on the relative surface plus half the given width. The
-			// second check adds 1 to the difference.
+			// second check measures the distance the other way around the wrap point.
 			var w = (1f / Planet.Surface.Count) * 2 + width / 2;
 			var c2 = Patch.RelativeCenterIndex;
 			if (Math.Max(center, c2) - Math.Min(center, c2) < w)
 				return true;
-			if (Math.Max(center, c2) - Math.Min(center, c2) + 1 < w)
+			if (1 - (Math.Max(center, c2) - Math.Min(center, c2)) < w)
 				return true;
 			return false;
 		}
