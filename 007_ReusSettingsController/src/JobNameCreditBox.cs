@@ -126,8 +126,7 @@ namespace Reus.Settings.Controller
             if (Alignment == CreditsAlignment.Left)
             {
                 marginLeft = creditDrawParameters.MinX;
-                // Left and Center place the title around the box or region center, while Right
-                // offsets it by half the title width instead.
+                // Each alignment places the title around the box or region center.
                 offsetX = creditDrawParameters.MinX + GetWidth() / 2 - titleFont.MeasureWidth(Title, ' ') / 2;
             }
             if (Alignment == CreditsAlignment.Center)
@@ -140,7 +139,7 @@ namespace Reus.Settings.Controller
             if (Alignment == CreditsAlignment.Right)
             {
                 marginLeft = creditDrawParameters.MaxX - GetWidth() - marginRight;
-                offsetX = creditDrawParameters.MaxX - GetWidth() + titleFont.MeasureWidth(Title, ' ') / 2 - marginRight;
+                offsetX = creditDrawParameters.MaxX - GetWidth() / 2 - titleFont.MeasureWidth(Title, ' ') / 2 - marginRight;
             }
 
             if (Title != null && Title != "")
@@ -198,9 +197,8 @@ namespace Reus.Settings.Controller
                 titleHeight = titleFont.LineHeight;
             }
 
-            // The height ignores the spacing between lines, so it is shorter than the drawn block
-            // by 5 pixels per row.
-            LastCalculatedHeight = creditNames.Count * (font.LineHeight) + titleHeight;
+            // The height includes the spacing between lines, like SingleCreditBox.
+            LastCalculatedHeight = creditNames.Count * (font.LineHeight + spaceBetweenLines) + titleHeight;
         }
 
         /// <summary>
