@@ -217,9 +217,9 @@ namespace Reus.Settings.Controller
             {
                 titleHeight = titleFont.LineHeight;
             }
-            // The row count assumes three columns whatever Columns holds. For example, 5 names
-            // gives 6/3=2, plus 0, so 2 rows.
-            int nameRows = (creditNames.Count + 1) / 3 + ((creditNames.Count + 1) % 3 == 0 ? 0 : 1);
+            // The row count is the name count divided by Columns, rounded up. For example, 5 names
+            // in 3 columns gives 2 rows.
+            int nameRows = Columns > 0 ? (creditNames.Count + Columns - 1) / Columns : 0;
 
             LastCalculatedHeight = nameRows * (font.LineHeight + spaceBetweenLines) + titleHeight;
         }
