@@ -13,6 +13,7 @@ namespace Reus.View
 	class AuroraCollectionRepresentation : GameObject, IEnumerable<AuroraRepresentation>
 	{
 		private Planet planet;
+		private readonly Dictionary<Aurora, AuroraRepresentation> representations = new Dictionary<Aurora, AuroraRepresentation>();
 
 		protected override void OnLoad()
 		{
@@ -39,14 +40,16 @@ namespace Reus.View
 
 		private void AddAurora(Aurora aurora, bool animate)
 		{
-			Children.Add(new AuroraRepresentation(aurora));
+			var representation = new AuroraRepresentation(aurora);
+			representations[aurora] = representation;
+			Children.Add(representation);
 		}
 		
 		private void RemoveAurora(Aurora aurora)
 		{
-			// Takes the first aurora child, not the one matching the removed model; it throws if
-			// there are none.
-			var glow = Children.OfType<AuroraRepresentation>().First();
+			// Takes the aurora child created for the removed model; it throws if there is none.
+			var glow = representations[aurora];
+			representations.Remove(aurora);
 
 			// Turning off emission lets the particle system empty and then destroy itself.
 			glow.Components.FindComponent<ParticleSystemComponent>().IsEnabled = false;
