@@ -72,7 +72,8 @@ namespace Reus.View
 			if (!IsLoaded)
 				return false;
 
-			return this.graphics.Components.FindComponent<StaticSpriteComponent>().HitTest(worldPosition);
+			var sprite = this.graphics.Components.FindComponent<StaticSpriteComponent>();
+			return sprite != null && sprite.HitTest(worldPosition);
 		}
 
 		public Patch Patch { get { return this.Model.Start; } }
