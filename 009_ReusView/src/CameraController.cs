@@ -728,6 +728,8 @@ namespace Reus.View
 		/// </summary>
 		public bool OnKeyPressed(C key)
 		{
+			if(!AllowUserInteraction)
+				return key == C.Left || key == C.Right || key == C.Down || key == C.Up;
 			if(key == C.Left)
 			{
 				keyLeftIsDown = true;
@@ -807,17 +809,17 @@ namespace Reus.View
 			public float CurrentIntensity { get; private set; }
 
 			/// <summary>
-			/// Fade in rises linearly from 0 to 1, not to Intensity. A zero fade time divides by
+			/// Fade in rises linearly from 0 to Intensity, and fade out falls back to 0. A zero fade time divides by
 			/// zero and gives NaN or infinity.
 			/// </summary>
 			public void UpdateCurrentIntensity()
 			{
 				if(TimeSinceStart < FadeInDuration)
-					CurrentIntensity = (float)(TimeSinceStart.TotalSeconds / FadeInDuration.TotalSeconds);
+					CurrentIntensity = (float)(TimeSinceStart.TotalSeconds / FadeInDuration.TotalSeconds) * Intensity;
 				else if(TimeSinceStart < Duration + FadeInDuration)
 					CurrentIntensity = Intensity;
 				else
-					CurrentIntensity = (float)(1 - (TimeSinceStart - FadeInDuration - Duration).TotalSeconds / FadeOutDuration.TotalSeconds);
+					CurrentIntensity = (float)(1 - (TimeSinceStart - FadeInDuration - Duration).TotalSeconds / FadeOutDuration.TotalSeconds) * Intensity;
 			}
 
 			public bool IsDone { get { return TimeSinceStart > TotalDuration; } }
