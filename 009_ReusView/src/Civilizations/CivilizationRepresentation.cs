@@ -97,8 +97,8 @@ namespace Reus.View.Civilizations
             citySquareRepresentation = new CitySquareRepresentation(this, Model.CitySquareObstacle);
             Children.Add(citySquareRepresentation);
 
-            // Runs before OnLoad, where audioManager is first assigned, so it must not reach
-            // CreateEvent here; it only does so when guys are already panicking.
+            // Runs before OnLoad, where audioManager is first assigned, so it does not reach
+            // CreateEvent here; OnLoad starts the sound when guys are already panicking.
             UpdatePanicSound();
         }
 
@@ -120,7 +120,7 @@ namespace Reus.View.Civilizations
         private void UpdatePanicSound(bool forceKill = false)
         {
             //seperated so that it may be adjusted to set the different sounds to react in their own way as desired
-            if (panicSound == null && Model.NumberOfPanicingGuys > 0)
+            if (panicSound == null && audioManager != null && Model.NumberOfPanicingGuys > 0)
             {
                 // Created only on the first panicking guy; Stopped and Stolen both clear the field
                 // so a later panic builds a fresh event.
@@ -191,6 +191,7 @@ namespace Reus.View.Civilizations
             Model.PropertyChanged[CivilizationProperties.Technology] += OnProsperityChanged;
 
             Model.PropertyChanged[CivilizationProperties.NumberOfPanicingGuys] += OnNumberOfPanicingGuysChanged;
+            UpdatePanicSound();
 
             Model.PropertyChanged[CivilizationProperties.Irrisponsibility] += OnIrresponsibilityChanged;
 
