@@ -442,7 +442,14 @@ namespace Reus.View.Civilizations
 
 		protected void OnFireChanged(object sender, PropertyChangedEventArgs<GuyProperties> e)
 		{
-			// Each change event adds another fire emitter; none is removed here.
+			// Each change event toggles the fire emitter: an existing one is removed, otherwise one is added.
+			if (fireParticle != null)
+			{
+				Children.Remove(fireParticle);
+				fireParticle = null;
+				return;
+			}
+
 			fireParticle = new GameObject2D();
 			fireParticle.Components.AddComponent(new Spatial2D());
 			fireParticle.Components.AddComponent(new ParticleSystemComponent("particles/fire", 2500, 0.0f));
