@@ -39,6 +39,8 @@ namespace Reus.View.Civilizations
 		{
 			base.OnUnload();
 			tickerEntry.Remove();
+			DestroyPopulationParticles();
+			previousPopulationParticles = 0f;
 		}
 
 		void OnPopulationGrowthChanged()
