@@ -57,11 +57,12 @@ namespace Reus.View.Civilizations
                 // applies to technology and greed.
                 int amount = (int)civ.Population / 10;
                 amount += 1;
+                xpReps.Clear();
                 for (int i = 0; i < amount; i++)
                 {
                     XPRepresentation rep = new XPRepresentation(civ, XPType.FriPas);
-                    // Icons are added to xpReps but never removed from it, even after they destroy
-                    // themselves.
+                    // Icons are added to xpReps, which holds only the icons of the latest burst;
+                    // they still destroy themselves.
                     xpReps.Add(rep);
                     Children.Add(rep);
                     // Random horizontal spread in [0, 0.02) to the right of the centre.
