@@ -37,9 +37,8 @@ namespace Reus.View.Components
         {
             base.LoadContent();
             // Each edge adds at most 4 vertices (2 for a non-convex control point, 2 for the end).
-            // The buffer has no slack for the two closing vertices, so the write overruns when
-            // every edge is non-convex.
-            vertexBuffer = new DynamicVertexBuffer(GraphicsDevice, typeof(PatchVertex), Contour.Length * 4,
+            // Two more slots hold the closing vertices.
+            vertexBuffer = new DynamicVertexBuffer(GraphicsDevice, typeof(PatchVertex), Contour.Length * 4 + 2,
                                                              BufferUsage.WriteOnly);
             vertexBuffer.GraphicsDevice.DeviceReset += (s, e) => verticesValid = false;
             indexBuffer = new DynamicIndexBuffer(GraphicsDevice, IndexElementSize.SixteenBits, Contour.Length * 6,
