@@ -75,6 +75,10 @@ namespace Reus.View.Components
 		{
 			base.OnLoad();
 
+			if (triangulator == null)
+				triangulator = new SurfacePatchTriangulator(surface);
+			interiorTrianglesValid = false;
+
 			// Reserves 30 patch vertices per contour edge. GeneratePatchTriangles must stay within
 			// that, because the buffer is created with this same length.
 			triangulator.Vertices = new PatchVertex[Contour.Length * 30];
