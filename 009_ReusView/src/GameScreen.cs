@@ -273,6 +273,8 @@ namespace Reus.View
                 gameRenderSurface[0].Height != (int)ActualHeight ||
                 gameRenderSurface[0].MultiSampleCount != GraphicsDevice.PresentationParameters.MultiSampleCount)
             {
+                if (gameRenderSurface[0] != null) gameRenderSurface[0].Dispose();
+                if (gameRenderSurface[1] != null) gameRenderSurface[1].Dispose();
                 gameRenderSurface[0] = new RenderTarget2D(
                     GraphicsDevice, (int)ActualWidth, (int)ActualHeight, false,
                     SurfaceFormat.Color, DepthFormat.Depth24Stencil8,

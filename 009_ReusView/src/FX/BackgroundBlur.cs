@@ -112,13 +112,19 @@ namespace Reus.View.FX
 			int h = (int)(this.originalTarget.Height * 0.5f);
 
 			if (this.downscaledTarget == null || this.downscaledTarget.Width != w || this.downscaledTarget.Height != h)
+			{
+				if (this.downscaledTarget != null) this.downscaledTarget.Dispose();
 				this.downscaledTarget = new RenderTarget2D(g, w, h, false, this.originalTarget.Format, DepthFormat.None, g.PresentationParameters.MultiSampleCount, RenderTargetUsage.PreserveContents);
+			}
 			
 			w = (int)(this.originalTarget.Width * 0.5f);
 			h = (int)(this.originalTarget.Height * 0.5f);
 
 			if (this.downscaledTarget1 == null || this.downscaledTarget1.Width != w || this.downscaledTarget1.Height != h)
+			{
+				if (this.downscaledTarget1 != null) this.downscaledTarget1.Dispose();
 				this.downscaledTarget1 = new RenderTarget2D(g, w, h, false, this.originalTarget.Format, DepthFormat.None, g.PresentationParameters.MultiSampleCount, RenderTargetUsage.PreserveContents);
+			}
 
 			g.SetRenderTarget(this.downscaledTarget);
 			// Cleared to the sky color so blurred edges blend into the sky rather than black.

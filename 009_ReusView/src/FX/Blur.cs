@@ -84,7 +84,10 @@ namespace Reus.View.FX
             if (intermediateTarget == null
                 || intermediateTarget.Format != target.Format
                 || intermediateTarget.Width != target.Width || intermediateTarget.Height != target.Height)
+            {
+                if (intermediateTarget != null) intermediateTarget.Dispose();
                 intermediateTarget = new RenderTarget2D(device, target.Width, target.Height, false, target.Format, DepthFormat.None);
+            }
         }
     }
 
