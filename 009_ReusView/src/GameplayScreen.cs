@@ -947,6 +947,7 @@ namespace Reus.View
                     dlg,
                     DialogBoxEventAction.EventType.Shown));
 
+            var box = this.msgBox;
             this.msgBox.Clicked += (s, e) =>
             {
                 dlg.Result.OnResult(e.Result);
@@ -956,11 +957,11 @@ namespace Reus.View
                     // On close the screen is not simply re-enabled: it is enabled only if no
                     // scripted input lock is still set.
                     this.IsEnabled = this.userInteractionDisabled == 0;
-                    this.cameraController.AllowUserInteraction = this.userInteractionDisabled == 0;
+                    this.cameraController.AllowUserInteraction = this.userInteractionDisabled == 0 && this.cameraControlDisabled == 0;
                     this.OnEnablePostProcessor(new EnablePostProcessAction(PostProcesser.Grayscale, false, null, GameplayActionBit.DialogBox));
                 }
 
-                this.msgBox.HideAndClose();
+                box.HideAndClose();
 
                 this.ActionPump.Queue(
                     new DialogBoxEventAction(
@@ -968,9 +969,9 @@ namespace Reus.View
                         DialogBoxEventAction.EventType.Clicked));
 
                 // Only one dialog is tracked; a second DialogBoxAction before the first is clicked
-                // overwrites msgBox, so the first dialog's handler clears the reference to the
-                // newer one.
-                this.msgBox = null;
+                // overwrites msgBox, so the reference is cleared only if it still points to this
+                // dialog.
+                if (this.msgBox == box) this.msgBox = null;
             };
         }
 
@@ -1095,9 +1096,8 @@ namespace Reus.View
                 this.userInteractionDisabled &= ~(int)action.ActionBit;
             }
 
-            // This screen's IsEnabled follows only the input mask. The camera flag set below is
-            // overwritten from it, so a camera lock from OnEnableCameraControl can be lifted by
-            // this handler.
+            // This screen's IsEnabled follows only the input mask. The camera flag set below also
+            // respects the camera-lock mask from OnEnableCameraControl.
             this.IsEnabled = this.userInteractionDisabled == 0;
 
             // An open dialog follows the same enabled state, so a scripted input lock also blocks
@@ -1107,7 +1107,7 @@ namespace Reus.View
                 this.msgBox.IsEnabled = this.IsEnabled;
             }
 
-            this.cameraController.AllowUserInteraction = this.IsEnabled;
+            this.cameraController.AllowUserInteraction = this.IsEnabled && this.cameraControlDisabled == 0;
         }
 
         private void OnEnabledChanged(object sender, GamePropertyEventArgs<bool> gamePropertyEventArgs)
