@@ -149,12 +149,13 @@ namespace Reus.View
                 topRight = connectingContour.Evaluate( relativeEndIndex + halfRelativeIdxStep ) * ConnectingLengthScale;
 
             // Each array runs from the surface point (Z = 1) through the stitches to the bottom
-            // point (Z = 0). Both arrays are anchored on the edge's Start point.
+            // point (Z = 0). The left array is anchored on the start edge's Start point and the
+            // right array on the end edge's End point.
             leftStiches =
                 Enumerable.Repeat( new Vector3( startEdge.Start, 1 ), 1 ).Concat( GetStichVertices( startEdge.Start, topLeft ) )
                                                  .Concat( Enumerable.Repeat( new Vector3( topLeft, 0 ), 1 ) ).ToArray();
             rightStiches =
-                Enumerable.Repeat( new Vector3( endEdge.Start, 1 ), 1 ).Concat( GetStichVertices( endEdge.Start, topRight ) )
+                Enumerable.Repeat( new Vector3( endEdge.End, 1 ), 1 ).Concat( GetStichVertices( endEdge.End, topRight ) )
                                                .Concat( Enumerable.Repeat( new Vector3( topRight, 0 ), 1 ) ).ToArray();
         }
     }
