@@ -153,7 +153,7 @@ namespace Reus.View.UI
                 return true;
             }
 
-            if (button == MouseButtons.Right)
+            if (button == MouseButtons.Left)
             {
                 Patch patch = this.Notification.Origin();
                 if (patch != null)
