@@ -25,6 +25,8 @@ namespace Reus.View.Giants
 
         private static Texture2D gradientTexture;
 
+        private static int loadedCount;
+
         private AssetHandle<Effect> giantEffectHandle;
 
         private Effect giantEffect;
@@ -56,6 +58,7 @@ namespace Reus.View.Giants
         protected override void OnLoad()
         {
             base.OnLoad();
+            loadedCount++;
             // The gradient texture is static and built once for all giant skeletons, 200 texels
             // wide.
             if (gradientTexture == null)
@@ -76,9 +79,10 @@ namespace Reus.View.Giants
         {
             base.OnUnload();
             this.giantEffectHandle.Changed -= this.OnEffectLoaded;
-            // The texture is static, so unloading any one giant disposes it for all; the next load
-            // recreates it because the field is set back to null.
-            if (gradientTexture != null && !gradientTexture.IsDisposed)
+            loadedCount--;
+            // The texture is static and shared, so it is disposed only when the last loaded giant
+            // unloads; the next load recreates it because the field is set back to null.
+            if (loadedCount <= 0 && gradientTexture != null && !gradientTexture.IsDisposed)
             {
                 gradientTexture.Dispose();
                 gradientTexture = null;
