@@ -171,6 +171,7 @@ namespace Reus.View.UI.Detail.Civilizations
                 // Band width here is the acceptance level; e.g. acceptance 10 and total 5 fill 5
                 // of 30, half of the first third.
                 dangerProgress.Maximum = 3 * acceptance;
+                dangerProgress.Minimum = 0;
                 dangerProgress.Value = total;
                 ((UIControl)dangerBoxes.Children[0]).IsEnabled = true;
             }
@@ -180,8 +181,7 @@ namespace Reus.View.UI.Detail.Civilizations
                 // 15 gives -10..20 with value 5, halfway through the middle third.
                 dangerProgress.Maximum = 2 * range;
                 dangerProgress.Value = (float)(total - acceptance);
-                // Minimum is only set in the upper two bands, so after danger falls back below
-                // acceptance the first band keeps the previous minimum.
+                // Minimum is set in every band, so a previous band's minimum never carries over.
                 dangerProgress.Minimum = -range;
                 ((UIControl)dangerBoxes.Children[1]).IsEnabled = true;
             }
@@ -189,10 +189,9 @@ namespace Reus.View.UI.Detail.Civilizations
             {
                 dangerProgress.Maximum = (float)(range);
                 // With acceptance 10, patrolling 20 and total 25 this gives -20..10 with value 5;
-                // the value is shifted by twice the range, not by the patrolling level, so it
-                // lines up with the third third only when patrolling equals 3 times range.
+                // the value is shifted by the patrolling level so it lines up with the third third.
                 dangerProgress.Minimum = -range * 2;
-                dangerProgress.Value = (float)(total - range * 2);
+                dangerProgress.Value = (float)(total - patrolling);
                 ((UIControl)dangerBoxes.Children[2]).IsEnabled = true;
             }
         }
