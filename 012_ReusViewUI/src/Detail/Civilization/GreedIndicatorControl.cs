@@ -55,7 +55,10 @@ namespace Reus.View.UI.Detail.Civilizations
 				if (this.state != value)
 				{
 					this.state = value;
-					this.StartAnimation(this.state);
+					if (this.animationService != null)
+					{
+						this.StartAnimation(this.state);
+					}
 				}
 			}
 		}
