@@ -46,6 +46,10 @@ namespace Reus.View.UI.Global
 		{
 			base.OnLoad();
 			// Copies the list first so the loop does not walk the live collection.
+			foreach (AmbassadorUI child in this.VisualChildren.OfType<AmbassadorUI>().ToList())
+			{
+				this.VisualChildren.Remove(child);
+			}
 			this.Model.ToList().ForEach(AddAmbassador);
 		}
 

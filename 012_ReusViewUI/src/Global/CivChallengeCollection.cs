@@ -69,7 +69,8 @@ namespace Reus.View.UI.Global
 
 		private void AddCivChallenge(CivChallenge challenge)
 		{
-			if (challenge.State != CivChallengeState.Failed && challenge.State != CivChallengeState.Completed)
+			if (challenge.State != CivChallengeState.Failed && challenge.State != CivChallengeState.Completed
+				&& !this.VisualChildren.OfType<CivChallengeUI>().Any(c => c.Model == challenge))
 			{
 				this.VisualChildren.Add(new CivChallengeUI(challenge, this.actionPump));
 			}
