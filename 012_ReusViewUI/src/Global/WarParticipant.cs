@@ -118,8 +118,7 @@ internal class WarParticipant : UIControl
 		{
 			if (this.army != null)
 				this.army.PropertyChanged[MilitaryGuyProperties.HP] -= this.OnMilitaryUnitHPChanged;
-			else
-				this.model.MilitaryUnits.CollectionChanged -= this.OnMilitaryUnitsChanged;
+			this.model.MilitaryUnits.CollectionChanged -= this.OnMilitaryUnitsChanged;
 		}
 		else
 		{
