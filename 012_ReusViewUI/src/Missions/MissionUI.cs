@@ -192,7 +192,7 @@ namespace Reus.View.UI.Missions
             titleText.Text = mission.Title;
             missionText.Text = mission.Text;
 
-            nextButton.IsVisible = mission.HasNext;
+            nextButton.IsVisible = nextButton.IsEnabled = mission.HasNext;
             // Clearing first stops hints from an earlier mission piling up.
             hintPanel.VisualChildren.Clear();
 
@@ -212,7 +212,7 @@ namespace Reus.View.UI.Missions
         {
             var old = nextButton.IsVisible;
 
-            // The next button becomes enabled here; Initialize sets only its visibility.
+            // The next button's visibility and enabled state follow HasNext, as in Initialize.
             nextButton.IsVisible = nextButton.IsEnabled = mission.HasNext;
 
             // Plays the sound only when the button newly appears and at least one second has
