@@ -256,6 +256,7 @@ namespace Reus.View.UI
 					EndBatch();
 					
 					EffectOverride = null;
+					BeginBatch();
 				}
 				else
 				{
