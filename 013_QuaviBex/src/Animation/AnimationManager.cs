@@ -117,7 +117,7 @@ namespace QuaviBex.Animation
                 IAnimationCompositionChain chain;
                 if (compositionChains.TryGetValue(property, out chain))
                 {
-                    compositionChains.Remove(chain);
+                    RemoveCompositionChain(chain);
                 }
             }
         }
@@ -218,11 +218,12 @@ namespace QuaviBex.Animation
         }
 
         /// <summary>
-        /// Each instance is removed from the manager before the chain itself is removed.
+        /// Each instance is removed from the manager before the chain itself is removed. A copy is
+        /// walked, since each removal also takes the instance out of the chain.
         /// </summary>
         void RemoveCompositionChain(IAnimationCompositionChain chain)
         {
-            foreach (var animation in chain)
+            foreach (var animation in chain.ToList())
             {
                 RemoveAnimationInstance(animation);
             }
