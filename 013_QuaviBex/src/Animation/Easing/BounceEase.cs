@@ -20,16 +20,16 @@ namespace QuaviBex.Animation.Easing
             // runs 0 to 11.
             float s = (float)Math.Pow(bounciness, bounces);
             float diff = 1.0f - bounciness;
-            float div = (1.0f - s) / diff + s * 0.5f;
+            float div = diff == 0 ? bounces + 0.5f : (1.0f - s) / diff + s * 0.5f;
 
             float time = normalizedTime * div;
 
             // Inverts the geometric sum to find the span that time falls in: time 5 gives
             // floor(log2 6)=2, the span 3 to 7.
-            float bounce = (float)Math.Floor(Math.Log(-time * (1.0f - bounciness) + 1, bounciness));
+            float bounce = diff == 0 ? (float)Math.Floor(time) : (float)Math.Floor(Math.Log(-time * (1.0f - bounciness) + 1, bounciness));
 
-            float start = (1.0f - (float)Math.Pow(bounciness, bounce)) / diff;
-            float stop = (1.0f - (float)Math.Pow(bounciness, bounce + 1.0f)) / diff;
+            float start = diff == 0 ? bounce : (1.0f - (float)Math.Pow(bounciness, bounce)) / diff;
+            float stop = diff == 0 ? bounce + 1.0f : (1.0f - (float)Math.Pow(bounciness, bounce + 1.0f)) / diff;
             float wave = (start + stop) / 2.0f;
 
             float p = time - wave;
