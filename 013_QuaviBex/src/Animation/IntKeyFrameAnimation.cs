@@ -55,8 +55,8 @@ namespace QuaviBex.Animation
         /// <param name="identity">The identity.</param>
         public void SetIdentity(ref int identity)
         {
-            // Identity is int.MaxValue, not zero as for vectors.
-            identity = int.MaxValue;
+            // Identity is zero, as for vectors.
+            identity = 0;
         }
 
         /// <summary>
