@@ -27,8 +27,8 @@ namespace QuaviBex
                     int index = arg.IndexOf('=');
                     string key = arg.Substring(1, index - 1);
                     string value = arg.Substring(index + 1);
-                    // A repeated key throws here, failing the static constructor.
-                    arguments.Add(key, value);
+                    // A repeated key keeps the last value given.
+                    arguments[key] = value;
                 }
             }
         }
