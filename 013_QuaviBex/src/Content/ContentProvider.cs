@@ -170,14 +170,9 @@ namespace QuaviBex.Content
 
 		public void CheckForUpdates()
 		{
-			// Checks the root directory's own write time first, as a cheap test before looking at
-			// each file.
+			// The root directory's own write time is recorded, but each file is always checked,
+			// since in-place rewrites and subfolder changes do not update it.
 			var dirWriteTime = System.IO.Directory.GetLastWriteTime(this.RootDirectory);
-			if (dirWriteTime <= this.lastWriteTime)
-			{
-				// Directory hasn't been updated. Assets are all up to date.
-				return;
-			}
 
 			foreach (var handle in handles)
 			{
@@ -186,7 +181,7 @@ namespace QuaviBex.Content
 				{
 					// The cached entry must be dropped before the reload, or Load would return the
 					// stale asset from the cache.
-					this.Unload(handle.Key);
+					this.Unload(handle.Key.Replace("\\", "/"));
 					handle.Value.Load(this);
 					handle.Value.LastWriteTime = fileWriteTime;
 					handle.Value.InvokeChanged(new EventArgs());
