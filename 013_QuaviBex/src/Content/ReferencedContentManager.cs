@@ -19,7 +19,7 @@ namespace QuaviBex.Content
         public ReferencedContentManager(IServiceProvider serviceProvider, string baseDir, IEnumerable<string> contentProjects) : base(serviceProvider, baseDir)
         {
             //mimic the way the pipeline tool works to sort the content source directories based on how they will be called.
-            contentProviders = contentProjects.OrderBy(s => s).Select(source => 
+            contentProviders = contentProjects.OrderByDescending(s => s.Length).Select(source => 
                 new KeyValuePair<string, ContentProvider>(source, new ContentProvider(serviceProvider, Path.Combine(baseDir, source)))).ToArray();
         }
 
@@ -66,7 +66,7 @@ namespace QuaviBex.Content
 
         public string GetMemoryUsage()
         {
-            var combined = contentProviders.SelectMany(p => p.Value.assetSizes.Select(a => new KeyValuePair<string, ulong>(Path.Combine(p.Key, a.Key), a.Value)));
+            var combined = contentProviders.SelectMany(p => p.Value.assetSizes.Select(a => new KeyValuePair<string, ulong>(Path.Combine(p.Key, a.Key.TrimStart('/', '\\')), a.Value)));
             // ToDictionary throws on duplicate combined paths. Max throws when no asset has been
             // loaded yet.
             var possible = combined.ToDictionary(s => s.Key, s => s.Value);
