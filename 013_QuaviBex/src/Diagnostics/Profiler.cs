@@ -34,7 +34,10 @@ namespace QuaviBex.Diagnostics
 
 		public static void ClearAll()
 		{
-			threadCollection = new Dictionary<int, ProfilerDataCollection>(Environment.ProcessorCount);
+			lock (syncRoot)
+			{
+				threadCollection = new Dictionary<int, ProfilerDataCollection>(Environment.ProcessorCount);
+			}
 		}
 
 		/// <summary>
@@ -59,26 +62,32 @@ namespace QuaviBex.Diagnostics
 		/// </summary>
 		public static ProfilerData[] GetAll(string name)
 		{
-			return threadCollection
-				.Select(p =>
-				{
-					ProfilerData data = null;
-					p.Value.TryGet(name, out data);
-					return data;
-				})
-				.Where(p => p != null)
-				.ToArray();
+			lock (syncRoot)
+			{
+				return threadCollection
+					.Select(p =>
+					{
+						ProfilerData data = null;
+						p.Value.TryGet(name, out data);
+						return data;
+					})
+					.Where(p => p != null)
+					.ToArray();
+			}
 		}
 
 		public static ProfilerDataCollection Get(Thread thread)
 		{
-			ProfilerDataCollection collection;
-			if (!threadCollection.TryGetValue(thread.ManagedThreadId, out collection))
+			lock (syncRoot)
 			{
-				collection = new ProfilerDataCollection(thread);
-				threadCollection.Add(thread.ManagedThreadId, collection);
+				ProfilerDataCollection collection;
+				if (!threadCollection.TryGetValue(thread.ManagedThreadId, out collection))
+				{
+					collection = new ProfilerDataCollection(thread);
+					threadCollection.Add(thread.ManagedThreadId, collection);
+				}
+				return collection;
 			}
-			return collection;
 		}
 
 		public static ProfilerDataCollection Get()
@@ -124,7 +133,12 @@ namespace QuaviBex.Diagnostics
 		{
 			var builder = new StringBuilder();
 			var needsSeparation = false;
-			foreach (var collection in threadCollection.Values)
+			ProfilerDataCollection[] collections;
+			lock (syncRoot)
+			{
+				collections = threadCollection.Values.ToArray();
+			}
+			foreach (var collection in collections)
 			{
 				if (needsSeparation)
 				{
@@ -139,5 +153,6 @@ namespace QuaviBex.Diagnostics
 
 		private static Stopwatch stopWatch;
 		private static Dictionary<int, ProfilerDataCollection> threadCollection;
+		private static readonly object syncRoot = new object();
 	}
 }
