@@ -25,6 +25,8 @@ namespace QuaviBex.Game
         {
             // Returns the existing property when name and value type match, so repeated
             // registration yields the same id.
+            lock (properties)
+            {
             foreach (var p in properties)
             {
                 GamePropertyMetadata<T> property = null;
@@ -50,6 +52,7 @@ namespace QuaviBex.Game
             }
 
             return prop;
+            }
         }
 
         /// <summary>
