@@ -27,11 +27,17 @@ namespace QuaviBex.Graphics.Stereo
 
             firstRendertarget = new RenderTarget2D (graphicsDevice,
                                                     graphicsDevice.PresentationParameters.BackBufferWidth,
-                                                    graphicsDevice.PresentationParameters.BackBufferHeight);
+                                                    graphicsDevice.PresentationParameters.BackBufferHeight,
+                                                    false,
+                                                    SurfaceFormat.Color,
+                                                    graphicsDevice.PresentationParameters.DepthStencilFormat);
 
             secondRendertarget = new RenderTarget2D (graphicsDevice,
                                                      graphicsDevice.PresentationParameters.BackBufferWidth,
-                                                     graphicsDevice.PresentationParameters.BackBufferHeight);
+                                                     graphicsDevice.PresentationParameters.BackBufferHeight,
+                                                     false,
+                                                     SurfaceFormat.Color,
+                                                     graphicsDevice.PresentationParameters.DepthStencilFormat);
 
             spriteBatch = GlobalSpriteBatch.I.SpriteBatch;
         }
@@ -39,6 +45,10 @@ namespace QuaviBex.Graphics.Stereo
         public void Dispose ()
         {
             oldState = null;
+            if (firstRendertarget != null)
+                firstRendertarget.Dispose ();
+            if (secondRendertarget != null)
+                secondRendertarget.Dispose ();
             firstRendertarget = null;
             secondRendertarget = null;
         }
@@ -61,6 +71,11 @@ namespace QuaviBex.Graphics.Stereo
                 firstRendertarget.Width != graphicsDevice.PresentationParameters.BackBufferWidth ||
                 firstRendertarget.Height != graphicsDevice.PresentationParameters.BackBufferHeight)
             {
+                if (firstRendertarget != null)
+                    firstRendertarget.Dispose ();
+                if (secondRendertarget != null)
+                    secondRendertarget.Dispose ();
+
                 firstRendertarget = new RenderTarget2D (graphicsDevice,
                                                         graphicsDevice.PresentationParameters.BackBufferWidth,
                                                         graphicsDevice.PresentationParameters.BackBufferHeight,
@@ -89,9 +104,9 @@ namespace QuaviBex.Graphics.Stereo
             else
                 graphicsDevice.SetRenderTarget (secondRendertarget);
 
-            // Only color is cleared; clearColor stays Vector4.Zero, transparent black, until Clear
+            // Color and depth are cleared; clearColor stays Vector4.Zero, transparent black, until Clear
             // sets it.
-            graphicsDevice.Clear (ClearOptions.Target, clearColor, 1, 0);
+            graphicsDevice.Clear (ClearOptions.Target | ClearOptions.DepthBuffer, clearColor, 1, 0);
         }
 
         public void End ()
