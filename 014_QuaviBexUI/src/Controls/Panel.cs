@@ -22,16 +22,18 @@ namespace QuaviBex.UI.Controls
 
         private void OnChildrenChanged(object sender, NotifyCollectionChangedEventArgs args)
         {
-            // Move and Reset return before InvalidateMeasure.
+            // Move and Reset invalidate measure and return early.
             if (args.Action == NotifyCollectionChangedAction.Move)
             {
                 Children.Move(args.OldStartingIndex, args.NewStartingIndex);
+                InvalidateMeasure();
                 return;
             }
 
             if (args.Action == NotifyCollectionChangedAction.Reset)
             {
                 Children.Clear();
+                InvalidateMeasure();
                 return;
             }
 
