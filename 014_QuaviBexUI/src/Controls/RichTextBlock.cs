@@ -377,11 +377,15 @@ namespace QuaviBex.UI.Controls {
 					(nextIndex == text.Length - 1 || text[nextIndex + 1] == '[')) {
 					// Escapable [
 					element.Text += '[';
+					if (nextIndex < text.Length - 1) {
+						nextIndex++;
+					}
 				} else if (text[nextIndex] == ']' &&
 					nextIndex != text.Length - 1 &&
 					text[nextIndex + 1] == ']') {
 					// Escapable ]
 					element.Text += ']';
+					nextIndex++;
 				} else if (text[nextIndex] == '[') {
 					var semicolonPos = text.IndexOfAny(new[] { ':', ']' }, nextIndex);
 					// A "[" with no matching ":" or "]" ends parsing, and the text after it is
@@ -434,11 +438,12 @@ namespace QuaviBex.UI.Controls {
 						nextIndex = semicolonPos;
 					}
 				} else if (openTags.Count > 0) {
-					if (element.Text.Length > 0 &&
-						openTags[openTags.Count - 1].Length > 0) {
-						yield return element;
+					if (openTags[openTags.Count - 1].Length > 0) {
+						if (element.Text.Length > 0) {
+							yield return element;
+						}
+						element = null;
 					}
-					element = null;
 					openTags.RemoveAt(openTags.Count - 1);
 				}
 
