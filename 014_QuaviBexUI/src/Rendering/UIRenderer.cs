@@ -731,15 +731,19 @@ namespace QuaviBex.UI.Rendering
                     case HorizontalAlignment.Center:
                     {
                         boundsWithMargins.X = (int)Math.Floor(boundsWithMargins.X + boundsWithMargins.Width / 2.0f - sourceRect.Width / 2.0f);
+                        boundsWithMargins.Width = sourceRect.Width;
                         left = sourceRect.Width;
                         right = 0;
                         break;
                     }
                     case HorizontalAlignment.Left:
+                        boundsWithMargins.Width = sourceRect.Width;
                         left = sourceRect.Width;
                         right = 0;
                         break;
                     case HorizontalAlignment.Right:
+                        boundsWithMargins.X = boundsWithMargins.X + boundsWithMargins.Width - sourceRect.Width;
+                        boundsWithMargins.Width = sourceRect.Width;
                         left = 0;
                         right = sourceRect.Width;
                         break;
@@ -871,9 +875,9 @@ namespace QuaviBex.UI.Rendering
         protected static RectangleF GetContentBounds(UIControl control)
         {
             var padding = control.Padding;
-            return new RectangleF(control.ActualX + padding.X + 0.5f, control.ActualY + padding.Y + 0.5f,
-                control.ActualWidth - padding.X - padding.Z + 0.5f,
-                control.ActualHeight - padding.Y - padding.W + 0.5f);
+            return new RectangleF(control.ActualX + padding.X, control.ActualY + padding.Y,
+                control.ActualWidth - padding.X - padding.Z,
+                control.ActualHeight - padding.Y - padding.W);
         }
 
         protected static RectangleF GetActualBoundsRounded(UIControl control)
@@ -920,6 +924,7 @@ namespace QuaviBex.UI.Rendering
             // Dropping cached templates and raising the event lets controls fetch templates built
             // from the new theme.
             templates.Clear();
+            currentFontScale = 0;
             OnControlTemplatesChanged(EventArgs.Empty);
         }
 
