@@ -31,6 +31,8 @@ namespace QuaviBex.Game2D
 
         private ParticleEffect initialEffect;
 
+        private ParticleEffect loadedEffect;
+
         private InternalEffectContext effectContext;
 
         private ITransformProvider transformProvider;
@@ -93,7 +95,7 @@ namespace QuaviBex.Game2D
         /// Gets the particle effect.
         /// </summary>
         /// <value>The particle effect.</value>
-        public ParticleEffect Effect { get { return particleEffect.Asset; } }
+        public ParticleEffect Effect { get { return this.particleEffect != null ? this.particleEffect.Asset : this.loadedEffect; } }
 
         #region lifecycle
 
@@ -121,9 +123,9 @@ namespace QuaviBex.Game2D
 
 
             // Waits 1.5 times the longest emission interval before removal. For example, the
-            // lowest emission rate of 2 per second gives 0.5 s times 1.5, which is 0.75 s. An
-            // emission rate of zero makes the interval infinite.
-            DestroyOnEmptyAfter = TimeSpan.FromSeconds(effectContext.Max(e => (1.0f / e.Emitter.EmissionRate)) * 1.5f);
+            // lowest emission rate of 2 per second gives 0.5 s times 1.5, which is 0.75 s.
+            // Emitters with an emission rate of zero never emit and are skipped.
+            DestroyOnEmptyAfter = TimeSpan.FromSeconds(effectContext.Where(e => e.Emitter.EmissionRate > 0).Select(e => (1.0f / e.Emitter.EmissionRate)).DefaultIfEmpty(0f).Max() * 1.5f);
             DestroyOnEmpty = true;
         }
 
@@ -219,6 +221,8 @@ namespace QuaviBex.Game2D
 
             if (effect != null)
             {
+                this.loadedEffect = effect;
+
                 // Create effect context
                 this.effectContext = new InternalEffectContext(Content);
                 this.effectContext.Initialize(effect);
