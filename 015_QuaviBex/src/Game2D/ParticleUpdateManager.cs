@@ -69,7 +69,7 @@ namespace QuaviBex.Game2D
 
             // Destroying owners happens after the lock is released, since destruction may call
             // Remove, which takes the same lock.
-            for (int j = 0; j < removalCount; j++)
+            for (int j = 0; j < removalCount && j < particlesToRemove.Length - 1; j++)
             {
                 particlesToRemove[j].Owner.Destroy();
                 // Clears the slot so the buffer does not keep destroyed systems alive.
