@@ -35,6 +35,11 @@ namespace QuaviBex.Game2D
                 texture = value;
                 // Reading value.Name means a null texture throws here.
                 textureName = value.Name;
+                alphaData = null;
+                if (IsLoaded && texture != null && IsAlphaHitTestEnabled)
+                {
+                    CacheAlphaMap();
+                }
             }
         }
 
