@@ -145,7 +145,8 @@ namespace QuaviBex.Game2D
         private void ConfigureTextureAtlas(TextureAtlas atlas)
         {
             textureAtlas = atlas;
-            CreateSpriteFromAtlas();
+            if (spriteName != null)
+                CreateSpriteFromAtlas();
         }
 
         public override void Render(ISceneCamera2D camera)
