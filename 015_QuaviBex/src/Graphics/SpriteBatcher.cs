@@ -157,9 +157,10 @@ namespace QuaviBex.Graphics
 
             set
             {
+                Submit();
                 parallaxSettings = value;
-                // Written straight to the effect without flushing, so sprites already batched are
-                // drawn with the new values when Submit runs.
+                // Pending sprites are flushed first, so only sprites batched afterwards use the
+                // new values.
                 parallaxAmountParam.SetValue(parallaxSettings.Strength);
                 parallaxOffsetParam.SetValue(parallaxSettings.Offset);
             }
@@ -171,6 +172,7 @@ namespace QuaviBex.Graphics
 
             set
             {
+                Submit();
                 parallaxParameters = value;
                 cameraAngleParam.SetValue(parallaxParameters.CameraAngle);
                 cameraZoomParam.SetValue(parallaxParameters.CameraZoom);
@@ -328,9 +330,9 @@ namespace QuaviBex.Graphics
                                 SpriteEffects effects = SpriteEffects.None, bool applyParallax = false)
         {
             // Flushes one slot early: with SpriteBufferSize 16000 a batch holds at most 15999
-            // sprites before the next Draw submits.
+            // sprites before the next Draw submits; without instancing the limit is a sixth of that.
             if (!ReferenceEquals(activeTexture, texture) ||
-                currentSpriteIndex + 1 >= SpriteBufferSize ||
+                currentSpriteIndex + 1 >= (enableInstancing ? SpriteBufferSize : SpriteBufferSize / SpriteCornerIndices.Length) ||
                 !ReferenceEquals(nextBlendState, activeBlendState) ||
                 currentlyApplyParallax != applyParallax)
             {
