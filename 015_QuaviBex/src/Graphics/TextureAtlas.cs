@@ -48,8 +48,12 @@ namespace QuaviBex.Graphics
         /// <returns>The number of bytes.</returns>
         public ulong GetMemoryUsage()
         {
-            // Returns the figure computed once in the constructor. Distinct there counts a texture
+            // Computes the figure from the current sprites. Distinct counts a texture
             // shared by several sprites only once, and the sum runs in long before the ulong cast.
+            this.memoryUsage = (ulong)this.Sprites
+                               .Select(s => s.Texture)
+                               .Distinct()
+                               .Sum(t => (long)t.CalculateMemoryUsage());
             return this.memoryUsage;
         }
     }
