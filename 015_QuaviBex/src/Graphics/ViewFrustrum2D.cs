@@ -138,12 +138,11 @@ namespace QuaviBex.Graphics
                         outCount++;
                 }
                 // A negative DotCoordinate counts as in. A plane with no corner at zero or above
-                // returns false, the first plane with corners on both sides returns true, and
-                // otherwise the next plane is checked. An empty array returns false.
+                // returns false, and otherwise the next plane is checked. An empty array returns false.
                 if (outCount == 0)
                     return false;
                 else if (outCount > 0 && inCount != 0)
-                    return true;
+                    continue;
             }
             return true;
         }
@@ -152,14 +151,14 @@ namespace QuaviBex.Graphics
         {
             // corners[0] is taken as the minimum and corners[3] as the maximum in both x and y.
             BoundingBox box = new BoundingBox(new Vector3(corners[0].X, corners[0].Y, 0), new Vector3(corners[3].X, corners[3].Y, 0));
-            // Returns true only when at least one plane cuts the box.
-            return this.planes.Select((plane) => plane.Intersects(box)).Any((intersect) => intersect.HasFlag(PlaneIntersectionType.Intersecting));
+            // Returns true unless some plane has the whole box behind it.
+            return this.planes.Select((plane) => plane.Intersects(box)).All((intersect) => intersect != PlaneIntersectionType.Back);
         }
 
         public bool InFrustrum(Vector2 point)
         {
-            // Returns true when the point is on the positive side of any one plane.
-            return this.planes.Any((plane) => plane.DotCoordinate(new Vector3(point.X, point.Y, 0)) > 0);
+            // Returns true when the point is on the non-negative side of every plane.
+            return this.planes.All((plane) => plane.DotCoordinate(new Vector3(point.X, point.Y, 0)) >= 0);
         }
     }
 }
