@@ -57,16 +57,23 @@ namespace QuaviBex.Particles
         /// <param name="effect">The particle effect.</param>
         public virtual void Initialize(ParticleEffect effect)
         {
-            // Calling this again adds contexts for every emitter again and subscribes once more.
+            // Calling this again adds contexts only for emitters that lack one and subscribes once.
             // The emitter list is not cleared first.
+            if (this.effect != null)
+            {
+                this.effect.Emitters.CollectionChanged -= this.EffectEmitterCollectionChanged;
+            }
             this.effect = effect;
 
             foreach (Emitter emitter in effect.Emitters)
             {
-                this.AddEmitter(emitter);
+                if (!this.emitters.Any(c => c.Emitter == emitter))
+                {
+                    this.AddEmitter(emitter);
+                }
             }
 
-            foreach (EmitterContext context in this.emitters)
+            foreach (EmitterContext context in this.emitters.ToList())
             {
                 // Initializes every context, including ones that already existed before this call.
                 context.Initialize();
@@ -109,8 +116,8 @@ namespace QuaviBex.Particles
 
         private void RemoveEmitter(Emitter emitter)
         {
-            // Only the first context for the emitter is removed, so duplicates from repeated
-            // Initialize calls stay.
+            // Only the first context for the emitter is removed; Initialize keeps one context
+            // per emitter.
             EmitterContext ctx = this.emitters.FirstOrDefault(e => e.Emitter == emitter);
             if (ctx != null)
             {
@@ -136,9 +143,10 @@ namespace QuaviBex.Particles
 
             if (emitterCtx == null)
             {
-                // A context created here is not initialized, unlike the ones built through
+                // A context created here is initialized, like the ones built through
                 // Initialize and the collection handler.
                 emitterCtx = this.AddEmitter(visualEmitter);                
+                emitterCtx.Initialize();
             }
 
             return emitterCtx;
