@@ -75,7 +75,7 @@ namespace QuaviBex.Particles
 				// particles, with 0.05 s kept for the next call.
 				float time = triggerTimeFromLastIteration + elapsedSeconds;
 				spawnedParticles = (int)Math.Floor(time * emitter.EmissionRate);
-				triggerTimeFromLastIteration = time - spawnedParticles / emitter.EmissionRate;
+				triggerTimeFromLastIteration = emitter.EmissionRate != 0 ? time - spawnedParticles / emitter.EmissionRate : 0;
 
 				if (!Emitter.Duration.Zero)	// if duration is zero, will last forever
 				{
