@@ -26,7 +26,7 @@ namespace QuaviBex.Particles.Modifiers
             "True to rotate the applied force along with the particle system; false otherwise. " +
             "If the force is rotated along with the particle system, down will be relative to the system itself.")]
         [ContentSerializer(Optional = true)]
-        [DefaultValue(false)]
+        [DefaultValue(true)]
         public bool ForceInLocalSpace
         {
             get { return forceInLocalSpace; }

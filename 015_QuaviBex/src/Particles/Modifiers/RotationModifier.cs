@@ -16,7 +16,7 @@ namespace QuaviBex.Particles.Modifiers
         /// </summary>
         [Category("Rotation Modifier")]
         [DisplayName("Rotation Rate")]
-        [DefaultValue(30.0f)]
+        [DefaultValue(180.0f)]
         [Description("The rate of rotation in degrees per second.")]
         public float RotationRate 
         {
@@ -34,8 +34,7 @@ namespace QuaviBex.Particles.Modifiers
         }
 
         /// <summary>
-        /// These defaults give 180°/s, which differs from the 30 declared in the DefaultValue
-        /// attribute.
+        /// These defaults give 180°/s, the value declared in the DefaultValue attribute.
         /// </summary>
         private float rotationRate = 180.0f;
         private float rotationRateInRadians = (float)Math.PI;        
