@@ -107,7 +107,7 @@ namespace QuaviBex.SkeletalAnimation
 
                 // If the tail alone already holds at least as many events as the animation has,
                 // the start is not scanned again.
-                if (endEvents.Length >= Animation.Events.Length) return endEvents;
+                if (endEvents.Count(ev => !(ev is EndEvent)) >= Animation.Events.Length) return endEvents;
                 return endEvents.Concat(FindEvents(TimeSpan.Zero, now)).ToArray();
             }
 
