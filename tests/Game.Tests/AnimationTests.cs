@@ -95,6 +95,18 @@ namespace Game.Tests
             Assert.Equal(4f, property.Value);
         }
 
+        [Fact]
+        public void StopAnimationDropsTheRunningAnimation()
+        {
+            var property = new AnimationProperty<float>(0f);
+            manager.StartAnimation(new SingleFromToAnimation(0, 4, 1, null, EndBehavior.Freeze), property);
+            Step(0.5);
+
+            manager.StopAnimation(property);
+            Step(0.1);
+            Assert.Equal(0, manager.ActiveAnimations);
+        }
+
         [Theory]
         [InlineData(LoopBehavior.Cycle, 5.0, 1f)]
         [InlineData(LoopBehavior.Oscillate, 3.5, 0.5f)]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using QuaviBex.Coroutines;
+using Reus.Controller.Civilizations;
 using Reus.Controller.Civilizations.High_Level;
 using Reus.Controller.Civilizations.Policies;
 using Reus.IO;
@@ -197,6 +198,21 @@ namespace Game.Tests
             policy.Update(tick);
             Assert.Equal(CivilizationDangerStates.Patrolling, civ.DangerState);
             Assert.Equal(0, civ.GreedGrowth.Value);
+        }
+
+        [Fact]
+        public void WealthAndTechnologyAskForBetterHousesButNoMoreWhileTheyUseNoHouseSlots()
+        {
+            var planet = NewPlanet();
+            var civ = Found(planet, 10, "Ur");
+            foreach (var house in civ.MyRealEstate.Where(b => b.BuildingProperty != BuildingProperties.None))
+                house.BuildingProperty = BuildingProperties.MainBuildings.LargeHouse1;
+            civ.Wealth = civ.Technology = 500;
+
+            new HousingPolicy(civ).Update(new GameTime(planet.GameTime, TimeSpan.FromSeconds(5.2)));
+
+            var building = Assert.Single(civ.MyRealEstate, b => b.State != BlockState.NormalOperation);
+            Assert.Same(BuildingProperties.MainBuildings.LargeHouse1, building.BuildingProperty);
         }
 
         [Fact]

@@ -134,6 +134,24 @@ namespace Game.Tests
             Assert.Same(plant, task.Asset);
         }
 
+        [Fact]
+        public void MineHandedStraightToAnotherVillageFollowsOnlyTheNewOwner()
+        {
+            var first = new Civilization(planet, planet.Surface[14], 0.5f, "First");
+            planet.Civilizations.Add(first);
+            var second = new Civilization(planet, planet.Surface[19], 0.5f, "Second") { Technology = 1000 };
+            planet.Civilizations.Add(second);
+            var mine = planet.Mines.PlaceMine(Gold, planet.Surface[16], null);
+            Assert.False(mine.InUse);
+
+            second.ReachRight.Span = 3;
+            Assert.Same(second, mine.Patch.Owner);
+            Assert.True(mine.InUse);
+
+            first.Technology = 5;
+            Assert.True(mine.InUse);
+        }
+
         /// <summary>
         /// A level 1 project built in a second, whose mission (a village of episode 5) must be met within two seconds.
         /// </summary>

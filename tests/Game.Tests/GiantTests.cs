@@ -6,6 +6,7 @@ using Reus.Actions;
 using Reus.Controller.Giants;
 using Reus.IO;
 using Reus.Model;
+using Reus.Model.Civilizations;
 using Reus.Model.Giants;
 using Reus.Model.Giants.Abilities;
 using Reus.Model.Giants.Settings;
@@ -164,6 +165,22 @@ namespace Game.Tests
             Assert.Null(planet.Surface[14].Ambassador);
             Assert.Equal(2, giant.Abilities[Ability.PreciousMetals].Level);
             Assert.Equal(1f, (float)giant.PopA);
+        }
+
+        [Fact]
+        public void EarthquakeWaveHurtsEveryVillageWithItsCentreInRange()
+        {
+            var wave = Settings<IAbilitySettingsContainer>(Ability.Earthquake).Levels[0];
+            Set(Set(wave, "Wave1Radius", 3), "Wave1CivDamageReductionPerPatch", 0f);
+            var west = new Civilization(planet, planet.Surface[7], 10f, "West");
+            planet.Civilizations.Add(west);
+            var east = new Civilization(planet, planet.Surface[13], 10f, "East");
+            planet.Civilizations.Add(east);
+
+            Cast(NewGiant(10), Ability.Earthquake, planet.Surface[10]);
+
+            Assert.True(west.HP < west.MaxHP);
+            Assert.True(east.HP < east.MaxHP);
         }
 
         [Fact]

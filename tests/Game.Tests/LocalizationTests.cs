@@ -36,6 +36,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RepeatedKeyInALanguageFileKeepsTheLaterText()
+        {
+            Load("MM_UNLOCKS;Unlocks", "MM_UNLOCKS;Extras", "MM_WIKI_SUBTEXT;Online");
+
+            Assert.Equal("Extras", L.Get(LK.MM_UNLOCKS));
+            Assert.Equal("Online", L.Get(LK.MM_WIKI_SUBTEXT));
+        }
+
+        [Fact]
         public void MissingFileLeavesTheTableAsItWas()
         {
             Load("MM_WIKI;Wiki");

@@ -3,9 +3,11 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using QuaviBex;
+using QuaviBex.UI.Controls;
 using Reus.Achievement;
 using Reus.Controller;
 using Reus.IO;
+using Reus.Localization;
 using Reus.Model;
 using Reus.Unlock;
 using Reus.Unlock.UnlockConditions;
@@ -60,6 +62,25 @@ namespace Game.Tests
             Assert.Equal(3, Get(Get(entry, "Stats"), "NumCities"));
             Assert.Equal(TimeSpan.FromMinutes(12), Get(Get(entry, "Stats"), "PlayTime"));
             Assert.Equal(TimeSpan.FromMinutes(12).Ticks, ((Token)Call(entry, "Open")).GetValue<long>("GameTime"));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void SaveListShowsAnHourLimitAsSixtyMinutes()
+        {
+            var language = Path.GetTempFileName();
+            File.WriteAllLines(language, new[] { "SaveGameMenu_TimeLimitDuration_N;Time limit: {0}", "SaveGameMenu_TimeLimitMinutes;{0} minutes" });
+            Singleton<L>.Instance.Load(language);
+            File.Delete(language);
+            var folder = Path.Combine(Path.GetTempPath(), "ProgramTests" + Guid.NewGuid().ToString("N"));
+            var stats = New("Reus.SaveGameStats");
+            Set(stats, "TimeLimit", TimeSpan.FromMinutes(60));
+            Call(New("Reus.SaveGameDatabase", folder), "Create", "Timed", stats, new TokenDictionary());
+            var entry = ((IEnumerable)New("Reus.SaveGameDatabase", folder)).Cast<object>().Single();
+
+            var button = (ContentControl)Call(New("Reus.MainMenu.SaveGameMenu", New("Reus.SaveGameDatabase", folder)), "AddSaveGameEntry", entry);
+            var texts = button.Content.Children.OfType<StackPanel>().Single().VisualChildren.OfType<TextBlock>().Select(text => text.Text);
+            Assert.Contains("Time limit: 60 minutes", texts);
             Directory.Delete(folder, true);
         }
 

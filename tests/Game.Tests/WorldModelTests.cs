@@ -5,6 +5,7 @@ using System.Reflection;
 using Reus.IO;
 using Reus.Model;
 using Reus.Model.AssetRules;
+using Reus.Model.AssetRules.Foreach;
 using Reus.Model.Aspects;
 using Reus.Model.Flora;
 using Reus.Model.Requirements;
@@ -109,6 +110,16 @@ namespace Game.Tests
             Assert.Equal(0, inRange.Abundance.Value);
             Assert.False(synergy.IsActive);
             Assert.Null(planet.Surface[10].SpecialAsset);
+        }
+
+        [Fact]
+        public void MaxTotalOverAnEmptyRangeCountsNoMatch()
+        {
+            var max = Set(Set(new TotalForeachExpression(), "Operation", TotalOperation.Max), "Reference", 1f);
+
+            var handle = max.CreateHandle(new Patch[0]);
+
+            Assert.Equal(0, handle.MatchCount);
         }
 
         [Fact]
