@@ -38,7 +38,7 @@ namespace Game.Tests
             // the credits) and the loading screen's preload list give the content manager.
             var source = SourceFolder();
             var files = new[] { "Application.cs", "IntroScreen.cs", "MainMenu", "Credits" }
-                .Select(f => Path.Combine(source, "004_Reus/src", f))
+                .Select(f => Path.Combine(source, "Reus", f))
                 .SelectMany(f => Directory.Exists(f) ? Directory.GetFiles(f, "*.cs") : new[] { f });
             var call = new Regex(@"(?:Load(?:Swapable)?<[^;]*?>\(\s*|LoadContentItem<[^;]*?>\(this\.Content,\s*|SettingsImage\([^,]+,\s*)@?""([^""{]+)""");
             var names = files.SelectMany(f => call.Matches(File.ReadAllText(f)).Select(m => m.Groups[1].Value)).Distinct().ToList();
