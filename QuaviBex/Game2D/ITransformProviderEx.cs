@@ -6,15 +6,15 @@ namespace QuaviBex.Game2D
     public static class ITransformProviderEx
     {
         /// <summary>
-        /// Applies the world scale and then the rotation, with no translation. At rotation 0, sin =
-        /// 1 and cos = 0, so (2, 3) at scale 1 stays (2, 3). At π/2, (1, 0) becomes (0, 1).
+        /// Applies the world scale and then the rotation, with no translation. At rotation 0, cos =
+        /// 1 and sin = 0, so (2, 3) at scale 1 stays (2, 3). At π/2, (1, 0) becomes (0, 1).
         /// </summary>
         public static Vector2 TransformVector(this ITransformProvider transform, Vector2 vector)
         {
-            var sin = (float) Math.Cos(transform.WorldRotation);
-            var cos = (float) Math.Sin(transform.WorldRotation);
+            var cos = (float) Math.Cos(transform.WorldRotation);
+            var sin = (float) Math.Sin(transform.WorldRotation);
             var s = vector*transform.WorldScale;
-            return new Vector2(sin*s.X - cos*s.Y, cos*s.X + sin*s.Y);
+            return new Vector2(cos*s.X - sin*s.Y, sin*s.X + cos*s.Y);
         }
 
         /// <summary>
@@ -23,10 +23,10 @@ namespace QuaviBex.Game2D
         /// </summary>
         public static Vector2 TransformPoint(this ITransformProvider transform, Vector2 point)
         {
-            var sin = (float) Math.Cos(transform.WorldRotation);
-            var cos = (float) Math.Sin(transform.WorldRotation);
+            var cos = (float) Math.Cos(transform.WorldRotation);
+            var sin = (float) Math.Sin(transform.WorldRotation);
             var s = point*transform.WorldScale;
-            return new Vector2(sin*s.X - cos*s.Y, cos*s.X + sin*s.Y) + transform.WorldPosition;
+            return new Vector2(cos*s.X - sin*s.Y, sin*s.X + cos*s.Y) + transform.WorldPosition;
         }
 
         /// <summary>
@@ -35,13 +35,13 @@ namespace QuaviBex.Game2D
         /// </summary>
         public static Vector2[] TransformPoints(this ITransformProvider transform, Vector2[] points)
         {
-            var sin = (float) Math.Cos(transform.WorldRotation);
-            var cos = (float) Math.Sin(transform.WorldRotation);
+            var cos = (float) Math.Cos(transform.WorldRotation);
+            var sin = (float) Math.Sin(transform.WorldRotation);
             var result = new Vector2[points.Length];
             for (var i = 0; i < result.Length; i++)
             {
                 var s = points[i]*transform.WorldScale;
-                result[i] = new Vector2(sin*s.X - cos*s.Y, cos*s.X + sin*s.Y) + transform.WorldPosition;
+                result[i] = new Vector2(cos*s.X - sin*s.Y, sin*s.X + cos*s.Y) + transform.WorldPosition;
             }
             return result;
         }
@@ -52,10 +52,10 @@ namespace QuaviBex.Game2D
         /// </summary>
         public static void TransformPoint(this ITransformProvider transform, ref Vector2 point)
         {
-            var sin = (float) Math.Cos(transform.WorldRotation);
-            var cos = (float) Math.Sin(transform.WorldRotation);
+            var cos = (float) Math.Cos(transform.WorldRotation);
+            var sin = (float) Math.Sin(transform.WorldRotation);
             var s = point*transform.WorldScale;
-            point = new Vector2(sin*s.X - cos*s.Y, cos*s.X + sin*s.Y) + transform.WorldPosition;
+            point = new Vector2(cos*s.X - sin*s.Y, sin*s.X + cos*s.Y) + transform.WorldPosition;
         }
 
         /// <summary>
@@ -64,10 +64,10 @@ namespace QuaviBex.Game2D
         /// </summary>
         public static void TransformVector(this ITransformProvider transform, ref Vector2 vector)
         {
-            var sin = (float) Math.Cos(transform.WorldRotation);
-            var cos = (float) Math.Sin(transform.WorldRotation);
+            var cos = (float) Math.Cos(transform.WorldRotation);
+            var sin = (float) Math.Sin(transform.WorldRotation);
             var s = vector*transform.WorldScale;
-            vector = new Vector2(sin*s.X - cos*s.Y, cos*s.X + sin*s.Y);
+            vector = new Vector2(cos*s.X - sin*s.Y, sin*s.X + cos*s.Y);
         }
 
         /// <summary>
@@ -76,13 +76,13 @@ namespace QuaviBex.Game2D
         /// </summary>
         public static Vector2[] TransformVectors(this ITransformProvider transform, Vector2[] vectors)
         {
-            var sin = (float) Math.Cos(transform.WorldRotation);
-            var cos = (float) Math.Sin(transform.WorldRotation);
+            var cos = (float) Math.Cos(transform.WorldRotation);
+            var sin = (float) Math.Sin(transform.WorldRotation);
             var result = new Vector2[vectors.Length];
             for (var i = 0; i < result.Length; i++)
             {
                 var s = vectors[i]*transform.WorldScale;
-                result[i] = new Vector2(sin*s.X - cos*s.Y, cos*s.X + sin*s.Y);
+                result[i] = new Vector2(cos*s.X - sin*s.Y, sin*s.X + cos*s.Y);
             }
             return result;
         }

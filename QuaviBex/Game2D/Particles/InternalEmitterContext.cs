@@ -98,8 +98,8 @@ namespace QuaviBex.Game2D.Particles
         {
             if (IsEmitterEmitter)
                 return;
-            var sin = (float) Math.Cos(Effect.WorldTransform.Rotation);
-            var cos = (float) Math.Sin(Effect.WorldTransform.Rotation);
+            var cos = (float) Math.Cos(Effect.WorldTransform.Rotation);
+            var sin = (float) Math.Sin(Effect.WorldTransform.Rotation);
             var imageWidth = Emitter.TextureImageWidth <= 0 ? texture.Width : Emitter.TextureImageWidth;
             // The drawn height follows the frame's aspect. A 64×32 frame gives a ratio of 0.5, so
             // Size.Y is Scale.Y × 0.5.
@@ -118,7 +118,7 @@ namespace QuaviBex.Game2D.Particles
                 if (Effect.KeepLocal)
                 {
                     p *= Effect.WorldTransform.Scale;
-                    p = new Vector2(p.X*sin - p.Y*cos, p.X*cos + p.Y*sin) + Effect.WorldTransform.Translation;
+                    p = new Vector2(p.X*cos - p.Y*sin, p.X*sin + p.Y*cos) + Effect.WorldTransform.Translation;
                     r += Effect.WorldTransform.Rotation;
                     s *= Effect.WorldTransform.Scale;
                 }
