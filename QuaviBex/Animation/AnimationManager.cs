@@ -85,25 +85,25 @@ namespace QuaviBex.Animation
         /// A null transition becomes SnapshotAndReplace. The transition must know its instance
         /// before Initialize runs, so the assignment comes first.
         /// </summary>
-        private void AddAnimationInstance(AnimationInstance animInstance, AnimationTransition transitionMode)
+        private void AddAnimationInstance(AnimationInstance animInstance, AnimationTransition transition)
         {
-            if (transitionMode == null)
+            if (transition == null)
             {
-                transitionMode = new SnapshotAndReplace();
+                transition = new SnapshotAndReplace();
             }
 
-            transitionMode.AnimationInstance = animInstance;
-            AddAnimationTransition(transitionMode);
+            transition.AnimationInstance = animInstance;
+            AddAnimationTransition(transition);
         }
 
         /// <summary>
         /// The transition is listed before Initialize so that anything Initialize does to the
         /// manager already finds it active.
         /// </summary>
-        private void AddAnimationTransition(AnimationTransition transitionMode)
+        private void AddAnimationTransition(AnimationTransition transition)
         {
-            activeTransitions.Add(transitionMode);
-            transitionMode.Initialize(this);
+            activeTransitions.Add(transition);
+            transition.Initialize(this);
         }
 
         /// <summary>

@@ -19,8 +19,8 @@ namespace QuaviBex.Content
                 throw new System.Exception("An AnimationData object can only be loaded with a ReferencedContentManager.");
             }
             var spriteSource = refManager.LoadSwapable<Texture2D>(texturePath);
-            int componentWidth = input.ReadInt32();
-            int componentHeight = input.ReadInt32();
+            int frameWidth = input.ReadInt32();
+            int frameHeight = input.ReadInt32();
             var origin = new Vector2(input.ReadInt32(), input.ReadInt32());
             var columns = input.ReadInt32();
             // This field is read only to move past it; its value is not used.
@@ -38,7 +38,7 @@ namespace QuaviBex.Content
                 int column = frameIndex % columns;
                 int row = (frameIndex - column) / columns;
 
-                var sourceRectangle = new Rectangle(column * componentWidth, row * componentHeight, componentWidth, componentHeight);
+                var sourceRectangle = new Rectangle(column * frameWidth, row * frameHeight, frameWidth, frameHeight);
                 // Each frame is numbered by its place in the sequence, not by its position on the
                 // sheet.
                 frames[i] = new AnimationFrame(i, sourceRectangle, origin, spriteSource);

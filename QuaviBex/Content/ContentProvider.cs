@@ -108,11 +108,11 @@ namespace QuaviBex.Content
 					return;
 				}
 
-				var pair = entry.Value as IDisposable;
-				if (pair != null)
+				var disposable = entry.Value as IDisposable;
+				if (disposable != null)
 				{
-					pair.Dispose();
-					disposableAssets.Remove(pair);
+					disposable.Dispose();
+					disposableAssets.Remove(disposable);
 				}
 				assets.Remove(entry.Key);
 			}

@@ -275,9 +275,9 @@ namespace QuaviBex.Game2D
 				(screenPosition - new Vector2(0.5f, 0.5f))
 				* new Vector2(2, -2);
 
-			Matrix viewProjectInverse = Transform.InverseWorldTransform * Projection;
+			Matrix viewProjection = Transform.InverseWorldTransform * Projection;
 
-			Matrix inverseMatrix = Matrix.Invert(viewProjectInverse);
+			Matrix inverseMatrix = Matrix.Invert(viewProjection);
 
 			return Vector2.Transform(point, inverseMatrix);
 		}

@@ -65,13 +65,13 @@ namespace QuaviBex.Game2D
             debugObjects.Add(new DebugRect(corners, color));
         }
 
-        public void DrawDebug(ISceneCamera2D component)
+        public void DrawDebug(ISceneCamera2D camera)
         {
             
             // An identity world matrix means the corners are taken as already in world space.
             var world = Matrix.Identity;
-            var view = component.View;
-            var projection = component.Projection;
+            var view = camera.View;
+            var projection = camera.Projection;
             
             this.effect.World = world;
             this.effect.View = view;

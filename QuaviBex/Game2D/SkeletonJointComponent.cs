@@ -350,21 +350,21 @@ namespace QuaviBex.Game2D
 
         private void CalculateFlippingTransform()
         {
-            SrtTransform oldOldWorldTransform = new SrtTransform();
+            SrtTransform targetWorldTransform = new SrtTransform();
             SrtTransform relative = transform * skeleton.Pose.GetWorldTransform(jointIndex);
 
-            oldOldWorldTransform.Scale = relative.Scale * parentTransform.WorldScale;
-            oldOldWorldTransform.Rotation = parentTransform.WorldRotation;
-            oldOldWorldTransform.Translation = parentTransform.TransformPoint(relative.Translation);
+            targetWorldTransform.Scale = relative.Scale * parentTransform.WorldScale;
+            targetWorldTransform.Rotation = parentTransform.WorldRotation;
+            targetWorldTransform.Translation = parentTransform.TransformPoint(relative.Translation);
 
             // Uses the current blended transform's scale, not the target's, when mirroring the
             // angle.
-            oldOldWorldTransform.Rotation += (float)Math.Atan2((float)Math.Sin(relative.Rotation) * worldTransform.Scale.X, (float)Math.Cos(relative.Rotation) * worldTransform.Scale.Y);
+            targetWorldTransform.Rotation += (float)Math.Atan2((float)Math.Sin(relative.Rotation) * worldTransform.Scale.X, (float)Math.Cos(relative.Rotation) * worldTransform.Scale.Y);
 
             // Fraction of the flip done, from 0 to 1; Tick clamps flipTime to the duration.
             float progress = (float)((double)flipTime.Ticks / flipDuration.Ticks);
 
-            worldTransform = SrtTransform.Lerp(oldWorldTransform, oldOldWorldTransform, progress, new HermiteEase(EasingMode.EaseInOut));
+            worldTransform = SrtTransform.Lerp(oldWorldTransform, targetWorldTransform, progress, new HermiteEase(EasingMode.EaseInOut));
 
             // Keeps the sign of the blended horizontal scale but restores the size it had before
             // the flip, so the joint mirrors without shrinking as it passes zero.

@@ -80,9 +80,9 @@ namespace QuaviBex.SkeletalAnimation
 			return effects[effectIndex].effect;
 		}
 
-		public int GetRenderOrder(int spriteIndex)
+		public int GetRenderOrder(int effectIndex)
 		{
-			return effects[spriteIndex].renderOrder;
+			return effects[effectIndex].renderOrder;
 		}
 
 		#endregion

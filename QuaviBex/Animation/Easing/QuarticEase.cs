@@ -3,9 +3,9 @@ namespace QuaviBex.Animation.Easing
 {
     public class QuarticEase : EasingFunction
     {
-        public QuarticEase(EasingMode easeIn)
+        public QuarticEase(EasingMode mode)
         {
-            Mode = easeIn;
+            Mode = mode;
         }
 
         /// <summary>

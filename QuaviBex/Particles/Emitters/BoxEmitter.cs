@@ -42,10 +42,10 @@ namespace QuaviBex.Particles.Emitters
 			var theta = angle.Sample();
 
 			// The angle is sampled in degrees. The force is a unit vector with magnitude 1.
-			var clockWise = MathHelper.ToRadians(theta);
+			var angleRad = MathHelper.ToRadians(theta);
 
 			// now determine force direction
-			force = new Vector2((float)Math.Cos(clockWise), (float)Math.Sin(clockWise));
+			force = new Vector2((float)Math.Cos(angleRad), (float)Math.Sin(angleRad));
 		}
 	}
 }

@@ -113,10 +113,10 @@ namespace QuaviBex.UI.Content
                          // A missing or unknown texture name falls back to the first texture, so a
                          // theme with images needs at least one texture or indexing throws.
                          var textureName = (input.ReadBoolean()) ? input.ReadString() : null;
-                         ThemeTexture defaultTexture;
-                         if (textureName != null && existingInstance.Textures.TryGet(textureName, out defaultTexture)) 
+                         ThemeTexture themeTexture;
+                         if (textureName != null && existingInstance.Textures.TryGet(textureName, out themeTexture)) 
                          {
-                             image.Texture = defaultTexture.Texture;
+                             image.Texture = themeTexture.Texture;
                          } 
                          else 
                          {

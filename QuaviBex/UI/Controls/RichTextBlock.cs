@@ -127,7 +127,7 @@ namespace QuaviBex.UI.Controls {
 			var offsetY = 0f;
 			var curRowMaxAscent = 0f;
 			var curRowMaxDescentLeading = 0f;
-			var curRowY = 0f;
+			var curRowWidth = 0f;
 			foreach (var word in SplitToWords(elements)) {
 				float rowMaxAscent = 0f, rowMaxDescentLeading = 0f, width = 0f;
 				Measure(word, ref lastFont, ref previousCharacter, out rowMaxAscent, out rowMaxDescentLeading, out width);
@@ -135,9 +135,9 @@ namespace QuaviBex.UI.Controls {
 				// break they are reset to this word's values, since the word opens the next row.
 				curRowMaxAscent = Math.Max(rowMaxAscent, curRowMaxAscent);
 				curRowMaxDescentLeading = Math.Max(rowMaxDescentLeading, curRowMaxDescentLeading);
-				if (curRowY + width > availableSize.X) {
+				if (curRowWidth + width > availableSize.X) {
 					// Row overlapping, break it
-					maxRowWidth = Math.Max(maxRowWidth, curRowY);
+					maxRowWidth = Math.Max(maxRowWidth, curRowWidth);
 					resultWrappedElements.Add(curElements.ToArray());
 					curElements.Clear();
 					previousCharacter = '\0';
@@ -146,18 +146,18 @@ namespace QuaviBex.UI.Controls {
 					offsetY += (float)Math.Ceiling(curRowMaxAscent + curRowMaxDescentLeading + (LineSpacingExtra * Screen.UIScale));
 					curRowMaxAscent = rowMaxAscent;
 					curRowMaxDescentLeading = rowMaxDescentLeading;
-					curRowY = 0;
+					curRowWidth = 0;
 				}
 				curElements.AddRange(word);
-				curRowY += width;
+				curRowWidth += width;
 				// Whitespace elements always hold exactly one character, so testing the first
 				// character is enough.
 				if (word.Last().Text[0] == '\n') {
 					// New line, note this works because SplitToWords puts a newline at the end of the word
-					maxRowWidth = Math.Max(maxRowWidth, curRowY);
+					maxRowWidth = Math.Max(maxRowWidth, curRowWidth);
 					resultWrappedElements.Add(curElements.ToArray());
 					curElements.Clear();
-					curRowY = 0;
+					curRowWidth = 0;
 					previousCharacter = '\0';
 					offsetY += (float)Math.Ceiling(curRowMaxAscent + curRowMaxDescentLeading + (LineSpacingExtra * Screen.UIScale));
 					curRowMaxAscent = 0;
@@ -165,7 +165,7 @@ namespace QuaviBex.UI.Controls {
 				}
 			}
 			if (curElements.Count > 0) {
-				maxRowWidth = Math.Max(maxRowWidth, curRowY);
+				maxRowWidth = Math.Max(maxRowWidth, curRowWidth);
 				resultWrappedElements.Add(curElements.ToArray());
 				offsetY += (float)Math.Ceiling(curRowMaxAscent + curRowMaxDescentLeading);
 			}
@@ -387,16 +387,16 @@ namespace QuaviBex.UI.Controls {
 					element.Text += ']';
 					nextIndex++;
 				} else if (text[nextIndex] == '[') {
-					var semicolonPos = text.IndexOfAny(new[] { ':', ']' }, nextIndex);
+					var delimiterPos = text.IndexOfAny(new[] { ':', ']' }, nextIndex);
 					// A "[" with no matching ":" or "]" ends parsing, and the text after it is
 					// discarded.
-					if (semicolonPos == -1) {
+					if (delimiterPos == -1) {
 						break;
 					}
 
-					if (text[semicolonPos] == ']') {
+					if (text[delimiterPos] == ']') {
 						// Icon
-						var iconText = text.Substring(nextIndex + 1, semicolonPos - nextIndex - 1);
+						var iconText = text.Substring(nextIndex + 1, delimiterPos - nextIndex - 1);
 						// A blank "[]" or "[ ]" produces no icon and no element.
 						if (!string.IsNullOrWhiteSpace(iconText)) {
 							if (element.Text.Length > 0) {
@@ -421,9 +421,9 @@ namespace QuaviBex.UI.Controls {
 
 							element = null;
 						}
-						nextIndex = semicolonPos;
+						nextIndex = delimiterPos;
 					} else {
-						var tags = text.Substring(nextIndex + 1, semicolonPos - nextIndex - 1);
+						var tags = text.Substring(nextIndex + 1, delimiterPos - nextIndex - 1);
 						var newTags = tags.Split(' ').Select(s => s.Trim()).Where(s => !string.IsNullOrWhiteSpace(s)).ToArray();
 						if (newTags.Length > 0) {
 							if (element.Text.Length > 0) {
@@ -435,7 +435,7 @@ namespace QuaviBex.UI.Controls {
 							element = null;
 						}
 						openTags.Add(newTags);
-						nextIndex = semicolonPos;
+						nextIndex = delimiterPos;
 					}
 				} else if (openTags.Count > 0) {
 					if (openTags[openTags.Count - 1].Length > 0) {

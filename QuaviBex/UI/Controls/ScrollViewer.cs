@@ -298,21 +298,21 @@ namespace QuaviBex.UI.Controls
             var vsbVisibility = VerticalScrollBarVisibility;
             // True when the bar must stay hidden (Disabled or Hidden). For Auto and Visible the
             // bar's visibility is decided below.
-            var isHsbVisible = hsbVisibility == ScrollBarVisibility.Disabled || hsbVisibility == ScrollBarVisibility.Hidden;
-            var isVsbVisible = vsbVisibility == ScrollBarVisibility.Disabled || vsbVisibility == ScrollBarVisibility.Hidden;
+            var isHsbHidden = hsbVisibility == ScrollBarVisibility.Disabled || hsbVisibility == ScrollBarVisibility.Hidden;
+            var isVsbHidden = vsbVisibility == ScrollBarVisibility.Disabled || vsbVisibility == ScrollBarVisibility.Hidden;
 
             if (horizontalScrollBar != null)
             {
-                horizontalScrollBar.IsVisible = !isHsbVisible;
+                horizontalScrollBar.IsVisible = !isHsbHidden;
             }
 
             if (verticalScrollBar != null)
             {
-                verticalScrollBar.IsVisible = !isVsbVisible;
+                verticalScrollBar.IsVisible = !isVsbHidden;
             }
 
             // Measure horizontal scroll bar visibility
-            if (!isHsbVisible && horizontalScrollBar != null)
+            if (!isHsbHidden && horizontalScrollBar != null)
             {
                 // Under Auto the bar appears only when the content is wider than the area inside
                 // padding. This check uses the area before either bar is subtracted.
@@ -321,7 +321,7 @@ namespace QuaviBex.UI.Controls
             }
 
             // Measure vertical scroll bar visibility
-            if (!isVsbVisible && verticalScrollBar != null)
+            if (!isVsbHidden && verticalScrollBar != null)
             {
                 verticalScrollBar.IsVisible = vsbVisibility == ScrollBarVisibility.Visible || ExtendHeight > oSize.Y;
                 verticalScrollBar.Measure(size);

@@ -1150,17 +1150,17 @@ namespace QuaviBex.UI.Rendering
             // the first state is used.
             for (var i = 0; i < count; i++)
             {
-                var stateAttribute = style.States[i];
+                var themeState = style.States[i];
 
-                if (state == stateAttribute.Name)
-                    return stateAttribute;
+                if (state == themeState.Name)
+                    return themeState;
 
-                if (stateAttribute.IsInherited == false)
+                if (themeState.IsInherited == false)
                     continue;
 
                 var visualParent = control.VisualParent;
-                if (visualParent != null && visualParent.VisualState == stateAttribute.Name)
-                    return stateAttribute;
+                if (visualParent != null && visualParent.VisualState == themeState.Name)
+                    return themeState;
             }
 
             return style.States[0];
