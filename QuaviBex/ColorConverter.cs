@@ -158,9 +158,9 @@ namespace QuaviBex
             // Parsed as base 16. The low 24 bits become red, green and blue, so "FF8000" gives
             // (255, 128, 0). Higher bits are dropped, and text that is not hexadecimal makes
             // Convert throw.
-            int column = Convert.ToInt32(str, 16);
+            int rgb = Convert.ToInt32(str, 16);
 
-            return new Color((column >> 16) & 0xFF, (column >> 8) & 0xFF, (column) & 0xFF);
+            return new Color((rgb >> 16) & 0xFF, (rgb >> 8) & 0xFF, (rgb) & 0xFF);
         }
     }
 }

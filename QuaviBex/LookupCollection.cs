@@ -158,10 +158,10 @@ namespace QuaviBex
                     indices[entryIds[next]] = next;
                 }
 
-                var find = (uint)(j + 1);
-                entries[find] = cur;
-                entryIds[find] = curId;
-                indices[curId] = find;
+                var slot = (uint)(j + 1);
+                entries[slot] = cur;
+                entryIds[slot] = curId;
+                indices[curId] = slot;
             }
         }
     }

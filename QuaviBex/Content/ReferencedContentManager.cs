@@ -69,11 +69,11 @@ namespace QuaviBex.Content
             var combined = contentProviders.SelectMany(p => p.Value.assetSizes.Select(a => new KeyValuePair<string, ulong>(Path.Combine(p.Key, a.Key.TrimStart('/', '\\')), a.Value)));
             // ToDictionary throws on duplicate combined paths. Max throws when no asset has been
             // loaded yet.
-            var possible = combined.ToDictionary(s => s.Key, s => s.Value);
+            var sizesByPath = combined.ToDictionary(s => s.Key, s => s.Value);
             var sb = new StringBuilder();
             //align the output
-            var maxLength = possible.Max(s => s.Key.Length);
-            foreach (var file in possible.OrderByDescending(k => k.Value))
+            var maxLength = sizesByPath.Max(s => s.Key.Length);
+            foreach (var file in sizesByPath.OrderByDescending(k => k.Value))
             {
                 sb.Append(file.Key);
                 sb.Append(string.Join(string.Empty, Enumerable.Repeat(" ", maxLength - file.Key.Length + 1)));

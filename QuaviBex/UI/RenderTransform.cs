@@ -180,15 +180,15 @@ namespace QuaviBex.UI
 
 		public RectangleF Transform(RectangleF rect)
 		{
-			var pt1 = new Vector2(rect.X, rect.Y);
-			var pt2 = new Vector2(rect.Width, rect.Height);
+			var corner = new Vector2(rect.X, rect.Y);
+			var size = new Vector2(rect.Width, rect.Height);
 
 			// The corner moves as a point and the size as a vector. Under rotation, the result is
 			// not the bounding box of the rotated rectangle.
-			pt1 = TransformPoint(pt1);
-			pt2 = TransformVector(pt2);
+			corner = TransformPoint(corner);
+			size = TransformVector(size);
 
-			return new RectangleF(pt1.X, pt1.Y, pt2.X, pt2.Y + 0.5f);
+			return new RectangleF(corner.X, corner.Y, size.X, size.Y + 0.5f);
 		}
 	}
 }

@@ -312,10 +312,10 @@ namespace QuaviBex.UI.Controls {
 							yield break;
 						}
 
-						char c1 = element.Text[offset++];
-						if (c1 == '\\') {
+						char escaped = element.Text[offset++];
+						if (escaped == '\\') {
 							c = '\\';
-						} else if (c1 == 'n') {
+						} else if (escaped == 'n') {
 							c = '\n';
 						} else {
 							c = '_';

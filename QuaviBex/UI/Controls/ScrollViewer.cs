@@ -436,10 +436,10 @@ namespace QuaviBex.UI.Controls
             if (ticks != 0f && VerticalScrollBarVisibility != ScrollBarVisibility.Disabled
                 && verticalScrollBar != null)
             {
-                var sl = 3; // MonoGame exposes no lines-per-notch setting; 3 is the usual default.
+                var linesPerNotch = 3; // MonoGame exposes no lines-per-notch setting; 3 is the usual default.
                 // Uses the Windows lines-per-notch setting. For example, 1 tick with 3 lines and a
                 // SmallChange of 10 moves the offset by 30.
-                var change = ticks * sl;
+                var change = ticks * linesPerNotch;
                 change *= verticalScrollBar.SmallChange;
                 // It is subtracted so that a positive tick moves toward the top.
                 change = this.VerticalOffset - change;
