@@ -91,7 +91,6 @@ namespace QuaviBex.Content
 					return;
 				}
 
-				var asset = assets[name];
 				assets.Remove(name);
 			}
 		}

@@ -44,11 +44,10 @@ namespace QuaviBex.Extensions
             // along the original axes.
             var scaled = source * scale;
             // Despite the name, the length is the scaled length, not one.
-            var normalized = new Vector2(
+            return new Vector2(
                 (float)((cos * scaled.X) - (sin * scaled.Y)),
                 (float)((sin * scaled.X) + (cos * scaled.Y))
             );
-            return normalized;
         }
 
         /// <summary>Rotates the point.</summary>
@@ -58,11 +57,10 @@ namespace QuaviBex.Extensions
             // drift slightly.
             var cos = Math.Cos((double)rotation);
             var sin = Math.Sin((double)rotation);
-            var v = new Vector2(
+            return new Vector2(
                 (float)(cos * source.X - sin * source.Y),
                 (float)(sin * source.X + cos * source.Y)
             );
-            return v;
         }
 
         /// <summary>Rotate a point by using the sin and cos of the angle. Useful when rotating many points by the same amount.</summary>
@@ -83,11 +81,10 @@ namespace QuaviBex.Extensions
             var sin = Math.Sin((double)rotation);
             // Uses the transposed matrix, so InverseRotate(Rotate(v, a), a) returns v up to
             // rounding.
-            var invRot = new Vector2(
+            return new Vector2(
                 (float)(cos * source.X + sin * source.Y),
                 (float)(-sin * source.X + cos * source.Y)
             );
-            return invRot;
         }
 
         /// <summary>Rotate a point in the opposite direction by using the sin and cos of the angle. Useful when rotating many points by the same amount.</summary>

@@ -179,11 +179,9 @@ namespace QuaviBex.Game2D
 			get { return aspectRatio; }
 			set
 			{
-				float fixedValue = value;
-
 				// An unchanged ratio returns early, so the caches survive when Draw sets the same
 				// ratio every frame.
-				if (fixedValue == aspectRatio)
+				if (value == aspectRatio)
 					return;
 
 				aspectRatio = value;

@@ -224,8 +224,7 @@ namespace QuaviBex.Game2D
                 renderables.Sort(
                     (a, b) =>
                     {
-                        var s = Math.Sign(a.Position.Z - b.Position.Z);
-                        return s;
+                        return Math.Sign(a.Position.Z - b.Position.Z);
                     }, renderables.Count);
             else if (sortMode == RenderableSortMode.Layer)
                 renderables.Sort((a, b) => Math.Sign(a.Layer - b.Layer), renderables.Count);

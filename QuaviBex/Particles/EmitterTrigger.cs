@@ -67,7 +67,7 @@ namespace QuaviBex.Particles
 		/// <returns>Number of particle emitted as the result of the iteration</returns>
 		public int TriggerEmitter(float elapsedSeconds)
 		{
-			float spawnedParticles = 0; int retVal = 0;
+			float spawnedParticles = 0;
 
 			if (!Stopped)
 			{

@@ -59,8 +59,7 @@ namespace QuaviBex.UI.Content
                  tag.Color = (input.ReadBoolean()) ? (Microsoft.Xna.Framework.Color?) input.ReadColor() : null; 
                  if (input.ReadBoolean()) 
                     { 
-                     var font = input.ReadString();
-                     tag.Font = font; 
+                     tag.Font = input.ReadString(); 
                     }
                  existingInstance.Tags.Add(tag);
              }

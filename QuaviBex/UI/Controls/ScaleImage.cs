@@ -59,9 +59,7 @@ namespace QuaviBex.UI.Controls
                 scale = Math.Min(scale, 1.0f);
             }
 
-            var result = new Vector2(width, height) * scale;
- 
-            return result;
+            return new Vector2(width, height) * scale;
         }
     }
 }

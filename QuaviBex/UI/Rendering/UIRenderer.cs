@@ -630,8 +630,7 @@ namespace QuaviBex.UI.Rendering
                                 // height.
                                 var lineOffset = (defaultSize - height) / 2;
 
-                                var transform = context.RenderTransform;
-                                transform.Draw(SpriteBatch, texture, new RectangleF(elementXPositions[i], cursor.Y + lineOffset, width, height), null, Color.White * context.Opacity);
+                                context.RenderTransform.Draw(SpriteBatch, texture, new RectangleF(elementXPositions[i], cursor.Y + lineOffset, width, height), null, Color.White * context.Opacity);
                             }
                             previousCharacter = '\0';
                         }
