@@ -31,7 +31,7 @@ namespace QuaviBex.Game2D
         {
             get
             {
-                return (TextureAtlasSprite)Owner.GetValue(SpritePropertyMeta);                
+                return Owner.GetValue(SpritePropertyMeta);                
             }
             set
             {
