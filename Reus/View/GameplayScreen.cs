@@ -69,7 +69,7 @@ namespace Reus.View
 
 		private NotificationPanel notificationPanel;
 
-		private DayNightCycle shadert;
+		private DayNightCycle dayNightCycle;
 
 		public UserActionPump ActionPump { get; private set; }
 

@@ -74,14 +74,14 @@ namespace Reus.View.Contours
                 return;
             }
             foreach (var edge in BackBackgroundContour) {
-                // A patch counts as MTBS territory when it or either neighbour is MTBS, so the
+                // A patch counts as ocean territory when it or either neighbour is ocean, so the
                 // flattening below also covers the two adjoining edges.
-                var mtbs = surface.GetPatchUnsafe(edge.Index).Type == PatchType.Ocean ||
+                var nearOcean = surface.GetPatchUnsafe(edge.Index).Type == PatchType.Ocean ||
                            surface.GetPatchUnsafe(edge.Previous.Index).Type == PatchType.Ocean ||
                            surface.GetPatchUnsafe(edge.Next.Index).Type == PatchType.Ocean;
-                if (mtbs) {
+                if (nearOcean) {
                     var contr = gameplayContour[edge.Index].Control;
-                    // Keeps only the direction, so around MTBS patches the wave rides on sea level
+                    // Keeps only the direction, so around ocean patches the wave rides on sea level
                     // instead of the patch elevation.
                     contr.Normalize();
                     contr *= this.Planet.SeaLevel;
@@ -104,10 +104,10 @@ namespace Reus.View.Contours
 
             foreach (var edge in BackDropContour)
             {
-                var mtbs = surface.GetPatchUnsafe(edge.Index).Type == PatchType.Ocean ||
+                var nearOcean = surface.GetPatchUnsafe(edge.Index).Type == PatchType.Ocean ||
                            surface.GetPatchUnsafe(edge.Previous.Index).Type == PatchType.Ocean ||
                            surface.GetPatchUnsafe(edge.Next.Index).Type == PatchType.Ocean;
-                if (mtbs)
+                if (nearOcean)
                 {
                     var contr = gameplayContour[edge.Index].Control;
                     contr.Normalize();

@@ -46,10 +46,10 @@ namespace Reus.View.Nature
         public void AddVisualization(GameObject gameObject)
         {
             // Unnamed shadows get the child name "Shadow".
-            GameObject gameObject1 = new GameObject(Name ?? "Shadow");
-            gameObject1.Components.AddComponent(new Spatial2D(Position, Rotation, Scale));
-            gameObject1.Components.AddComponent(new ShadowComponent(Path, 1));
-            gameObject.Children.Add(gameObject1);
+            GameObject shadowObject = new GameObject(Name ?? "Shadow");
+            shadowObject.Components.AddComponent(new Spatial2D(Position, Rotation, Scale));
+            shadowObject.Components.AddComponent(new ShadowComponent(Path, 1));
+            gameObject.Children.Add(shadowObject);
         }
     }
 }

@@ -15,11 +15,11 @@ namespace Reus.View.PostProcessors
 		public GameTime Time { get; set; }
 
 		/// <summary>
-		/// rami names the effect asset to load; it must declare a Time parameter.
+		/// effectName names the effect asset to load; it must declare a Time parameter.
 		/// </summary>
-		public DayNightCycle(ReferencedContentManager content, string rami)
+		public DayNightCycle(ReferencedContentManager content, string effectName)
 		{
-			this.Effect = content.Load<Effect>(rami);
+			this.Effect = content.Load<Effect>(effectName);
 
 			this.time = this.Effect.Parameters["Time"];
 
