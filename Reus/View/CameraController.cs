@@ -503,10 +503,10 @@ namespace Reus.View
 		{
 			get
 			{
-				float height = sceneCamera.WorldExtends.X;
+				float width = sceneCamera.WorldExtends.X;
 				// Visible world width divided by the sea-level circumference gives the visible
 				// share of the circle, which is then rounded up to whole patches.
-				float f = height / (2 * planet.SeaLevel * (float)Math.PI);
+				float f = width / (2 * planet.SeaLevel * (float)Math.PI);
 				return (int)Math.Ceiling(f * planet.Surface.Count);
 			}
 		}

@@ -328,43 +328,43 @@ namespace Reus.View
             int width = GraphicsDevice.PresentationParameters.BackBufferWidth;
             int height = GraphicsDevice.PresentationParameters.BackBufferHeight;
 
-            string assemblyProduct;
+            string baseFolder;
             // Base folder: Application Support under HOME on Mac, or a Windows build that sees
             // /Users/. On other Unix systems it is XDG_DATA_HOME, else HOME/.local/share. On
             // Windows it is My Pictures. With no HOME it falls back to the current directory.
             if (System.Environment.OSVersion.Platform == PlatformID.MacOSX || (System.Environment.OSVersion.Platform != PlatformID.Win32NT && Directory.Exists("/Users/")))
             {
-                assemblyProduct = System.Environment.GetEnvironmentVariable("HOME");
-                if (string.IsNullOrEmpty(assemblyProduct))
+                baseFolder = System.Environment.GetEnvironmentVariable("HOME");
+                if (string.IsNullOrEmpty(baseFolder))
                 {
-                    assemblyProduct = ".";
+                    baseFolder = ".";
                 }
                 else
                 {
-                    assemblyProduct += "/Library/Application Support"; // Use this for everything that isn't a document
+                    baseFolder += "/Library/Application Support"; // Use this for everything that isn't a document
                 }
             }
             else if (System.Environment.OSVersion.Platform == PlatformID.Unix)
             {
-                assemblyProduct = System.Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-                if (string.IsNullOrEmpty(assemblyProduct))
+                baseFolder = System.Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+                if (string.IsNullOrEmpty(baseFolder))
                 {
-                    assemblyProduct = System.Environment.GetEnvironmentVariable("HOME");
-                    if (string.IsNullOrEmpty(assemblyProduct))
+                    baseFolder = System.Environment.GetEnvironmentVariable("HOME");
+                    if (string.IsNullOrEmpty(baseFolder))
                     {
-                        assemblyProduct = ".";
+                        baseFolder = ".";
                     }
                     else
                     {
-                        assemblyProduct += "/.local/share";
+                        baseFolder += "/.local/share";
                     }
                 }
             }
             else
             {
-                assemblyProduct = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
+                baseFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
             }
-            string screenshotDirectory = Path.Combine(assemblyProduct, AssemblyProduct);
+            string screenshotDirectory = Path.Combine(baseFolder, AssemblyProduct);
 
             // Get first name that doesn't exist yet
             string screenshotFile = Enumerable.Range(0, Int32.MaxValue).Select(i => i == 0 ? "" : "_" + i.ToString(CultureInfo.InvariantCulture)).Select(str => Path.Combine(screenshotDirectory, "Screenshot_" + DateTime.Now.ToFileTime() + str + ".png")).FirstOrDefault(str => !File.Exists(str));

@@ -55,34 +55,34 @@ namespace Reus.View.Nature
 			if (this.transform is SurfacePositionComponent)
 			{
 				var tr = (this.transform as SurfacePositionComponent);
-				double dX = gameTime.ElapsedGameTime.TotalSeconds;
+				double dt = gameTime.ElapsedGameTime.TotalSeconds;
 				// Velocity change is strength × dt × (random in ±3, minus half the displacement).
 				// A displacement of 6 cancels the largest random push, so the sprite stays near
 				// its origin.
-				this.dX += (float)dX * this.strength * (3 * RandomHelper.NextFloat(-1, 1) - tr.HorizontalDisplacement / 2);
-				this.dY += (float)dX * this.strength * (3 * RandomHelper.NextFloat(-1, 1) - tr.VerticalDisplacement / 2);
+				this.dX += (float)dt * this.strength * (3 * RandomHelper.NextFloat(-1, 1) - tr.HorizontalDisplacement / 2);
+				this.dY += (float)dt * this.strength * (3 * RandomHelper.NextFloat(-1, 1) - tr.VerticalDisplacement / 2);
 
 				// Caps the drift speed. Example: strength 2 keeps each axis within ±2 units per
 				// second.
 				this.dX = MathHelper.Clamp(this.dX, -this.strength, this.strength);
 				this.dY = MathHelper.Clamp(this.dY, -this.strength, this.strength);
 
-				tr.HorizontalDisplacement += (float)dX * this.dX;
-				tr.VerticalDisplacement += (float)dX * this.dY;
+				tr.HorizontalDisplacement += (float)dt * this.dX;
+				tr.VerticalDisplacement += (float)dt * this.dY;
 			}
 			else if (this.transform is Spatial2D)
 			{
 				var tr = (this.transform as Spatial2D);
-				double dX = gameTime.ElapsedGameTime.TotalSeconds;
+				double dt = gameTime.ElapsedGameTime.TotalSeconds;
 				// Here Position itself is treated as the displacement, so the sprite drifts around
 				// local (0, 0) whatever position it started from.
-				this.dX += (float)dX * this.strength * (3 * RandomHelper.NextFloat(-1, 1) - tr.Position.X / 2);
-				this.dY += (float)dX * this.strength * (3 * RandomHelper.NextFloat(-1, 1) - tr.Position.Y / 2);
+				this.dX += (float)dt * this.strength * (3 * RandomHelper.NextFloat(-1, 1) - tr.Position.X / 2);
+				this.dY += (float)dt * this.strength * (3 * RandomHelper.NextFloat(-1, 1) - tr.Position.Y / 2);
 
 				this.dX = MathHelper.Clamp(this.dX, -this.strength, this.strength);
 				this.dY = MathHelper.Clamp(this.dY, -this.strength, this.strength);
 
-				tr.Position += new Vector2((float)dX * this.dX, (float)dX * this.dY);
+				tr.Position += new Vector2((float)dt * this.dX, (float)dt * this.dY);
 			}
 		}
 	}
