@@ -15,7 +15,7 @@ using QuaviBex.Content;
 using QuaviBex.Game;
 using QuaviBex.Game2D;
 using QuaviBex.Graphics;
-using C = Microsoft.Xna.Framework.Input.Keys;
+using Keys = Microsoft.Xna.Framework.Input.Keys;
 
 namespace Reus.View
 {
@@ -726,29 +726,29 @@ namespace Reus.View
 		/// Opposite keys cancel each other: the last one pressed wins. Returns true only for the
 		/// four arrow keys it takes.
 		/// </summary>
-		public bool OnKeyPressed(C key)
+		public bool OnKeyPressed(Keys key)
 		{
 			if(!AllowUserInteraction)
-				return key == C.Left || key == C.Right || key == C.Down || key == C.Up;
-			if(key == C.Left)
+				return key == Keys.Left || key == Keys.Right || key == Keys.Down || key == Keys.Up;
+			if(key == Keys.Left)
 			{
 				keyLeftIsDown = true;
 				keyRightIsDown = false;
 				return true;
 			}
-			if(key == C.Right)
+			if(key == Keys.Right)
 			{
 				keyLeftIsDown = false;
 				keyRightIsDown = true;
 				return true;
 			}
-			if(key == C.Down)
+			if(key == Keys.Down)
 			{
 				keyDownIsDown = true;
 				keyUpIsDown = false;
 				return true;
 			}
-			if(key == C.Up)
+			if(key == Keys.Up)
 			{
 				keyUpIsDown = true;
 				keyDownIsDown = false;
@@ -757,15 +757,15 @@ namespace Reus.View
 			return false;
 		}
 
-		public void OnKeyReleased(C key)
+		public void OnKeyReleased(Keys key)
 		{
-			if(key == C.Left)
+			if(key == Keys.Left)
 				keyLeftIsDown = false;
-			if(key == C.Right)
+			if(key == Keys.Right)
 				keyRightIsDown = false;
-			if(key == C.Down)
+			if(key == Keys.Down)
 				keyDownIsDown = false;
-			if(key == C.Up)
+			if(key == Keys.Up)
 				keyUpIsDown = false;
 		}
 

@@ -11,7 +11,6 @@ namespace Reus.View.ColorGrading
 	using Model.Wars;
 	using QuaviBex;
 	using QuaviBex.Game2D;
-	using svm = System.Math;
 
 	/// <summary>
 	/// Eases a terrain blend and a war tint over time and combines their lookup textures into one
@@ -108,7 +107,7 @@ namespace Reus.View.ColorGrading
 		{
 			const float MaxChange = 0.1f;
 
-			float zoom = (float)svm.Sqrt(1 - this.CameraController.ZoomLevel);
+			float zoom = (float)Math.Sqrt(1 - this.CameraController.ZoomLevel);
 			// Camera position as a fraction of the surface, comparable with a unit's Position.X.
 			float cameraNormalizedPosition = (this.CameraController.PatchPlanetAngle) / this.planet.Surface.Count;
 			float target = 0.0f;
@@ -123,7 +122,7 @@ namespace Reus.View.ColorGrading
 				// Strength rises from 0 at the zoom cut-off to 1 fully zoomed in.
 				float normalizedRatio = MathHelper.SmoothStep(1.0f, 0, zoom / 0.85f);
 
-				float dist = svm.Abs(cameraNormalizedPosition - warNormalizedPosition);
+				float dist = Math.Abs(cameraNormalizedPosition - warNormalizedPosition);
 				if (dist > 0.5f)
 				{
 					// The surface wraps, so the shorter way round is used: 0.9 apart becomes 0.1.
@@ -132,18 +131,18 @@ namespace Reus.View.ColorGrading
 
 				// Tint is full strength over the war and fades to zero once the war is a
 				// visible-range width away.
-				target = normalizedRatio - (svm.Min(dist / rangeWidth, normalizedRatio));
+				target = normalizedRatio - (Math.Min(dist / rangeWidth, normalizedRatio));
 			}
 
 			// At 32 ms per frame the tint closes 10 percent of the gap.
 			float max = MaxChange * (time.ElapsedGameTime.Milliseconds / 32f);
 			if (this.warValue < target)
 			{
-				this.warValue = svm.Max(this.warValue + (max * (target - this.warValue)), target);
+				this.warValue = Math.Max(this.warValue + (max * (target - this.warValue)), target);
 			}
 			else
 			{
-				this.warValue = svm.Min(this.warValue + (max * (target - this.warValue)), target);
+				this.warValue = Math.Min(this.warValue + (max * (target - this.warValue)), target);
 			}
 		}
 
@@ -158,7 +157,7 @@ namespace Reus.View.ColorGrading
 				return null;
 			}
 
-			War result = wars.OrderBy(war => svm.Abs(cameraNormalizedPosition - war.MilitaryUnits.First().Position.X)).First();
+			War result = wars.OrderBy(war => Math.Abs(cameraNormalizedPosition - war.MilitaryUnits.First().Position.X)).First();
 
 			return result;
 		}
