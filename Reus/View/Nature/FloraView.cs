@@ -116,14 +116,12 @@ namespace Reus.View.Nature
 
         private float GetVerticalPosition(Asset asset)
         {
-            float wt = asset.Slot.PlanetPosition.Y;
-            return wt;
+            return asset.Slot.PlanetPosition.Y;
         }
         
         public float GetHorizontalPosition(Asset asset)
         {
-            float ht = asset.Slot.PlanetPosition.X;
-            return ht;
+            return asset.Slot.PlanetPosition.X;
         }
     }
 
