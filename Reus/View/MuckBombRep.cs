@@ -117,7 +117,7 @@ namespace Reus.View
 			// halfway, scaled by distance.
 			this.surfacePositionComponent.VerticalDisplacement = (float)(Math.Sin((0.2 + 0.6*(1-this.Model.RatioTravelled)) * Math.PI) - Math.Sin(0.2*Math.PI))* StartHeight * this.totalDist;
 			// One full turn per second.
-			this.worldPositionComponent.Rotation += (float)MathHelper.TwoPi * (float)gameTime.ElapsedGameTime.TotalSeconds;
+			this.worldPositionComponent.Rotation += MathHelper.TwoPi * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
 			float sx = 1f;
 			float sy = 1f;

@@ -50,7 +50,7 @@ namespace Reus.View.Civilizations
 		
 		public CitySquareRepresentation(CivilizationRepresentation civrep, GenericObstacle squareObject)
 		{
-			this.positionComponent = new SurfacePositionComponent((float)(squareObject.ObstaclePosition.X), (float)(squareObject.ObstaclePosition.Y), true, 0.0f);
+			this.positionComponent = new SurfacePositionComponent(squareObject.ObstaclePosition.X, squareObject.ObstaclePosition.Y, true, 0.0f);
 			this.Components.AddComponent(this.positionComponent);
 
 			this.civilization		= civrep.Model;

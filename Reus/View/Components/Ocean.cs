@@ -292,7 +292,7 @@ namespace Reus.View.Components
 			}
 		}
 		#region IRenderable2D implementation
-		public int Layer { get { return (int)UnitViewLayer.Ocean; } }
+		public int Layer { get { return UnitViewLayer.Ocean; } }
 
 		public int SubLayer { get; set; }
 

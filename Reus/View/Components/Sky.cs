@@ -36,7 +36,7 @@ namespace Reus.View.Components
 
 		public SkyGradient.Mood Mood { get; set; }
 		#region IRenderable2D implementation
-		public int Layer { get { return (int)UnitViewLayer.Sky; } }
+		public int Layer { get { return UnitViewLayer.Sky; } }
 
 		public int SubLayer { get; set; }
 

@@ -126,7 +126,7 @@ namespace Reus.View.UI.MissionBoard
             };
 
             // header contents
-            var contentPanel = (UIControl)this.headerControl.Content;
+            var contentPanel = this.headerControl.Content;
             this.expandControl = new UIControl { Style = "Objective.Expand" };
             // The completed state is read once here; later completion is handled by
             // OnObjectiveCompleted.
