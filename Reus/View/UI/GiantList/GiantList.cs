@@ -192,7 +192,7 @@ namespace Reus.View.UI.GiantList
 				// next 4.
 				float distanceScale = 1 - MathHelper.Clamp((distanceDiff - 32) / ScaleDistance, 0.0f, 1.0f);
 
-				float xScale = (1 - MathHelper.Clamp((localMousePosition.X - 96) / ScaleDistance, 0.0f, 1.0f));
+				float xScale = (1 - MathHelper.Clamp((localMousePosition.X - DefaultScaledSize) / ScaleDistance, 0.0f, 1.0f));
 
 				float scale = xScale * distanceScale;
 				scale = (float)Math.Pow(scale, 1.0);
@@ -202,7 +202,7 @@ namespace Reus.View.UI.GiantList
 				float newSize = DefaultSize + 32 * scale;
 				newSize = Math.Max(newSize, portraits[i].MinWidth);
 				sizes[i] = newSize;
-				offsets[i] = (i == 0) ? 0 : (offsets[i - 1] + sizes[i - 1] + 4);
+				offsets[i] = (i == 0) ? 0 : (offsets[i - 1] + sizes[i - 1] + DefaultSpacing);
 			}
 
 			float newSpace = offsets[Children.Count - 1] + sizes[Children.Count - 1];
