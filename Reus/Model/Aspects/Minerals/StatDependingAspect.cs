@@ -107,13 +107,13 @@ namespace Reus.Model.Aspects.Minerals
             /// <summary>
             /// True selects the Bonus1 set in AddBoost. False selects the base set.
             /// </summary>
-            private bool Has1 = false;
+            private bool useSet1 = false;
             public StatDependingAspectHandle(StatDependingAspect aspect, Patch patch, MineAsset asset)
             {
                 this.aspect = aspect;
                 this.asset = asset;
                 this.patch = patch;
-				this.Has1 = false;
+				this.useSet1 = false;
 
                 // If the owner is null the aspect can't do anything, untill you change
                 // the owner of the patch. Therefor we need a link to this changed listener.
@@ -190,18 +190,18 @@ namespace Reus.Model.Aspects.Minerals
             }
             #region Boost selection
             /// <summary>
-            /// Has1 starts true, so any stat without a branch here gets the Bonus1 set. So does a
+            /// useSet1 starts true, so any stat without a branch here gets the Bonus1 set. So does a
             /// civilization stat while the owner is null.
             /// </summary>
             public void SelectBoosts()
             {
-				this.Has1 = true;
+				this.useSet1 = true;
 
                 if (aspect.Stat == StatType.Abundance)
                 {
                     #region Abundance
 
-                    this.Has1 = InRange((float)patch.Abundance);
+                    this.useSet1 = InRange((float)patch.Abundance);
 
                     // SelectBoosts runs on every update, and this flag keeps the handler from
                     // being added more than once.
@@ -215,7 +215,7 @@ namespace Reus.Model.Aspects.Minerals
                 else if (aspect.Stat == StatType.Valuables)
                 {
                     #region Valuables
-					this.Has1 = InRange((float)patch.Valuables);
+					this.useSet1 = InRange((float)patch.Valuables);
 					if (!hasHandler)
 					{
 						patch.PropertyChanged[PatchProperties.Valuables] += OnPatchChanged;
@@ -227,7 +227,7 @@ namespace Reus.Model.Aspects.Minerals
                 else if (aspect.Stat == StatType.Mechanics)
                 {
                     #region Mechanics
-					this.Has1 = InRange((float)patch.Mechanics);
+					this.useSet1 = InRange((float)patch.Mechanics);
 					if (!hasHandler)
 					{
 						patch.PropertyChanged[PatchProperties.Mechanics] += OnPatchChanged;
@@ -239,7 +239,7 @@ namespace Reus.Model.Aspects.Minerals
                 else if (aspect.Stat == StatType.Flora)
                 {
                     #region Flora relative
-					this.Has1 = InRange(patch.Flora);
+					this.useSet1 = InRange(patch.Flora);
 					if (!hasHandler)
 					{
 						patch.PropertyChanged[PatchProperties.Flora] += OnPatchChanged;
@@ -251,7 +251,7 @@ namespace Reus.Model.Aspects.Minerals
                 else if (aspect.Stat == StatType.Danger)
                 {
                     #region Danger
-					this.Has1 = InRange((float)patch.Danger);
+					this.useSet1 = InRange((float)patch.Danger);
 					if (!hasHandler)
 					{
 						patch.PropertyChanged[PatchProperties.Danger] += OnPatchChanged;
@@ -263,11 +263,11 @@ namespace Reus.Model.Aspects.Minerals
                 else if (aspect.Stat == StatType.Population)
                 {
                     #region Population
-                    // With no owner the stat is not read and no listener is attached, so Has1
+                    // With no owner the stat is not read and no listener is attached, so useSet1
                     // stays true.
                     if (owner != null)
                     {
-						this.Has1 = InRange(owner.Population);
+						this.useSet1 = InRange(owner.Population);
 						if (!hasHandler)
 						{
 							owner.PropertyChanged[CivilizationProperties.Population] += OnCivChanged;
@@ -281,7 +281,7 @@ namespace Reus.Model.Aspects.Minerals
                     #region Wealth
                     if (owner != null)
                     {
-						this.Has1 = InRange(owner.Wealth);
+						this.useSet1 = InRange(owner.Wealth);
 						if (!hasHandler)
 						{
 							owner.PropertyChanged[CivilizationProperties.Wealth] += OnCivChanged;
@@ -295,7 +295,7 @@ namespace Reus.Model.Aspects.Minerals
                     #region Technology
                     if (owner != null)
                     {
-						this.Has1 = InRange(owner.Technology);
+						this.useSet1 = InRange(owner.Technology);
 						if (!hasHandler)
 						{
 							owner.PropertyChanged[CivilizationProperties.Technology] += OnCivChanged;
@@ -309,7 +309,7 @@ namespace Reus.Model.Aspects.Minerals
                     #region apathy
                     if (owner != null)
                     {
-						this.Has1 = InRange((float)owner.Apathy);
+						this.useSet1 = InRange((float)owner.Apathy);
 						if (!hasHandler)
 						{
 							owner.PropertyChanged[CivilizationProperties.Apathy] += OnCivChanged;
@@ -323,7 +323,7 @@ namespace Reus.Model.Aspects.Minerals
                     #region Greed
                     if (owner != null)
                     {
-						this.Has1 = InRange((float)owner.Greed);
+						this.useSet1 = InRange((float)owner.Greed);
 						if (!hasHandler)
 						{
 							owner.PropertyChanged[CivilizationProperties.Greed] += OnCivChanged;
@@ -337,7 +337,7 @@ namespace Reus.Model.Aspects.Minerals
                     #region Toxicity
                     if (this.owner != null)
                     {
-						this.Has1 = InRange((float)owner.Toxicity);
+						this.useSet1 = InRange((float)owner.Toxicity);
 						if (!hasHandler)
 						{
 							owner.PropertyChanged[CivilizationProperties.Toxicity] += OnCivChanged;
@@ -353,11 +353,11 @@ namespace Reus.Model.Aspects.Minerals
 
             /// <summary>
             /// The hasHandler flag is reset so the next SelectBoosts can subscribe again. It also
-            /// sets Has1 back to true.
+            /// sets useSet1 back to true.
             /// </summary>
             private void UnregisterListener()
             {
-				Has1 = true;
+				useSet1 = true;
 				if (!hasHandler)
 				{
 					return;
@@ -446,7 +446,7 @@ namespace Reus.Model.Aspects.Minerals
 			/// </summary>
 			private void AddBoost()
 			{
-				if (Has1) {
+				if (useSet1) {
 					// Example: AbundanceBonus1 1.5 adds +1.5 to the abundance chain at the
 					// aspect's priority.
 					if (aspect.AbundanceBonus1 > 0.0f) {
@@ -516,7 +516,7 @@ namespace Reus.Model.Aspects.Minerals
 			private bool hasHandler = false;
 
 			/// <summary>
-			/// Both sets are cleared whatever Has1 is now, because Has1 may have changed since they
+			/// Both sets are cleared whatever useSet1 is now, because useSet1 may have changed since they
 			/// were added. Nulling each field makes a second call do nothing.
 			/// </summary>
 			public void RemoveBoost()

@@ -245,7 +245,7 @@ namespace Reus.Model.Aspects.Plants
             /// When true, the patch has at least NrAnimals animal sources and the second set of
             /// bonuses applies. With NrAnimals at 0 that set always applies.
             /// </summary>
-            private bool Has1;
+            private bool useSet1;
 
             private Civilization owner;
 
@@ -254,7 +254,7 @@ namespace Reus.Model.Aspects.Plants
                 this.aspect = aspect;
                 this.asset = asset;
                 this.patch = patch;
-                this.Has1 = false;
+                this.useSet1 = false;
                 this.owner = patch.Owner;
                 SelectBoosts();
                 // The handle subscribes after the first boost is applied, so later changes in
@@ -281,17 +281,17 @@ namespace Reus.Model.Aspects.Plants
                 // The test uses at least, not more than: with NrAnimals 2, two animals already
                 // select the second set.
                 if (patch.InfluencingAnimalSources.Count >= aspect.NrAnimals)
-                    Has1 = true;
+                    useSet1 = true;
                 AddBoost();
             }
 
             private void RemoveBoosts()
             {
-                // Has1 still reflects the set that was added, so the matching modifiers are
+                // useSet1 still reflects the set that was added, so the matching modifiers are
                 // removed before the flag is reset.
                 RemoveBoost();
-                if (Has1)
-                   Has1 = false;
+                if (useSet1)
+                   useSet1 = false;
             }
 
             private void OnInfluenceChanged(object sender,
@@ -304,7 +304,7 @@ namespace Reus.Model.Aspects.Plants
 
             private void AddBoost()
             {
-                if (Has1)
+                if (useSet1)
                 {
                     // Flora goes to the plant asset, and every other bonus goes to the patch.
                     asset.Flora.Add(aspect.floraModifier1);
@@ -329,7 +329,7 @@ namespace Reus.Model.Aspects.Plants
 
             private void RemoveBoost()
             {
-               if (Has1)
+               if (useSet1)
                {
                    asset.Flora.Remove(aspect.floraModifier1);
                    patch.Abundance.Remove(aspect.abundanceModifier1);

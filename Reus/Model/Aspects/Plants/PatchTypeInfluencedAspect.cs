@@ -396,7 +396,7 @@ namespace Reus.Model.Aspects.Plants
             FloraAsset asset;
             PatchTypeInfluencedAspect aspect;
             Patch patch;
-            bool Has1, Has2;
+            bool useSet1, useSet2;
 
             /// <summary>
             /// The handle starts with both flags clear. SelectBoosts sets them from the patch type
@@ -408,8 +408,8 @@ namespace Reus.Model.Aspects.Plants
                 this.asset = asset;
                 this.patch = patch;
 
-                this.Has1 = false;
-                this.Has2 = false;
+                this.useSet1 = false;
+                this.useSet2 = false;
 
                 // Boosts are applied for the current type before the handler is attached, so the
                 // first application does not come from an event.
@@ -437,18 +437,18 @@ namespace Reus.Model.Aspects.Plants
             {
                 if (patch.Type == aspect.BonusType1)
                 {
-                    this.Has1 = true;
+                    this.useSet1 = true;
                 }
                 else if (patch.Type == aspect.BonusType2)
                 {
-                    this.Has2 = true;
+                    this.useSet2 = true;
                 }
 
                 AddBoost();
             }
 
             /// <summary>
-            /// RemoveBoost must run before the flags are cleared, since it reads Has1 and Has2 to
+            /// RemoveBoost must run before the flags are cleared, since it reads useSet1 and useSet2 to
             /// pick the set that AddBoost added. Clearing first would remove the default set
             /// instead and leave the boost set in the chains.
             /// </summary>
@@ -456,13 +456,13 @@ namespace Reus.Model.Aspects.Plants
             {
                 RemoveBoost();
 
-                if (this.Has1)
+                if (this.useSet1)
                 {
-                    this.Has1 = false;
+                    this.useSet1 = false;
                 }
-                else if (this.Has2)
+                else if (this.useSet2)
                 {
-                    this.Has2 = false;
+                    this.useSet2 = false;
                 }
             }
 
@@ -483,7 +483,7 @@ namespace Reus.Model.Aspects.Plants
             /// </summary>
             private void AddBoost()
             {
-                if (Has1)
+                if (useSet1)
                 {
                     asset.Flora.Add(aspect.floraModifier1);
                     
@@ -494,7 +494,7 @@ namespace Reus.Model.Aspects.Plants
                     patch.GreedRR.Add(aspect.greedRRModifier1);
                     patch.ToxicityRR.Add(aspect.toxicityRRModifier1);
                 }
-                else if (Has2)
+                else if (useSet2)
                 {
                     asset.Flora.Add(aspect.floraModifier2);
 
@@ -519,13 +519,13 @@ namespace Reus.Model.Aspects.Plants
             }
 
             /// <summary>
-            /// This must see the same Has1 and Has2 values that AddBoost saw, or it removes
+            /// This must see the same useSet1 and useSet2 values that AddBoost saw, or it removes
             /// modifiers from the wrong set. A null asset skips only the flora removal; the patch
             /// values are still removed.
             /// </summary>
             private void RemoveBoost()
             {
-                if (Has1)
+                if (useSet1)
                 {
                     if (asset != null)
                     {
@@ -539,7 +539,7 @@ namespace Reus.Model.Aspects.Plants
                     patch.GreedRR.Remove(aspect.greedRRModifier1);
                     patch.ToxicityRR.Remove(aspect.toxicityRRModifier1);
                 }
-                else if (Has2)
+                else if (useSet2)
                 {
                     if (asset != null)
                     {
