@@ -219,10 +219,10 @@ namespace Reus.Model.AssetRules
             newItem.Removed += OnMatchingAssetRemoved;
         }
 
-        protected override void OnItemRemoved(NatureAsset newItem)
+        protected override void OnItemRemoved(NatureAsset oldItem)
         {
-            base.OnItemRemoved(newItem);
-            newItem.Removed -= OnMatchingAssetRemoved;
+            base.OnItemRemoved(oldItem);
+            oldItem.Removed -= OnMatchingAssetRemoved;
         }
     }
 }

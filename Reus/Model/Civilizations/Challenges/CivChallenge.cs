@@ -297,9 +297,9 @@ namespace Reus.Model.Civilizations.Challenges
             ret.Add("PreviousChallenges", (Token)new TokenList(previousChallenges.Select(
                 pc =>
                     {
-                        TokenDictionary v = (TokenDictionary)pc.Serialize();
-                        v.Add("__Data", pc);
-                        return v;
+                        TokenDictionary challengeToken = (TokenDictionary)pc.Serialize();
+                        challengeToken.Add("__Data", pc);
+                        return challengeToken;
                     })));
 
             // Stored as an index into RuleOptions. It is -1 when no option was picked, and loading
