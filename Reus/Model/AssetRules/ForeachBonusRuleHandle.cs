@@ -38,7 +38,7 @@ namespace Reus.Model.AssetRules
 
             var rangeItems = this.range.GetRange();
             // Foreach mode: one handler on the source patch counts matches across the whole range.
-            // Eachof mode: one handler per patch in range, each counting only its own patch.
+            // Oneach mode: one handler per patch in range, each counting only its own patch.
             if (this.mode == ForeachMode.Foreach)
             {
                 var handler = new PatchHandle(patch, this.providedBonus, this.bonus, this.target, this);

@@ -65,7 +65,7 @@ namespace Reus.Model.Civilizations.Tasks
 			// strength 20 gives 0.5.
 			var gunPerc = MathHelper.Clamp((Worker.Civilization.StatStrength - parameters.WarGunMinBound) / (parameters.WarGunMaxBound - parameters.WarGunMinBound), 0, 1);
 
-			// Any positive gun share gives the lieutenant a GrandDad, otherwise a Fyr.
+			// Any positive gun share gives the lieutenant a Gun, otherwise a Sword.
 			Lieutenant.Item = gunPerc > 0 ? Item.Gun : Item.Sword;
 			Lieutenant.Group.Foreach (guy => guy.Item = Item.Spear);
 			// Everyone gets a spear first, then a random fraction (rounded down) is switched to
