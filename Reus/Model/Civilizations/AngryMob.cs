@@ -67,7 +67,7 @@ namespace Reus.Model.Civilizations
                 {
                     // The patches counted are those behind the leader, opposite to his horizontal
                     // speed; at zero speed the same patch is returned repeatedly.
-                    yield return Leader.Patch.Surface[Leader.PatchIndex - ((int)offset * Math.Sign(Leader.Speed.X))];
+                    yield return Leader.Patch.Surface[Leader.PatchIndex - (offset * Math.Sign(Leader.Speed.X))];
                 }
             }
         }
