@@ -115,8 +115,7 @@ namespace Reus.Model
 
 		public IEnumerable<Patch> GetRange(Patch patch, int range)
 		{
-			var patchIdx = patch.Index;
-			return GetRange(patchIdx, range);
+			return GetRange(patch.Index, range);
 		}
 
 		/// <summary>
@@ -136,8 +135,7 @@ namespace Reus.Model
 
 		public IEnumerable<Patch> GetRadialRange(Patch patch, int range)
 		{
-			var patchIdx = patch.Index;
-			return GetRadialRange(patchIdx, range);
+			return GetRadialRange(patch.Index, range);
 		}
 
 		public IEnumerable<Patch> GetRadialRange(float position, int range)

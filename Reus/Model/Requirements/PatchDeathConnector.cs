@@ -40,10 +40,9 @@ namespace Reus.Model.Requirements
 			this.patchProperty   = patchProperty;
 			this.validationFunc = validationFunc;
 
-			var propChanged = patch.PropertyChanged;
 			// Subscribes to the one watched property only; Dispose must be called to release the
 			// patch's reference to this connector.
-			propChanged[patchProperty] += this.OnPatchPropertyChanged;
+			patch.PropertyChanged[patchProperty] += this.OnPatchPropertyChanged;
 			// Sets the field directly so no change event fires during construction.
 			this.isValid = validationFunc(patch);
 		}

@@ -371,9 +371,7 @@ namespace Reus.Model.Civilizations.Challenges
             float totalWeight = this.Description.RuleOptions.Sum(ro => ro.Weight);
             float rnd = RandomHelper.NextFloat(totalWeight);
 
-            var ret = this.Description.RuleOptions.FirstOrDefault(ro => (rnd -= ro.Weight) < 0);
-
-            return ret;
+            return this.Description.RuleOptions.FirstOrDefault(ro => (rnd -= ro.Weight) < 0);
         }
 
         public override IRuleSet[] GetRules()

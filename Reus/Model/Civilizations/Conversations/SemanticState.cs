@@ -124,9 +124,7 @@ namespace Reus.Model.Civilizations.Conversations
         /// </summary>
         public static float GetCongruence(SemanticState state1, SemanticState state2)
         {
-            var result = state1.AllValues.Zip(state2.AllValues, ZipFunction).Average();
-
-            return result;
+            return state1.AllValues.Zip(state2.AllValues, ZipFunction).Average();
         }
 
         private static float ZipFunction(float a, float b)

@@ -34,8 +34,7 @@ namespace Reus.Model.Civilizations.Tasks
                 this.Worker.FacingDirection = Math.Sign((this.Patch.Index + 0.5f) / this.Planet.PlanetPatchCount - this.Worker.Position.X);
                 this.Worker.Thought = string.Empty;
 
-                GuyReaction reaction = GuyReaction.Happy;
-                this.Worker.SetAnimationState(reaction.ToString(), 0.0);
+                this.Worker.SetAnimationState(GuyReaction.Happy.ToString(), 0.0);
 
                 while (this.TimeLeft())
                 {

@@ -55,9 +55,7 @@ namespace Reus.Model.Giants.Abilities
 		public AbilityEffectiveness CalculateEffectiveness(Giant giant, Patch patch)
 		{
 			// Any non-mountain target counts as fully effective without looking at neighbours.
-			bool mountain = CanConvert(patch);
-
-			if (mountain)
+			if (CanConvert(patch))
 				return AbilityEffectiveness.Effective;
 
 			Patch[] patches = GetRange(giant, patch).ToArray();
@@ -68,9 +66,7 @@ namespace Reus.Model.Giants.Abilities
 
 			// Effective once at least half the range, rounded down, is convertible; with 7
 			// patches, 3 convertible is enough.
-			bool furtive = (patches.Length >> 1) <= mountainPatches;
-
-			return furtive ? AbilityEffectiveness.Effective : AbilityEffectiveness.Ineffective;
+			return (patches.Length >> 1) <= mountainPatches ? AbilityEffectiveness.Effective : AbilityEffectiveness.Ineffective;
 		}
 
 		/// <summary>

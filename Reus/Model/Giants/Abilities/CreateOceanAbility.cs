@@ -84,9 +84,7 @@ namespace Reus.Model.Giants.Abilities
 		/// </summary>
 		public AbilityEffectiveness CalculateEffectiveness(Giant giant, Patch patch)
 		{
-			bool water = CanConvert(patch);
-
-			if (water)
+			if (CanConvert(patch))
 				return AbilityEffectiveness.Effective;
 
 			Patch[] patches = GetRange(giant, patch).ToArray();
@@ -95,9 +93,7 @@ namespace Reus.Model.Giants.Abilities
 			if (wayerPatches == 0)
 				return AbilityEffectiveness.NoEffect;
 
-			bool furtive = (patches.Length >> 1) <= wayerPatches;
-
-			return furtive ? AbilityEffectiveness.Effective : AbilityEffectiveness.Ineffective;
+			return (patches.Length >> 1) <= wayerPatches ? AbilityEffectiveness.Effective : AbilityEffectiveness.Ineffective;
 		}
 
 		/// <summary>
