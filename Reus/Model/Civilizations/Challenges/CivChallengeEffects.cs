@@ -120,7 +120,7 @@ namespace Reus.Model.Civilizations.Challenges
         public void Apply(Civilization civ, CivChallenge challenge)
         {
             // Grants nothing once every giant already holds four or more ambassadors.
-            if (!challenge.Civilization.Planet.Giants.Any(g => g.Ambassadors.Count() < 4))
+            if (!challenge.Civilization.Planet.Giants.Any(g => g.Ambassadors.Count() < Giants.Giant.MaxAmbassadors))
                 return;
 
             // In episode 2 the fixed beginning ambassador is always granted, with no level cap.
