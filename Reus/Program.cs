@@ -89,9 +89,9 @@ namespace Reus
 
         private static void ActualMain()
         {
-            using (var stuff = new Application())
+            using (var application = new Application())
             {
-                stuff.Run();
+                application.Run();
             }
         }
     }

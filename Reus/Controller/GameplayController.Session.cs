@@ -386,24 +386,24 @@ namespace Reus.Controller {
         /// Any patch scoring at least the best value so far and at least the minimum can take over.
         /// Once a first candidate is held, each later candidate takes over only with about a 60%
         /// chance, when a draw of 0 to 99 is above 40. So the result is a randomized near-best
-        /// patch rather than the strict maximum. Because num starts at 0, patches with negative
+        /// patch rather than the strict maximum. Because bestValue starts at 0, patches with negative
         /// values are never taken even with a negative minimum. The method returns null when no
         /// patch qualifies.
         /// </summary>
         public Patch ChooseSettlement(float minimumValue = 3f)
         {
             Patch bestPatch = null;
-            float num = 0f;
+            float bestValue = 0f;
             int percent = 60;
             foreach (Patch current in this.planet.Surface)
             {
                 float value = this.nomadController.ComputeSettleValue(current);
-                if (value >= num && value >= minimumValue)
+                if (value >= bestValue && value >= minimumValue)
                 {
                     if (bestPatch == null)
                     {
                         bestPatch = current;
-                        num = value;
+                        bestValue = value;
                     }
                     else
                     {
@@ -411,7 +411,7 @@ namespace Reus.Controller {
                         if (randomNr > 100 - percent)
                         {
                             bestPatch = current;
-                            num = value;
+                            bestValue = value;
                         }
                     }
                 }
@@ -422,7 +422,7 @@ namespace Reus.Controller {
         public Patch ChooseForertSettlement(float minimumValue = 0f)
         {
             Patch bestPatch = null;
-            float num = 0f;
+            float bestValue = 0f;
             int percent = 60;
             foreach (Patch current in this.planet.Surface)
             {
@@ -433,12 +433,12 @@ namespace Reus.Controller {
                 {
                     value = -1f;
                 }
-                if (value >= num && value >= minimumValue)
+                if (value >= bestValue && value >= minimumValue)
                 {
                     if (bestPatch == null)
                     {
                         bestPatch = current;
-                        num = value;
+                        bestValue = value;
                     }
                     else
                     {
@@ -446,7 +446,7 @@ namespace Reus.Controller {
                         if (randomNr > 100 - percent)
                         {
                             bestPatch = current;
-                            num = value;
+                            bestValue = value;
                         }
                     }
                 }
@@ -457,7 +457,7 @@ namespace Reus.Controller {
         public Patch ChooseDesertSettlement(float minimumValue = 0f)
         {
             Patch bestPatch = null;
-            float num = 0f;
+            float bestValue = 0f;
             int percent = 60;
             foreach (Patch current in this.planet.Surface)
             {
@@ -468,12 +468,12 @@ namespace Reus.Controller {
                 {
                     value = -1f;
                 }
-                if (value >= num && value >= minimumValue)
+                if (value >= bestValue && value >= minimumValue)
                 {
                     if (bestPatch == null)
                     {
                         bestPatch = current;
-                        num = value;
+                        bestValue = value;
                     }
                     else
                     {
@@ -481,7 +481,7 @@ namespace Reus.Controller {
                         if (randomNr > 100 - percent)
                         {
                             bestPatch = current;
-                            num = value;
+                            bestValue = value;
                         }
                     }
                 }
@@ -526,34 +526,34 @@ namespace Reus.Controller {
             // placed there.
             foreach (AnimalDefinition animal in ModelSettings.Instance.AnimalDefinitions.Definitions)
             {
-                Patch patch1 = this.planet.Surface[totalIndex];
+                Patch patch = this.planet.Surface[totalIndex];
                 List<PatchTypeRequirement> requirements = animal.Requirements.OfType<PatchTypeRequirement>().ToList();
                 if (requirements.Count > 0)
                 {
                     PatchTypeRequirement requirement = requirements.First();
                     if (requirement.Type == PatchType.Forest)
                     {
-                        patch1.DebugLockPatchType(PatchType.Forest);
+                        patch.DebugLockPatchType(PatchType.Forest);
                     }
                     if (requirement.Type == PatchType.Swamp)
                     {
-                        patch1.DebugLockPatchType(PatchType.Swamp);
+                        patch.DebugLockPatchType(PatchType.Swamp);
                     }
                     if (requirement.Type == PatchType.Ocean)
                     {
-                        patch1.DebugLockPatchType(PatchType.Ocean);
+                        patch.DebugLockPatchType(PatchType.Ocean);
                     }
                     if (requirement.Type == PatchType.Mountain)
                     {
-                        patch1.DebugLockPatchType(PatchType.Mountain);
+                        patch.DebugLockPatchType(PatchType.Mountain);
                     }
                     if (requirement.Type == PatchType.Desert)
                     {
-                        patch1.DebugLockPatchType(PatchType.Desert);
+                        patch.DebugLockPatchType(PatchType.Desert);
                     }
                 }
                 var scalableAssetStatWrapper = new ScalableAssetStatWrapper(0f, 0f, 0f, 0f, 0f);
-                this.planet.Animals.SpawnAnimalSource(animal, patch1, scalableAssetStatWrapper, null, false);
+                this.planet.Animals.SpawnAnimalSource(animal, patch, scalableAssetStatWrapper, null, false);
 
                 totalIndex++;
             }

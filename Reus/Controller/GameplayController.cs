@@ -207,15 +207,15 @@ namespace Reus.Controller
 
                 if (Episode == 1)
                 {
-                    bool flag = false;
+                    bool slotTaken = false;
                     // The flag stops the loop after the first empty slot, so one civilization
                     // fills exactly one slot.
-                    for (int i = 0; !flag && i < EpisodeList.Length; ++i)
+                    for (int i = 0; !slotTaken && i < EpisodeList.Length; ++i)
                         if (EpisodeList[i] == null)
                         {
                             EpisodeList[i] = civ;
                             civ.Episode = 1;
-                            flag = true;
+                            slotTaken = true;
                         }
                 }
             }

@@ -18,11 +18,11 @@ namespace Reus.Controller {
 		this.planet = planet;
 			actionPump.AddSink<EvolveAssetAction>(OnEvolveAsset, a => a.Asset is MineAsset);
 		}
-		private void OnEvolveAsset (EvolveAssetAction obj) {
+		private void OnEvolveAsset (EvolveAssetAction evolution) {
 			// An asset is queued only once, whether it is flagged or already in the list.
-			if (obj.Asset.HasPendingEvolution || pendingEvolutions.Any(e => e.Key == obj.Asset)) return;
-			obj.Asset.HasPendingEvolution = true;
-			pendingEvolutions.Add(new KeyValuePair<MineAsset, MineDefinition>((MineAsset)obj.Asset, (MineDefinition)obj.EvolutionAdvertiser.EvolutionDefinition));
+			if (evolution.Asset.HasPendingEvolution || pendingEvolutions.Any(e => e.Key == evolution.Asset)) return;
+			evolution.Asset.HasPendingEvolution = true;
+			pendingEvolutions.Add(new KeyValuePair<MineAsset, MineDefinition>((MineAsset)evolution.Asset, (MineDefinition)evolution.EvolutionAdvertiser.EvolutionDefinition));
 		}
 		#endregion
 		#endregion
@@ -55,17 +55,17 @@ namespace Reus.Controller {
 		}
 		private bool Evolve (MineAsset assetToEvolve) {
 			MineDefinition mine = null;
-			// Picks an evolution by cumulative chance. With num 0.5 and chances 0.3 then 0.4, the
-			// first fails (0.3 < 0.5), num becomes 0.2, and the second wins. Chances summing below
+			// Picks an evolution by cumulative chance. With roll 0.5 and chances 0.3 then 0.4, the
+			// first fails (0.3 < 0.5), roll becomes 0.2, and the second wins. Chances summing below
 			// 1 leave room for no evolution.
-			var num = RandomHelper.NextFloat();
+			var roll = RandomHelper.NextFloat();
 			// Only evolutions with a negative Advertise are picked here.
 			foreach (var evolution in assetToEvolve.Definition.Evolutions.Where(e => e.Advertise < 0 && !e.Asset.IsGloballyLocked && MineLogic.MeetsRequirements(e.Asset, assetToEvolve.Patch, assetToEvolve) == FailureReason.None && (e.Requirements == null || e.Requirements.Length == 0 || e.Requirements.All(r=>r.CheckGrowthRequirements(e.Asset, planet, assetToEvolve.Patch, assetToEvolve) == FailureReason.None)))) {
-				if (evolution.Chance >= num) {
+				if (evolution.Chance >= roll) {
 					mine = evolution.Asset;
 					break;
 				}
-				num -= evolution.Chance;
+				roll -= evolution.Chance;
 			}
 			if (mine == null) return false;
 			planet.Mines.PlaceMine(mine, assetToEvolve.Patch, assetToEvolve.LevelBonusses);

@@ -295,7 +295,7 @@ namespace Reus.Controller {
 		}
 		
 		protected void Tick(GameTime gameTime) {
-			int x = 0;
+			int unlockedCount = 0;
 
 			// A copy is walked because reached goals are removed from gameUnlocks inside the loop.
 			foreach (Unlockable<InGameUnlockCondition> unlockable in this.gameUnlocks.ToArray()) {
@@ -308,7 +308,7 @@ namespace Reus.Controller {
 				// A reached goal releases its condition and stops being ticked; the state is saved
 				// once per tick, and only if at least one goal was reached.
 				if (unlockable.IsUnlocked) { 
-					x++;
+					unlockedCount++;
 
 					if (unlockable.Condition != null) { 
 						unlockable.Condition.Uninitialize();
@@ -318,7 +318,7 @@ namespace Reus.Controller {
 				}
 			}
 
-			if (x > 0) { 
+			if (unlockedCount > 0) { 
 				Serialize();
 			}
 		}

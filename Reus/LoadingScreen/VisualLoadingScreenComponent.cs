@@ -223,11 +223,11 @@ namespace Reus.LoadingScreen
 
                 // The width includes a leading space after the first word, and lastChar is passed
                 // along so the pair of characters can be measured.
-                float w2 = this.font.MeasureWidth(((line.Words.Count == 0) ? string.Empty : " ") + word, lastChar);
+                float wordWidth = this.font.MeasureWidth(((line.Words.Count == 0) ? string.Empty : " ") + word, lastChar);
 
                 // A word that would reach the usable width starts a new line, measured without a
                 // leading space; one word longer than the width still takes a line by itself.
-                if (line.Width + w2 >= usableWidth)
+                if (line.Width + wordWidth >= usableWidth)
                 {
                     line = new Line();
                     line.Width = this.font.MeasureWidth(word);
@@ -235,7 +235,7 @@ namespace Reus.LoadingScreen
                 }
                 else
                 {
-                    line.Width += w2;
+                    line.Width += wordWidth;
                 }
 
                 line.Words.Add(word);

@@ -123,22 +123,22 @@ namespace Reus.MainMenu
 
 			// Both strings stay null after the second date, which selects the plain More Games
 			// button below instead of the news panel.
-			string p1 = null;
-			string p2 = null;
+			string newsText = null;
+			string newsLinkText = null;
 			// Before 2 September 2015 the announcement text is shown; from then until 2 October
 			// 2015 the release text; afterwards neither.
 			if (DateTime.Now < new DateTime(2015, 9, 2))
 			{
-				p1 = "[Large:Renowned Explorers expected September 2!]\\n\\nFernhollow Studio is about to release strategy adventure game; Renowned Explorers!";
-				p2 = "Read More";
+				newsText = "[Large:Renowned Explorers expected September 2!]\\n\\nFernhollow Studio is about to release strategy adventure game; Renowned Explorers!";
+				newsLinkText = "Read More";
 			}
 			else if (DateTime.Now >= new DateTime(2015, 9, 2) && DateTime.Now < new DateTime(2015, 10, 2))
 			{
-				p1 = "[Large:Renowned Explorers available now!]\\n\\nStrategy adventure game; Renowned Explorers just released with a 25% loyalty discount for   Reus players!";
-				p2 = "Find out more";
+				newsText = "[Large:Renowned Explorers available now!]\\n\\nStrategy adventure game; Renowned Explorers just released with a 25% loyalty discount for   Reus players!";
+				newsLinkText = "Find out more";
 			}
 
-			if (!string.IsNullOrEmpty(p1) && !string.IsNullOrEmpty(p2))
+			if (!string.IsNullOrEmpty(newsText) && !string.IsNullOrEmpty(newsLinkText))
 			{
 				newsPanel = new StackPanel();
 				newsPanel.Style = "NewsButtonStack";
@@ -147,18 +147,18 @@ namespace Reus.MainMenu
 				newsPanel.Margin = new Vector4(450, 0, 0, 0);
 				newsPanel.MaxWidth = 400;
 
-				var aa = new RichTextBlock();
-				aa.Style = "NewsText";
-				aa.Text = p1;
-				aa.Margin = new Vector4(0, 0, 0, 15);
-				aa.TextAlignment = QuaviBex.UI.TextAlignment.Left;
-				newsPanel.VisualChildren.Add(aa);
+				var newsTextBlock = new RichTextBlock();
+				newsTextBlock.Style = "NewsText";
+				newsTextBlock.Text = newsText;
+				newsTextBlock.Margin = new Vector4(0, 0, 0, 15);
+				newsTextBlock.TextAlignment = QuaviBex.UI.TextAlignment.Left;
+				newsPanel.VisualChildren.Add(newsTextBlock);
 
 				moreGamesBtn = new Button();
 				moreGamesBtn.Margin = new Vector4(4, 4, 4, 0);
 				moreGamesBtn.ContentStyle = "RichButtonText";
 				// The news button reuses the wiki subtitle as its second line.
-				moreGamesBtn.Content = new RichTextBlock(string.Format("{0}\\n[Small:{1}]", p2, Reus.Localization.L.Get(Reus.Localization.LK.WikiSubtitle)));
+				moreGamesBtn.Content = new RichTextBlock(string.Format("{0}\\n[Small:{1}]", newsLinkText, Reus.Localization.L.Get(Reus.Localization.LK.WikiSubtitle)));
 				moreGamesBtn.HorizontalAlignment = QuaviBex.UI.HorizontalAlignment.Right;
 				moreGamesBtn.Click += moreGamesBtn_Click;
 				newsPanel.VisualChildren.Add(moreGamesBtn);
@@ -232,7 +232,7 @@ namespace Reus.MainMenu
 			var animationService = this.Environment.Services.GetService<IAnimationService>();
 			// The controller is kept so the dialog is destroyed only after its fade-out ends, not
 			// while still animating.
-			var animationController0 = animationService.StartAnimation(
+			var hideQuit = animationService.StartAnimation(
 				new SingleTargetAnimation(0, 0.2f, new QuadraticEase()),
 				quitPanel.Properties.Get(UIControl.OpacityPropertyMeta),
 				new SnapshotAndReplace());
@@ -248,7 +248,7 @@ namespace Reus.MainMenu
 				new SnapshotAndReplace());
 
 			var closingPanel = this.quitPanel;
-			animationController0.AnimationFinished += (s, ev) =>
+			hideQuit.AnimationFinished += (s, ev) =>
 			{
 				closingPanel.Destroy();
 			};

@@ -155,14 +155,14 @@ namespace Reus.MainMenu
             // This is captured before MoveTo updates currentActiveScreen, so the fade-outs below
             // act on the screen being left.
             var oldScreenIndex = currentActiveScreen;
-            int n = Array.IndexOf(screens, screen);
+            int screenIndex = Array.IndexOf(screens, screen);
 
             // When the screen changes, the fades share the slide's duration (0.5 s by default). On
             // the same screen, a shorter 0.2 s crossfade is the default.
-            if (currentAnimationTarget != n)
+            if (currentAnimationTarget != screenIndex)
             {
                 actualDuration = duration ?? TimeSpan.FromSeconds(0.5);
-                MoveTo(n, actualDuration);
+                MoveTo(screenIndex, actualDuration);
             }
             else
             {

@@ -41,16 +41,16 @@ namespace Reus.Controller.Civilizations
             if (e.NewItems != null) e.NewItems.OfType<Giant>().Foreach(AddGiant);
         }
 
-        private void AddGiant(Giant obj)
+        private void AddGiant(Giant giant)
         {
-            giants.Add(obj);
-            obj.PropertyChanged[GiantProperties.ActiveState] += MakeGuysRespondTo;
+            giants.Add(giant);
+            giant.PropertyChanged[GiantProperties.ActiveState] += MakeGuysRespondTo;
         }
 
-        private void RemoveGiant(Giant obj)
+        private void RemoveGiant(Giant giant)
         {
-            obj.PropertyChanged[GiantProperties.ActiveState] -= MakeGuysRespondTo;
-            giants.Remove(obj);
+            giant.PropertyChanged[GiantProperties.ActiveState] -= MakeGuysRespondTo;
+            giants.Remove(giant);
         }
 
         /// <summary>

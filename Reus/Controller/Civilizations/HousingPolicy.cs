@@ -26,9 +26,9 @@ namespace Reus.Controller.Civilizations
 		
 		private class Pair
 		{
-			public Pair(int patchInd, AssetSlot r) {
+			public Pair(int patchInd, AssetSlot slot) {
 				PatchIndex=patchInd;
-				Slot=r;
+				Slot=slot;
 			}
 
 			public int PatchIndex

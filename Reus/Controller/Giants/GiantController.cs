@@ -88,8 +88,8 @@ namespace Reus.Controller.Giants {
 			// The ambassador records which giants are heading for it only when this giant accepts
 			// ambassadors.
 			if (action.AbilityDescription.Ability == Settings.Model.Ability.PickupAmbassador&&giant.AcceptsAmbassadors) {
-				var s = (PickupAmbassadorState)action.AbilityState;
-				s.Ambassador.TargetedBy.Add(giant);
+				var pickupState = (PickupAmbassadorState)action.AbilityState;
+				pickupState.Ambassador.TargetedBy.Add(giant);
 			}
 		}
 		protected void OnMove (GiantMoveAction action) {

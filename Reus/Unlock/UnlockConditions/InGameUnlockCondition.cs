@@ -28,26 +28,26 @@ namespace Reus.Unlock.UnlockConditions
             add
             {
                 ConditionFullfilledDelegate current = fullfilled;
-                ConditionFullfilledDelegate fil;
+                ConditionFullfilledDelegate snapshot;
                 do
                 {
-                    fil = current;
-                    ConditionFullfilledDelegate f = (ConditionFullfilledDelegate)Delegate.Combine(fil, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref fullfilled, f, fil);
+                    snapshot = current;
+                    ConditionFullfilledDelegate updated = (ConditionFullfilledDelegate)Delegate.Combine(snapshot, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref fullfilled, updated, snapshot);
                 }
-                while (!object.ReferenceEquals(fil, current));
+                while (!object.ReferenceEquals(snapshot, current));
             }
             remove
             {
                 ConditionFullfilledDelegate current = fullfilled;
-                ConditionFullfilledDelegate fil;
+                ConditionFullfilledDelegate snapshot;
                 do
                 {
-                    fil = current;
-                    ConditionFullfilledDelegate f = (ConditionFullfilledDelegate)Delegate.Remove(fil, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref fullfilled, f, fil);
+                    snapshot = current;
+                    ConditionFullfilledDelegate updated = (ConditionFullfilledDelegate)Delegate.Remove(snapshot, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref fullfilled, updated, snapshot);
                 }
-                while (!object.ReferenceEquals(fil, current));
+                while (!object.ReferenceEquals(snapshot, current));
             }
         }
         
