@@ -188,33 +188,33 @@ namespace Reus.Controller {
             // Two different giant slots out of four (0 = ocean, 1 = rock, 2 = forest, 3 = swamp)
             // are picked. On a clash the first pick moves up one, or down from 3, so the two
             // always differ. For example 3 and 3 become 2 and 3.
-            int available = RandomHelper.NextInt32(0, 4);
-            int empty = RandomHelper.NextInt32(0, 4);
-            if (available == empty)
+            int firstPick = RandomHelper.NextInt32(0, 4);
+            int secondPick = RandomHelper.NextInt32(0, 4);
+            if (firstPick == secondPick)
             {
-                if (available == 3)
-                    available -= 1;
+                if (firstPick == 3)
+                    firstPick -= 1;
                 else
-                    available += 1;
+                    firstPick += 1;
             }
 
             // Every giant gets one random ambassador. The two picked giants get a second one, so
             // six ambassadors are handed out in all.
             PrepareRandomGiant(oceanGiant, RandomHelper.NextInt32(0, 6));
-            if (available == 0 || empty == 0)
+            if (firstPick == 0 || secondPick == 0)
                 PrepareRandomGiant(oceanGiant, RandomHelper.NextInt32(0, 6));
 
             PrepareRandomGiant(rockGiant, RandomHelper.NextInt32(0, 6));
-            if (available == 1 || empty == 1)
+            if (firstPick == 1 || secondPick == 1)
                 PrepareRandomGiant(rockGiant, RandomHelper.NextInt32(0, 6));
 
             PrepareRandomGiant(forestGiant, RandomHelper.NextInt32(0, 6));
-            if (available == 2 || empty == 2)
+            if (firstPick == 2 || secondPick == 2)
                 PrepareRandomGiant(forestGiant, RandomHelper.NextInt32(0, 6));
 
 
             PrepareRandomGiant(swampGiant, RandomHelper.NextInt32(0, 6));
-            if (available == 3 || empty == 3)
+            if (firstPick == 3 || secondPick == 3)
                 PrepareRandomGiant(swampGiant, RandomHelper.NextInt32(0, 6));
         }
 

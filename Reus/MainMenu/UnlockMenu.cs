@@ -557,16 +557,16 @@ namespace Reus.MainMenu
 			/// </summary>
 			protected override void OnUpdate(GameTime gameTime)
 			{
-				var notComplete = string.Empty;
+				var text = string.Empty;
 				if(Challenge.IsGloballyLocked)
 				{
-					notComplete = string.IsNullOrWhiteSpace(Challenge.LockedText) ? string.Empty : Challenge.LockedText;
+					text = string.IsNullOrWhiteSpace(Challenge.LockedText) ? string.Empty : Challenge.LockedText;
 				}
 				else
 				{
-					notComplete = string.IsNullOrWhiteSpace(Challenge.UnlockedText) ? string.Empty : Challenge.UnlockedText;
+					text = string.IsNullOrWhiteSpace(Challenge.UnlockedText) ? string.Empty : Challenge.UnlockedText;
 				}
-				ToolTip = string.Format("[Bold:{0}]", L.Get(LHelper.Parse(Challenge.Display))) + (string.IsNullOrEmpty(notComplete) ? string.Empty : (@"\n\n" + L.Get(LHelper.Parse(notComplete))));
+				ToolTip = string.Format("[Bold:{0}]", L.Get(LHelper.Parse(Challenge.Display))) + (string.IsNullOrEmpty(text) ? string.Empty : (@"\n\n" + L.Get(LHelper.Parse(text))));
 			}
 
 			public CivChallengeDescription Challenge

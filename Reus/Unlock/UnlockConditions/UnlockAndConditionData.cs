@@ -26,14 +26,14 @@ namespace Reus.Unlock.UnlockConditions
     /// </summary>
     public Token SerializeConditions(TokenDictionary dictionary)
     {
-      var dict = new TokenList();
+      var list = new TokenList();
 
       foreach (var unlockCondition in UnlockConditions)
       {
-        dict.Add(unlockCondition.Serialize());
+        list.Add(unlockCondition.Serialize());
       }
 
-      dictionary.Add("Conditions", dict);
+      dictionary.Add("Conditions", list);
 
       return dictionary;
     }

@@ -41,11 +41,11 @@ namespace Reus.Unlock.UnlockConditions.InGame
       // A Replace notification carries both new and old items, so both lists are handled
       // independently.
       if(e.NewItems != null)
-        foreach (CivChallenge civ in e.NewItems)
-          ListenToChallenge(civ);
+        foreach (CivChallenge challenge in e.NewItems)
+          ListenToChallenge(challenge);
       if (e.OldItems != null)
-        foreach (CivChallenge civ in e.OldItems)
-          UnlistenToChallenge(civ);
+        foreach (CivChallenge challenge in e.OldItems)
+          UnlistenToChallenge(challenge);
     }
 
     private void ListenToChallenge(CivChallenge challenge)
