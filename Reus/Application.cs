@@ -458,10 +458,9 @@ namespace Reus
             Singleton<L>.Instance.Load("Settings/Localization/" + language + "/Language.csv");
 
             // Load the current display mode into a static value.
-            var displayAdapter = GraphicsAdapter.DefaultAdapter;
             // Captured before any mode change, so it reflects the desktop resolution used for the
             // automatic back buffer size.
-            this.DesktopDisplayMode = displayAdapter.CurrentDisplayMode;
+            this.DesktopDisplayMode = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
 
             this.graphicsManager = new GraphicsDeviceManager(this);
             this.graphicsManager.PreferMultiSampling = Settings<Settings.View.VideoSettings>.Global.PreferMultisampling;

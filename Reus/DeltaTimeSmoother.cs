@@ -52,8 +52,7 @@ namespace Reus
             var averageDelta = TimeSpan.FromTicks(lastFrameTimes.OrderBy(f => f.Ticks).Skip(2).Take(7).Sum(t => t.Ticks) / 7);
             // Blends the average into the previous delta; with SmoothWeight 0.2 the new delta is
             // 20% average and 80% previous.
-            var smoothDelta = TimeSpan.FromTicks((long)(averageDelta.Ticks * SmoothWeight + (1f - SmoothWeight) * lastDeltaTime.Ticks));
-            lastDeltaTime = smoothDelta;
+            lastDeltaTime = TimeSpan.FromTicks((long)(averageDelta.Ticks * SmoothWeight + (1f - SmoothWeight) * lastDeltaTime.Ticks));
 
             // Debt is the real time minus the smoothed time handed out so far; adding 20% of it
             // each frame keeps game time from drifting away from real time.

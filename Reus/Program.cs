@@ -53,8 +53,7 @@ namespace Reus
 
         private static void WriteReport(Object sender, UnhandledExceptionEventArgs e)
         {
-            var dateTime = DateTime.Now;
-            var reportTimeStamp = dateTime.ToString("yyyy-MM-dd HH.mm.ss");
+            var reportTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH.mm.ss");
 
             var reportName = "errorReport " + reportTimeStamp + " ({0}).txt";
 

@@ -552,8 +552,7 @@ namespace Reus.Controller {
                         patch.DebugLockPatchType(PatchType.Desert);
                     }
                 }
-                var scalableAssetStatWrapper = new ScalableAssetStatWrapper(0f, 0f, 0f, 0f, 0f);
-                this.planet.Animals.SpawnAnimalSource(animal, patch, scalableAssetStatWrapper, null, false);
+                this.planet.Animals.SpawnAnimalSource(animal, patch, new ScalableAssetStatWrapper(0f, 0f, 0f, 0f, 0f), null, false);
 
                 totalIndex++;
             }

@@ -249,17 +249,15 @@ namespace Reus.Controller
         {
             // Adds population, wealth and technology over all civilisations. For example, (10,5,3)
             // and (4,2,1) give 25. With no civilisations the result is 0.
-            var prosperity = Planet.Civilizations.Aggregate(0f,
+            Planet.Prosperity = Planet.Civilizations.Aggregate(0f,
                 (sum, civ) => sum + civ.Population + civ.Wealth + civ.Technology);
-            Planet.Prosperity = prosperity;
         }
 
         public void RandomGenerate()
         {
             for (int i = 0; i < Planet.Surface.Count; i++)
             {
-                var elevation = 1.5f + RandomHelper.NextFloat();
-                Planet.Surface.GetPatchUnsafe(i).Elevation = elevation;
+                Planet.Surface.GetPatchUnsafe(i).Elevation = 1.5f + RandomHelper.NextFloat();
             }
         }
 

@@ -60,17 +60,13 @@ namespace Reus.LoadingScreen
             this.contentManager = new ContentManager(this.Game.Services, "MainMenu");
 
             // Picks at random among the backgrounds loadingscreen01 to loadingscreen03.
-            string pathBackgroundTexture = "loadingscreen" + (RandomHelper.NextInt32(0, 3) + 1).ToString().PadLeft(2, '0');
-            this.backgroundTexture = this.contentManager.Load<Texture2D>(pathBackgroundTexture);
+            this.backgroundTexture = this.contentManager.Load<Texture2D>("loadingscreen" + (RandomHelper.NextInt32(0, 3) + 1).ToString().PadLeft(2, '0'));
 
-            string pathLoadingBarBackground = "loadingscreen_bar_background";
-            this.loadingBarBackground = this.contentManager.Load<Texture2D>(pathLoadingBarBackground);
+            this.loadingBarBackground = this.contentManager.Load<Texture2D>("loadingscreen_bar_background");
 
-            string pathLoadingBar = "loadingscreen_bar";
-            this.loadingBar = this.contentManager.Load<Texture2D>(pathLoadingBar);
+            this.loadingBar = this.contentManager.Load<Texture2D>("loadingscreen_bar");
 
-            string pathHintBox = "loadingscreen_hintbox";
-            this.hintBox = this.contentManager.Load<Texture2D>(pathHintBox);
+            this.hintBox = this.contentManager.Load<Texture2D>("loadingscreen_hintbox");
 
             string[] hints = this.contentManager.Load<string[]>("Hints");
             string hintUnparsed = string.Empty;
@@ -256,9 +252,8 @@ namespace Reus.LoadingScreen
                 // Centres the block of lines vertically; a negative result means the text is
                 // taller than the box.
                 float heightExc = hHintBox - hintMargin * 2f - (lines.Count * this.font.LineHeight);
-                float yvar = heightExc / 2f;
 
-                this.spriteBatch.DrawString(this.font, string.Join(" ", line.Words), new Vector2((float)Math.Round(leftHintBox + hintMargin + indent), (float)Math.Round(topHintBox + yvar + hintMargin + (i * font.LineHeight))), Color.White);
+                this.spriteBatch.DrawString(this.font, string.Join(" ", line.Words), new Vector2((float)Math.Round(leftHintBox + hintMargin + indent), (float)Math.Round(topHintBox + heightExc / 2f + hintMargin + (i * font.LineHeight))), Color.White);
             }
 
             if (this.fadeOpacity > 0f)

@@ -130,8 +130,7 @@ namespace Reus.MainMenu
             // Populate the load game list
             foreach (var save in saveGameDatabase.OrderByDescending(s => s.Date))
             {
-                var saveButton = AddSaveGameEntry(save);
-                this.saveGames.VisualChildren.Add(saveButton);
+                this.saveGames.VisualChildren.Add(AddSaveGameEntry(save));
             }
         }
 

@@ -159,8 +159,7 @@ namespace Reus.MainMenu
             // Fades in from black over 2 seconds. The backdrop clears in 1.5 seconds, so it shows
             // before the menus. UpdateAndApply sets the starting value right away, so no unfaded
             // frame is drawn.
-            var fadeSequenceController = animationService.StartAnimation(new SingleFromToAnimation(1, 0, 2, new QuadraticEase(EasingMode.EaseOut)), fadeAnimationValue, new SnapshotAndReplace());
-            fadeSequenceController.UpdateAndApply();
+            animationService.StartAnimation(new SingleFromToAnimation(1, 0, 2, new QuadraticEase(EasingMode.EaseOut)), fadeAnimationValue, new SnapshotAndReplace()).UpdateAndApply();
             animationService.StartAnimation(new SingleFromToAnimation(1, 0, 1.5f, new QuadraticEase(EasingMode.EaseOut)), backgroundFadeAnimationValue, new SnapshotAndReplace()).UpdateAndApply();
             screen.EnableUserInput = true;
         }

@@ -174,8 +174,7 @@ namespace Reus.MainMenu
             // survives a refresh.
             foreach (ISaveGameEntry entry in saveGameDatabase.OrderByDescending(s => s.Date))
             {
-                SaveGameButton button = AddSaveGameEntry(entry);
-                saveGames.VisualChildren.Add(button);
+                saveGames.VisualChildren.Add(AddSaveGameEntry(entry));
             }
         }
 
@@ -293,8 +292,7 @@ namespace Reus.MainMenu
             content.HorizontalAlignment = HorizontalAlignment.Stretch;
             content.VerticalAlignment = VerticalAlignment.Stretch;
 
-            string name = entry.Name;
-            content.Children.Add(new TextBlock(name) { Style = "LoadGameTitle", Margin = new Vector4(20, 20, 0, 0) });
+            content.Children.Add(new TextBlock(entry.Name) { Style = "LoadGameTitle", Margin = new Vector4(20, 20, 0, 0) });
 
             StackPanel stats = new StackPanel();
             stats.Orientation = Orientation.Vertical;

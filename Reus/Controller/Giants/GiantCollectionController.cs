@@ -54,8 +54,7 @@ namespace Reus.Controller.Giants {
         }
 
         private void OnGiantAdded(Giant giant) {
-            GiantController controller = new GiantController(this.planet, giant, this.actionPump);
-            this.giants.Add(controller);
+            this.giants.Add(new GiantController(this.planet, giant, this.actionPump));
         }
 
         public void Update(GameTime gameTime) {

@@ -50,8 +50,7 @@ namespace Reus.Controller.Civilizations.High_Level
             // arrives.
             for (int i = 0; i < planet.Nomads.Count(); i++)
             {  
-                var nomads = planet.Nomads[i];
-                UpdateExploration(nomads);
+                UpdateExploration(planet.Nomads[i]);
             }
         }
 
