@@ -67,9 +67,9 @@ namespace Reus.Controller.Civilizations
 			float tg = techGrowth;
 			float wg = wealthGrowth;
 
-			popGrowth = (float)Math.Min(popGrowth, parameters.MaxGrowth);
-			techGrowth = (float)Math.Min(techGrowth, parameters.MaxGrowth);
-			wealthGrowth = (float)Math.Min(wealthGrowth, parameters.MaxGrowth);
+			popGrowth = Math.Min(popGrowth, parameters.MaxGrowth);
+			techGrowth = Math.Min(techGrowth, parameters.MaxGrowth);
+			wealthGrowth = Math.Min(wealthGrowth, parameters.MaxGrowth);
 
 			// update growth values
 			Civilization.PopulationGrowth.InitialValue = popGrowth;
@@ -134,7 +134,7 @@ namespace Reus.Controller.Civilizations
 			// Regen is HPRegen percent of MaxHP per tick, so HPRegen 5 with MaxHP 200 adds 10 HP
 			// before the clamp.
 			this.Civilization.HP += this.parameters.HPRegen / 100.0f * this.Civilization.MaxHP;
-			this.Civilization.HP = (float)Math.Min(this.Civilization.HP, this.Civilization.MaxHP);
+			this.Civilization.HP = Math.Min(this.Civilization.HP, this.Civilization.MaxHP);
 
 			this.UpdateGrowthSpeed();
 

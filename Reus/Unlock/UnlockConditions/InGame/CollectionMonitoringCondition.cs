@@ -59,8 +59,8 @@ namespace Reus.Unlock.UnlockConditions.InGame
         public override void Deserialize(Token input)
         {
             base.Deserialize(input);
-            CollectionChangedStats.TotalAdded = (int)input.GetValue<int>("TotalAdded", 0);
-            CollectionChangedStats.TotalRemoved = (int)input.GetValue<int>("TotalRemoved", 0);
+            CollectionChangedStats.TotalAdded = input.GetValue<int>("TotalAdded", 0);
+            CollectionChangedStats.TotalRemoved = input.GetValue<int>("TotalRemoved", 0);
         }
 
 
