@@ -41,7 +41,7 @@ namespace Reus.Controller {
 			this.LevelUnlocks = new List<IActualUnlockable[]>();
 			// Three slots, one per level, all pointing at one shared empty array until Initialize
 			// replaces each slot with its own array.
-			this.LevelUnlocks.AddRange(Enumerable.Repeat(new IActualUnlockable[0], 3));
+			this.LevelUnlocks.AddRange(Enumerable.Repeat(new IActualUnlockable[0], LevelProgression.MaxLevel));
 		}
 
 		private int level;
@@ -399,7 +399,7 @@ namespace Reus.Controller {
 			// Levels are counted from the unlocked end-game goals and not stored; with three
 			// levels, i = 1 and i = 2 test the thresholds for reaching levels 2 and 3, and the
 			// highest one passed wins.
-			for (int i = 1; i < 3; i++) {
+			for (int i = 1; i < LevelProgression.MaxLevel; i++) {
 				if (this.endGameUnlocks.Count(unlockable => unlockable.IsUnlocked) >=
 					LevelProgression.NeededForNextLevel(i)) {
 					SetLevelAchievement(i + 1, true);
@@ -411,7 +411,7 @@ namespace Reus.Controller {
 			// Level achievements are cleared only when the recomputed level is below the current
 			// one and above 1; a drop all the way to 1 leaves them as they were.
 			if (level < Level && level > 1) {
-				for (int i = level; i <= 3; i++) {
+				for (int i = level; i <= LevelProgression.MaxLevel; i++) {
 					SetLevelAchievement(i, false);
 				}
 			}
