@@ -17,12 +17,10 @@ namespace QuaviBex.Content
 		/// its size entry behind.
 		/// </summary>
 		internal Dictionary<string, ulong> assetSizes = new Dictionary<string, ulong>();
-		private DateTime lastWriteTime;
 
 		public ContentProvider(IServiceProvider serviceProvider, string rootDirectory)
 			: base(serviceProvider, rootDirectory)
 		{
-			this.lastWriteTime = System.IO.Directory.GetLastWriteTime(this.RootDirectory);
 		}
 
 		public override T Load<T>(string name)
@@ -169,10 +167,8 @@ namespace QuaviBex.Content
 
 		public void CheckForUpdates()
 		{
-			// The root directory's own write time is recorded, but each file is always checked,
-			// since in-place rewrites and subfolder changes do not update it.
-			var dirWriteTime = System.IO.Directory.GetLastWriteTime(this.RootDirectory);
-
+			// Each file is checked, since in-place rewrites and subfolder changes do not update the
+			// root directory's own write time.
 			foreach (var handle in handles)
 			{
 				var fileWriteTime = File.GetLastWriteTime(GetAssetPath(handle.Key));
@@ -186,8 +182,6 @@ namespace QuaviBex.Content
 					handle.Value.InvokeChanged(new EventArgs());
 				}
 			}
-
-			this.lastWriteTime = dirWriteTime;
 		}
 
 		private string GetAssetPath(string name)
