@@ -21,8 +21,6 @@ namespace Reus.Model.AssetRules
 
         private readonly AdditiveValueChainModifier[] bonusses = new AdditiveValueChainModifier[BonusSet.NumBonusProperties];
 
-        private int applied;
-
         private readonly List<object> appliedTo = new List<object>();
 
         public BonusSetInstance(BonusSet bonusSet)
@@ -37,7 +35,6 @@ namespace Reus.Model.AssetRules
             }
 
             this.MaxSourceApply = 0;
-            this.applied = 0;
         }
 
         /// <summary>
@@ -159,9 +156,9 @@ namespace Reus.Model.AssetRules
 
         private void AddTo(object asset)
         {
-            // Once the cap is reached the call does nothing and the applied count is not raised;
-            // the asset is not recorded, so a later removal of it is ignored.
-            if (this.MaxSourceApply != 0 && this.applied >= this.MaxSourceApply)
+            // Once the cap is reached the call does nothing and the asset is not recorded, so a
+            // later removal of it is ignored.
+            if (this.MaxSourceApply != 0 && this.appliedTo.Count >= this.MaxSourceApply)
             {
                 return;
             }
@@ -178,7 +175,6 @@ namespace Reus.Model.AssetRules
                 }
             }
             this.appliedTo.Add(asset);
-            this.applied++;
         }
 
         private void RemoveFrom(object asset)
@@ -197,8 +193,6 @@ namespace Reus.Model.AssetRules
                     valueChain.Remove(bonus);
                 }
             }
-            // Decremented only for assets that an earlier AddTo actually applied to.
-            this.applied--;
         }
 
         public void AddTo(NatureAsset asset)
