@@ -13,7 +13,6 @@ namespace Reus.View
 	class AuroraCollectionRepresentation : GameObject, IEnumerable<AuroraRepresentation>
 	{
 		private Planet planet;
-		private readonly Dictionary<Aurora, AuroraRepresentation> representations = new Dictionary<Aurora, AuroraRepresentation>();
 
 		protected override void OnLoad()
 		{
@@ -40,16 +39,13 @@ namespace Reus.View
 
 		private void AddAurora(Aurora aurora, bool animate)
 		{
-			var representation = new AuroraRepresentation(aurora);
-			representations[aurora] = representation;
-			Children.Add(representation);
+			Children.Add(new AuroraRepresentation(aurora));
 		}
 		
 		private void RemoveAurora(Aurora aurora)
 		{
 			// Takes the aurora child created for the removed model; it throws if there is none.
-			var glow = representations[aurora];
-			representations.Remove(aurora);
+			var glow = Children.OfType<AuroraRepresentation>().First(c => c.Model == aurora);
 
 			// Turning off emission lets the particle system empty and then destroy itself.
 			glow.Components.FindComponent<ParticleSystemComponent>().IsEnabled = false;
