@@ -12,7 +12,7 @@ namespace Game.Tests
     /// </summary>
     public class LocalizationTests
     {
-        private static void Load(params string[] lines)
+        internal static void Load(params string[] lines)
         {
             var path = Path.GetTempFileName();
             File.WriteAllLines(path, lines);

@@ -7,7 +7,6 @@ using QuaviBex.UI.Controls;
 using Reus.Achievement;
 using Reus.Controller;
 using Reus.IO;
-using Reus.Localization;
 using Reus.Model;
 using Reus.Unlock;
 using Reus.Unlock.UnlockConditions;
@@ -68,10 +67,7 @@ namespace Game.Tests
         [Fact]
         public void SaveListShowsAnHourLimitAsSixtyMinutes()
         {
-            var language = Path.GetTempFileName();
-            File.WriteAllLines(language, new[] { "SaveGameMenu_TimeLimitDuration_N;Time limit: {0}", "SaveGameMenu_TimeLimitMinutes;{0} minutes" });
-            Singleton<L>.Instance.Load(language);
-            File.Delete(language);
+            LocalizationTests.Load("SaveGameMenu_TimeLimitDuration_N;Time limit: {0}", "SaveGameMenu_TimeLimitMinutes;{0} minutes");
             var folder = Path.Combine(Path.GetTempPath(), "ProgramTests" + Guid.NewGuid().ToString("N"));
             var stats = New("Reus.SaveGameStats");
             Set(stats, "TimeLimit", TimeSpan.FromMinutes(60));
