@@ -138,11 +138,11 @@ namespace Reus.View.ColorGrading
 			float max = MaxChange * (time.ElapsedGameTime.Milliseconds / 32f);
 			if (this.warValue < target)
 			{
-				this.warValue = Math.Max(this.warValue + (max * (target - this.warValue)), target);
+				this.warValue = Math.Min(this.warValue + (max * (target - this.warValue)), target);
 			}
 			else
 			{
-				this.warValue = Math.Min(this.warValue + (max * (target - this.warValue)), target);
+				this.warValue = Math.Max(this.warValue + (max * (target - this.warValue)), target);
 			}
 		}
 
