@@ -169,6 +169,7 @@ namespace Reus.View.Components
 			base.OnUnload();
 
 			this.RenderManager.RemoveRenderable(this.renderManagerEntry);
+			this.tickerEntry.Remove();
 
 			this.skyEffectHandle.Changed -= this.ConfigureSkyEffect;
 			this.skyGradientHandle.Changed -= this.ConfigureSkyGradient;
