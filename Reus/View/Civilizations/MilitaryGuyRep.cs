@@ -179,8 +179,8 @@ namespace Reus.View.Civilizations
 		{
 			// Stop boat animaiton
 			this.AnimationService.StopAnimation(this.boatObject.Properties.Get<TextureAtlasSprite>(TextureAtlasSpriteComponent.SpritePropertyMeta));
-			// Only the count handler is removed here; the IsAttacking handler stays subscribed.
 			this.Model.PropertyChanged[MilitaryGuyProperties.BatallionSize] -= this.OnArmySizeChanged;
+			this.Model.PropertyChanged[MilitaryGuyProperties.IsAttacking] -= this.OnIsAttackingChanged;
 
 			if (this.marchingSound != null)
 				this.marchingSound.Stop();
