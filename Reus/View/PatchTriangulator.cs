@@ -189,13 +189,13 @@ namespace Reus.View
             Vector3[] rightStichVertices = GetStichVertices(edge.End, endBottom);
 
             // A single right stitch vertex counts as no stitch. A single left vertex still sends
-            // the call to AddRightSidedPatch, which then checks the right side itself and falls
+            // the call to AddLeftSidedPatch, which then checks the left side itself and falls
             // back to the group patch.
             if ( rightStichVertices.Length <= 1 )
             {
                 if ( leftStichVertices.Length != 0 )
                 {
-                    AddRightSidedPatch(edge, startBottom, endBottom);
+                    AddLeftSidedPatch(edge, endBottom, startBottom);
                     return;
                 }
                 else
@@ -206,7 +206,7 @@ namespace Reus.View
             }
             else if ( leftStichVertices.Length == 0 )
             {
-                AddLeftSidedPatch(edge, endBottom, startBottom);
+                AddRightSidedPatch(edge, startBottom, endBottom);
                 return;
             }
 

@@ -179,5 +179,27 @@ namespace Game.Tests
             Assert.Equal(PatchType.Desert, (PatchType)Get(ranked[1], "Key"));
             Assert.Equal(1f / 3f, (float)Get(ranked[1], "Val"), 4);
         }
+
+        [Fact]
+        public void SinglePatchStitchedOnOneSideIsDrawnLikeThatSidesPatch()
+        {
+            var edge = new SurfaceContour(2)[0];
+            edge.Start = new Vector2(0, 100);
+            edge.End = new Vector2(20, 100);
+            edge.Control = new Vector2(10, 101);
+            Vector2 deepStart = edge.Start * 0.7f, shallowStart = edge.Start * 0.99f;
+            Vector2 deepEnd = edge.End * 0.7f, shallowEnd = edge.End * 0.99f;
+
+            Func<string, object[], int> vertexCount = (method, args) =>
+            {
+                var triangulator = New("Reus.View.SurfacePatchTriangulator", NewPlanet().Surface);
+                Set(triangulator, "Vertices", Array.CreateInstance(typeof(Planet).Assembly.GetType("Reus.View.PatchVertex"), 300));
+                Call(triangulator, method, args);
+                return (int)Get(triangulator, "VertexCount");
+            };
+
+            Assert.Equal(vertexCount("AddLeftSidedPatch", new object[] { edge, shallowEnd, deepStart }), vertexCount("AddSinglePatch", new object[] { edge, shallowEnd, deepStart }));
+            Assert.Equal(vertexCount("AddRightSidedPatch", new object[] { edge, shallowStart, deepEnd }), vertexCount("AddSinglePatch", new object[] { edge, deepEnd, shallowStart }));
+        }
     }
 }
