@@ -40,8 +40,8 @@ namespace QuaviBex.Animation
 
         public AnimationInstance CreateInstance()
         {
-            // The instance is created by the wrapped animation, not by this wrapper.
-            return animation.CreateInstance();
+            // The instance is bound to this wrapper, so it samples through the reversing GetValue.
+            return new AnimationInstance<T>(this);
         }
 
         public TimeSpan? GetAnimationTime(TimeSpan time)

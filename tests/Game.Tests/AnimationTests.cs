@@ -176,6 +176,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReversedAnimationPlaysItsAnimationBackwards()
+        {
+            var type = typeof(AnimationManager).Assembly.GetType("QuaviBex.Animation.ReverseAnimation`1").MakeGenericType(typeof(float));
+            var property = new AnimationProperty<float>(0f);
+            manager.StartAnimation((ITimeline)ModelFixture.New(type, new SingleFromToAnimation(0, 4, 2)), property);
+
+            Step(0.5);
+            Assert.Equal(3f, property.Value, 4);
+        }
+
+        [Fact]
         public void CoroutineRunsANestedRoutineBeforeContinuing()
         {
             var steps = new List<string>();
