@@ -260,12 +260,11 @@ namespace QuaviBex.Game
                         return;
 
                     OnChanging(currentValue, initialValue, out currentValue);
+                    // Stored even when coerced back to the base value, which Value then shows.
+                    animationValue = currentValue;
 
                     if (!Equals(initialValue, currentValue))
-                    {
-                        animationValue = currentValue;
                         OnChanged(currentValue, initialValue);
-                    }
                 }
                 else
                 {

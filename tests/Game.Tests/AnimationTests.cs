@@ -6,6 +6,7 @@ using QuaviBex.Animation;
 using QuaviBex.Animation.Easing;
 using QuaviBex.Animation.Transitions;
 using QuaviBex.Coroutines;
+using QuaviBex.Game;
 using Xunit;
 
 namespace Game.Tests
@@ -184,6 +185,17 @@ namespace Game.Tests
 
             Step(0.5);
             Assert.Equal(3f, property.Value, 4);
+        }
+
+        [Fact]
+        public void AnimationValueCoercedWhenAnimationStartsIsTheOneShown()
+        {
+            var property = new GameProperty<float>(new GameObject(), (GamePropertyMetadata<float>)ModelFixture.New(typeof(GamePropertyMetadata<float>), 0, "Test"));
+            property.Changing += (s, e) => e.CoercedValue = 0f;
+            property.AnimationValue = 5f;
+
+            property.IsAnimated = true;
+            Assert.Equal(0f, property.Value);
         }
 
         [Fact]
