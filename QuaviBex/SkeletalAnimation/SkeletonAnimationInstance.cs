@@ -57,8 +57,11 @@ namespace QuaviBex.SkeletalAnimation
             }
 
             // Both ends are wrapped into the animation's duration; a decrease from last to now is
-            // read as a wrap.
-            var events = FindEvents(Animation.GetWrappedTime(lastTime), Animation.GetWrappedTime(now)).Select(e => new KeyValuePair<AnimationInstance<SkeletonPose>, IEvent>(this, e)).ToArray();
+            // read as a wrap. An oscillating animation's backward passes are held at the end, so
+            // their frames raise nothing and the end event comes once as each pass ends.
+            Func<TimeSpan, bool> backward = t => Animation.LoopBehavior == LoopBehavior.Oscillate && t.Ticks / Animation.Duration.Ticks % 2 == 1;
+            Func<TimeSpan, TimeSpan> wrap = t => backward(t) ? Animation.Duration : Animation.GetWrappedTime(t);
+            var events = (backward(lastTime) && backward(now) ? new IEvent[0] : FindEvents(wrap(lastTime), wrap(now))).Select(e => new KeyValuePair<AnimationInstance<SkeletonPose>, IEvent>(this, e)).ToArray();
 
             // At full weight the animation writes straight into the result, skipping the temporary
             // pose.

@@ -1,12 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using QuaviBex.Animation;
 using QuaviBex.Animation.Easing;
 using QuaviBex.Animation.Transitions;
 using QuaviBex.Coroutines;
 using QuaviBex.Game;
+using QuaviBex.SkeletalAnimation;
+using QuaviBex.SkeletalAnimation.Events;
 using Xunit;
 
 namespace Game.Tests
@@ -196,6 +199,29 @@ namespace Game.Tests
 
             property.IsAnimated = true;
             Assert.Equal(0f, property.Value);
+        }
+
+        [Fact]
+        public void OscillatingSkeletonAnimationRaisesItsEndOncePerPass()
+        {
+            var skeleton = (Skeleton)ModelFixture.New(typeof(Skeleton));
+            ModelFixture.Set(skeleton.Joints, "joints", Array.CreateInstance(typeof(SkeletonJoints).GetNestedType("InternalJoint", BindingFlags.NonPublic), 0));
+            var pose = new SkeletonPose(skeleton);
+            var animation = new SkeletonAnimation();
+            ModelFixture.Set(animation, "totalDuration", TimeSpan.FromSeconds(1));
+            ModelFixture.Set(animation, "Events", new IEvent[0]);
+            ModelFixture.Set(animation, "LoopBehavior", LoopBehavior.Oscillate);
+            ModelFixture.Set(animation, "Loop", true);
+            int ends = 0;
+            pose.EventTriggered += (s, e) => ends++;
+            manager.StartAnimation(animation, pose);
+
+            for (int i = 0; i < 10; i++)
+            {
+                Step(0.25);
+                pose.TriggerPendingEvents();
+            }
+            Assert.Equal(2, ends);
         }
 
         [Fact]
