@@ -65,6 +65,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ParticleAtTheSingularityIsNotPulled()
+        {
+            var context = Start(10, new SingularityModifier { Position = new Vector2(6, 0), Force = 10 });
+            context.Advance(0.1f);
+            context.Enabled = false;
+
+            context.Advance(0.1f);
+            Assert.Equal(new Vector2(7, 0), context.Particles[0].Position);
+        }
+
+        [Fact]
         public void AllParticlesExpiringInOneStepAreRemoved()
         {
             var context = Start(30);

@@ -49,8 +49,10 @@ namespace QuaviBex.Particles.Modifiers
             for (int i = 0; i < count; i++)
             {
                 // The pull has the same strength at any distance; only the direction changes. A
-                // particle exactly at the singularity normalizes a zero vector.
-                p->Velocity += Vector2.Normalize(singularityPosition - p->Position) * globalForce;
+                // particle exactly at the singularity has no direction and is not pulled.
+                var direction = singularityPosition - p->Position;
+                if (direction != Vector2.Zero)
+                    p->Velocity += Vector2.Normalize(direction) * globalForce;
                 p++;
             }
         }
