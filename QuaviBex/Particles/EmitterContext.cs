@@ -103,6 +103,8 @@ namespace QuaviBex.Particles
                     if (particles != null)
                     {
                         Array.Resize(ref particles, Emitter.MaxParticleCount);
+                        if (secondaryParticles != null)
+                            Array.Resize(ref secondaryParticles, Emitter.MaxParticleCount);
                         if (oldSize < newSize)
                             AllocateParticles(oldSize, newSize - oldSize);
                     }

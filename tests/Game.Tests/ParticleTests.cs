@@ -76,6 +76,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RaisingTheCapacityOfAnEmitterWithAVisualEmitterKeepsEmitting()
+        {
+            var context = Start(10);
+            context.Emitter.VisualEmitter = new PointEmitter();
+
+            context.Emitter.MaxParticleCount += 5;
+            context.Advance(0.1f);
+            Assert.Equal(1, context.ActiveParticleCount);
+        }
+
+        [Fact]
         public void AllParticlesExpiringInOneStepAreRemoved()
         {
             var context = Start(30);
