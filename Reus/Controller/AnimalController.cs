@@ -157,13 +157,13 @@ namespace Reus.Controller
                     from unit in civ.MilitaryUnits
                     select unit)
                 {
-                    // Any military unit of a matching civilization counts as nearby, whatever its
-                    // distance. Only units within agroRange patch indices make the animals attack.
-                    enemyNearby = true;
-
+                    // Only a military unit of a matching civilization within agroRange patch
+                    // indices counts as nearby and makes the animals attack.
                     if (asset.Patch.Index > unit.PatchIndex - agroRange &&
                         asset.Patch.Index < unit.PatchIndex + agroRange)
                     {
+                        enemyNearby = true;
+
                         // Animals that already attack keep their target; only the others switch to
                         // this unit.
                         asset.Animals.Where(a => a.Behavior != null && a.Behavior.GetType() != typeof (AttackBehavior)).

@@ -12,6 +12,7 @@ using Reus.Controller;
 using Reus.Controller.Civilizations.Policies;
 using Reus.IO;
 using Reus.Model;
+using Reus.Model.Animals.Behaviors;
 using Reus.Model.Civilizations;
 using Reus.Model.Civilizations.Challenges;
 using Reus.Model.Civilizations.Tasks;
@@ -150,6 +151,25 @@ namespace Game.Tests
 
             first.Technology = 5;
             Assert.True(mine.InUse);
+        }
+
+        [Fact]
+        public void DangerousAnimalsOfAHostileVillageGoForItsVillagersWhileTheOnlySoldierIsFarAway()
+        {
+            var village = new Civilization(planet, planet.Surface[10], 0.5f, "Village") { DangerState = CivilizationDangerStates.Hostile };
+            planet.Civilizations.Add(village);
+            village.Guys.Add(new Guy(village, 10.5f / planet.PlanetPatchCount, 0.5f, false));
+            var rival = new Civilization(planet, planet.Surface[30], 0.5f, "Rival");
+            planet.Civilizations.Add(rival);
+            rival.Guys.Add(new MilitaryGuy(rival, 30.5f / planet.PlanetPatchCount));
+            var source = planet.Animals.SpawnAnimalSource(ModelSettings.Instance.AnimalDefinitions["Chicken"], planet.Surface[12], null);
+            source.Danger.InitialValue = 1;
+            source.SpawnAnimal();
+            var chicken = source.Animals.Last();
+
+            Call(New("Reus.Controller.AnimalController", planet, new UserActionPump()), "Update", new GameTime(planet.GameTime, Step));
+
+            Assert.IsType<AttackBehavior>(chicken.Behavior);
         }
 
         /// <summary>
