@@ -20,6 +20,7 @@ using Reus.Model.Giants;
 using Reus.Model.Giants.Abilities;
 using Reus.Model.Giants.Settings;
 using Reus.Settings.Model;
+using Reus.Unlock.UnlockConditions;
 using Xunit;
 using static Game.Tests.ModelFixture;
 
@@ -170,6 +171,20 @@ namespace Game.Tests
             Call(New("Reus.Controller.AnimalController", planet, new UserActionPump()), "Update", new GameTime(planet.GameTime, Step));
 
             Assert.IsType<AttackBehavior>(chicken.Behavior);
+        }
+
+        [Fact]
+        public void PatchConditionLooksAtThePlanetItIsInitializedWith()
+        {
+            var controller = new PlanetController(Application.Instance, planet, Token.Null, -1);
+            var condition = (TickableUnlockCondition)New("Reus.Unlock.UnlockConditions.InGame.PatchEvaluationCondition",
+                (Func<Patch, int, bool>)((p, i) => i < 5), (Func<Patch, bool>)(p => p.Index == 3));
+            var fired = 0;
+            condition.Fullfilled += c => fired++;
+            condition.Initialize(controller);
+
+            condition.Tick();
+            Assert.Equal(1, fired);
         }
 
         /// <summary>

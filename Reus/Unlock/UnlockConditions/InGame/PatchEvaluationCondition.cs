@@ -8,7 +8,6 @@ namespace Reus.Unlock.UnlockConditions.InGame
   {
     private Func<Patch, int, bool> predicate;
     private Func<Patch, bool> evaluation;
-    private Planet planet;
 
     public PatchEvaluationCondition(Func<Patch, int, bool> predicate, Func<Patch, bool> evaluation)
     {
