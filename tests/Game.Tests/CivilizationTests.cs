@@ -13,6 +13,7 @@ using Reus.Model.Civilizations.Challenges;
 using Reus.Model.Civilizations.Tasks;
 using Reus.Model.Giants;
 using Reus.Model.Giants.Abilities;
+using Reus.Model.Mines;
 using Reus.Model.Requirements;
 using Reus.Model.Wars;
 using Reus.Settings.Model;
@@ -142,6 +143,22 @@ namespace Game.Tests
 
             civ.Population = 20;
             Assert.False(handle.IsActive);
+        }
+
+        [Fact]
+        public void MineReachRequirementFollowsTheVillageReach()
+        {
+            var planet = NewPlanet();
+            var civ = Found(planet, 10, "Ur");
+            var mine = planet.Mines.PlaceMine(Gold, planet.Surface[12], null);
+            var requirement = Set(Set(new CivStatActivationRequirement(), "Stat", CivStatActivationRequirement.StatType.Reach), "Min", civ.ReachLeft.Span + civ.ReachRight.Span + 1f);
+            var changes = 0;
+            requirement.CreateListener(mine).ActivationStateChanged += (s, e) => changes++;
+            Assert.False(requirement.CouldActivate(mine));
+
+            civ.ReachLeft.Span++;
+            Assert.True(requirement.CouldActivate(mine));
+            Assert.Equal(1, changes);
         }
 
         [Fact]

@@ -98,8 +98,6 @@ namespace Reus.Model.Mines
 			{
 				civ = asset.Patch.Owner;
 
-				// Reach has no case here and falls to the throw, so creating a listener for a
-				// Reach requirement throws.
 				switch (requirement.Stat)
 				{
 					case StatType.Population:
@@ -119,6 +117,9 @@ namespace Reus.Model.Mines
 						break;
 					case StatType.TotalValuables:
 						civ.PropertyChanged[CivilizationProperties.TotalValuables] += OnValueChanged;
+						break;
+					case StatType.Reach:
+						civ.PropertyChanged[CivilizationProperties.Reach] += OnValueChanged;
 						break;
 					default:
 						throw new ArgumentOutOfRangeException();
@@ -146,6 +147,9 @@ namespace Reus.Model.Mines
 						break;
 					case StatType.TotalValuables:
 						civ.PropertyChanged[CivilizationProperties.TotalValuables] -= OnValueChanged;
+						break;
+					case StatType.Reach:
+						civ.PropertyChanged[CivilizationProperties.Reach] -= OnValueChanged;
 						break;
 					default:
 						throw new ArgumentOutOfRangeException();
