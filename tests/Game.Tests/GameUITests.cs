@@ -160,6 +160,20 @@ namespace Game.Tests
             Assert.Equal(new[] { second }, list.VisualChildren.Select(c => Get(c, "Model")));
         }
 
+        [Fact]
+        public void GreedGrowthMarkerFollowsTheVillagePopulation()
+        {
+            var civ = new Civilization(planet, planet.Surface[10], 10f, "Ur");
+            planet.Civilizations.Add(civ);
+            var berries = new FloraAssetDefinition { Name = "Berries", Specialization = AssetSpecialization.Fruits, FloraRange = 1, Abundance = 3 };
+            planet.Flora.SpawnFloraAsset(Set(berries, "Requirements", new Reus.Model.Requirements.IAssetRequirement[0]), planet.Surface[12], null);
+            var marker = Add((UIControl)New("Reus.View.UI.Global.CityGreedGrowthControl", civ));
+            Assert.Equal("Growing", marker.VisualState);
+
+            civ.Population = 29;
+            Assert.Equal("Nothing", marker.VisualState);
+        }
+
         private Giant NewGiant()
         {
             var giant = new Giant(planet, GiantType.Rock, false);

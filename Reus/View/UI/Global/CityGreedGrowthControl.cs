@@ -35,12 +35,15 @@ namespace Reus.View.UI.Global
 		protected override void OnLoad()
 		{
 			base.OnLoad();
-			// These are the four properties that CalculateState reads from the model. Each one
+			// These are the seven properties that CalculateState reads from the model. Each one
 			// subscribed here is removed again in OnUnload.
 			civ.PropertyChanged[CivilizationProperties.ApathyRR] += OnValueChanged;
 			civ.PropertyChanged[CivilizationProperties.TotalValuables] += OnValueChanged;
 			civ.PropertyChanged[CivilizationProperties.TotalFood] += OnValueChanged;
 			civ.PropertyChanged[CivilizationProperties.TotalMechanics] += OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.Population] += OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.Technology] += OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.Wealth] += OnValueChanged;
 
 			state = CalculateState();
 		}
@@ -56,6 +59,9 @@ namespace Reus.View.UI.Global
 			civ.PropertyChanged[CivilizationProperties.TotalValuables] -= OnValueChanged;
 			civ.PropertyChanged[CivilizationProperties.TotalFood] -= OnValueChanged;
 			civ.PropertyChanged[CivilizationProperties.TotalMechanics] -= OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.Population] -= OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.Technology] -= OnValueChanged;
+			civ.PropertyChanged[CivilizationProperties.Wealth] -= OnValueChanged;
 
 			base.OnUnload();
 		}
