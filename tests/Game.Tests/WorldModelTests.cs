@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Reus.IO;
 using Reus.Model;
+using Reus.Model.Animals;
 using Reus.Model.AssetRules;
 using Reus.Model.AssetRules.Foreach;
 using Reus.Model.Aspects;
@@ -149,6 +150,29 @@ namespace Game.Tests
             Assert.Null(sapling.Patch);
             Assert.Same(gene, tree.Aspects.Single());
             Assert.True(gene.IsActive);
+        }
+
+        [Fact]
+        public void EvolutionDependingAspectGivesItsBonusSetToAnAnimalThatGrowsFromAspects()
+        {
+            var planet = NewPlanet();
+            var chicken = ModelSettings.Instance.AnimalDefinitions["Chicken"];
+            var grown = (AnimalDefinition)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(chicken, null);
+            Set(grown, "Requirements", new IAssetRequirement[] { Set((AssetRequirement)Make("Reus.Model.Requirements.AspectRequirement"), "Aspects", new[] { "Tame" }) });
+            var logic = (IAspectHandleProvider)Make("Reus.Model.Aspects.Animals.EvolutionDependingAspect");
+            foreach (var stat in new[] { "Abundance", "Valuables", "Mechanics", "Danger", "HP" })
+            {
+                Set(logic, stat, 1f);
+                Set(logic, stat + "Bonus", 5f);
+            }
+            var source = planet.Animals.SpawnAnimalSource(grown, planet.Surface[10], null);
+            var health = source.Health;
+
+            var gene = new Aspect(planet.Surface[10], logic, planet.GameTime);
+            source.Aspects.Add(gene);
+            gene.Activate(planet);
+
+            Assert.Equal(health + 5, source.Health);
         }
 
         [Fact]

@@ -130,12 +130,12 @@ namespace Reus.Model.Aspects.Animals {
             }
 
             /// <summary>
-            /// True only for animal assets whose definition has requirements matching the tested
-            /// type; every other asset gets the base values.
+            /// True only for animal assets whose definition has an aspect requirement, so they can
+            /// only grow from an asset carrying those aspects; every other asset gets the base values.
             /// </summary>
             private bool IsEvolution() {
                 if (asset.AssetType == NatureAssetType.Animals) {
-                    if (asset.Definition.Requirements.Count(req => req.GetType() == typeof(IAspectRequirement)) > 0) {
+                    if (asset.Definition.Requirements.Count(req => req.GetType() == typeof(AspectRequirement)) > 0) {
                         return true;
                     } else {
                         return false;
