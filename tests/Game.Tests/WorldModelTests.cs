@@ -167,12 +167,16 @@ namespace Game.Tests
             }
             var source = planet.Animals.SpawnAnimalSource(grown, planet.Surface[10], null);
             var health = source.Health;
+            var neighbour = planet.Surface[11];
+            var valuables = neighbour.Valuables.Value;
 
             var gene = new Aspect(planet.Surface[10], logic, planet.GameTime);
             source.Aspects.Add(gene);
             gene.Activate(planet);
+            ((PatchRangeAspectHandle)gene.LogicHandle).Initialize();
 
             Assert.Equal(health + 5, source.Health);
+            Assert.Equal(valuables + 5, neighbour.Valuables.Value);
         }
 
         [Fact]

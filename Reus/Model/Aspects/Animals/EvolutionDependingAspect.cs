@@ -84,8 +84,8 @@ namespace Reus.Model.Aspects.Animals {
                     patch.Valuables.Add(aspect.valuablesModifier);
                 } else {
                     patch.Abundance.Add(aspect.abundanceModifierBonus);
-                    patch.Abundance.Add(aspect.valuablesModifierBonus);
-                    patch.Abundance.Add(aspect.mechanicsModifierBonus);
+                    patch.Valuables.Add(aspect.valuablesModifierBonus);
+                    patch.Mechanics.Add(aspect.mechanicsModifierBonus);
                 }
                 
             }
@@ -97,8 +97,8 @@ namespace Reus.Model.Aspects.Animals {
                 patch.Mechanics.Remove(aspect.mechanicsModifier);
                 patch.Valuables.Remove(aspect.valuablesModifier);
                 patch.Abundance.Remove(aspect.abundanceModifierBonus);
-                patch.Abundance.Remove(aspect.valuablesModifierBonus);
-                patch.Abundance.Remove(aspect.mechanicsModifierBonus);
+                patch.Valuables.Remove(aspect.valuablesModifierBonus);
+                patch.Mechanics.Remove(aspect.mechanicsModifierBonus);
             }
 
 
