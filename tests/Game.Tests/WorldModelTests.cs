@@ -8,6 +8,8 @@ using Reus.Model.Animals;
 using Reus.Model.AssetRules;
 using Reus.Model.AssetRules.Foreach;
 using Reus.Model.Aspects;
+using Reus.Model.Aspects.Plants;
+using Reus.Model.Civilizations;
 using Reus.Model.Flora;
 using Reus.Model.Requirements;
 using Reus.Settings.Model;
@@ -177,6 +179,26 @@ namespace Game.Tests
 
             Assert.Equal(health + 5, source.Health);
             Assert.Equal(valuables + 5, neighbour.Valuables.Value);
+        }
+
+        [Fact]
+        public void StatDependingAnimalAspectSwitchesSetWhenItsVillagesApathyRRPassesLow()
+        {
+            var planet = NewPlanet();
+            var village = new Civilization(planet, planet.Surface[10], 10f, "Ur");
+            planet.Civilizations.Add(village);
+            var logic = (IAspectHandleProvider)Make("Reus.Model.Aspects.Animals.StatDependingAspect");
+            Set(Set(Set(Set(logic, "Stat", StatType.ApathyRR), "Low", 5f), "HP", 1f), "HPBonus", 5f);
+            var source = planet.Animals.SpawnAnimalSource(ModelSettings.Instance.AnimalDefinitions["Chicken"], planet.Surface[12], null);
+            var health = source.Health;
+            var gene = new Aspect(planet.Surface[12], logic, planet.GameTime);
+            source.Aspects.Add(gene);
+            gene.Activate(planet);
+            Assert.Equal(health + 1, source.Health);
+
+            village.ApathyRR.Add(new AdditiveValueChainModifier(10, ValueChainModifierPriority.Aspect));
+
+            Assert.Equal(health + 5, source.Health);
         }
 
         [Fact]

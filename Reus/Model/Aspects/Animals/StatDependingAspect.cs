@@ -370,11 +370,11 @@ namespace Reus.Model.Aspects.Animals
                         patch.PropertyChanged[PatchProperties.Danger] += OnPatchChanged;
                         break;
                     case StatType.ApathyRR:
-                        // The asset-based statistics listen to the patch's SpecialAsset chains,
-                        // not to the asset passed to this handle.
-                        patch.SpecialAsset.ApathyRR.PropertyChanged += OnPatchChanged;
+                        patch.Owner.PropertyChanged[CivilizationProperties.ApathyRR] += OnOwnerChanged;
                         break;
                     case StatType.AssetAbundance:
+                        // The asset-based statistics listen to the patch's SpecialAsset chains,
+                        // not to the asset passed to this handle.
                         patch.SpecialAsset.Abundance.PropertyChanged += OnPatchChanged;
                         break;
                     case StatType.AssetValuables:
@@ -439,7 +439,7 @@ namespace Reus.Model.Aspects.Animals
                         patch.PropertyChanged[PatchProperties.Danger] -= OnPatchChanged;
                         break;
                     case StatType.ApathyRR:
-                        patch.SpecialAsset.ApathyRR.PropertyChanged -= OnPatchChanged;
+                        owner.PropertyChanged[CivilizationProperties.ApathyRR] -= OnOwnerChanged;
                         break;
                     case StatType.AssetAbundance:
                         patch.SpecialAsset.Abundance.PropertyChanged -= OnPatchChanged;
