@@ -111,8 +111,8 @@ namespace Reus.Model.Aspects {
             // The replacement asset is only followed when it is the patch's current special asset;
             // otherwise the patch is watched for a new one.
             if (e.NewAsset != null && e.NewAsset.Patch != null && e.NewAsset.Patch.SpecialAsset == e.NewAsset) {
-                e.Asset.Removed += OnSpecialAssetRemoved;
-                AddInfluence((NatureAsset)e.Asset);
+                e.NewAsset.Removed += OnSpecialAssetRemoved;
+                AddInfluence((NatureAsset)e.NewAsset);
             } else {
                 asset.Patch.PropertyChanged[PatchProperties.SpecialAsset] += OnSpecialAssetChanged;
             }
