@@ -202,6 +202,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PlantAspectOnAVillageStatWaitsOnAnUnownedPatchForAVillage()
+        {
+            var planet = NewPlanet();
+            var logic = (IAspectHandleProvider)Make("Reus.Model.Aspects.Plants.StatDependingAspect");
+            Set(Set(Set(Set(logic, "Stat", StatType.Population), "Low", 0f), "Abundance", 1f), "AbundanceBonus1", 5f);
+            var bush = Plant(planet, SpecialFlora("Bush"), planet.Surface[12]);
+            var gene = new Aspect(planet.Surface[12], logic, planet.GameTime);
+            bush.Aspects.Add(gene);
+
+            gene.Activate(planet);
+            Assert.Equal(1, bush.Abundance.Value);
+
+            planet.Civilizations.Add(new Civilization(planet, planet.Surface[10], 10f, "Ur"));
+            Assert.Equal(5, bush.Abundance.Value);
+        }
+
+        [Fact]
         public void PatchStateSurvivesTheTokenTree()
         {
             var patch = new Surface(5, null)[2];

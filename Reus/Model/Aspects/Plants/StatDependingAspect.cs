@@ -125,8 +125,8 @@ namespace Reus.Model.Aspects.Plants {
                 this.aspect = aspect;
                 this.asset = asset;
                 this.patch = patch;
-                // The owner is read before CheckValues because the civilization stat cases
-                // dereference it. If the patch has no owner at this point, those cases throw.
+                // The owner is read before CheckValues because the civilization stat cases read
+                // it. Without an owner those cases count as out of range until one arrives.
                 this.owner = patch.Owner;
 
                 // This both subscribes and applies the first modifier set. The level moves from 0
@@ -223,48 +223,48 @@ namespace Reus.Model.Aspects.Plants {
                         break;
                     }
                     case StatType.Population: {
-                        value = owner.Population;
-                        if (!hasHandlers) {
+                        value = owner != null ? owner.Population : float.NaN;
+                        if (!hasHandlers && owner != null) {
                             owner.PropertyChanged[CivilizationProperties.Population] += OnCivChanged;
                         }
 
                         break;
                     }
                     case StatType.Wealth: {
-                        value = owner.Wealth;
-                        if (!hasHandlers) {
+                        value = owner != null ? owner.Wealth : float.NaN;
+                        if (!hasHandlers && owner != null) {
                             owner.PropertyChanged[CivilizationProperties.Wealth] += OnCivChanged;
                         }
 
                         break;
                     }
                     case StatType.Technology: {
-                        value = owner.Technology;
-                        if (!hasHandlers) {
+                        value = owner != null ? owner.Technology : float.NaN;
+                        if (!hasHandlers && owner != null) {
                             owner.PropertyChanged[CivilizationProperties.Technology] += OnCivChanged;
                         }
 
                         break;
                     }
                     case StatType.Apathy: {
-                        value = owner.Apathy;
-                        if (!hasHandlers) {
+                        value = owner != null ? owner.Apathy : float.NaN;
+                        if (!hasHandlers && owner != null) {
                             owner.PropertyChanged[CivilizationProperties.Apathy] += OnCivChanged;
                         }
 
                         break;
                     }
                     case StatType.Greed: {
-                        value = owner.Greed;
-                        if (!hasHandlers) {
+                        value = owner != null ? owner.Greed : float.NaN;
+                        if (!hasHandlers && owner != null) {
                             owner.PropertyChanged[CivilizationProperties.Greed] += OnCivChanged;
                         }
 
                         break;
                     }
                     case StatType.Toxicity: {
-                        value = owner.Toxicity;
-                        if (!hasHandlers) {
+                        value = owner != null ? owner.Toxicity : float.NaN;
+                        if (!hasHandlers && owner != null) {
                             owner.PropertyChanged[CivilizationProperties.Toxicity] += OnCivChanged;
                         }
 
@@ -323,32 +323,32 @@ namespace Reus.Model.Aspects.Plants {
                         return;
                     }
                     case StatType.Population: {
-                        owner.PropertyChanged[CivilizationProperties.Population] -= OnCivChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Population] -= OnCivChanged;
                         hasHandlers = false;
                         return;
                     }
                     case StatType.Wealth: {
-                        owner.PropertyChanged[CivilizationProperties.Wealth] -= OnCivChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Wealth] -= OnCivChanged;
                         hasHandlers = false;
                         return;
                     }
                     case StatType.Technology: {
-                        owner.PropertyChanged[CivilizationProperties.Technology] -= OnCivChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Technology] -= OnCivChanged;
                         hasHandlers = false;
                         return;
                     }
                     case StatType.Apathy: {
-                        owner.PropertyChanged[CivilizationProperties.Apathy] -= OnCivChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Apathy] -= OnCivChanged;
                         hasHandlers = false;
                         return;
                     }
                     case StatType.Greed: {
-                        owner.PropertyChanged[CivilizationProperties.Greed] -= OnCivChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Greed] -= OnCivChanged;
                         hasHandlers = false;
                         return;
                     }
                     case StatType.Toxicity: {
-                        owner.PropertyChanged[CivilizationProperties.Toxicity] -= OnCivChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Toxicity] -= OnCivChanged;
                         hasHandlers = false;
                         return;
                     }
