@@ -238,7 +238,7 @@ namespace Reus.Model.Aspects.Animals
                             return true;
                         break;
                     case StatType.ApathyRR:
-                        if (owner.ApathyRR >= aspect.low)
+                        if (owner != null && owner.ApathyRR >= aspect.low)
                             return true;
                         break;
                     case StatType.AssetAbundance:
@@ -260,27 +260,27 @@ namespace Reus.Model.Aspects.Animals
                             return true;
                         break;
                     case StatType.Population:
-                        if (owner.Population >= aspect.Low)
+                        if (owner != null && owner.Population >= aspect.Low)
                             return true;
                         break;
                     case StatType.Wealth:
-                        if (owner.Wealth >= aspect.Low)
+                        if (owner != null && owner.Wealth >= aspect.Low)
                             return true;
                         break;
                     case StatType.Technology:
-                        if (owner.Technology >= aspect.Low)
+                        if (owner != null && owner.Technology >= aspect.Low)
                             return true;
                         break;
                     case StatType.Apathy:
-                        if (owner.Apathy >= aspect.Low)
+                        if (owner != null && owner.Apathy >= aspect.Low)
                             return true;
                         break;
                     case StatType.Greed:
-                        if (owner.Greed >= aspect.Low)
+                        if (owner != null && owner.Greed >= aspect.Low)
                             return true;
                         break;
                     case StatType.Toxicity:
-                        if (owner.Toxicity >= aspect.Low)
+                        if (owner != null && owner.Toxicity >= aspect.Low)
                             return true;
                         break;
                     case StatType.Flora:
@@ -370,7 +370,7 @@ namespace Reus.Model.Aspects.Animals
                         patch.PropertyChanged[PatchProperties.Danger] += OnPatchChanged;
                         break;
                     case StatType.ApathyRR:
-                        patch.Owner.PropertyChanged[CivilizationProperties.ApathyRR] += OnOwnerChanged;
+                        if (patch.Owner != null) patch.Owner.PropertyChanged[CivilizationProperties.ApathyRR] += OnOwnerChanged;
                         break;
                     case StatType.AssetAbundance:
                         // The asset-based statistics listen to the patch's SpecialAsset chains,
@@ -388,24 +388,24 @@ namespace Reus.Model.Aspects.Animals
                         break;
                     case StatType.Population:
                         // Civilization statistics subscribe on patch.Owner as it is at
-                        // registration, so patch.Owner must be non-null when the statistic is one
-                        // of these.
-                        patch.Owner.PropertyChanged[CivilizationProperties.Population] += OnOwnerChanged;
+                        // registration; without an owner nothing is subscribed and the base set
+                        // applies.
+                        if (patch.Owner != null) patch.Owner.PropertyChanged[CivilizationProperties.Population] += OnOwnerChanged;
                         break;
                     case StatType.Wealth:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Wealth] += OnOwnerChanged;
+                        if (patch.Owner != null) patch.Owner.PropertyChanged[CivilizationProperties.Wealth] += OnOwnerChanged;
                         break;
                     case StatType.Technology:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Technology] += OnOwnerChanged;
+                        if (patch.Owner != null) patch.Owner.PropertyChanged[CivilizationProperties.Technology] += OnOwnerChanged;
                         break;
                     case StatType.Apathy:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Apathy] += OnOwnerChanged;
+                        if (patch.Owner != null) patch.Owner.PropertyChanged[CivilizationProperties.Apathy] += OnOwnerChanged;
                         break;
                     case StatType.Greed:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Greed] += OnOwnerChanged;
+                        if (patch.Owner != null) patch.Owner.PropertyChanged[CivilizationProperties.Greed] += OnOwnerChanged;
                         break;
                     case StatType.Toxicity:
-                        patch.Owner.PropertyChanged[CivilizationProperties.Toxicity] += OnOwnerChanged;
+                        if (patch.Owner != null) patch.Owner.PropertyChanged[CivilizationProperties.Toxicity] += OnOwnerChanged;
                         break;
                     case StatType.Flora:
                         patch.PropertyChanged[PatchProperties.Flora] += OnPatchChanged;
@@ -439,7 +439,7 @@ namespace Reus.Model.Aspects.Animals
                         patch.PropertyChanged[PatchProperties.Danger] -= OnPatchChanged;
                         break;
                     case StatType.ApathyRR:
-                        owner.PropertyChanged[CivilizationProperties.ApathyRR] -= OnOwnerChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.ApathyRR] -= OnOwnerChanged;
                         break;
                     case StatType.AssetAbundance:
                         patch.SpecialAsset.Abundance.PropertyChanged -= OnPatchChanged;
@@ -454,22 +454,22 @@ namespace Reus.Model.Aspects.Animals
                         patch.SpecialAsset.Danger.PropertyChanged -= OnPatchChanged;
                         break;
                     case StatType.Population:
-                        owner.PropertyChanged[CivilizationProperties.Population] -= OnOwnerChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Population] -= OnOwnerChanged;
                         break;
                     case StatType.Wealth:
-                        owner.PropertyChanged[CivilizationProperties.Wealth] -= OnOwnerChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Wealth] -= OnOwnerChanged;
                         break;
                     case StatType.Technology:
-                        owner.PropertyChanged[CivilizationProperties.Technology] -= OnOwnerChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Technology] -= OnOwnerChanged;
                         break;
                     case StatType.Apathy:
-                        owner.PropertyChanged[CivilizationProperties.Apathy] -= OnOwnerChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Apathy] -= OnOwnerChanged;
                         break;
                     case StatType.Greed:
-                        owner.PropertyChanged[CivilizationProperties.Greed] -= OnOwnerChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Greed] -= OnOwnerChanged;
                         break;
                     case StatType.Toxicity:
-                        owner.PropertyChanged[CivilizationProperties.Toxicity] -= OnOwnerChanged;
+                        if (owner != null) owner.PropertyChanged[CivilizationProperties.Toxicity] -= OnOwnerChanged;
                         break;
                     case StatType.Flora:
                         patch.PropertyChanged[PatchProperties.Flora] -= OnPatchChanged;
