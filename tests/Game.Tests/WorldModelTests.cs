@@ -175,7 +175,6 @@ namespace Game.Tests
             var gene = new Aspect(planet.Surface[10], logic, planet.GameTime);
             source.Aspects.Add(gene);
             gene.Activate(planet);
-            ((PatchRangeAspectHandle)gene.LogicHandle).Initialize();
 
             Assert.Equal(health + 5, source.Health);
             Assert.Equal(valuables + 5, neighbour.Valuables.Value);

@@ -69,6 +69,7 @@ namespace Reus.Model.Aspects.Animals {
                 // Asset boost first, then range influence, then events, so the first owner or type
                 // change finds influence to remove.
                 this.AddAssetBoost();
+                this.InvalidateRange();
                 this.UpdateRange();
                 this.patch.PropertyChanged[PatchProperties.Owner] += OnOwnerChanged;
                 this.patch.PropertyChanged[PatchProperties.Type] += OnPatchChanged;
