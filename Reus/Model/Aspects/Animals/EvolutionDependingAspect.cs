@@ -70,7 +70,6 @@ namespace Reus.Model.Aspects.Animals {
                 // change finds influence to remove.
                 this.AddAssetBoost();
                 this.InvalidateRange();
-                this.UpdateRange();
                 this.patch.PropertyChanged[PatchProperties.Owner] += OnOwnerChanged;
                 this.patch.PropertyChanged[PatchProperties.Type] += OnPatchChanged;
             }
