@@ -66,7 +66,7 @@ namespace Reus.Settings.Model
 
 		public bool IsSpecial
 		{
-			// Relies on the enum ordering: only specializations declared after _ASPECT_STEP3 count
+			// Relies on the enum ordering: only specializations declared after NoneLarge count
 			// as special, which also turns on genes and sole patch ownership.
 			get { return this.Specialization > AssetSpecialization.NoneLarge ; }
 		}
